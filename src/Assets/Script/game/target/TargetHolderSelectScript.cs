@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TargetHolderSelectScript : MonoBehaviour {
+	  public GameObject[] mTargetGroupList;
+	
+}

@@ -1,0 +1,5 @@
+public class LevelMst
+{
+	public int mLv;
+	public int mExp;
+};

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class InterruptedSceneArgInitializerBase : MonoBehaviour
+{
+	public abstract void InitArgJson(string jsonStr);
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PointList
+{
+	public Vector3[] mPosition;
+}
