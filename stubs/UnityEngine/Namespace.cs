@@ -1,0 +1,4 @@
+// Stand-in for UnityEngine: the engine namespace
+namespace UnityEngine
+{
+}
