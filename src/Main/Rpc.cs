@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Text;
 using Dorbetor;
-using Security = MoodkieSecurity.Security;
+using Security = Ralnezo.Security;
 
 namespace Ralnezo
 {

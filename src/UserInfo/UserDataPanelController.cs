@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssetBundleManager = AssetBundleManager<AssetBundleData>;
 using FusionData = CsvLoader<Fusion.FUSION_CARP_CSV>;
 using Fusion;
 using _Card;

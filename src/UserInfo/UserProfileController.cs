@@ -7,7 +7,6 @@ using Network.Exception;
 using MobileDataDef;
 using Greeting;
 using _Card;
-using AssetBundleManager = AssetBundleManager<AssetBundleData>;
 using FusionData = CsvLoader<Fusion.FUSION_CARP_CSV>;
 using Fusion;
 

@@ -88,7 +88,7 @@ public class GuildBoardPanelScript : MonoBehaviour
 			buttonRoot.SetActive(true);
 		}
 		// 画像を読み込む
-		abls = global::Card.CardData.GetSmallCardAssetLoader(data.Image);
+		abls = _Card.CardData.GetSmallCardAssetLoader(data.Image);
 		AssetBundleManager.LoadStart<Texture2D>(abls);
 	}
 

@@ -135,7 +135,7 @@ public class PlayerScript : MonoBehaviour
         shotPlayerBall();
         if (mGameControllerScript.isShootOk)
         {
-            GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.CommonID.CA_BUTTON);
+            GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.Common.SE_btn_tap);
         }
     }
     void shotPlayerBall()

@@ -18,7 +18,7 @@ public class PlayerShotScript : MonoBehaviour
 
     void Start ()
     {
-        GameContext.instance.playSE(AudioDB.Category.Game, (int)AudioDB.GameField.BULLET_FLY);
+        GameContext.instance.playSE(AudioDB.Category.Game, (int)AudioDB.Game.SE_ball_shoot);
 
         GameControllerScript gameControllerScript = GameContext.instance.getGameControllerScript();
 

@@ -35,7 +35,7 @@ public class BossEncountScript : PlayMakerCustom.ActionBase
 		this.mCount -= Time.deltaTime;
 		if( 0.0f > this.mCount )
 		{
-			if( GameContext.Exists() && GameContext.instance.getGameMode() == GameContext.GameMode._NORMAL ) {
+			if( GameContext.Exists() && GameContext.instance.isNormalGameMode() ) {
 				int mLevelIndex = GameContext.instance.QuestMstID;
 				QuestAreaData qad = GameContext.instance.GetQuestAreaData( GameContext.instance.mQuestCategory, mLevelIndex );
 				comment = new string[ qad.mBossMessage.Length ];

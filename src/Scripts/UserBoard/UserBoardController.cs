@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Greeting;
 using _Card;
-using AssetBundleManager = AssetBundleManager<AssetBundleData>;
 using UserInfo;
 using Network;
 using Network.Exception;

@@ -102,6 +102,19 @@ public class AudioDB : MonoBehaviour
     JNG_win,
   }
 
+  //! BGM by scene (names the game screen uses)
+  public enum Music : int
+  {
+    TIGER = (int)BGM.BGM_stage_01, FALCON = (int)BGM.BGM_stage_02, SCORPION = (int)BGM.BGM_stage_03, BOSS_LAST = (int)BGM.BGM_stage_boss,
+    VERSUS = (int)BGM.BGM_stage_boss, TARGET_DISP = (int)BGM.JNG_stage_start, VSWIN = (int)BGM.JNG_win, BEATOFF = (int)BGM.JNG_lose,
+  }
+
+  //! battle pack SE by target (names the stage targets use)
+  public enum GameSE : int
+  {
+    kyu1 = (int)Game.SE_kugi_bound_01, fever_renda = (int)Game.SE_heart_get, tatekomi = (int)Game.SE_kugi_appear, chakarare = (int)Game.SE_coin_get,
+  }
+
   //! ファイル名テーブル
   private static string[] bgmTbl = new string[] {
     "BGM_title_hca.hca",

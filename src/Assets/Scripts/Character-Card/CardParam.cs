@@ -46,6 +46,8 @@ namespace _Card{
 			ATTR_INVALID	= 0,
 		}
 
+		public static class SEX { public const int MALE = 0; public const int FEMALE = 1; }	// CardData.mSex
+
 		public enum RARITY{
 			RARITY_N		= 10,															//ノーマル
 			RARITY_N_AW		= RARITY_N+10,

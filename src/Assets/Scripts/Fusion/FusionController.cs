@@ -28,7 +28,7 @@ namespace Fusion
 
         private float mCampaignBonus;
 
-        private Util.Request mFusionRequest;
+        private global::Util.Request mFusionRequest;
 
         /// <summary>
         /// キャンペーンのボーナスを取得

@@ -86,7 +86,7 @@ namespace Fusion
         private FusionController mFusionController;
         private _Card.CardData mOldCardData;
         private _Card.CardData mCardData;
-        private Util.Mode<FusionResultController, STATE> mMode;
+        private global::Util.Mode<FusionResultController, STATE> mMode;
 
         private float mCount;
         private const int mUpExpTime = 180;

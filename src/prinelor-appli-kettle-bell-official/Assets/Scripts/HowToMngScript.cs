@@ -3,6 +3,7 @@ using System.Collections;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using System;
+using TooltipAttribute = UnityEngine.TooltipAttribute;	// [Tooltip] is in both UnityEngine and PlayMaker
 
 /// <summary>
 /// チュートリアル遊び方選択画面スクリプト

@@ -11,6 +11,8 @@ using HTTP;
 public class ServerModule : ServerModuleBase, IServerModule
 {
 	public delegate bool InterruptCallBack(ServerModule module);
+	public const int INTERRUPTERR_503 = 503;	// maintenance
+	public const int RESFAIL_1000_UPDATE = 1000;	// "err" of a reply: the game version is out of date
 	private static InterruptCallBack _InterruptCallBackFunction = null;
 
 	private Request request = null;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Dorbetor.NewJSON;
+using static Dorbetor.NewJSON;
 
 public class TakeOverScript : MonoBehaviour
 {
@@ -103,7 +103,7 @@ public class TakeOverScript : MonoBehaviour
 
 		if (GameContext.instance != null)
 		{
-			GameContext.instance.playSE(AudioDB.Category.Common, AudioDB.CommonSE.ButtonCommit);
+			GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.Common.SE_btn_decide);
 		}
 
 		UIInput input = passwordSettingLabel.GetComponent<UIInput>();
@@ -171,7 +171,7 @@ public class TakeOverScript : MonoBehaviour
 		{
 			if (GameContext.instance != null)
 			{
-				GameContext.instance.playSE(AudioDB.Category.Common, AudioDB.CommonSE.ButtonCommit);
+				GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.Common.SE_btn_decide);
 			}
 
 			CommonDialog.GetInstance().Show(GameWebAPI.RespDataMA_MessageMasterAdd.MA_MessageMaster.INHERITANCE_ID_FAILED);
@@ -185,7 +185,7 @@ public class TakeOverScript : MonoBehaviour
 
 		if (GameContext.instance != null)
 		{
-			GameContext.instance.playSE(AudioDB.Category.Common, AudioDB.CommonSE.ButtonCommit);
+			GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.Common.SE_btn_decide);
 		}
 
 		mMode.Set(STATE.STATE_TAKE_OVER_SENDING);
@@ -392,7 +392,7 @@ public class TakeOverScript : MonoBehaviour
 		if( CopyClipBoardPlugin.SetClipBoard( takeOverIdLabel.text ) ){
 			if (GameContext.instance != null)
 			{
-				GameContext.instance.playSE(AudioDB.Category.Common, AudioDB.CommonSE.ButtonOther);
+				GameContext.instance.playSE(AudioDB.Category.Common, (int)AudioDB.Common.SE_btn_select);
 			}
 		}
 	}

@@ -178,7 +178,7 @@ namespace Fusion
 		[UnityEngine.SerializeField]  Texture2D mWord01;
 		[UnityEngine.SerializeField]  Texture2D mWord02;
 
-		Util.Mode<AnimationController, STATE> mMode;
+		global::Util.Mode<AnimationController, STATE> mMode;
 		private enum STATE
 		{
 			LOAD,
@@ -189,7 +189,7 @@ namespace Fusion
 
 		private void Start()
 		{
-			mMode = new Util.Mode<AnimationController, STATE>(this);
+			mMode = new global::Util.Mode<AnimationController, STATE>(this);
 			mMode.Set(STATE.LOAD);
 
 			FusionController fusionController = GetFusionController();

@@ -1,5 +1,5 @@
 using Ralnezo;
-using Ralnezo.CmnAccount;
+using static Ralnezo.CmnAccount;
 using UnityEngine;
 
 

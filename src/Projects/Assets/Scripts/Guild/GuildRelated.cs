@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Ralnezo;
-using Ralnezo.CmnAccount;
+using static Ralnezo.CmnAccount;
 
 /// <summary>
 /// ギルド活動状態.

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Ralnezo;
-using Ralnezo.CmnAccount;
+using static Ralnezo.CmnAccount;
 using Mirebex.Lib.AppFramework;
 using Mirebex.Lib.AppDevKit;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Dorbetor;
 using Ralnezo;
+using UnityEngine;
 
 namespace BookmarkUser
 {

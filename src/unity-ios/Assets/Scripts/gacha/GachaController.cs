@@ -5,7 +5,7 @@ using UnityEngine;
 using Gacha;
 using MiniJSON;
 using Ralnezo;
-using Ralnezo.Security;
+using static Ralnezo.Security;
 
 namespace Gacha
 {

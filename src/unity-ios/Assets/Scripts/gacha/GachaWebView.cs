@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using MiniJSON;
-using Ralnezo.Security;
+using static Ralnezo.Security;
 
 namespace Gacha
 {

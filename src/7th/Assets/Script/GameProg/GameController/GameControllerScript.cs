@@ -309,7 +309,7 @@ public class GameControllerScript : ActionBase {
 		work.transform.parent = trans.parent;
 		work.transform.localPosition = trans.localPosition;
 
-		GameContext.instance.playSE( AudioDB.Category.Game, (int) AudioDB.Cue.EXPLOSION );
+		GameContext.instance.playSE( AudioDB.Category.Game, (int) AudioDB.Game.SE_beat_enemy );
 	}
 
 	public void allDestroyedTarget( int p )
@@ -530,7 +530,7 @@ public class GameControllerScript : ActionBase {
 			work.transform.parent = this.transform;
 			
 			send ("Yes");
-			GameContext.instance.playSE( AudioDB.Category.Game, (int) AudioDB.Cue.KAZEMASHIN );
+			GameContext.instance.playSE( AudioDB.Category.Game, (int) AudioDB.Game.SE_move_pan );
 		}
 		else
 		{
@@ -1687,7 +1687,7 @@ public class GameControllerScript : ActionBase {
 			
 		case StageID.MODE.MODE_VS_BATTLE:
 			// 対戦サーバにクリア状態を通知する
-			var request = new Network.BattleFinishPacket( GameContext.instance.mSession );
+			var request = new BattleFinishPacket( GameContext.instance.mSession );
 			request.Result = GameContext.instance.mPlayerStat.mStageID.mClearState;
 			request.setEventType( (int)GameContext.instance.mBattleSystemData.EventType );
 			request.setEnableFreeBattle( GameContext.instance.mBattleSystemData.FreeBattle );
@@ -1697,7 +1697,7 @@ public class GameControllerScript : ActionBase {
 			request.setSequence( GameContext.instance.mPlayerData );
 			request.setBattleData( GameContext.instance.mPlayerStat );
 			
-			var hashtable2 = Network.BattleFinishPacket.ConvertToJson( request ) as System.Collections.Hashtable;
+			var hashtable2 = BattleFinishPacket.ConvertToJson( request ) as System.Collections.Hashtable;
 			hashtable2 = Network.SessionData.SetMasterVersion( hashtable2 );
 			var jsonEncodedString2 = NetworkSecurity.JsonEncode( hashtable2, Ralnezo.Security.Mode.X_OR );			
 			{

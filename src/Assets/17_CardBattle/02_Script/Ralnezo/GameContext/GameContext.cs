@@ -8,7 +8,7 @@ using _Card;
 using _NetTask;
 using _Member;
 using Ralnezo;
-using Ralnezo.CmnAccount;
+using static Ralnezo.CmnAccount;
 using Item;
 
 public class GameContext : MonoBehaviour {

@@ -160,7 +160,7 @@ namespace Sell
             CardData[] sellCardArray = mCharaSelector.GetSelected();
             foreach (CardData cardData in sellCardArray)
             {
-                if (cardData.mRarity >= CardParam.RARELITY.STAR_3)
+                if (cardData.mRarity >= CardParam.RARITY.RARITY_SR)
                     return true;
             }
 

@@ -1,0 +1,13 @@
+// The game's own interface of what ServerManager queues and runs (ServerModule, ContentsModule).
+using System.Collections;
+
+public interface IServerModule
+{
+	string ManagerControlKey { get; }
+
+	IEnumerator SetRequest(string _baseUri, ServerManager.OnLoadEndDelegate endfunc);
+
+	bool Abort();
+
+	bool OnLoadEnd(IServerModule module);
+}

@@ -1,0 +1,25 @@
+namespace Item
+{
+	/// <summary>
+	/// The group an item is counted under ("count_group" of the item master).
+	/// </summary>
+	public enum CountGroup
+	{
+		NONE = 0,
+		GOLD_SKULL = 1,
+		GOLD_SKULL_PIECE = 2,
+		STAMINA_CURE = 3,
+		STAMINA_CURE_MINI = 4,
+		BATTLE_TICKET = 5,
+		BATTLE_POINT = 6,
+		BATTLE_MEDAL_GOLD = 7,
+		BATTLE_MEDAL_SILVER = 8,
+		FELLOW_BOX_EXTENSION = 9,
+		ITEM_STAMINA_CURE = 10,
+		ITEM_STAMINA_CURE_MINI = 11,
+		ITEM_PIECE = 12,
+		ITEM_PROGRESS = 13,
+		PIECE_REWARD_QUEST = 14,
+		PIECE_LEGEND_QUEST = 15,
+	}
+}

@@ -1,0 +1,169 @@
+// The game's own screen state machine: calls the owner's <STATE>_Init, <STATE>_Proc and <STATE>_Term methods by name.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Util
+{
+	public class Mode<TOwner, TState> where TState : struct, Enum
+	{
+		// What Get() hands back: it compares both with the state enum and with its int value.
+		public struct Value
+		{
+			private TState mState;
+
+			public Value(TState state)
+			{
+				mState = state;
+			}
+
+			public static implicit operator TState(Value v)
+			{
+				return v.mState;
+			}
+
+			public static implicit operator int(Value v)
+			{
+				return Convert.ToInt32(v.mState);
+			}
+
+			public override string ToString()
+			{
+				return mState.ToString();
+			}
+		}
+
+		private const BindingFlags FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		private static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
+
+		private TOwner mOwner;
+		private TState mState;
+		private TState mPrevState;
+		private bool mHasState = false;
+		private TState mNext;
+		private bool mHasNext = false;
+		private bool mChanging = false;
+
+		public Mode(TOwner owner)
+		{
+			mOwner = owner;
+		}
+
+		public TState EnumMode { get { return mState; } }
+
+		public TState PrevEnumMode { get { return mPrevState; } }
+
+		public Value Get()
+		{
+			return new Value(mState);
+		}
+
+		public void Set(TState next)
+		{
+			mNext = next;
+			mHasNext = true;
+			if (mChanging)
+			{
+				return;
+			}
+			mChanging = true;
+			try
+			{
+				while (mHasNext)
+				{
+					TState target = mNext;
+					mHasNext = false;
+					if (mHasState)
+					{
+						Call(mState, "_Term");
+						if (mHasNext)
+						{
+							// the Term asked for another state: that one wins
+							target = mNext;
+							mHasNext = false;
+						}
+						mPrevState = mState;
+					}
+					else
+					{
+						mPrevState = target;
+					}
+					mState = target;
+					mHasState = true;
+					Call(mState, "_Init");
+				}
+			}
+			finally
+			{
+				mChanging = false;
+			}
+		}
+
+		public void Proc()
+		{
+			if (mHasState)
+			{
+				Call(mState, "_Proc");
+			}
+		}
+
+		public void Term()
+		{
+			if (mHasState)
+			{
+				Call(mState, "_Term");
+				mHasState = false;
+			}
+		}
+
+		private void Call(TState state, string suffix)
+		{
+			if (mOwner == null)
+			{
+				return;
+			}
+			MethodInfo method = Find(mOwner.GetType(), state.ToString() + suffix);
+			if (method == null)
+			{
+				return;
+			}
+			try
+			{
+				method.Invoke(mOwner, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
+		}
+
+		private static MethodInfo Find(Type type, string name)
+		{
+			string key = type.FullName + ":" + name;
+			MethodInfo method;
+			lock (sMethods)
+			{
+				if (sMethods.TryGetValue(key, out method))
+				{
+					return method;
+				}
+			}
+			for (Type t = type; t != null && method == null; t = t.BaseType)
+			{
+				foreach (MethodInfo m in t.GetMethods(FLAGS | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name == name && m.GetParameters().Length == 0)
+					{
+						method = m;
+						break;
+					}
+				}
+			}
+			lock (sMethods)
+			{
+				sMethods[key] = method;
+			}
+			return method;
+		}
+	}
+}

@@ -1,0 +1,190 @@
+// Stand-in for the native web view plugin: loads the page by real HTTP, keeps it and follows its links
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using UnityEngine;
+
+// A link "game:FUNC?ARGS" is what the page's script would call: OnCall(FUNC, ARGS), ARGS as written
+// (still URL-encoded). Other links load their page (relative ones against the page's address).
+// A load ends on a later frame with OnLoaded(url, HTTP status); status 0 means no answer.
+public class NativeWebView
+{
+	static readonly HttpClient sHttp = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
+	static readonly Regex sAnchor = new Regex("<a\\b([^>]*)>(.*?)</a\\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+	static readonly Regex sHref = new Regex("\\bhref\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+))", RegexOptions.IgnoreCase);
+	static readonly Regex sTag = new Regex("<[^>]*>");
+	static readonly Regex sSpace = new Regex("\\s+");
+	static NativeWebView sCurrent;
+
+	readonly List<(string text, string href)> mLinks = new List<(string text, string href)>();
+	string mUrl;
+	string mHtml = string.Empty;
+	int mStatus;
+	int mLoad;
+	bool mLoading;
+	bool mClosed;
+
+	public Rect Rect;
+	public bool Visible = true;
+	public Action<string, string> OnCall;
+	public Action<string, int> OnLoaded;
+
+	public static NativeWebView Current
+	{
+		get { return sCurrent; }
+	}
+
+	public static NativeWebView Open(string url, Rect rect)
+	{
+		if (sCurrent != null)
+		{
+			sCurrent.Close();
+		}
+		NativeWebView view = new NativeWebView();
+		view.Rect = rect;
+		sCurrent = view;
+		view.Load(url);
+		return view;
+	}
+
+	public string Url
+	{
+		get { return mUrl; }
+	}
+
+	public string Html
+	{
+		get { return mHtml; }
+	}
+
+	public int Status
+	{
+		get { return mStatus; }
+	}
+
+	public bool IsLoading
+	{
+		get { return mLoading; }
+	}
+
+	public List<(string text, string href)> Links
+	{
+		get { return mLinks; }
+	}
+
+	public void Load(string url)
+	{
+		if (mClosed)
+		{
+			return;
+		}
+		int load = ++mLoad;
+		mUrl = url;
+		mLoading = true;
+		Task<(int, string)> fetch = Fetch(url);
+		SdkDispatcher.When(fetch, () =>
+		{
+			if (mClosed || load != mLoad)
+			{
+				return;
+			}
+			(int status, string html) = fetch.Result;
+			mStatus = status;
+			mHtml = html;
+			ParseLinks();
+			mLoading = false;
+			if (OnLoaded != null)
+			{
+				OnLoaded(url, status);
+			}
+		});
+	}
+
+	public void Reload()
+	{
+		if (mUrl != null)
+		{
+			Load(mUrl);
+		}
+	}
+
+	// follows link n (0 is the first of Links)
+	public void Follow(int n)
+	{
+		if (mClosed || n < 0 || n >= mLinks.Count)
+		{
+			Debug.LogWarning("[NativeWebView] no link " + n);
+			return;
+		}
+		string href = mLinks[n].href;
+		if (href.StartsWith("game:", StringComparison.OrdinalIgnoreCase))
+		{
+			string call = href.Substring(5);
+			int q = call.IndexOf('?');
+			string func = q < 0 ? call : call.Substring(0, q);
+			string args = q < 0 ? string.Empty : call.Substring(q + 1);
+			if (OnCall != null)
+			{
+				OnCall(func, args);
+			}
+			return;
+		}
+		Uri target;
+		Uri baseUri;
+		if (Uri.TryCreate(href, UriKind.Absolute, out target) || (mUrl != null && Uri.TryCreate(mUrl, UriKind.Absolute, out baseUri) && Uri.TryCreate(baseUri, href, out target)))
+		{
+			if (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)
+			{
+				Load(target.AbsoluteUri);
+				return;
+			}
+		}
+		Debug.Log("[NativeWebView] link not followed: " + href);
+	}
+
+	public void Close()
+	{
+		mClosed = true;
+		mLoading = false;
+		if (sCurrent == this)
+		{
+			sCurrent = null;
+		}
+	}
+
+	static async Task<(int, string)> Fetch(string url)
+	{
+		try
+		{
+			using (HttpResponseMessage res = await sHttp.GetAsync(url).ConfigureAwait(false))
+			{
+				string body = await res.Content.ReadAsStringAsync().ConfigureAwait(false);
+				return ((int)res.StatusCode, body);
+			}
+		}
+		catch (Exception e)
+		{
+			Debug.LogWarning("[NativeWebView] " + url + ": " + e.Message);
+			return (0, string.Empty);
+		}
+	}
+
+	void ParseLinks()
+	{
+		mLinks.Clear();
+		foreach (Match a in sAnchor.Matches(mHtml))
+		{
+			Match h = sHref.Match(a.Groups[1].Value);
+			if (!h.Success)
+			{
+				continue;
+			}
+			string href = h.Groups[1].Success ? h.Groups[1].Value : h.Groups[2].Success ? h.Groups[2].Value : h.Groups[3].Value;
+			string text = sSpace.Replace(WebUtility.HtmlDecode(sTag.Replace(a.Groups[2].Value, " ")), " ").Trim();
+			mLinks.Add((text, WebUtility.HtmlDecode(href)));
+		}
+	}
+}

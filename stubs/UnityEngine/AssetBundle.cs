@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine: AssetBundle (a blank bundle: it gives, by name, what Resources would give)
+using System;
+
+namespace UnityEngine
+{
+	public sealed class AssetBundle : Object
+	{
+		bool mUnloaded;
+
+		public Object mainAsset
+		{
+			get { return null; }
+		}
+
+		public bool Contains(string name)
+		{
+			return !mUnloaded && (object)Load(name) != null;
+		}
+
+		public Object Load(string name)
+		{
+			return Load(name, typeof(Object));
+		}
+
+		public Object Load(string name, Type type)
+		{
+			if (mUnloaded)
+			{
+				return null;
+			}
+			return Resources.Load(name, type);
+		}
+
+		public T Load<T>(string name) where T : Object
+		{
+			return Load(name, typeof(T)) as T;
+		}
+
+		public Object LoadAsset(string name, Type type)
+		{
+			return Load(name, type);
+		}
+
+		public AssetBundleRequest LoadAsync(string name, Type type)
+		{
+			AssetBundleRequest request = new AssetBundleRequest();
+			request.mAsset = Load(name, type);
+			return request;
+		}
+
+		public Object[] LoadAll()
+		{
+			return new Object[0];
+		}
+
+		public Object[] LoadAll(Type type)
+		{
+			return new Object[0];
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			mUnloaded = true;
+		}
+
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)
+		{
+			AssetBundleCreateRequest request = new AssetBundleCreateRequest();
+			request.mAssetBundle = new AssetBundle();
+			return request;
+		}
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+		{
+			return new AssetBundle();
+		}
+	}
+}

@@ -1,0 +1,92 @@
+// Stand-in for UnityEngine: Debug
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		static void Write(string prefix, object message)
+		{
+			Console.Error.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+		}
+
+		public static void Log(object message)
+		{
+			Write("", message);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write("", message);
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write("", string.Format(format, args));
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write("Warning: ", message);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write("Warning: ", message);
+		}
+
+		public static void LogError(object message)
+		{
+			Write("Error: ", message);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write("Error: ", message);
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			Write("Error: ", string.Format(format, args));
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write("Exception: ", exception);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			Write("Exception: ", exception);
+		}
+
+		public static void Break()
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+		{
+		}
+	}
+}

@@ -1,4 +1,0 @@
-// Stand-in for UnityEngine: the engine namespace
-namespace UnityEngine
-{
-}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine: WaitForFixedUpdate
+namespace UnityEngine
+{
+	public sealed class WaitForFixedUpdate : YieldInstruction
+	{
+	}
+}
