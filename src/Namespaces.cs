@@ -14,6 +14,7 @@ namespace Master { }
 namespace MasterData { }
 namespace MobileDataDef { }
 namespace MobileSecurityData { }
+namespace Network.Exception { }	// inside namespace Network, write System.Exception in full
 namespace PersistRenewal { }
 namespace PlayMaker { }
 namespace Quest2DResult { }

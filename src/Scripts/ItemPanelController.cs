@@ -44,7 +44,7 @@ namespace Item
 				break;
 			}
 
-			switch( assetData.mCountGroup )
+			switch( (CountGroup)assetData.mCountGroup )
 			{
 			case CountGroup.ITEM_PIECE:
 				label = "還元";

@@ -55,7 +55,6 @@ namespace GameServer
 		public List<string[]> Decks = new List<string[]>();
 		public Dictionary<string, int> Assets = new Dictionary<string, int>();
 		public HashSet<string> ClearedQuests = new HashSet<string>();
-		public HashSet<string> SeenQuests = new HashSet<string>();
 		public long NextCardId = 1;
 
 		public static string AssetKey(int type, int group)

@@ -124,23 +124,6 @@ namespace GameServer
 			return row;
 		}
 
-		// The quest ids in play order: categories, chapters, quests.
-		public ArrayList QuestOrder()
-		{
-			ArrayList order = new ArrayList();
-			foreach (Hashtable category in List("quest_categories"))
-			{
-				foreach (DictionaryEntry chapter in category)
-				{
-					foreach (object id in (ArrayList)chapter.Value)
-					{
-						order.Add(id.ToString());
-					}
-				}
-			}
-			return order;
-		}
-
 		public int LevelForExp(int exp)
 		{
 			int lv = 1;

@@ -92,6 +92,11 @@ public class NativeWebView
 				return;
 			}
 			(int status, string html) = fetch.Result;
+			if (status == 0)
+			{
+				Debug.LogWarning("[NativeWebView] " + url + ": " + html);
+				html = string.Empty;
+			}
 			mStatus = status;
 			mHtml = html;
 			ParseLinks();
@@ -167,8 +172,7 @@ public class NativeWebView
 		}
 		catch (Exception e)
 		{
-			Debug.LogWarning("[NativeWebView] " + url + ": " + e.Message);
-			return (0, string.Empty);
+			return (0, e.Message);
 		}
 	}
 

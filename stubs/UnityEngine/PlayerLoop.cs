@@ -269,7 +269,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized)
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
 					{
 						continue;
 					}
@@ -277,11 +277,20 @@ namespace UnityEngine
 					{
 						continue;
 					}
+					Type ft = f.FieldType;
+					if ((ft.IsArray && ft.GetArrayRank() == 1) || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+					{
+						// a serialized array or list is there, empty
+						if (f.GetValue(owner) == null)
+						{
+							f.SetValue(owner, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						}
+						continue;
+					}
 					if (HasAttribute(f, "HideInInspector"))
 					{
 						continue;
 					}
-					Type ft = f.FieldType;
 					if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft == typeof(Component)))
 					{
 						continue;
@@ -308,6 +317,11 @@ namespace UnityEngine
 					}
 				}
 			}
+			if (IsSingleton(type))
+			{
+				// a scene holds one manager of a kind: the reference points at it, or stays empty
+				return Object.FindObjectOfType(type);
+			}
 			GameObject child = new GameObject(fieldName);
 			child.mIsAsset = owner.mGameObject.mIsAsset;
 			if (child.mIsAsset)
@@ -324,6 +338,26 @@ namespace UnityEngine
 				return child.transform;
 			}
 			return child.AddComponent(type);
+		}
+
+		static bool IsSingleton(Type type)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				if (t.IsGenericType && t.Name.StartsWith("MonoBehaviourSingleton"))
+				{
+					return true;
+				}
+				foreach (MemberInfo m in t.GetMember("instance", MemberTypes.Field | MemberTypes.Property, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly))
+				{
+					Type mt = m is FieldInfo ? ((FieldInfo)m).FieldType : ((PropertyInfo)m).PropertyType;
+					if (mt.IsAssignableFrom(type))
+					{
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		static bool HasAttribute(FieldInfo f, string name)

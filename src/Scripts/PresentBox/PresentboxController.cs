@@ -42,6 +42,7 @@ namespace Presentbox
 		public enum DispMode {
 			PRESENTBOX,
 			RECEIVEDBOX,
+			PRESENT = PRESENTBOX,
 		}
 		[HideInInspector]public DispMode dispMode;
 

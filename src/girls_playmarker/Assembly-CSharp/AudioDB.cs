@@ -9,6 +9,7 @@ public class AudioDB : MonoBehaviour
   public enum Common : int
   {
     none              = 0,
+    NONE              = none,
     SE_btn_cancel     = 1,		//キャンセル
     SE_btn_close      = 2,		//閉じる
     SE_btn_decide     = 3,		//決定
@@ -79,6 +80,7 @@ public class AudioDB : MonoBehaviour
     SE_kakusei_light,
     SE_kak_sozai_ido2,
     SE_clear,
+    UPGRADE_TORNADO_HIT = SE_punch_strong,
     };
 
   //! サウンドパックリスト

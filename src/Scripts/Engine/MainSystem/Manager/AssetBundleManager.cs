@@ -149,7 +149,8 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 	{
 		RESOURCE,
 		LOCAL,
-		GENUIN
+		GENUIN,
+		LOAD_ONLY = RESOURCE
 	}
 
 	protected override void PostAwake ()

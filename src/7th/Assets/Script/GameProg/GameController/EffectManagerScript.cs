@@ -164,7 +164,7 @@ public class EffectManagerScript : MonoBehaviour
 		}
 	}
 
-	// A punch mark at the hit point of enemy id (or in the middle for a whole-screen attack).
+	// A punch mark at the hit point (the middle for a whole-screen attack), showing the damage.
 	public void setPunch( EnemyControllerScript enemy, int id, float sc, int dam, Vector3 pos, TargetControllerScript._PIN pin )
 	{
 		GameObject obj = make( mPunchPrefab );
@@ -173,10 +173,6 @@ public class EffectManagerScript : MonoBehaviour
 			return;
 		}
 		mPunchList.Add( obj );
-		if ( enemy != null && 0 <= id )
-		{
-			pos = enemy.getHeadPos( id );
-		}
 		obj.transform.position = pos;
 		PunchMarkScript punch = obj.GetComponent<PunchMarkScript>();
 		if ( punch != null )

@@ -1,0 +1,51 @@
+// Stand-in for PlayMaker: PlayMakerFSM (the component that runs an Fsm)
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+public class PlayMakerFSM : MonoBehaviour
+{
+	Fsm mFsm;
+
+	public Fsm Fsm
+	{
+		get
+		{
+			if (mFsm == null)
+			{
+				mFsm = new Fsm(this);
+			}
+			return mFsm;
+		}
+	}
+
+	public string FsmName
+	{
+		get { return Fsm.Name; }
+		set { Fsm.Name = value; }
+	}
+
+	public string ActiveStateName
+	{
+		get { return Fsm.ActiveStateName; }
+	}
+
+	public void SendEvent(string eventName)
+	{
+		Fsm.Event(eventName);
+	}
+
+	public void SetState(string stateName)
+	{
+		Fsm.SetState(stateName);
+	}
+
+	void Start()
+	{
+		Fsm.Start();
+	}
+
+	void Update()
+	{
+		Fsm.Update();
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine: BoxCollider
+namespace UnityEngine
+{
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; } = Vector3.zero;
+
+		public Vector3 size { get; set; } = Vector3.one;
+
+		public override Bounds bounds
+		{
+			get { return BoxBounds(transform, center, size); }
+		}
+	}
+}
