@@ -212,7 +212,7 @@ internal static class ES2Serializer
 		bool component = typeof(Component).IsAssignableFrom(t);
 		foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
-			if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !Storable(f.FieldType))
+			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !Storable(f.FieldType))
 			{
 				continue;
 			}

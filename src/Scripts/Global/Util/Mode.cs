@@ -99,6 +99,11 @@ namespace Util
 			}
 		}
 
+		public void Set(Enum next)
+		{
+			Set((TState)next);
+		}
+
 		public void Proc()
 		{
 			if (mHasState)

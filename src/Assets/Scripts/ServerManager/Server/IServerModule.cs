@@ -5,6 +5,8 @@ public interface IServerModule
 {
 	string ManagerControlKey { get; }
 
+	HTTP.Request Request { get { return (this as ServerModule)?.Request; } }
+
 	IEnumerator SetRequest(string _baseUri, ServerManager.OnLoadEndDelegate endfunc);
 
 	bool Abort();

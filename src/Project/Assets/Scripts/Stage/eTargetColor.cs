@@ -1,8 +1,5 @@
-// The colours of the shooting stage's targets
-public enum eTargetColor
+// The target slots of the shooting stage by colour: TargetHolderScript counts them by enemy slot, and the tutorial's one enemy stands in the first
+public static class eTargetColor
 {
-	RED,
-	BLUE,
-	YELLOW,
-	GREEN,
+	public const int BLUE = 0;
 }
