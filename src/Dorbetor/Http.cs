@@ -21,12 +21,17 @@ namespace Dorbetor
 			{
 				sCreater = UniWebConnector.Factory;
 			}
-			string url = handler.url ?? string.Empty;
+			sCreater(handler).Connect(handler.url ?? string.Empty);
+		}
+
+		// a relative url is taken from base_url as it stands when the transport sends
+		public static string Resolve(string url)
+		{
 			if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
 				url = new Uri(new Uri(base_url), url).AbsoluteUri;
 			}
-			sCreater(handler).Connect(url);
+			return url;
 		}
 	}
 }

@@ -26,9 +26,11 @@ namespace Dorbetor
 
 		private IEnumerator Run(string url)
 		{
+			yield return null;
 			WWW www = null;
 			try
 			{
+				url = Http.Resolve(url);
 				if (mHandler.method == HttpHandler.Method.POST)
 				{
 					WWWForm form = new WWWForm();

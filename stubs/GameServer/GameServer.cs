@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace GameServer
 {
-	public class GameServer
+	public partial class GameServer
 	{
 		public delegate object Handler(Request request);
 
@@ -83,7 +83,25 @@ namespace GameServer
 			mPages["infoLogin/"] = mPageMaker.InfoLogin;
 			mPages["loginBounus/"] = mPageMaker.LoginBonus;
 			mPages["store/"] = mPageMaker.Store;
+			RegisterQuest();
+			RegisterBattle();
+			RegisterShop();
+			RegisterGuild();
+			RegisterCard();
+			RegisterSocial();
+			RegisterTutorial();
+			RegisterWeb();
 		}
+
+		// each area of the game adds its endpoints in a file of its own (GameServer.<Area>.cs)
+		partial void RegisterQuest();
+		partial void RegisterBattle();
+		partial void RegisterShop();
+		partial void RegisterGuild();
+		partial void RegisterCard();
+		partial void RegisterSocial();
+		partial void RegisterTutorial();
+		partial void RegisterWeb();
 
 		public void Start()
 		{

@@ -23,6 +23,19 @@ namespace GameServer
 			{
 				throw new InvalidDataException("master data is not a JSON object: " + path);
 			}
+			// each area's tables stand in a file of their own beside it (master_<area>.json)
+			foreach (string more in Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(path)), "master_*.json"))
+			{
+				Hashtable part = Dorbetor.NewJSON.JsonDecode(File.ReadAllText(more)) as Hashtable;
+				if (part == null)
+				{
+					throw new InvalidDataException("master data is not a JSON object: " + more);
+				}
+				foreach (DictionaryEntry e in part)
+				{
+					root[e.Key] = e.Value;
+				}
+			}
 			return new Master(root);
 		}
 

@@ -243,7 +243,8 @@ namespace UnityEngine
 		internal static void OnComponentAdded(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (FillSerializedFields && c.GetType().Assembly != typeof(PlayerLoop).Assembly && sFillPath.Count < 3)
+			// only what a scene or prefab holds is filled: a script the game adds at run time starts empty, as in Unity
+			if (FillSerializedFields && (Deferring || BuildingPrefab) && c.GetType().Assembly != typeof(PlayerLoop).Assembly && sFillPath.Count < 3)
 			{
 				sFillPath.Add(c);
 				try
@@ -289,6 +290,15 @@ namespace UnityEngine
 					}
 					if (HasAttribute(f, "HideInInspector"))
 					{
+						continue;
+					}
+					if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsSerializable && ft != typeof(string) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						// a serialized plain class is always there, as the inspector made it
+						if (f.GetValue(owner) == null)
+						{
+							f.SetValue(owner, Activator.CreateInstance(ft));
+						}
 						continue;
 					}
 					if (ft != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(ft) || ft.IsAbstract || ft == typeof(Component)))

@@ -18,11 +18,21 @@ public static class JsonConverter
 		}
 		if (obj == null)
 		{
-			obj = (T)Activator.CreateInstance(typeof(T), true);
+			obj = (T)Make(typeof(T));
 		}
 		object boxed = obj;
 		Fill(json, boxed);
 		obj = (T)boxed;
+	}
+
+	// a data class with no constructor that takes nothing starts with its fields empty
+	private static object Make(Type type)
+	{
+		if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+		{
+			return Activator.CreateInstance(type, true);
+		}
+		return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 	}
 
 	// Writes obj's [JsonField] fields into the table under their keys.
@@ -311,7 +321,7 @@ public static class JsonConverter
 				}
 				return result;
 			}
-			object obj = current ?? Activator.CreateInstance(type, true);
+			object obj = current ?? Make(type);
 			Fill(table, obj);
 			return obj;
 		}
