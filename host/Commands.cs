@@ -169,7 +169,7 @@ namespace GameHost
 			sb.AppendLine();
 			foreach (Transform child in t)
 			{
-				if (child.gameObject.activeSelf)
+				if (child.gameObject.activeSelf && (child.gameObject.hideFlags & HideFlags.HideInHierarchy) == 0)
 				{
 					Show(sb, child, depth + 1);
 				}

@@ -3,7 +3,7 @@ using HutongGames.PlayMaker;
 
 namespace GameHost
 {
-	public static class Fsms
+	public static partial class Fsms
 	{
 		public static void SceneController(Fsm fsm)
 		{

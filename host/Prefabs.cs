@@ -4,22 +4,64 @@ using UnityEngine;
 
 namespace GameHost
 {
-	public static class Prefabs
+	public static partial class Prefabs
 	{
 		public static void Register()
 		{
 			Add<PanelHolderScript>("Panel/PanelHolderPrefab");
-			Add<AudioDB>("AudioDBPrefab");
+			PlayerLoop.RegisterPrefab("AudioDBPrefab", AudioDBPrefab);
 			PlayerLoop.RegisterPrefab("BattleCalc", BattleCalc);
+			RegisterMain();
+			RegisterQuest();
+			RegisterBattle();
+			RegisterShop();
+			RegisterGuild();
+			RegisterCard();
+			RegisterSocial();
+			RegisterTutorial();
+			RegisterWeb();
 		}
 
-		static void Add<T>(string path) where T : Component
+		// each area of the game registers its panels and prefabs in a file of its own (Prefabs.<Area>.cs)
+		static partial void RegisterMain();
+		static partial void RegisterQuest();
+		static partial void RegisterBattle();
+		static partial void RegisterShop();
+		static partial void RegisterGuild();
+		static partial void RegisterCard();
+		static partial void RegisterSocial();
+		static partial void RegisterTutorial();
+		static partial void RegisterWeb();
+
+		public static void Add<T>(string path) where T : Component
 		{
 			PlayerLoop.RegisterPrefab(path, () => {
 				GameObject go = new GameObject(System.IO.Path.GetFileName(path));
 				go.AddComponent<T>();
 				return go;
 			});
+		}
+
+		// the sound packs: a child a sound, named after its id, carrying its source and clip
+		static GameObject AudioDBPrefab()
+		{
+			GameObject go = new GameObject("AudioDBPrefab");
+			AudioDB db = go.AddComponent<AudioDB>();
+			db.packPrefabs_ = new[] { Pack("Common", typeof(AudioDB.Common)), Pack("Game", typeof(AudioDB.Game)) };
+			return go;
+		}
+
+		static GameObject Pack(string name, Type ids)
+		{
+			GameObject pack = new GameObject(name);
+			pack.hideFlags = HideFlags.HideInHierarchy;
+			foreach (string id in Enum.GetNames(ids))
+			{
+				GameObject sound = new GameObject(id);
+				sound.transform.parent = pack.transform;
+				sound.AddComponent<AudioSource>().clip = AudioClip.Create(id, 44100, 1, 44100, false);
+			}
+			return pack;
 		}
 
 		// the attribute table of the battle maths: each attribute beats the next and loses to the one before

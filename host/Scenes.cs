@@ -21,6 +21,7 @@ namespace GameHost
 			{
 				// the scene's GameContext: what it loads itself from prefabs starts empty
 				GameContext context = new GameObject("GameContext").AddComponent<GameContext>();
+				context.gameObject.AddComponent<AudioListener>();
 				context.mAudioDB = null;
 				context.mBattleCalc = null;
 			}
@@ -29,10 +30,58 @@ namespace GameHost
 			Manager<AssetBundleManager>();
 			Manager<AssetBundleDownLoader>();
 			Manager<TextManager>();
+			// the store's receiver: Purchase answers through it to PurchaseManager
+			Manager<PurchaseManager>();
 			CommonDialog.GetInstance();
 			ConnectingScreen.GetInstance();
-			GameObject root = new GameObject("Boot");
-			root.AddComponent<bootScript>();
+			GameObject root = UiRoot("Boot");
+			bootScript boot = root.AddComponent<bootScript>();
+			boot.bootRoot.AddComponent<TweenAlpha>().enabled = false;
+			Button(boot.titleRoot, "TitleButton", root, "ClickTitle");
+			Button(boot.titleRoot, "TakeOverButton", root, "TakeOverClick");
+			Button(boot.acceptablePolicyButton.gameObject, "PolicyButton", root, "AcceptablePolicyClick");
+			Button(boot.takeOverRoot, "ReturnButton", root, "TakeOverReturnClick");
+			NameEntry.NameEntryController entry = boot.mInputNamePanel;
+			UIInput input = entry.GetComponentInChildren<UIInput>(true);
+			input.label = entry.transform.Find("mName").GetComponent<UILabel>();
+			input.eventReceiver = entry.gameObject;
+			Button(entry.gameObject, "OkButton", entry.gameObject, "OK");
+			Button(entry.gameObject, "HomeButton", entry.gameObject, "ShowPullDown");
+			GameObject takeOver = Child(boot.takeOverRoot, "TakeOver");
+			TakeOverScript script = takeOver.AddComponent<TakeOverScript>();
+			foreach (UILabel label in new[] { script.passwordSettingLabel, script.passwordRecomSettingLabel, script.takeOverSendIdLabel, script.takeOverSendPasswordLabel })
+			{
+				label.gameObject.AddComponent<UIInput>();
+			}
+			Button(script.takeOverButton.gameObject, null, takeOver, "TakeOverClick");
+			Button(script.takeOverPasswordSettingButton.gameObject, null, takeOver, "TakeOverPasswordSettingClick");
+		}
+
+		// the NGUI root of a scene: its camera sees the screen
+		static GameObject UiRoot(string name)
+		{
+			GameObject root = new GameObject(name);
+			root.AddComponent<UIRoot>();
+			root.AddComponent<Camera>();
+			root.AddComponent<UICamera>();
+			return root;
+		}
+
+		public static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		// a button as the scene holds it: a tap sends the function's name to the target
+		public static GameObject Button(GameObject parent, string name, GameObject target, string function)
+		{
+			GameObject go = name == null ? parent : Child(parent, name);
+			UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+			message.target = target;
+			message.functionName = function;
+			return go;
 		}
 
 		static void Manager<T>() where T : MonoBehaviour
@@ -46,7 +95,7 @@ namespace GameHost
 		// scene "BB": the sequence FSM that switches between the main screen and the game screen
 		public static void BuildBB()
 		{
-			GameObject root = new GameObject("BB");
+			GameObject root = UiRoot("BB");
 			PlayMakerFSM fsm = root.AddComponent<PlayMakerFSM>();
 			Fsms.SceneController(fsm.Fsm);
 			SceneControllerScript scene = root.AddComponent<SceneControllerScript>();

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		public class Card
 		{

@@ -21,6 +21,11 @@ namespace GameServer
 			public Hashtable Data = new Hashtable();
 			public Account User;
 			public string BaseUrl;
+			// the query of a page's address (what a page's GET form sends)
+			public System.Collections.Specialized.NameValueCollection Query;
+			// the path after the endpoint, as sent, and the fields of a POST body
+			public string Rest = string.Empty;
+			public Hashtable Form = new Hashtable();
 		}
 
 		public const string ASSET_PATH = "ab/";
@@ -231,6 +236,7 @@ namespace GameServer
 					return 503;
 				}
 				Request pr = Decode(key, path, baseUrl);
+				pr.Query = http.QueryString;
 				type = "text/html; charset=utf-8";
 				body = Encoding.UTF8.GetBytes((string)page(pr));
 				return 200;
@@ -245,6 +251,7 @@ namespace GameServer
 				return 503;
 			}
 			Request request = Decode(key, path, baseUrl);
+			ReadForm(http, request.Form);
 			Hashtable reply = handler(request) as Hashtable;
 			body = Encoding.UTF8.GetBytes(Encode(reply));
 			return 200;
@@ -269,6 +276,7 @@ namespace GameServer
 			request.Path = key;
 			request.BaseUrl = baseUrl;
 			string rest = path.Substring(key.Length).Trim('/');
+			request.Rest = rest;
 			if (rest.Length > 0)
 			{
 				object data = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.X_OR, Uri.UnescapeDataString(rest)));
@@ -298,6 +306,26 @@ namespace GameServer
 				request.User = mAccounts[id];
 			}
 			return request;
+		}
+
+		// the fields of a url-encoded POST body
+		private static void ReadForm(HttpListenerRequest http, Hashtable form)
+		{
+			if (!http.HasEntityBody)
+			{
+				return;
+			}
+			string body;
+			using (StreamReader reader = new StreamReader(http.InputStream, Encoding.UTF8))
+			{
+				body = reader.ReadToEnd();
+			}
+			foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				string name = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+				form[name] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
 		}
 
 		public static string Encode(Hashtable reply)
@@ -401,6 +429,7 @@ namespace GameServer
 				return Error("1");
 			}
 			Account a = mAccounts[id];
+			a.LastLogin = DateTime.UtcNow;
 			if (a.Sid != null)
 			{
 				mBySid.Remove(a.Sid);
@@ -512,7 +541,7 @@ namespace GameServer
 			u["battle_resume"] = "0";
 			u["quest_resume"] = "0";
 			u["team_id"] = "0";
-			u["bookmark_num"] = "0";
+			u["bookmark_num"] = S(a.Bookmarks.Count);
 			u["bookmark_num_max"] = S(a.BookmarkMax);
 			u["take_over_id"] = a.TakeOverId ?? string.Empty;
 			u["take_over_limit_date"] = a.TakeOverId == null ? string.Empty : JstText(a.TakeOverLimit);
@@ -522,8 +551,12 @@ namespace GameServer
 			u["user_data_version"] = S(a.UserDataVersion);
 			u["user_data_version_up"] = a.UserDataVersion < mMaster.GameInt("user_data_version") ? "1" : "0";
 			u["delete_save_data"] = S(a.DeleteSaveData);
+			AddGuildUserData(a, u);
 			return u;
 		}
+
+		// the guild's fields of user_data (GameServer.Guild.cs)
+		partial void AddGuildUserData(Account a, Hashtable u);
 
 		public Hashtable CardDataBlock(Account a)
 		{

@@ -17,13 +17,13 @@ namespace GameServer
 			mMaster = master;
 		}
 
-		private static string Page(string title, string body)
+		internal static string Page(string title, string body)
 		{
 			return "<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><title>" + WebUtility.HtmlEncode(title) + "</title></head>\n<body>\n<h1>" + WebUtility.HtmlEncode(title) + "</h1>\n" + body + "</body></html>\n";
 		}
 
 		// A link that calls the game function with the arguments (each URL-escaped, joined by '&').
-		private static string Call(string text, string function, params string[] args)
+		internal static string Call(string text, string function, params string[] args)
 		{
 			StringBuilder href = new StringBuilder("game:").Append(function);
 			for (int i = 0; i < args.Length; i++)
@@ -33,7 +33,7 @@ namespace GameServer
 			return "<p><a href=\"" + WebUtility.HtmlEncode(href.ToString()) + "\">" + WebUtility.HtmlEncode(text) + "</a></p>\n";
 		}
 
-		private static string Para(string text)
+		internal static string Para(string text)
 		{
 			return "<p>" + WebUtility.HtmlEncode(text) + "</p>\n";
 		}

@@ -51,7 +51,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (sPersistent == null)
+				// the device's folder: a new GAME_DATA_PATH is a new device
+				if (sPersistent == null || sPersistent != (Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? sPersistent))
 				{
 					string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 					if (string.IsNullOrEmpty(path))

@@ -6,10 +6,12 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		bool mUnloaded;
+		// what the blank bundle holds: one blank asset, as a built bundle always holds one
+		readonly Object mBlank = new TextAsset("blank", new byte[0]);
 
 		public Object mainAsset
 		{
-			get { return null; }
+			get { return mUnloaded ? null : mBlank; }
 		}
 
 		public bool Contains(string name)
@@ -28,7 +30,8 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			return Resources.Load(name, type);
+			// a bundle's asset is named as its file was ("COMMON.bytes"); the resource is found without the extension
+			return Resources.Load(System.IO.Path.ChangeExtension(name, null), type);
 		}
 
 		public T Load<T>(string name) where T : Object
@@ -50,7 +53,7 @@ namespace UnityEngine
 
 		public Object[] LoadAll()
 		{
-			return new Object[0];
+			return mUnloaded ? new Object[0] : new Object[] { mBlank };
 		}
 
 		public Object[] LoadAll(Type type)

@@ -20,10 +20,10 @@ public static class BinaryFormatter
 		return ReadBins<T>(asset.bytes);
 	}
 
-	// The rows of the table at a Resources path.
+	// The rows of the table at a Resources path; the file's own name ("Stage/TargetData_Q0001A0001_00.bytes") is taken without its extension.
 	public static T[] ReadBins<T>(string path) where T : ExcelToBinaryFormatter, new()
 	{
-		TextAsset asset = Resources.Load(path) as TextAsset;
+		TextAsset asset = Resources.Load(Path.ChangeExtension(path, null)) as TextAsset;
 		if (asset == null)
 		{
 			throw new FileNotFoundException("table not found", path);

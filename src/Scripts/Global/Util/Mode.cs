@@ -42,7 +42,6 @@ namespace Util
 		private bool mHasState = false;
 		private TState mNext;
 		private bool mHasNext = false;
-		private bool mChanging = false;
 
 		public Mode(TOwner owner)
 		{
@@ -58,46 +57,11 @@ namespace Util
 			return new Value(mState);
 		}
 
+		// the change takes place at the next Proc: the old state's Term, then the new state's Init
 		public void Set(TState next)
 		{
 			mNext = next;
 			mHasNext = true;
-			if (mChanging)
-			{
-				return;
-			}
-			mChanging = true;
-			try
-			{
-				while (mHasNext)
-				{
-					TState target = mNext;
-					mHasNext = false;
-					if (mHasState)
-					{
-						Call(mState, "_Term");
-						if (mHasNext)
-						{
-							// the Term asked for another state: that one wins
-							target = mNext;
-							mHasNext = false;
-						}
-						mPrevState = mState;
-					}
-					else
-					{
-						mPrevState = target;
-					}
-					mState = target;
-					mHasState = true;
-					if (System.Environment.GetEnvironmentVariable("GAME_TRACE") != null) System.Console.Error.WriteLine("TRACE " + typeof(TOwner).Name + " -> " + target);
-					Call(mState, "_Init");
-				}
-			}
-			finally
-			{
-				mChanging = false;
-			}
 		}
 
 		public void Set(Enum next)
@@ -107,7 +71,26 @@ namespace Util
 
 		public void Proc()
 		{
-			if (mHasState)
+			// an Init that sets yet another state is followed at once, a few times at the most
+			for (int i = 0; mHasNext && i < 8; i++)
+			{
+				TState target = mNext;
+				mHasNext = false;
+				if (mHasState)
+				{
+					Call(mState, "_Term");
+					mPrevState = mState;
+				}
+				else
+				{
+					mPrevState = target;
+				}
+				mState = target;
+				mHasState = true;
+				if (System.Environment.GetEnvironmentVariable("GAME_TRACE") != null) System.Console.Error.WriteLine("TRACE " + typeof(TOwner).Name + " -> " + target);
+				Call(mState, "_Init");
+			}
+			if (mHasState && !mHasNext)
 			{
 				Call(mState, "_Proc");
 			}

@@ -183,11 +183,18 @@ public class UserAccountData : SessionData
 		if (rjson == null) return;
 		if (data == null) data = new UserAccountData(new Ralnezo.CmnAccount.SessionKey());
 		JsonConverter.FromJson<UserAccountData>(rjson, ref data);
-		// the guild's block may come nested
+		// the guild's block may come nested, its keys without the "guild_" prefix (name is the guild's name)
 		Hashtable guild = rjson["guild_data"] as Hashtable;
 		if (guild != null)
 		{
-			JsonConverter.FromJson<UserAccountData>(guild, ref data);
+			Hashtable named = new Hashtable();
+			foreach (DictionaryEntry e in guild)
+			{
+				string key = e.Key.ToString();
+				key = key == "current_member_num" ? "member_num" : key == "member_max_num" ? "member_max" : key;
+				named[key.StartsWith("guild_") || key == "team_id" ? key : "guild_" + key] = e.Value;
+			}
+			JsonConverter.FromJson<UserAccountData>(named, ref data);
 		}
 	}
 

@@ -1,0 +1,25 @@
+// Stand-in for the game server: one player's bookmarks, received greetings, coin split and used serial codes.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public partial class Account
+	{
+		public class Greeting
+		{
+			public string FromPublicId;
+			public string Message;
+			public DateTime Date;
+		}
+
+		// the public ids of the bookmarked players, oldest first
+		public List<string> Bookmarks = new List<string>();
+		// greetings received, newest first
+		public List<Greeting> Greetings = new List<Greeting>();
+		public DateTime LastLogin = DateTime.UtcNow;
+		// the gold skulls bought with money; the rest of the count was given free
+		public int CoinsBought;
+		public HashSet<string> UsedCodes = new HashSet<string>();
+	}
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Collections;
+using MedalExchange;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("Game")]
+	public class BattleTests
+	{
+		readonly GameFixture mFixture;
+
+		public BattleTests(GameFixture fixture)
+		{
+			mFixture = fixture;
+		}
+
+		// a new device booted until it is logged in, with the main screen's panel holder the battle panels open in
+		GameServer.Account Boot(string name)
+		{
+			mFixture.NewDevice();
+			Application.LoadLevel("Boot");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
+			GameServer.Account player = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
+			player.Name = name;
+			GameObject main = new GameObject("MainScreen");
+			main.SetActive(false);
+			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
+			GameContext.instance.mMainScreen = main.transform;
+			return player;
+		}
+
+		static PanelHolderScript Holder
+		{
+			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
+		}
+
+		static T Open<T>(PanelState._Stat stat) where T : Component
+		{
+			Holder.jumpPanel(stat);
+			return Shown<T>();
+		}
+
+		static T Shown<T>() where T : Component
+		{
+			T found = null;
+			Assert.True(GameFixture.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, 30));
+			return found;
+		}
+
+		static void Tap(Component panel, string button)
+		{
+			Assert.True(UICamera.Click(panel.transform.Find(button).gameObject));
+		}
+
+		// the opponent rows of a player list once the server's answer is laid out
+		static BattlePlayerListVer103[] Rows(GameObject root, int count)
+		{
+			Assert.True(GameFixture.RunUntil(() => root.transform.childCount == count && root.GetComponentsInChildren<BattlePlayerListVer103>().Length == count, 300));
+			return root.GetComponentsInChildren<BattlePlayerListVer103>();
+		}
+
+		// the sequence object of scene BB in its game-start state: entering it sends the start to the server
+		static PlayMakerFSM StartSequence()
+		{
+			GameObject go = new GameObject("Sequence");
+			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+			fsm.Fsm.AddState("NetworkAccessGameScreen");
+			foreach (string e in new[] { "ok", "NetWorkErr" })
+			{
+				fsm.Fsm.AddState("after_" + e);
+				fsm.Fsm.AddTransition("NetworkAccessGameScreen", e, "after_" + e);
+			}
+			go.AddComponent<SceneControllerScript>();
+			return fsm;
+		}
+
+		// picks the opponent row and starts the VS battle from the deck confirm panel
+		static PlayMakerFSM Fight(BattlePlayerListVer103 row)
+		{
+			Assert.True(UICamera.Click(row.gameObject));
+			BattleDeckSelectControl confirm = Shown<BattleDeckSelectControl>();
+			Tap(confirm, "DecideButton");
+			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.mPlayerStat.mStageID.mode);
+			PlayMakerFSM fsm = StartSequence();
+			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600));
+			return fsm;
+		}
+
+		[Fact]
+		public void BattleTopListsOpponentsAndStartingSpendsATicket()
+		{
+			GameServer.Account player = Boot("Taro");
+			BattleTopMenuControlVer103 menu = Open<BattleTopMenuControlVer103>(PanelState._Stat._Battle);
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
+			Assert.Equal("5", menu.battleTiketNumLabel.text);
+			Assert.Equal(1.5f, GameContext.instance.mBattleSystemData.RevengeOdds);
+			Tap(menu, "PlayerSelectButton");
+			BattleTopControlNormalVer103 top = Shown<BattleTopControlNormalVer103>();
+			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
+			Assert.False(top.revengeButtonOn.activeSelf);
+			string rival = rows[0].nameLabel.text;
+			Assert.False(string.IsNullOrEmpty(rival));
+
+			PlayMakerFSM fsm = Fight(rows[0]);
+			Assert.Equal("after_ok", fsm.Fsm.ActiveStateName);
+			Assert.Equal(4, player.AssetCount(3, 5));
+			Assert.Equal(4, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_TICKET));
+			Assert.Equal(rival, GameContext.instance.mBattleOpponentData.PlayerData.Name);
+			Assert.NotEmpty(GameContext.instance.mBattleOpponentData.MainDeckData);
+			Assert.NotNull(GameContext.instance.mQuestEnemyParam);
+		}
+
+		[Fact]
+		public void NoTicketLeftIsRefused()
+		{
+			GameServer.Account player = Boot("Jiro");
+			BattleTopControlNormalVer103 top = Open<BattleTopControlNormalVer103>(PanelState._Stat._BattlePlayerSelect);
+			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
+			// the tickets spent on another device: this one still shows five, the server refuses the start
+			player.AddAsset(3, 5, -5, mFixture.Server.Master);
+			PlayMakerFSM fsm = Fight(rows[0]);
+			Assert.Equal("after_NetWorkErr", fsm.Fsm.ActiveStateName);
+			Assert.Equal(0, player.AssetCount(3, 5));
+			Assert.Null(GameContext.instance.mQuestEnemyParam);
+		}
+
+		[Fact]
+		public void HistoryShowsALostDefenceThatCanBeRevenged()
+		{
+			GameServer.Account defender = Boot("Kenji");
+			string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			// another player picks the defender and wins (the battle's end goes through the server's FinishBattle)
+			GameServer.Account attacker = Boot("Akira");
+			BattleUserData target = new BattleUserData(GameContext.instance.mSession);
+			BattleUserData.ConvertFromJson(ref target, new Hashtable { { "public_id", defender.PublicId }, { "name", defender.Name } });
+			GameContext.instance.setBattleUserId(target);
+			GameContext.instance.setGameMode(StageID.MODE.MODE_VS_BATTLE);
+			PlayMakerFSM fsm = StartSequence();
+			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName == "after_ok", 600));
+			Hashtable end = mFixture.Server.FinishBattle(attacker, "win");
+			Assert.Equal(GameServer.GameServer.Text(end, "battle_point"), GameServer.GameServer.S(attacker.BattlePoint));
+
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
+			mFixture.Restart();
+			Application.LoadLevel("Boot");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
+			GameObject main = new GameObject("MainScreen");
+			main.SetActive(false);
+			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
+			GameContext.instance.mMainScreen = main.transform;
+
+			BattleHistoryControlVer103 history = Open<BattleHistoryControlVer103>(PanelState._Stat._BattleHistory);
+			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 1, 300));
+			BattlePlayerListVer103 row = history.history_list_root.GetComponentInChildren<BattlePlayerListVer103>();
+			Assert.True(GameFixture.RunUntil(() => row.nameLabel.text == "[u]Akira", 60));
+			Assert.Equal(BattlePlayerListVer103.HISTORY_STATE.LOSE, row.history_state);
+			Assert.False(history.notHistoryLabel.gameObject.activeSelf);
+
+			BattleTopControlRevengeVer103 revenge = Open<BattleTopControlRevengeVer103>(PanelState._Stat._BattlePlayerRevengeSelect);
+			BattlePlayerListVer103[] rows = Rows(revenge.playerListRoot, 1);
+			Assert.Equal("Akira", rows[0].nameLabel.text);
+			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
+		}
+
+		[Fact]
+		public void RankingTopPlacesThePlayerByTheWeeksPoints()
+		{
+			GameServer.Account player = Boot("Hiro");
+			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
+			player.BattleWeekPt = 100000;
+			BattleRankingTopControl ranking = Open<BattleRankingTopControl>(PanelState._Stat._BattleRanking);
+			Assert.True(GameFixture.RunUntil(() => ranking.mLabelOrder.gameObject.activeSelf, 300));
+			Assert.Equal("1 位", ranking.mLabelOrder.text);
+			Assert.Equal("100,000 pt", ranking.mLabelBP.text);
+			Assert.True(GameContext.instance.mBattleRankingCurrentTopData[0].mIsMe);
+			Assert.False(ranking.mBtnPagePrev.enable);
+		}
+
+		// the medal exchange laid out for a player the server has given six silver medals
+		MedalExchangeItemComponent MedalItem(GameServer.Account player, string name)
+		{
+			player.AddAsset(3, 8, 6, mFixture.Server.Master);
+			GameContext.instance.UpdateAssetDataFromJson(new Hashtable { { "asset_data", mFixture.Server.AssetBlock(player) } });
+			MedalExchangePanelController medal = Open<MedalExchangePanelController>(PanelState._Stat._BattleMedalExchange);
+			Assert.True(GameFixture.RunUntil(() => medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0, 300));
+			Assert.Equal("6枚", medal.mLabelMedalNum1.text);
+			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
+		}
+
+		[Fact]
+		public void MedalExchangeSpendsTheMedals()
+		{
+			GameServer.Account player = Boot("Yumi");
+			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
+			int drinks = player.AssetCount(3, 3);
+			Assert.True(UICamera.Click(drink.mBtnItemExchange.gameObject));
+			CommonDialog.GetInstance().OnButton(1);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
+			Assert.Equal(1, player.AssetCount(3, 8));
+			Assert.Equal(drinks + 1, player.AssetCount(3, 3));
+			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
+		}
+
+		[Fact]
+		public void TooFewMedalsAreRefused()
+		{
+			GameServer.Account player = Boot("Mari");
+			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
+			int drinks = player.AssetCount(3, 3);
+			// the medals spent elsewhere after the list was laid out: the server refuses, the code shows its own answer
+			player.AddAsset(3, 8, -6, mFixture.Server.Master);
+			Assert.True(UICamera.Click(drink.mBtnItemExchange.gameObject));
+			CommonDialog.GetInstance().OnButton(1);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 203, 300));
+			Assert.Equal(drinks, player.AssetCount(3, 3));
+			Assert.Equal(0, player.AssetCount(3, 8));
+		}
+	}
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("Game")]
+	public class UiFrameworkTests
+	{
+		public UiFrameworkTests(GameFixture fixture)
+		{
+			fixture.NewDevice();
+		}
+
+		[Fact]
+		public void DialogButtonThenClosedThenNextAfterAClick()
+		{
+			List<string> order = new List<string>();
+			CommonDialog dialog = CommonDialog.GetInstance();
+			// as the quest and boot screens do: the button sets what runs once the dialog is closed
+			dialog.SetButton0_CallBack(() =>
+			{
+				order.Add("button0");
+				CommonDialog.GetInstance().SetNextCallBack(() => order.Add("next"));
+				return -1;
+			});
+			dialog.SetButton1_CallBack(() => { order.Add("button1"); return -1; });
+			dialog.SetClosedCallBack(() => order.Add("closed"));
+			dialog.Show(CommonDialog.TYPE.RETRY);
+			PlayerLoop.RunFrames(1);
+			Assert.True(dialog.IsShow());
+			Assert.Equal("Could not reach the server.\nRetry, or restart the game?", dialog.contensLabel.text);
+			Assert.Equal("Retry", dialog.transform.Find("Button0/Label").GetComponent<UILabel>().text);
+
+			Assert.True(UICamera.Click(dialog.transform.Find("Button0").gameObject));
+			Assert.Equal(new[] { "button0", "closed", "next" }, order);
+			Assert.False(CommonDialog.IsExecDialog());
+			Assert.False(dialog.transform.Find("Button1").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void JumpPanelShowsThePanelOfTheStatAndDropsThePreviousOne()
+		{
+			PlayerLoop.RegisterPrefab("Panel/" + PanelState._Stat._Quest, () => new GameObject("QuestPanel"));
+			PlayerLoop.RegisterPrefab("Panel/" + PanelState._Stat._Card, () => new GameObject("CardPanel"));
+			PanelHolderScript holder = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
+
+			Assert.True(holder.jumpPanel(PanelState._Stat._Quest));
+			Assert.True(holder.jumpPanel(PanelState._Stat._Card));
+			PlayerLoop.RunFrames(1);
+			Assert.Null(holder.transform.Find("_Quest"));
+			Assert.True(holder.transform.Find("_Card").gameObject.activeInHierarchy);
+			Assert.Equal(PanelState._Stat._Card, holder.getCurrentState());
+
+			// back: the previous panel is made again, the current one goes
+			holder.pressRevButton();
+			PlayerLoop.RunFrames(1);
+			Assert.Null(holder.transform.Find("_Card"));
+			Assert.NotNull(holder.transform.Find("_Quest"));
+			Assert.Equal(PanelState._Stat._Quest, holder.getCurrentState());
+		}
+
+		// a screen driven by its FSM: Idle waits one update, Run one more, End has no methods
+		class Sequence : PlayMakerCustom.ActionBase
+		{
+			public List<string> mLog = new List<string>();
+
+			void Idle_Enter() { mLog.Add("Idle_Enter"); }
+			void Idle_Update() { mLog.Add("Idle_Update"); send("NEXT"); }
+			void Idle_Exit() { mLog.Add("Idle_Exit"); }
+			void Run_Enter() { mLog.Add("Run_Enter"); }
+			void Run_Update() { mLog.Add("Run_Update"); send("DONE"); }
+			void Run_Exit() { mLog.Add("Run_Exit"); }
+		}
+
+		[Fact]
+		public void ActionBaseOwnerFollowsItsFsm()
+		{
+			GameObject go = new GameObject("Sequence");
+			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+			fsm.Fsm.AddTransition("Idle", "NEXT", "Run");
+			fsm.Fsm.AddTransition("Run", "DONE", "End");
+			Sequence seq = go.AddComponent<Sequence>();
+
+			PlayerLoop.RunFrames(3);
+			Assert.Equal(new[] { "Idle_Enter", "Idle_Update", "Idle_Exit", "Run_Enter", "Run_Update", "Run_Exit" }, seq.mLog);
+			Assert.Equal("End", fsm.ActiveStateName);
+			Assert.Same(fsm.Fsm, seq.Fsm);
+		}
+	}
+}
