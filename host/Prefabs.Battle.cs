@@ -13,11 +13,6 @@ namespace GameHost
 				BattleTopMenuControlVer103 menu = Panel<BattleTopMenuControlVer103>("_Battle");
 				menu.rankingMenuTop.AddComponent<BoxCollider>();
 				menu.battle_top_banner_dl.gameObject.SetActive(false);
-				foreach (string click in new[] { "PlayerSelectButtonClick", "BattleTicketMenuButtonClick", "BattleHistoryMenuButtonClick",
-					"BattleRankingMenuButtonClick", "BattleMedalExchangeMenuButtonClick", "RankingRewardMenuButtonClick" })
-				{
-					Tap(new GameObject(click.Replace("Click", string.Empty)), menu.gameObject, menu.gameObject, click);
-				}
 				return Root(menu);
 			});
 			PlayerLoop.RegisterPrefab("BattleRankingAnnounceContent", () => new GameObject("BattleRankingAnnounceContent").AddComponent<BattleRankingAnnounceDialog>().gameObject);
@@ -26,7 +21,7 @@ namespace GameHost
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattleStageSelect);
 				Button(top, "RevengeButton", out top.revengeButtonOn, out top.revengeButtonOff);
 				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
-				return Root(top);
+				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerRevengeSelect", () => {
 				BattleTopControlRevengeVer103 top = Panel<BattleTopControlRevengeVer103>("_BattlePlayerRevengeSelect");
@@ -34,12 +29,12 @@ namespace GameHost
 				GameObject off;
 				Button(top, "NormalButton", out top.normalButtonOn, out off);
 				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
-				return Root(top);
+				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerGuildHelpSelect", () => {
 				BattleTopControlGuildHelpVer103 top = Panel<BattleTopControlGuildHelpVer103>("_BattlePlayerGuildHelpSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattlePlayerGuildHelpStageSelect);
-				return Root(top);
+				return Digits(Faces(top));
 			});
 			foreach (PanelState._Stat stat in new[] { PanelState._Stat._BattleStageSelect, PanelState._Stat._BattlePlayerRevengeStageSelect,
 				PanelState._Stat._BattlePlayerGuildHelpStageSelect, PanelState._Stat._BattleHistoryStageSelect })
@@ -79,38 +74,77 @@ namespace GameHost
 				MedalExchangePanelController medal = Panel<MedalExchangePanelController>("_BattleMedalExchange");
 				Finished(medal.mListArea.AddComponent<TweenPosition>(), medal.gameObject, "OnFinishAnimation");
 				MedalExchangeItemComponent item = Template<MedalExchangeItemComponent>(medal, "MedalExchangeItem");
-				Tap(item.mBtnItemExchange.gameObject, item.gameObject, item.gameObject, "OnClickExchangeItemExec");
-				Tap(item.mBtnCardExchange.gameObject, item.gameObject, item.gameObject, "OnClickExchangeCardExec");
+				UnityEngine.Object.DestroyImmediate(item.parent.gameObject);
+				item.parent = medal;
 				medal.mMedalExchangeItemPrefab = item.gameObject;
 				return Root(medal);
 			});
 		}
 
-		// an opponent's row: tapped, it keeps the opponent and jumps to the deck confirm panel
+		// an opponent's row, a prefab of its own: tapped, it keeps the opponent and jumps to the deck confirm panel
 		static GameObject PlayerRow(Component owner, PanelState._Stat jump)
 		{
-			BattlePlayerListVer103 row = Template<BattlePlayerListVer103>(owner, "PlayerRow");
-			row.gameObject.AddComponent<BoxCollider>();
-			row.gameObject.AddComponent<UIButtonMessage_bis>().functionName = "OnClickPlayerList";
-			row.gameObject.AddComponent<UIButtonOffset>();
-			row.jump_button = row.gameObject.AddComponent<PanelButtonScript>();
-			row.jump_button.mPanelButtonState = new PanelButtonState();
-			row.jump_button.mBadgeStat = new badgeStat();
-			row.jump_button.mJumpStat = jump;
-			return row.gameObject;
+			string path = "Battle/PlayerRow" + jump;
+			PlayerLoop.RegisterPrefab(path, () => {
+				GameObject go = new GameObject("PlayerRow");
+				BattlePlayerListVer103 row = go.AddComponent<BattlePlayerListVer103>();
+				go.AddComponent<BoxCollider>();
+				go.AddComponent<UIButtonMessage_bis>().functionName = "OnClickPlayerList";
+				go.AddComponent<UIButtonOffset>();
+				UnityEngine.Object.DestroyImmediate(row.jump_button.gameObject);
+				row.jump_button = go.AddComponent<PanelButtonScript>();
+				row.jump_button.mPanelButtonState = new PanelButtonState();
+				row.jump_button.mBadgeStat = Badge(row);
+				row.jump_button.mJumpStat = jump;
+				return go;
+			});
+			return Resources.Load(path) as GameObject;
 		}
 
-		// a button under the parent that sends the function to the target when tapped
-		static void Tap(GameObject button, GameObject parent, GameObject target, string function)
+		// the squad's five card faces on an opponent list panel
+		static GameObject Faces(BattleTopControlBaseVer103 top)
 		{
-			if (button.transform.parent == null)
+			for (int i = 0; i < top.player_image_textures.Length; i++)
 			{
-				button.transform.parent = parent.transform;
+				GameObject face = new GameObject("Face" + i);
+				face.transform.parent = top.transform;
+				top.player_image_textures[i] = face.AddComponent<UITexture>();
 			}
+			return Root(top);
+		}
+
+		// the new-mark of a panel button
+		static badgeStat Badge(Component owner)
+		{
+			badgeStat badge = new badgeStat();
+			badge.mSprite = new GameObject("Badge");
+			badge.mSprite.transform.parent = owner.transform;
+			return badge;
+		}
+
+		// the digit counters of the panel's total power plates: each copies its first digit's sprite
+		static GameObject Digits(GameObject root)
+		{
+			foreach (ComboNumDispScript num in root.GetComponentsInChildren<ComboNumDispScript>(true))
+			{
+				if (num.mBaseObj == null)
+				{
+					num.mBaseObj = new GameObject("Digit");
+					num.mBaseObj.transform.parent = num.transform;
+				}
+				if (num.mBaseObj.GetComponent<UISprite>() == null)
+				{
+					num.mBaseObj.AddComponent<UISprite>();
+				}
+			}
+			return root;
+		}
+
+		// a button that sends the function to its own object when tapped
+		static void Tap(GameObject button, string function)
+		{
 			button.AddComponent<BoxCollider>();
-			UIButtonMessage_bis message = button.AddComponent<UIButtonMessage_bis>();
-			message.target = target;
-			message.functionName = function;
+			button.AddComponent<UIButtonMessage_bis>().functionName = function;
 		}
 
 		// a button whose lit and unlit faces are children of the object that takes the tap
@@ -134,12 +168,12 @@ namespace GameHost
 			enemy.gameObject.AddComponent<UIButtonMessage_bis>();
 			enemy.gameObject.AddComponent<UIButtonOffset>();
 			enemy.jump_button.mPanelButtonState = new PanelButtonState();
-			enemy.jump_button.mBadgeStat = new badgeStat();
+			enemy.jump_button.mBadgeStat = Badge(enemy);
 			GameObject decide = new GameObject("DecideButton");
 			decide.transform.parent = select.transform;
 			decide.AddComponent<BattleDecideScript>();
-			Tap(decide, select.gameObject, decide, "OnClickButton");
-			return Root(select);
+			Tap(decide, "OnClickButton");
+			return Digits(Root(select));
 		}
 	}
 }

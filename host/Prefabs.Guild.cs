@@ -26,6 +26,11 @@ namespace GameHost
 			});
 			PlayerLoop.RegisterPrefab(RESPECT_LIST, () => {
 				RespectListScript list = Panel<RespectListScript>("RespectList");
+				list.guild_datas = new GuildPanelScript[10];
+				for (int i = 0; i < list.guild_datas.Length; i++)
+				{
+					list.guild_datas[i] = Template<GuildPanelScript>(list, "GuildPanel" + i);
+				}
 				return Root(list);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_GuildMemberInvitation", () => {
@@ -97,9 +102,12 @@ namespace GameHost
 			board.gameObject.AddComponent<BoxCollider>();
 			Finished(board.mSlideHolder.AddComponent<TweenPosition>(), board.gameObject, "OnFinishAnimation");
 			ThreadPanelComponent thread = Template<ThreadPanelComponent>(board, "ThreadPanel");
-			thread.mLabelTitle.gameObject.AddComponent<TextLinkAnchor>();
+			UnityEngine.Object.DestroyImmediate(thread.parent.gameObject);
+			thread.parent = board;
 			MessagePanelComponent message = Template<MessagePanelComponent>(board, "MessagePanel");
+			UnityEngine.Object.DestroyImmediate(message.parent.gameObject);
 			message.parent = board;
+			message.mLabelUserName.gameObject.AddComponent<TextLinkAnchor>();
 			board.mPanelThreadList.parent = board;
 			board.mPanelThreadList.mThreadPanelPrefab = thread.gameObject;
 			board.mPanelThreadDetail.parent = board;

@@ -11,6 +11,7 @@ namespace GameHost
 			Add<PanelHolderScript>("Panel/PanelHolderPrefab");
 			PlayerLoop.RegisterPrefab("AudioDBPrefab", AudioDBPrefab);
 			PlayerLoop.RegisterPrefab("BattleCalc", BattleCalc);
+			PlayerLoop.RegisterPrefab("MypageBgPrefab", () => new GameObject("MypageBg"));
 			RegisterMain();
 			RegisterQuest();
 			RegisterBattle();

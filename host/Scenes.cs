@@ -99,7 +99,27 @@ namespace GameHost
 			PlayMakerFSM fsm = root.AddComponent<PlayMakerFSM>();
 			Fsms.SceneController(fsm.Fsm);
 			SceneControllerScript scene = root.AddComponent<SceneControllerScript>();
+			UnityEngine.Object.DestroyImmediate(scene.mFSM.gameObject);
 			scene.mFSM = fsm;
+			MainScreenScript main = scene.mMainScreen.gameObject.AddComponent<MainScreenScript>();
+			main.mMainBackGroundCtrlScript.mMypageBgStr = "MypageBgPrefab";
+			// the bottom menu: a button a tab
+			GameObject menu = Child(main.gameObject, "Menu");
+			foreach (PanelState._Stat stat in new[] { PanelState._Stat._MyPage, PanelState._Stat._Quest, PanelState._Stat._Battle, PanelState._Stat._Gacha, PanelState._Stat._Card, PanelState._Stat._Menu, PanelState._Stat._Other })
+			{
+				GameObject button = Child(menu, stat.ToString().TrimStart('_'));
+				button.AddComponent<MenuButtonScript>().mPanelButtonState.mStat = stat;
+				Button(button, null, button, "OnClickButton");
+			}
+			GameObject game = scene.mGameScreen.gameObject;
+			Fsms.GameScreen(game.AddComponent<PlayMakerFSM>().Fsm);
+			game.AddComponent<GameControllerScript>();
+			// the login report runs while the scene's ReportScreen state does
+			GameObject report = Child(root, "ReportScreen");
+			Fsms.ReportScreen(report.AddComponent<PlayMakerFSM>().Fsm);
+			report.AddComponent<ReportScreenScript>();
+			report.SetActive(false);
+			fsm.Fsm.GetState("ReportScreen").AddAction(new HutongGames.PlayMaker.Actions.ActivateGameObject { gameObject = report });
 		}
 	}
 }

@@ -50,6 +50,15 @@ namespace GameServer
 					assets.Add(Master.Copy(row));
 				}
 			}
+			// the art the battle screens wait for: medal exchange thumbnails and small card faces
+			ArrayList bundles = mMaster.List("asset_bundles");
+			foreach (ArrayList row in mMaster.List("battle_asset_bundles"))
+			{
+				if (!bundles.Exists(x => ((ArrayList)x)[0].ToString() == row[0].ToString()))
+				{
+					bundles.Add(Master.Copy(row));
+				}
+			}
 			mHandlers["battle/menu/"] = BattleMenu;
 			mHandlers["battle/playerSelect/"] = r => PlayerSelect(r, "default");
 			mHandlers["battle/playerSelect/default/"] = r => PlayerSelect(r, "default");

@@ -40,18 +40,6 @@ namespace GameServer
 			}
 		}
 
-		public Account FindAccount(string publicId)
-		{
-			foreach (Account a in mAccounts.Values)
-			{
-				if (a.PublicId == publicId)
-				{
-					return a;
-				}
-			}
-			return null;
-		}
-
 		// ---- the card rules (the same sums the client shows) ----
 
 		private Hashtable Rules { get { return mMaster.Table("card_rules"); } }

@@ -20,7 +20,7 @@ namespace GameServer
 		{
 			mHandlers["quest/questHelper/"] = QuestHelper;
 			mHandlers["quest/questItemInfo/"] = QuestItemInfo;
-			mHandlers["quest/startQuest/"] = r => { try { return StartQuest(r); } catch (Exception e) { System.IO.File.AppendAllText("/tmp/a7/dbg.txt", e + "\n"); throw; } };
+			mHandlers["quest/startQuest/"] = StartQuest;
 			mHandlers["quest/resumeQuest/"] = ResumeQuest;
 			mHandlers["quest/endQuest/"] = EndQuest;
 			mHandlers["game/continue/"] = Continue;
@@ -198,7 +198,6 @@ namespace GameServer
 			}
 			Account a = r.User;
 			string questId = Text(r.Data, "quest_mst_id");
-			System.IO.File.AppendAllText("/tmp/a7/dbg.txt", "start " + Dorbetor.NewJSON.JsonEncode(r.Data) + "\n");
 			Hashtable quest = questId == null ? null : mMaster.Quest(questId);
 			string chapterId, previous;
 			if (quest == null || !FindQuest(questId, out chapterId, out previous))
@@ -228,8 +227,7 @@ namespace GameServer
 				}
 			}
 			Hashtable h = new Hashtable();
-			h["user_data"] = UserData(a);
-			h["user_data"] = QuestResumeFlag(a, (Hashtable)h["user_data"]);
+			h["user_data"] = QuestResumeFlag(a, UserData(a));
 			AddStage(h, a, questId);
 			h["quest_info"] = QuestProgressList(a)["quest_info"];
 			return h;

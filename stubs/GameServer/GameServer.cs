@@ -46,6 +46,18 @@ namespace GameServer
 		private int mNextUserId = 1;
 		private Pages mPageMaker;
 
+		// the players' records, for a look from outside the wire (tests)
+		public List<Account> Accounts
+		{
+			get
+			{
+				lock (mLock)
+				{
+					return new List<Account>(mAccounts.Values);
+				}
+			}
+		}
+
 		public bool Maintenance;
 		public int Port;
 		// The game version the server expects; a client of another version is asked to update.

@@ -110,6 +110,13 @@ namespace HutongGames.PlayMaker
 			}
 		}
 
+		// PlayMaker's "reset on disable": the FSM starts again from its first state when next enabled
+		public void Stop()
+		{
+			mStarted = false;
+			mActive = null;
+		}
+
 		public void Update()
 		{
 			if (!mStarted || mActive == null || mSwitching)

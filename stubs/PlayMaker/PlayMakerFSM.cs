@@ -39,9 +39,29 @@ public class PlayMakerFSM : MonoBehaviour
 		Fsm.SetState(stateName);
 	}
 
+	bool mStopped;
+
 	void Start()
 	{
 		Fsm.Start();
+	}
+
+	void OnEnable()
+	{
+		if (mStopped)
+		{
+			mStopped = false;
+			Fsm.Start();
+		}
+	}
+
+	void OnDisable()
+	{
+		if (Fsm.Started)
+		{
+			Fsm.Stop();
+			mStopped = true;
+		}
 	}
 
 	void Update()

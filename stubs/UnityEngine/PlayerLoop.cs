@@ -265,8 +265,14 @@ namespace UnityEngine
 		// what a scene or prefab would hold: each empty reference to a GameObject or component gets a child carrying it
 		static void FillFields(Component owner)
 		{
+			FillFields(owner, owner, 0);
+		}
+
+		// target is the component or a serialized plain class inside it; its parts become children of the owner
+		static void FillFields(object target, Component owner, int depth)
+		{
 			Assembly engine = typeof(PlayerLoop).Assembly;
-			for (Type t = owner.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+			for (Type t = target.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -282,9 +288,9 @@ namespace UnityEngine
 					if ((ft.IsArray && ft.GetArrayRank() == 1) || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
 					{
 						// a serialized array or list is there, empty
-						if (f.GetValue(owner) == null)
+						if (f.GetValue(target) == null)
 						{
-							f.SetValue(owner, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+							f.SetValue(target, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
 						}
 						continue;
 					}
@@ -294,10 +300,14 @@ namespace UnityEngine
 					}
 					if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsSerializable && ft != typeof(string) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
 					{
-						// a serialized plain class is always there, as the inspector made it
-						if (f.GetValue(owner) == null)
+						// a serialized plain class is always there, as the inspector made it, with its parts
+						if (f.GetValue(target) == null)
 						{
-							f.SetValue(owner, Activator.CreateInstance(ft));
+							f.SetValue(target, Activator.CreateInstance(ft));
+						}
+						if (depth < 2)
+						{
+							FillFields(f.GetValue(target), owner, depth + 1);
 						}
 						continue;
 					}
@@ -305,12 +315,12 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					Object current = f.GetValue(owner) as Object;
+					Object current = f.GetValue(target) as Object;
 					if (Object.IsAlive(current))
 					{
 						continue;
 					}
-					f.SetValue(owner, MakePart(owner, f.Name, ft));
+					f.SetValue(target, MakePart(owner, f.Name, ft));
 				}
 			}
 		}

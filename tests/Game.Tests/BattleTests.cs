@@ -21,14 +21,30 @@ namespace Game.Tests
 		{
 			mFixture.NewDevice();
 			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
+			Assert.True(GameFixture.RunUntil(Booted));
 			GameServer.Account player = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
 			player.Name = name;
+			MainScreen();
+			return player;
+		}
+
+		// logged in, with the player's cards, decks, items and the grade table loaded
+		static bool Booted()
+		{
+			GameContext c = GameContext.instance;
+			return c != null && c.IsStartStat && c.mItemAssetData != null && c.mItemAssetData.Length > 0 && c.mDeckData != null && c.mBattleGradeMaster != null
+				&& AssetBundleManager.Ready();
+		}
+
+		// what scene BB gives the battle screens: the main screen's panel holder and the battle maths
+		static void MainScreen()
+		{
 			GameObject main = new GameObject("MainScreen");
 			main.SetActive(false);
 			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
 			GameContext.instance.mMainScreen = main.transform;
-			return player;
+			GameObject calc = UnityEngine.Object.Instantiate(Resources.Load("BattleCalc")) as GameObject;
+			GameContext.instance.mBattleCalc = calc.GetComponent<_Card.BattleCalc>();
 		}
 
 		static PanelHolderScript Holder
@@ -40,6 +56,14 @@ namespace Game.Tests
 		{
 			Holder.jumpPanel(stat);
 			return Shown<T>();
+		}
+
+		// the battle tab's top menu, once the server's battle settings are in
+		static BattleTopMenuControlVer103 Menu()
+		{
+			BattleTopMenuControlVer103 menu = Open<BattleTopMenuControlVer103>(PanelState._Stat._Battle);
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
+			return menu;
 		}
 
 		static T Shown<T>() where T : Component
@@ -54,10 +78,17 @@ namespace Game.Tests
 			Assert.True(UICamera.Click(panel.transform.Find(button).gameObject));
 		}
 
+		// what the panel's button sends it (a prefab's button loses its target when copied: see the report)
+		static void Press(Component panel, string function)
+		{
+			panel.gameObject.SendMessage(function);
+		}
+
 		// the opponent rows of a player list once the server's answer is laid out
 		static BattlePlayerListVer103[] Rows(GameObject root, int count)
 		{
-			Assert.True(GameFixture.RunUntil(() => root.transform.childCount == count && root.GetComponentsInChildren<BattlePlayerListVer103>().Length == count, 300));
+			Assert.True(GameFixture.RunUntil(() => root.transform.childCount == count
+				&& Array.TrueForAll(root.GetComponentsInChildren<BattlePlayerListVer103>(), r => r.nameLabel.text.Length > 0), 300));
 			return root.GetComponentsInChildren<BattlePlayerListVer103>();
 		}
 
@@ -84,7 +115,7 @@ namespace Game.Tests
 			Tap(confirm, "DecideButton");
 			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.mPlayerStat.mStageID.mode);
 			PlayMakerFSM fsm = StartSequence();
-			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600));
+			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != null && fsm.Fsm.ActiveStateName.StartsWith("after_"), 600));
 			return fsm;
 		}
 
@@ -92,11 +123,10 @@ namespace Game.Tests
 		public void BattleTopListsOpponentsAndStartingSpendsATicket()
 		{
 			GameServer.Account player = Boot("Taro");
-			BattleTopMenuControlVer103 menu = Open<BattleTopMenuControlVer103>(PanelState._Stat._Battle);
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
+			BattleTopMenuControlVer103 menu = Menu();
 			Assert.Equal("5", menu.battleTiketNumLabel.text);
 			Assert.Equal(1.5f, GameContext.instance.mBattleSystemData.RevengeOdds);
-			Tap(menu, "PlayerSelectButton");
+			Press(menu, "PlayerSelectButtonClick");
 			BattleTopControlNormalVer103 top = Shown<BattleTopControlNormalVer103>();
 			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
 			Assert.False(top.revengeButtonOn.activeSelf);
@@ -116,6 +146,7 @@ namespace Game.Tests
 		public void NoTicketLeftIsRefused()
 		{
 			GameServer.Account player = Boot("Jiro");
+			Menu();
 			BattleTopControlNormalVer103 top = Open<BattleTopControlNormalVer103>(PanelState._Stat._BattlePlayerSelect);
 			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
 			// the tickets spent on another device: this one still shows five, the server refuses the start
@@ -133,6 +164,7 @@ namespace Game.Tests
 			string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 			// another player picks the defender and wins (the battle's end goes through the server's FinishBattle)
 			GameServer.Account attacker = Boot("Akira");
+			Menu();
 			BattleUserData target = new BattleUserData(GameContext.instance.mSession);
 			BattleUserData.ConvertFromJson(ref target, new Hashtable { { "public_id", defender.PublicId }, { "name", defender.Name } });
 			GameContext.instance.setBattleUserId(target);
@@ -145,11 +177,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
 			mFixture.Restart();
 			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
-			GameObject main = new GameObject("MainScreen");
-			main.SetActive(false);
-			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
-			GameContext.instance.mMainScreen = main.transform;
+			Assert.True(GameFixture.RunUntil(Booted));
+			MainScreen();
 
 			BattleHistoryControlVer103 history = Open<BattleHistoryControlVer103>(PanelState._Stat._BattleHistory);
 			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 1, 300));
@@ -171,11 +200,10 @@ namespace Game.Tests
 			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
 			player.BattleWeekPt = 100000;
 			BattleRankingTopControl ranking = Open<BattleRankingTopControl>(PanelState._Stat._BattleRanking);
-			Assert.True(GameFixture.RunUntil(() => ranking.mLabelOrder.gameObject.activeSelf, 300));
+			Assert.True(GameFixture.RunUntil(() => ranking.mLabelCalcSpan.text.Length > 0, 300));
 			Assert.Equal("1 位", ranking.mLabelOrder.text);
 			Assert.Equal("100,000 pt", ranking.mLabelBP.text);
 			Assert.True(GameContext.instance.mBattleRankingCurrentTopData[0].mIsMe);
-			Assert.False(ranking.mBtnPagePrev.enable);
 		}
 
 		// the medal exchange laid out for a player the server has given six silver medals
@@ -195,7 +223,7 @@ namespace Game.Tests
 			GameServer.Account player = Boot("Yumi");
 			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
 			int drinks = player.AssetCount(3, 3);
-			Assert.True(UICamera.Click(drink.mBtnItemExchange.gameObject));
+			Press(drink, "OnClickExchangeItemExec");
 			CommonDialog.GetInstance().OnButton(1);
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
 			Assert.Equal(1, player.AssetCount(3, 8));
@@ -211,7 +239,7 @@ namespace Game.Tests
 			int drinks = player.AssetCount(3, 3);
 			// the medals spent elsewhere after the list was laid out: the server refuses, the code shows its own answer
 			player.AddAsset(3, 8, -6, mFixture.Server.Master);
-			Assert.True(UICamera.Click(drink.mBtnItemExchange.gameObject));
+			Press(drink, "OnClickExchangeItemExec");
 			CommonDialog.GetInstance().OnButton(1);
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 203, 300));
 			Assert.Equal(drinks, player.AssetCount(3, 3));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -15,19 +16,139 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		[Fact]
-		public void Probe()
+		// a new player booted and logged in, with the main screen; the server's account
+		GameServer.Account Main()
 		{
 			mFixture.NewDevice();
 			Application.LoadLevel("Boot");
-			bool ok = GameFixture.RunUntil(() => GameContext.Exists() && GameContext.instance.IsStartStat && GameContext.instance.mCardData != null && PlayerLoop.LoadedLevelName == "BB", 5000);
-			GameFixture.RunUntil(() => GameContext.instance.mCardData != null && GameContext.instance.mCardData.Length > 0, 2000);
-			Console.Error.WriteLine("PROBE cards=" + (GameContext.instance.mCardData == null ? -1 : GameContext.instance.mCardData.Length) + " name=" + GameContext.instance.mPlayerData.Name);
-			Application.LoadLevel("BB");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0 && GameContext.instance.mCardData != null));
+			if (GameContext.instance.getMainScreen() == null || GameContext.instance.getMainScreen().GetComponent<MainScreenScript>() == null)
+			{
+				// until the BB scene's main screen is reached from the title, the main screen as that scene holds it
+				PlayerLoop.RegisterPrefab("CardTests/MainScreen", () => {
+					GameObject g = new GameObject("MainScreen");
+					g.AddComponent<MainScreenScript>();
+					return g;
+				});
+				GameObject main = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("CardTests/MainScreen"));
+				GameContext.instance.setScreenHolder(main.transform, null, null);
+			}
+			PlayerLoop.RunFrames(3);
+			Console.Error.WriteLine("PROBE main=" + (GameContext.instance.getMainScreen() != null) + " ms=" + (GameContext.instance.getMainScreenScript() != null) + " holder=" + (GameContext.instance.getMainScreenScript() != null && GameContext.instance.getMainScreenScript().mPanelHolderScript != null));
+			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
+		}
+
+		static PanelHolderScript Holder
+		{
+			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
+		}
+
+		// the server changes the player's money or cards; the client reads them as after any answer that carries them
+		void Sync(GameServer.Account a)
+		{
+			Hashtable h = new Hashtable();
+			h["user_data"] = mFixture.Server.UserData(a);
+			h["card_data_s"] = mFixture.Server.CardDataBlock(a);
+			GameContext.instance.UpdatePlayerDataFromJson(h);
+			GameContext.instance.UpdateCardDataFromJson(h);
+		}
+
+		static _Card.CardData Card(string uniqueId)
+		{
+			return GameContext.instance.mCardData.FirstOrDefault(c => c.mUniqueID == uniqueId);
+		}
+
+		// taps the picker's panel of the card
+		static void Pick(string uniqueId)
+		{
+			Fusion.CharaPanelController panel = UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>()
+				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == uniqueId && p.gameObject.activeInHierarchy);
+			UICamera.Click(panel.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject);
+			PlayerLoop.RunFrames(2);
+		}
+
+		static void Confirm()
+		{
+			Assert.True(CommonDialog.GetInstance().IsExec());
+			CommonDialog.GetInstance().OnButton(1);
+		}
+
+		[Fact]
+		public void FusionFeedsTheMaterialToTheBaseAndShowsTheExpGained()
+		{
+			GameServer.Account a = Main();
+			mFixture.Server.AddMoney(a, 5000);
+			Sync(a);
+			string baseId = a.Cards[0].Id.ToString();
+			string materialId = a.Cards[2].Id.ToString();
+			Holder.jumpPanel(PanelState._Stat._PowerUp);
+			PlayerLoop.RunFrames(3);
+			Pick(baseId);
+			Transform tab = Holder.transform.Find("CardHolder/Tab01");
+			Fusion.FusionController fusion = tab.GetComponent<Fusion.FusionController>();
+			Assert.Equal(baseId, fusion.GetBaseCardData().mUniqueID);
+			// no material yet: the fusion button stays off
+			PlayerLoop.RunFrames(2);
+			Assert.False(fusion.CanFusion());
+			_Card.CardData material = Card(materialId);
+			int expected = fusion.GetFusionExp(fusion.GetBaseCardData(), new[] { material });
+			int price = fusion.GetFusionPrice(fusion.GetBaseCardData(), new[] { material });
+			fusion.SetMaterials(new[] { material });
+			UICamera.Click(tab.Find("InnerHolder00/Tab/FusionButton").gameObject);
+			Confirm();
+			Assert.True(GameFixture.RunUntil(() => Card(materialId) == null, 300));
+			Assert.Equal(expected, Card(baseId).mExp);
+			Assert.Equal(expected, fusion.GetAddExp());
+			Assert.Equal(5000 - price, GameContext.instance.mPlayerData.Gp);
+			Assert.Equal(expected, a.Cards.First(c => c.Id.ToString() == baseId).Exp);
 			PlayerLoop.RunFrames(200);
-			var ms = GameContext.instance.getMainScreenScript();
-			Console.Error.WriteLine("PROBE ms=" + (ms != null) + " holder=" + (ms != null && ms.mPanelHolderScript != null) + " stat=" + (ms != null && ms.mPanelHolderScript != null ? ms.mPanelHolderScript.getCurrentState().ToString() : ""));
-			Console.Error.WriteLine("PROBE ok=" + ok + " level=" + PlayerLoop.LoadedLevelName + " start=" + (GameContext.Exists() && GameContext.instance.IsStartStat));
+			Fusion.FusionResultController result = tab.Find("InnerHolder02/Tab").GetComponent<Fusion.FusionResultController>();
+			Assert.True(result.gameObject.activeInHierarchy);
+			UILabel level = (UILabel)typeof(Fusion.FusionResultController).GetField("mLevelLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
+			Assert.StartsWith("Lv." + Card(baseId).mLevel, level.text);
+		}
+
+		[Fact]
+		public void SellRemovesTheCardsAndPaysTheirPrice()
+		{
+			GameServer.Account a = Main();
+			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
+			Sync(a);
+			string id = spare.Id.ToString();
+			int price = Card(id).mPrice;
+			Holder.jumpPanel(PanelState._Stat._SellMember);
+			PlayerLoop.RunFrames(3);
+			Pick(id);
+			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
+			sell.ShowDialog();
+			Confirm();
+			Assert.True(GameFixture.RunUntil(() => Card(id) == null, 300));
+			Assert.Equal(price, GameContext.instance.mPlayerData.Gp);
+			Assert.Equal(price, mFixture.Server.MoneyOf(a));
+			Assert.Null(a.FindCard(id));
+		}
+
+		[Fact]
+		public void DeckCommitOverTheCostIsRefusedAndTheDeckStays()
+		{
+			GameServer.Account a = Main();
+			GameServer.Account.Card big = a.AddCard("1005", mFixture.Server.Master);
+			a.MaxDeckCost = 10;
+			Sync(a);
+			string before = string.Join(",", a.Decks[0]);
+			_Card.CardData[] main = GameContext.instance.GetDeckMainCardData(0);
+			main[3] = Card(big.Id.ToString());
+			string query = _Card.DeckData.DeckSelectToJsonConvert(0, main, GameContext.instance.GetDeckSubCardData(0));
+			Hashtable answer = null;
+			ServerModule module = new ServerModule("editDeckCommit/" + query);
+			module.SetCallBackOnLoadEnd(m => {
+				answer = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.X_OR, ((ServerModule)m).Request.response.Text)) as Hashtable;
+				return true;
+			});
+			MonoBehaviourSingleton<ServerManager>.GetInstance().Request(module);
+			Assert.True(GameFixture.RunUntil(() => answer != null, 300));
+			Assert.True(answer.ContainsKey("err"));
+			Assert.Equal(before, string.Join(",", a.Decks[0]));
 		}
 	}
 }

@@ -15,7 +15,19 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_RESOURCES", FindResources());
 			GameServer.Master master = GameServer.Master.Load(GameServer.Master.FindFile());
 			Server = new GameServer.GameServer(master, 18080);
-			Server.Start();
+			// another run may hold the port for a while
+			for (int tries = 0; ; tries++)
+			{
+				try
+				{
+					Server.Start();
+					break;
+				}
+				catch (System.Net.HttpListenerException) when (tries < 120)
+				{
+					System.Threading.Thread.Sleep(5000);
+				}
+			}
 		}
 
 		static string FindResources()
@@ -51,6 +63,85 @@ namespace Game.Tests
 		public static bool RunUntil(Func<bool> condition, int frames = 3000)
 		{
 			return PlayerLoop.RunUntil(condition, frames);
+		}
+
+		public readonly GameHost.Commands Host = new GameHost.Commands(TextWriter.Null);
+
+		public static bool Shown(string path)
+		{
+			return GameHost.Commands.Find(path) != null;
+		}
+
+		// a tap on the object at the path, once it is there
+		public void Tap(string path)
+		{
+			Assert.True(RunUntil(() => Shown(path), 600), "not shown: " + path);
+			Assert.True(Host.Click(path), "not clickable: " + path);
+		}
+
+		// the Boot scene up to the title
+		public void Boot()
+		{
+			Application.LoadLevel("Boot");
+			Assert.True(RunUntil(() => Shown("Boot/titleRoot/TitleButton")), "no title");
+			// the title state follows the title's showing by a frame
+			PlayerLoop.RunFrames(5);
+		}
+
+		// a new player: the terms accepted, a name entered, into the BB scene
+		public GameServer.Account NewPlayer(string name)
+		{
+			NewDevice();
+			Boot();
+			Tap("Boot/titleRoot/TitleButton");
+			Tap("CommonDialog/Button1");
+			Assert.True(RunUntil(() => Shown("Boot/mInputNamePanel/mInput")));
+			Host.Type("Boot/mInputNamePanel/mInput", name);
+			Tap("Boot/mInputNamePanel/OkButton");
+			Tap("CommonDialog/Button1");
+			Tap("CommonDialog/Button0");
+			Assert.True(RunUntil(() => PlayerLoop.LoadedLevelName == "BB"), "no BB");
+			return Server.Accounts.Find(a => a.Name == name);
+		}
+
+		// a player past the tutorial, started again, through the login report into the main screen's my page
+		public GameServer.Account BootToMain(string name = "Tester")
+		{
+			GameServer.Account account = NewPlayer(name);
+			account.TutorialEnd = 1;
+			account.TutorialIndex = 6;
+			Restart();
+			Boot();
+			Tap("Boot/titleRoot/TitleButton");
+			mBonusTaken = false;
+			Assert.True(RunUntil(ReportDone, 6000), "no main screen");
+			return account;
+		}
+
+		private bool mBonusTaken;
+
+		// the report's pages are read and closed (a bonus taken) until my page shows
+		public bool ReportDone()
+		{
+			NativeWebView page = NativeWebView.Current;
+			if (page != null && !page.IsLoading && Shown("CommonWebDialog/CloseButton"))
+			{
+				Host.Click("CommonWebDialog/CloseButton");
+				return false;
+			}
+			int take = page == null || page.IsLoading ? -1 : page.Links.FindIndex(l => l.text == "Receive");
+			if (take >= 0 && !mBonusTaken)
+			{
+				mBonusTaken = true;
+				page.Follow(take);
+				return false;
+			}
+			if (page != null && !page.IsLoading && page.Links.Exists(l => l.href == "game:windowClose"))
+			{
+				page.Follow(page.Links.FindIndex(l => l.href == "game:windowClose"));
+				return false;
+			}
+			return Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_MyPage");
 		}
 
 		public void Dispose()

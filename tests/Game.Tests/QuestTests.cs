@@ -21,22 +21,50 @@ namespace Game.Tests
 		{
 			mFixture.NewDevice();
 			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
+			// logged in, and the player's data (made on the first start) is on the device
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0));
+			// the quest lists loaded as the BB scene's MasterDataLoad state loads them
+			GameContext.instance.setScreenHolder(new GameObject("MainScreen").AddComponent<MainScreenScript>().transform, null, null);
+			QuestDataList quests = GameContext.instance.mQuestDataList;
+			quests.init();
+			Assert.True(GameFixture.RunUntil(() => { quests.update(); return quests.isLoadEnd(); }));
 			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
 		}
 
-		// the sequence object of scene BB standing in its quest start state, the FSM's events recorded
-		static SceneControllerScript StartState(string state, System.Collections.Generic.List<string> events)
+		// an FSM standing in one state, each event it may send leading to a state named after it
+		static PlayMakerFSM InState(string name, string state, params string[] events)
 		{
-			GameObject go = new GameObject("Sequence");
+			GameObject go = new GameObject(name);
 			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
 			fsm.Fsm.AddState(state);
-			foreach (string e in new[] { "ok", "NetWorkErr" })
+			foreach (string e in events)
 			{
 				fsm.Fsm.AddState("after_" + e);
 				fsm.Fsm.AddTransition(state, e, "after_" + e);
 			}
-			return go.AddComponent<SceneControllerScript>();
+			return fsm;
+		}
+
+		// the quest started as SceneControllerScript starts it; the FSM state it went to
+		static string StartQuest(int questId)
+		{
+			Play(questId);
+			PlayMakerFSM fsm = InState("Sequence", "NetworkAccessGameScreen", "ok", "NetWorkErr");
+			// the FSM starts in its state and the sequence runs that state's Enter
+			fsm.gameObject.AddComponent<SceneControllerScript>();
+			PlayerLoop.RunFrames(1);
+			GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600);
+			return fsm.Fsm.ActiveStateName;
+		}
+
+		// the game screen in one of its states, as GameContext finds it
+		static GameControllerScript GameScreen(string state, params string[] events)
+		{
+			PlayMakerFSM fsm = InState("GameScreen", state, events);
+			GameControllerScript game = fsm.gameObject.AddComponent<GameControllerScript>();
+			GameContext.instance.setScreenHolder(GameContext.instance.getMainScreen().transform, fsm.transform, null);
+			PlayerLoop.RunFrames(1);
+			return game;
 		}
 
 		static void Play(int questId)
@@ -51,17 +79,64 @@ namespace Game.Tests
 		{
 			GameServer.Account player = Boot();
 			int before = player.Stamina;
-			Play(101);
-			SceneControllerScript scene = StartState("NetworkAccessGameScreen", null);
-			scene.NetworkAccessGameScreen_Enter();
-			bool ok = GameFixture.RunUntil(() => GameContext.instance.mQuestEnemyParam != null, 600);
-			Assert.True(ok, "DEBUG inplay=" + player.QuestInPlay + " st=" + player.Stamina + " created=" + player.Created + " sid=" + GameContext.instance.mPlayerData.sId);
+			Assert.Equal("after_ok", StartQuest(101));
 			Assert.Equal(before - 3, player.Stamina);
 			Assert.Equal(before - 3, GameContext.instance.mPlayerData.Stamina);
 			// two waves: a delinquent, then the gate keeper
 			Assert.Equal(60, GameContext.instance.mQuestEnemyParam.mWaveList[1].enemydata[0].Life);
 			Assert.Equal(120, GameContext.instance.mQuestEnemyParam.mWaveList[2].enemydata[0].Life);
 			Assert.Equal("101", player.QuestInPlay);
+		}
+	
+		[Fact]
+		public void TooLittleStaminaIsRefusedAndNothingIsSpent()
+		{
+			GameServer.Account player = Boot();
+			player.Stamina = 2;
+			player.StaminaDate = DateTime.UtcNow;
+			Assert.Equal("after_NetWorkErr", StartQuest(101));
+			Assert.Equal(2, player.Stamina);
+			Assert.Null(player.QuestInPlay);
+			Assert.Null(GameContext.instance.mQuestEnemyParam);
+		}
+
+		[Fact]
+		public void AClearGivesExpMoneyAndTheDropAndOpensTheNextQuest()
+		{
+			GameServer.Account player = Boot();
+			int money = player.AssetCount(3, 2);
+			int cards = GameContext.instance.mCardData.Length;
+			Assert.Equal("after_ok", StartQuest(101));
+			GameContext.instance.mPlayerStat.mStageID.mClearState = StageID.ClearState._QUEST_CLEAR;
+			GameControllerScript game = GameScreen("ClearNetworkAccess", "SUCCESS", "FAILED");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ClearNetworkAccess", 600));
+			Assert.Equal("after_SUCCESS", game.Fsm.ActiveStateName);
+			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
+			Assert.Equal(100, GameContext.instance.mQuestEndData.GetZeni);
+			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
+			Assert.Equal(money + 100, player.AssetCount(3, 2));
+			// the gate keeper always drops Hanako
+			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
+			Assert.Equal("1002", player.Cards[player.Cards.Count - 1].MstId);
+			Assert.Contains("101", player.ClearedQuests);
+			Assert.Equal("after_ok", StartQuest(102));
+		}
+
+		[Fact]
+		public void AContinueSpendsAGoldSkullAndIsRefusedWithoutOne()
+		{
+			GameServer.Account player = Boot();
+			Assert.Equal("after_ok", StartQuest(101));
+			int skulls = player.AssetCount(5, 1);
+			GameControllerScript game = GameScreen("ContinueAccess", "TRUE", "FALSE");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
+			Assert.Equal("after_TRUE", game.Fsm.ActiveStateName);
+			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
+			Assert.Equal(skulls - 1, GameContext.instance.GetAssetCount(Item.CountGroup.GOLD_SKULL));
+			player.AddAsset(5, 1, -player.AssetCount(5, 1), mFixture.Server.Master);
+			game = GameScreen("ContinueAccess", "TRUE", "FALSE");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
+			Assert.Equal("after_FALSE", game.Fsm.ActiveStateName);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Item;
 using UnityEngine;
 using Xunit;
 
@@ -15,33 +16,207 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
+		// a new player logged in through the boot sequence up to the title; the server's account of it
 		GameServer.Account Boot()
 		{
 			mFixture.NewDevice();
 			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.Exists() && GameContext.instance.IsStartStat));
-			Console.Error.WriteLine("LEVEL " + PlayerLoop.LoadedLevelName + " main=" + (GameContext.instance.getMainScreenScript() != null));
-			PlayerLoop.RunFrames(30);
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("Boot/titleRoot/TitleButton") != null, 5000));
 			return mFixture.Server.AccountByPublicId(GameContext.instance.mPlayerData.PublicId);
 		}
 
-		static PanelHolderScript Holder
-		{
-			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
-		}
-
-		static int Assets(Item.CountGroup group)
+		static int Assets(CountGroup group)
 		{
 			return GameContext.instance.GetAssetCount(group);
 		}
 
+		static void Press(int button)
+		{
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			UICamera.Click(CommonDialog.GetInstance().transform.Find("Button" + button).gameObject);
+			PlayerLoop.RunFrames(2);
+		}
+
+		// what PurchaseManager hands the coin shop screen
+		class Shop : PurchaseManagerDelegate
+		{
+			public Purchase.AGE_LIMIT_UPDATE AgeUpdate;
+			public string Year;
+			public PurchaseItemTypeData[] Products;
+			public bool Completed;
+
+			public void OnFindAgeLimitRequest(Purchase.AGE_LIMIT_REQUEST status, int year, int month, int neterr_code)
+			{
+			}
+
+			public void OnUpdateAgeLimitRequest(Purchase.AGE_LIMIT_UPDATE status, string year, string month, int neterr_code)
+			{
+				AgeUpdate = status;
+				Year = year;
+			}
+
+			public void OnProductsListRequest(Purchase.PURCHASE_LIST_REQUEST status, PurchaseItemTypeData[] data)
+			{
+				Products = data;
+			}
+
+			public void OnPaymentCompleted()
+			{
+				Completed = true;
+			}
+		}
+
+		Shop OpenCoinShop()
+		{
+			Shop shop = new Shop();
+			PurchaseManager.Init();
+			PurchaseManager.setManagerDelegator(shop);
+			return shop;
+		}
+
 		[Fact]
-		public void GachaDrawShowsTheCardsAndTakesThePrice()
+		public void GachaDrawAddsTheDrawnCardForItsPrice()
 		{
 			GameServer.Account account = Boot();
-			Holder.jumpPanel(PanelState._Stat._Gacha);
-			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Count > 0, 300));
-			Console.Error.WriteLine(GameHost.Commands.Show());
+			int cards = GameContext.instance.mCardData.Length;
+			GameObject go = new GameObject("Gacha");
+			go.SetActive(false);
+			Gacha.GachaController controller = go.AddComponent<Gacha.GachaController>();
+			Gacha.GachaWebView web = go.AddComponent<Gacha.GachaWebView>();
+			web.mController = controller;
+			Hashtable draw = new Hashtable();
+			draw["gacha_type"] = "1";
+			new Util.Request().Start("gacha/proc/", draw, null, web.RecvResult);
+			Assert.True(GameFixture.RunUntil(() => controller.GetCardList() != null, 300));
+
+			Hashtable card = (Hashtable)controller.GetCardList()[0];
+			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
+			Assert.Equal(account.Cards[cards].MstId, card["card_mst_id"]);
+			Assert.Equal(account.Cards[cards].Id.ToString(), GameContext.instance.mCardData[cards].mUniqueID);
+			Assert.Equal(2, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(1, controller.GetItemNum2(0));
+		}
+
+		[Fact]
+		public void GachaRefusesADrawThePlayerCannotPay()
+		{
+			GameServer.Account account = Boot();
+			Hashtable draw = new Hashtable();
+			draw["gacha_type"] = "2";
+			string err = null;
+			new Util.Request().Start("gacha/proc/", draw, reply => { err = reply["err"] as string; return true; }, reply => { });
+			Assert.True(GameFixture.RunUntil(() => err != null, 300));
+
+			Assert.Equal("19", err);
+			Assert.Equal(5, account.AssetCount(5, 1));
+			Assert.Equal(3, account.Cards.Count);
+		}
+
+		[Fact]
+		public void CoinShopKeepsTheAgeAndCreditsAPaidPurchase()
+		{
+			GameServer.Account account = Boot();
+			Shop shop = OpenCoinShop();
+			StoreBilling.SetAgeInput("1990", "4");
+			PurchaseManager.findAgeLimitUserData();
+			Assert.True(GameFixture.RunUntil(() => shop.AgeUpdate != Purchase.AGE_LIMIT_UPDATE.NONE, 300));
+			Assert.Equal(Purchase.AGE_LIMIT_UPDATE.COMPLETED, shop.AgeUpdate);
+			Assert.Equal("1990", account.AgeYear);
+			PurchaseManager.getProductsList();
+			Assert.True(GameFixture.RunUntil(() => shop.Products != null, 300));
+
+			StoreBilling.SetPaid(true);
+			PurchaseManager.BuyProduct(shop.Products[1].item_identifier);
+			Press(0);
+			Assert.True(GameFixture.RunUntil(() => shop.Completed, 60));
+
+			Assert.Equal(5 + 26, account.AssetCount(5, 1));
+			Assert.True(PurchaseManager.IsFinishedPurchaseSequence());
+			Assert.False(PurchaseManager.IsLastTransaction());
+		}
+
+		[Fact]
+		public void UnpaidPurchaseAddsNoCoins()
+		{
+			GameServer.Account account = Boot();
+			account.AgeYear = "1990";
+			account.AgeMonth = "4";
+			OpenCoinShop();
+			PurchaseManager.BuyProduct("com.dorbetor.game.skull5");
+			Press(0);
+
+			Assert.Equal(5, account.AssetCount(5, 1));
+			Assert.True(PurchaseManager.IsFinishedPurchaseSequence());
+		}
+
+		[Fact]
+		public void MinorsMonthlyCapRefusesTheSale()
+		{
+			GameServer.Account account = Boot();
+			account.AgeYear = (DateTime.UtcNow.Year - 12).ToString();
+			account.AgeMonth = "1";
+			account.SpentByMonth[DateTime.UtcNow.AddHours(9).ToString("yyyy-MM")] = 4900;
+			OpenCoinShop();
+			StoreBilling.SetPaid(true);
+			PurchaseManager.BuyProduct("com.dorbetor.game.skull5");
+			Assert.True(GameFixture.RunUntil(() => PurchaseManager.IsFinishedPurchaseSequence(), 300));
+			StoreBilling.SetPaid(false);
+
+			Assert.Equal(5, account.AssetCount(5, 1));
+			Assert.False(PurchaseManager.IsLastTransaction());
+		}
+
+		[Fact]
+		public void CoinsExpandTheCardBox()
+		{
+			GameServer.Account account = Boot();
+			ItemUseDialog.StartExtendGangMaxByCoin();
+			Press(1);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == 109, 300));
+
+			Assert.Equal(55, GameContext.instance.mPlayerData.MaxGangBox);
+			Assert.Equal(4, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(55, account.MaxGangBox);
+		}
+
+		[Fact]
+		public void UsingAnItemThePlayerHasNoneOfAsksToShop()
+		{
+			GameServer.Account account = Boot();
+			ItemUseDialog.StartStamina50CureByItem();
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+
+			Assert.Equal(113, CommonDialog.GetInstance().getID());
+			Assert.Equal(1, account.AssetCount(3, 3));
+		}
+
+		[Fact]
+		public void PresentBoxReceivesAPageIntoTheItems()
+		{
+			GameServer.Account account = Boot();
+			// the BB scene's main screen is not up at the title: an idle one stands in for the panel's scroll area
+			GameObject main = new GameObject("MainScreen");
+			main.SetActive(false);
+			main.AddComponent<MainScreenScript>().mUIGrid_bis = new GameObject("Grid").AddComponent<UIGrid_bis>();
+			GameContext.instance.setScreenHolder(main.transform, null, null);
+			GameObject box = UnityEngine.Object.Instantiate(Resources.Load(GameHost.Prefabs.PRESENT_BOX) as GameObject);
+			Presentbox.PresentboxController c = box.GetComponentInChildren<Presentbox.PresentboxController>();
+			Assert.True(GameFixture.RunUntil(() => c.mLabelPager.text.Length > 0 && c.mListItemHolder.gameObject.activeSelf && !c.mListItemHolder.isAnimation, 600));
+			PlayerLoop.RunFrames(2);
+			Assert.Equal("1 / 2 ページ", c.mLabelPager.text);
+
+			UICamera.Click(c.mBtnReceiveTop.transform.Find("Btn").gameObject);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+
+			// the battle ticket is at its holding limit and stays in the box
+			Assert.Equal((int)CommonDialog.eMode.PRESENT_RECEIVED_PART, CommonDialog.GetInstance().getID());
+			Assert.Equal(9, account.ReceivedPresents.Count);
+			Assert.Equal(3, Assets(CountGroup.STAMINA_CURE));
+			Assert.Equal(4, GameContext.instance.mCardData.Length);
+			Press(0);
+			UICamera.Click(c.mBtnShowReceived.transform.Find("Btn").gameObject);
+			Assert.True(GameFixture.RunUntil(() => c.dispMode == Presentbox.PresentboxController.DispMode.RECEIVEDBOX && c.mLabelPager.gameObject.activeSelf, 300));
+			Assert.Equal("1 / 1 ページ", c.mLabelPager.text);
 		}
 	}
 }

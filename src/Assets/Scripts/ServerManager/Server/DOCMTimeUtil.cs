@@ -21,8 +21,9 @@ public static class DOCMTimeUtil
 		return DateTime.UtcNow + sOffset;
 	}
 
+	// the game's local time is Japan's, as the server writes its dates
 	public static DateTime getLocalNow()
 	{
-		return DateTime.Now + sOffset;
+		return UTCNow().AddHours(9);
 	}
 }

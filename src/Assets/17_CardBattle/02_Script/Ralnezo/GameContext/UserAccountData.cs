@@ -196,6 +196,12 @@ public class UserAccountData : SessionData
 			}
 			JsonConverter.FromJson<UserAccountData>(named, ref data);
 		}
+		// and the battle block (grade and its name)
+		Hashtable battle = rjson["battle_data"] as Hashtable;
+		if (battle != null)
+		{
+			JsonConverter.FromJson<UserAccountData>(battle, ref data);
+		}
 	}
 
 	public string PublicId { get { return public_id; } }

@@ -1,0 +1,223 @@
+// The start: the FSM tables of the game screen and of the result screens, taken from their state methods and the events they send
+using HutongGames.PlayMaker;
+
+namespace GameHost
+{
+	public static partial class Fsms
+	{
+		// a state's action that makes a prefab under the FSM's object on entering (what a CreateObject action of the scene does)
+		public class MakePrefab : FsmStateAction
+		{
+			public string Path;
+
+			public override void OnEnter()
+			{
+				UnityEngine.GameObject prefab = UnityEngine.Resources.Load(Path) as UnityEngine.GameObject;
+				if (prefab != null)
+				{
+					UnityEngine.GameObject go = UnityEngine.Object.Instantiate(prefab) as UnityEngine.GameObject;
+					go.transform.parent = Owner.transform;
+				}
+			}
+		}
+
+		// GameControllerScript on mGameScreen: opening, walk to the enemy, the shooting loop (VsEnemy), fever, boss and last shot,
+		// then the clear or the game over, the end on the server (ClearNetworkAccess) and the result prefab, which sends "ok"/"event"/"TRUE" back
+		static partial void GameController(Fsm fsm)
+		{
+			Table(fsm, @"
+				InitStat ok isTutorial
+				isTutorial Yes MakeTutorial
+				isTutorial No InitScreen
+				MakeTutorial ok InitScreen
+				InitScreen ok GameMode_Start
+				GameMode_Start MODE_QUEST LoadOpening
+				GameMode_Start MODE_VSBATTLE VSTitle
+				VSTitle ok isTutorial02
+				LoadOpening Yes Title
+				LoadOpening No isTutorial02
+				Title ok isTutorial02
+				Title end isTutorial02
+				isTutorial02 Yes BGMTutorial
+				isTutorial02 No BGMStart
+				BGMTutorial ok Start
+				BGMStart ok Start
+				Start ok StatusRefrection
+				Start ResumeCheck ResumePoint
+				ResumePoint ok EnemyResumePoint
+				ResumePoint FALSE ResumePointAlert
+				ResumePointAlert ok EnemyResumePoint
+				EnemyResumePoint ok ResumePointDamageCheck
+				EnemyResumePoint IsBoss BossCheckBefore
+				ResumePointDamageCheck Yes ResumePointDamageCheckWait
+				ResumePointDamageCheck No MakeTarget
+				ResumePointDamageCheckWait Yes MakeTarget
+				StatusRefrection ok Walk
+				Walk ok Encount
+				Walk FAILED WalkErr
+				WalkErr ok Walk
+				Encount ok BossCheckBefore
+				BossCheckBefore TRUE BossEncount
+				BossCheckBefore FALSE MakeTarget
+				BossCheckBefore ResumeCheck MakeTarget
+				BossEncount ok BossTargetLoad
+				BossTargetLoad ok BossBGMStart
+				BossBGMStart ok MakeTarget
+				MakeTarget ok StateSave
+				MakeTarget BOSS_LASTATTACK BossLastAttack
+				StateSave ok CriticalInfo
+				CriticalInfo ok VsEnemy
+				VsEnemy ok EnemyFall
+				VsEnemy FEVER_START FeverStartEffect
+				VsEnemy ALLTARGET_DESTROY FullComboReady
+				VsEnemy VSTIME_OUT AttackPowerDisp01
+				VsEnemy TURN_CHANGE AttackPowerDisp01
+				VsEnemy RETIRE Retire
+				FeverStartEffect ok WaitFeverStartEffect
+				WaitFeverStartEffect ok FeverSlot
+				FeverSlot ok VsEnemy
+				FullComboReady ok FullComboAction
+				FullComboAction ok MakeTarget
+				AttackPowerDisp01 ok isCritical
+				isCritical TRUE Warning
+				isCritical FALSE EnemyAttackAnimation
+				Warning ok EnemyAttackAnimation
+				EnemyAttackAnimation ok Damage
+				Damage ok LifeCheck
+				LifeCheck TRUE TurnAdd
+				LifeCheck FALSE GameMode_Dead
+				TurnAdd ok MakeTarget
+				EnemyFall ok BeatOut
+				BeatOut ok AddScore
+				AddScore ok ItemDropCheck
+				ItemDropCheck TRUE ItemDrop
+				ItemDropCheck FALSE EnemyAllDead
+				ItemDrop ok EnemyAllDead
+				EnemyAllDead Yes BossCheck
+				EnemyAllDead No MakeTarget
+				BossCheck TRUE StageClearCheck
+				BossCheck FALSE DeadWait
+				BossCheck LastBattleTrough BossLastAttack
+				DeadWait ok Walk
+				BossLastAttack SUCCESS StageClearCheck
+				BossLastAttack FAILED BossFailed
+				BossFailed ok BossFailedNext
+				BossFailedNext ok StageClearCheck
+				StageClearCheck TRUE StageClear
+				StageClearCheck FALSE Walk
+				StageClear MODE_QUEST VictoryDisp
+				StageClear MODE_VSBATTLE VSWinDisp
+				VictoryDisp ok GameMode_Clear
+				VSWinDisp ok GameMode_Clear
+				GameMode_Dead MODE_QUEST ContinueCheck
+				GameMode_Dead MODE_VSBATTLE VSLose
+				VSLose ok ClearNetworkAccess
+				ContinueCheck Yes CanContinue
+				ContinueCheck No NotContinueWait
+				CanContinue Yes ConfirmContinue
+				CanContinue No Shop
+				ConfirmContinue Yes ContinueAccess
+				ConfirmContinue No RetireConfirm
+				Shop Yes Buy
+				Shop No RetireConfirm
+				Buy ok CanContinue
+				ContinueAccess TRUE ContinueStart
+				ContinueAccess FALSE ContinueErr
+				ContinueErr ok ContinueCheck
+				ContinueStart ok TurnAdd
+				RetireConfirm Yes Retire
+				NotContinueWait ok Retire
+				Retire ok GameMode_Clear
+				GameMode_Clear MODE_QUEST ClearNetworkAccess
+				GameMode_Clear MODE_VSBATTLE ClearNetworkAccess
+				GameMode_Clear Retire ClearNetworkAccess
+				ClearNetworkAccess SUCCESS Result
+				ClearNetworkAccess FAILED FailedRetryDisp
+				FailedRetryDisp Yes ClearNetworkAccess
+				Result ok CloseCheck
+				Result event CloseCheck
+				Result TRUE CloseCheck
+				CloseCheck ok close
+				CloseCheck Tutorial TutorialEndWait
+				TutorialEndWait ok TutorialClose
+				TutorialClose ok close");
+			// the result prefab is made when the stage has ended on the server
+			fsm.GetState("Result").AddAction(new MakePrefab { Path = "QuestResult/QuestResultPrefab" });
+		}
+
+		// QuestResultScript (the quest/VS result prefab): the result, money and the items won one by one, new cards shown, then exit
+		public static void QuestResult(Fsm fsm)
+		{
+			Table(fsm, @"
+				Init ok GameMode
+				GameMode MODE_QUEST Disp_Quest
+				GameMode MODE_VSBATTLE Disp_VSBattle
+				Disp_Quest ok DispResult
+				Disp_VSBattle yes Disp_RankUp
+				Disp_VSBattle no DispResult
+				Disp_RankUp ok DispResult
+				DispResult ok DispZeni
+				DispZeni ok ItemCheck
+				ItemCheck yes ItemDisp
+				ItemCheck no ButtonWait
+				ItemDisp ok AssetType
+				ItemDisp end ButtonWait
+				AssetType CARD ItemCardDisp
+				AssetType CARD_DATA ItemCardDisp
+				AssetType PAID AnotherItemDisp
+				AssetType STATUS AnotherItemDisp
+				AssetType ITEM AnotherItemDisp
+				AssetType TICKET AnotherItemDisp
+				AssetType EVENT_ITEM AnotherItemDisp
+				AssetType ok AnotherItemDisp
+				ItemCardDisp ok ItemDisp
+				AnotherItemDisp ok ItemDisp
+				ButtonWait ok IsNewCard
+				IsNewCard ok exit
+				IsNewCard yes NewCardLoad
+				IsNewCard no NextNewCard
+				IsNewCard ITEM NextNewCard
+				NewCardLoad ok NewCardDisp
+				NewCardDisp ok Next
+				Next ok IsNewCard
+				NextNewCard ok IsNewCard");
+		}
+
+		// ResultDispScript (the exp/bond/rank-up result): scene00 counts up, scene02 the rank up, then the new challenger or the guest and exit
+		public static void ResultDisp(Fsm fsm)
+		{
+			Table(fsm, @"
+				Init ok NetworkAccess
+				NetworkAccess TRUE scene00
+				NetworkAccess FALSE ErrDIsp
+				ErrDIsp ok Exit
+				scene00 yes scene02
+				scene00 end IsEncountBattle
+				scene02 ok IsEncountBattle
+				IsEncountBattle TRUE EncountDisp
+				IsEncountBattle FALSE IsGuestDataDisp
+				EncountDisp ok Exit
+				IsGuestDataDisp TRUE GuestDataDisp
+				IsGuestDataDisp FALSE Exit
+				GuestDataDisp ok Exit");
+		}
+
+		// EventResultScript and BattleEventResultScript: the points counted up, each reward got, then the OK button
+		public static void EventResult(Fsm fsm)
+		{
+			Table(fsm, @"
+				DispState ok DispDistance
+				DispDistance ok ItemCheck
+				ItemCheck getItem GetItem
+				ItemCheck no ButtonWait
+				GetItem ok DispEnd
+				DispEnd no GetItem
+				DispEnd ok ButtonWait");
+		}
+
+		public static void BattleEventResult(Fsm fsm)
+		{
+			EventResult(fsm);
+		}
+	}
+}

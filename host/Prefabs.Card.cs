@@ -1,0 +1,279 @@
+// The start: the card screens' prefabs (card pickers, profile, fusion, awakening, sale, card box, decks, album) as the scene files hold them
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace GameHost
+{
+	public static partial class Prefabs
+	{
+		static partial void RegisterCard()
+		{
+			PlayerLoop.RegisterPrefab("CharaPanelPrefs", CharaPanel);
+			PlayerLoop.RegisterPrefab("CharaSelectorPrefs", CharaSelector);
+			PlayerLoop.RegisterPrefab("ProfilePrefs", Profile);
+			PlayerLoop.RegisterPrefab("Panel/CardHolder", CardHolder);
+			PlayerLoop.RegisterPrefab("Panel/_Card", () => CardTab(null));
+			PlayerLoop.RegisterPrefab("Panel/_PowerUp", () => CardTab("Tab01"));
+			PlayerLoop.RegisterPrefab("Panel/_SellMember", SellPanel);
+			PlayerLoop.RegisterPrefab("Panel/OverGangboxPanel", OverGangbox);
+			PlayerLoop.RegisterPrefab("Panel/_MemberSelect", DeckTop);
+			PlayerLoop.RegisterPrefab("Panel/_MemberSelectMain", DeckMemberSelect);
+			PlayerLoop.RegisterPrefab("Panel/_AlbumBonus", Album);
+		}
+
+		// a child at the path under root, made on the way
+		static GameObject CardPart(GameObject root, string path)
+		{
+			Transform t = root.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = t.Find(name);
+				if (next == null)
+				{
+					GameObject go = new GameObject(name);
+					go.transform.SetParent(t, false);
+					next = go.transform;
+				}
+				t = next;
+			}
+			return t.gameObject;
+		}
+
+		static T CardPart<T>(GameObject root, string path) where T : Component
+		{
+			GameObject go = CardPart(root, path);
+			T c = go.GetComponent<T>();
+			return c != null ? c : go.AddComponent<T>();
+		}
+
+		// a serialized field the scene sets (private ones too)
+		static void CardSet(object owner, string field, object value)
+		{
+			FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			f.SetValue(owner, value);
+		}
+
+		// a button of the pickers: its message, its background sprite and its label
+		static GameObject CardButton(GameObject root, string path)
+		{
+			GameObject b = CardPart(root, path);
+			b.AddComponent<BoxCollider>();
+			b.AddComponent<UIButtonMessage>();
+			CardPart<UISprite>(b, "Background/Sprite");
+			CardPart<UILabel>(b, "Label");
+			return b;
+		}
+
+		// one card of a picker: its marks (selected, in deck, locked, ...) start hidden
+		static GameObject CharaPanel()
+		{
+			GameObject go = new GameObject("CharaPanel");
+			CardPart<UILabel>(go, "Info/Label");
+			CardPart<UIDragScrollView>(go, "Button");
+			foreach (string mark in new[] { "Selected", "InDeck", "InSubDeck", "isNew", "isLocked", "isSpecial", "isCostOver", "Zeni", "isSameChara" })
+			{
+				CardPart(go, mark).SetActive(false);
+			}
+			go.AddComponent<Fusion.CharaPanelController>();
+			return go;
+		}
+
+		// the card picker: two pages of fifteen that take turns in a scroll view, the count, the page and the arrows
+		static GameObject CharaSelector()
+		{
+			GameObject go = new GameObject("CharaSelector");
+			Fusion.CharaSelector selector = go.AddComponent<Fusion.CharaSelector>();
+			GameObject info = CardPart(go, "Info0");
+			CardPart<UILabel>(info, "Label");
+			GameObject scroll = CardPart(go, "ScrollView");
+			scroll.AddComponent<UIScrollView>();
+			scroll.AddComponent<UICenterOnChild>();
+			Transform[] pages = new Transform[2];
+			Transform[] boxes = new Transform[2];
+			for (int i = 0; i < 2; i++)
+			{
+				pages[i] = CardPart(scroll, "CharPage" + i).transform;
+				boxes[i] = CardPart<UIGrid>(pages[i].gameObject, "CharBox").transform;
+			}
+			CardSet(selector, "mInfo0", info.transform);
+			CardSet(selector, "mScrollView", scroll.transform);
+			CardSet(selector, "mCharPage", pages);
+			CardSet(selector, "mCharBox", boxes);
+			CardSet(selector, "mNextButton", CardButton(go, "NextButton"));
+			CardSet(selector, "mPrevButton", CardButton(go, "PrevButton"));
+			return go;
+		}
+
+		// the card profile: the parts its code finds by path
+		static GameObject Profile()
+		{
+			GameObject go = new GameObject("ProfilePrefs");
+			go.AddComponent<UIRoot>();
+			GameObject cam = CardPart(go, "Camera");
+			cam.AddComponent<Camera>();
+			GameObject top = CardPart(cam, "ProfilePageTop/ProfileTopRoot");
+			CardPart<UISprite>(top, "BaseBoard/NamePlate");
+			CardPart<UISprite>(top, "BaseBoard/Rarity");
+			for (int i = 0; i < 10; i++)
+			{
+				CardPart<UISprite>(top, "BaseBoard/RarityPlate/Star" + i);
+			}
+			CardPart<UITexture>(top, "MainImage").gameObject.AddComponent<TweenAlpha>();
+			CardPart<UILabel>(top, "ChangeButton/Label");
+			CardPart<UISprite>(top, "ChangeButton/Background");
+			CardPart<UILabel>(top, "FaceButton/Label");
+			CardPart<UILabel>(top, "NameScale/Name");
+			foreach (string label in new[] { "Num", "Attack", "Defense", "HP", "Cost", "Friendship", "FriendshipLabel", "Exp/Lv", "Exp/Next" })
+			{
+				CardPart<UILabel>(top, "StatusTopRoot/" + label);
+			}
+			CardPart<Fusion.GaugeController>(top, "StatusTopRoot/Exp/Exp");
+			CardPart(top, "StatusTopRoot/Exp/Exp/Bar");
+			go.AddComponent<ProfileController>();
+			return go;
+		}
+
+		// the card screens that the panel holder keeps in its own tree: fusion (Tab01) and awakening (Tab02), each with its steps
+		static GameObject CardHolder()
+		{
+			GameObject go = new GameObject("CardHolder");
+			GameObject fusion = CardPart(go, "Tab01");
+			fusion.AddComponent<Fusion.FusionController>();
+			fusion.AddComponent<Fusion.BaseSelectController>();
+			GameObject topGo = CardPart(fusion, "InnerHolder00/Tab");
+			GameObject fuse = CardButton(topGo, "FusionButton");
+			fuse.GetComponent<UIButtonMessage>().functionName = "Fusion";
+			GameObject baseChara = CardPart(topGo, "BaseChara");
+			CardPart(baseChara, "Unselected");
+			CardPart<UITexture>(baseChara, "Selected/Image");
+			Fusion.FusionTopController top = topGo.AddComponent<Fusion.FusionTopController>();
+			CardSet(top, "mFusionButton", fuse);
+			top.mBaseCharaTransform = baseChara.transform;
+			CardPart(fusion, "InnerHolder01/Tab");
+			CardPart(fusion, "InnerHolder02/Tab").AddComponent<Fusion.FusionResultController>();
+			GameObject awake = CardPart(go, "Tab02");
+			awake.AddComponent<Awaking.AwakingController>();
+			awake.AddComponent<Awaking.BaseSelectController>();
+			GameObject awakeTop = CardPart(awake, "InnerHolder00/Tab");
+			CardPart<UITexture>(awakeTop, "MainImage");
+			CardButton(awakeTop, "Button");
+			CardPart(awakeTop, "Waiting");
+			CardPart<UILabel>(awakeTop, "Base/Value");
+			awakeTop.AddComponent<Awaking.AwakeController>();
+			CardPart(awake, "InnerHolder01/Tab").AddComponent<Awaking.MaterialSelectController>();
+			CardPart(awake, "InnerHolder02/Tab").AddComponent<Awaking.ResultController>();
+			foreach (Transform tab in go.transform)
+			{
+				foreach (Transform inner in tab)
+				{
+					inner.gameObject.SetActive(false);
+				}
+				tab.gameObject.SetActive(false);
+			}
+			return go;
+		}
+
+		// the card tab (or one of its screens): the sort button the pickers use, and the step of the card holder it opens
+		static GameObject CardTab(string tab)
+		{
+			GameObject go = new GameObject("CardTab");
+			CardPart<UILabel>(go, "holder/SortButton/SortLabel");
+			CardPart(go, "holder/SortButton").AddComponent<UIButtonMessage>();
+			if (tab == null)
+			{
+				CardPart(go, "Box").AddComponent<MemberBox.MemberBoxController>();
+			}
+			else
+			{
+				go.AddComponent<CardHolderOpener>().mTab = tab;
+			}
+			return go;
+		}
+
+		static GameObject SellPanel()
+		{
+			GameObject go = CardTab(null);
+			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
+			GameObject sell = CardPart(go, "Sell");
+			CardButton(sell, "FixedParts/FButton");
+			sell.AddComponent<Sell.SellController>();
+			return go;
+		}
+
+		static GameObject OverGangbox()
+		{
+			GameObject go = new GameObject("OverGangboxPanel");
+			go.AddComponent<OverGangboxPanelScript>().mLabelGangNum.text = "{0}";
+			return go;
+		}
+
+		static GameObject DeckTop()
+		{
+			GameObject go = new GameObject("DeckTop");
+			DeckEdit.DeckTopControl top = go.AddComponent<DeckEdit.DeckTopControl>();
+			top.mCenterOnChild.gameObject.AddComponent<UIScrollView>();
+			top.mLabelSubDeckDialogNum.text = "{0}";
+			return go;
+		}
+
+		static GameObject DeckMemberSelect()
+		{
+			GameObject go = CardTab(null);
+			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
+			CardPart(go, "Select").AddComponent<DeckEdit.DeckMemberSelectController>();
+			return go;
+		}
+
+		static GameObject Album()
+		{
+			GameObject go = new GameObject("Album");
+			Album.AlbumController album = go.AddComponent<Album.AlbumController>();
+			album.cellHolders = new Transform[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject holder = CardPart(go, "List/CellHolder" + i);
+				holder.AddComponent<BoxCollider>();
+				holder.AddComponent<Album.CellHolderComponent>().parent = album;
+				album.cellHolders[i] = holder.transform;
+			}
+			CardPart(go, "List").AddComponent<UIScrollView>();
+			CardPart(go, "List").AddComponent<UICenterOnChild>();
+			foreach (GameObject arrow in new[] { album.leftArrowRoot, album.rightArrowRoot })
+			{
+				arrow.AddComponent<UIButtonOffset>();
+				arrow.AddComponent<UIButtonMessage_bis>();
+				CardPart<UISprite>(arrow, "Sprite");
+				CardPart<UILabel>(arrow, "Label");
+			}
+			GameObject cell = new GameObject("AlbumCell");
+			cell.SetActive(false);
+			cell.transform.SetParent(go.transform, false);
+			cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
+			cell.AddComponent<TouchSE>();
+			cell.AddComponent<Album.ListCellComponent>();
+			album.listCellPref = cell;
+			return go;
+		}
+	}
+
+	// Opens a step of the card holder that the main screen's panel holder keeps (made once, as the scene held it).
+	public class CardHolderOpener : MonoBehaviour
+	{
+		public string mTab;
+
+		void Start()
+		{
+			PanelHolderScript holder = GameContext.instance.getMainScreenScript().mPanelHolderScript;
+			Transform cards = holder.transform.Find("CardHolder");
+			if (cards == null)
+			{
+				GameObject made = Instantiate(Resources.Load("Panel/CardHolder") as GameObject) as GameObject;
+				made.name = "CardHolder";
+				made.transform.parent = holder.transform;
+				cards = made.transform;
+			}
+			holder.jumpPanelFromTo(transform, cards.Find(mTab));
+		}
+	}
+}

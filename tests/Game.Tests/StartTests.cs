@@ -1,0 +1,83 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// the start: boot, name entry, terms, take-over, the main sequence, the login report and my page
+	[Collection("Game")]
+	public class StartTests
+	{
+		private GameFixture mFixture;
+
+		public StartTests(GameFixture fixture)
+		{
+			mFixture = fixture;
+		}
+
+		[Fact]
+		public void FirstStartCreatesTheAccountAndTheSecondLogsIn()
+		{
+			mFixture.NewDevice();
+			int before = mFixture.Server.Accounts.Count;
+			mFixture.Boot();
+			Assert.Equal("ver 1.0.0:1", GameObject.Find("Boot/gameVerLabel").GetComponent<UILabel>().text);
+			string uuid = MonoBehaviourSingleton<ServerManager>.GetInstance().RecordUserID;
+			Assert.False(string.IsNullOrEmpty(uuid));
+			Assert.Equal(before + 1, mFixture.Server.Accounts.Count);
+			mFixture.Restart();
+			mFixture.Boot();
+			Assert.Equal(uuid, MonoBehaviourSingleton<ServerManager>.GetInstance().RecordUserID);
+			Assert.Equal(before + 1, mFixture.Server.Accounts.Count);
+		}
+
+		[Fact]
+		public void MaintenanceShowsTheMaintenancePage()
+		{
+			mFixture.NewDevice();
+			mFixture.Server.Maintenance = true;
+			try
+			{
+				Application.LoadLevel("Boot");
+				Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Url.Contains("/maintenance/disp/")));
+			}
+			finally
+			{
+				mFixture.Server.Maintenance = false;
+			}
+		}
+
+		[Fact]
+		public void TheTermsAreAskedOnceAndTheNameIsRegistered()
+		{
+			GameServer.Account account = mFixture.NewPlayer("Hana");
+			Assert.NotNull(account);
+			Assert.Equal(1, PlayerPrefs.GetInt("ACCEPTABLE_USE_POLICY"));
+			Assert.Equal("Hana", GameContext.instance.mPlayerData.Name);
+		}
+
+		[Fact]
+		public void AnEmptyNameIsRefused()
+		{
+			mFixture.NewDevice();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("Boot/mInputNamePanel/mInput")));
+			GameObject.Find("Boot/mInputNamePanel/mInput").GetComponent<UIInput>().value = "";
+			mFixture.Tap("Boot/mInputNamePanel/OkButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("CommonDialog/Contents")));
+			Assert.Equal("Please enter a name.", GameObject.Find("CommonDialog/Contents").GetComponent<UILabel>().text);
+		}
+
+		[Fact]
+		public void MainScreenShowsThePlayerAndTheLoginBonusIsTaken()
+		{
+			GameServer.Account account = mFixture.BootToMain("Kenta");
+			Assert.Equal("Kenta", GameObject.Find("BB/mMainScreen/mNameLabel").GetComponent<UILabel>().text);
+			Assert.Equal("20", GameObject.Find("BB/mMainScreen/mStaminaValueLabel").GetComponent<UILabel>().text);
+			Assert.Equal(1, account.BonusDays);
+			// my page: the leader's attribute from the deck
+			Assert.Equal("mypage_element_tora", GameObject.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_MyPage/leaderAttrIcon").GetComponent<UISprite>().spriteName);
+		}
+	}
+}
