@@ -234,7 +234,9 @@ namespace GameHost
 			{
 				GameObject holder = CardPart(go, "List/CellHolder" + i);
 				holder.AddComponent<BoxCollider>();
-				holder.AddComponent<Album.CellHolderComponent>().parent = album;
+				Album.CellHolderComponent cells = holder.AddComponent<Album.CellHolderComponent>();
+				UnityEngine.Object.DestroyImmediate(cells.parent.gameObject);
+				cells.parent = album;
 				album.cellHolders[i] = holder.transform;
 			}
 			CardPart(go, "List").AddComponent<UIScrollView>();
@@ -251,7 +253,10 @@ namespace GameHost
 			cell.transform.SetParent(go.transform, false);
 			cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
 			cell.AddComponent<TouchSE>();
-			cell.AddComponent<Album.ListCellComponent>();
+			Album.ListCellComponent cellPart = cell.AddComponent<Album.ListCellComponent>();
+			// the list's controller is the one above, not a part of its own
+			UnityEngine.Object.DestroyImmediate(cellPart.parentController.gameObject);
+			cellPart.parentController = album;
 			album.listCellPref = cell;
 			return go;
 		}

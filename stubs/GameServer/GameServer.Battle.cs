@@ -54,7 +54,12 @@ namespace GameServer
 			ArrayList bundles = mMaster.List("asset_bundles");
 			foreach (ArrayList row in mMaster.List("battle_asset_bundles"))
 			{
-				if (!bundles.Exists(x => ((ArrayList)x)[0].ToString() == row[0].ToString()))
+				bool listed = false;
+				foreach (ArrayList have in bundles)
+				{
+					listed |= have[0].ToString() == row[0].ToString();
+				}
+				if (!listed)
 				{
 					bundles.Add(Master.Copy(row));
 				}

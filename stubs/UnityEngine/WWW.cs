@@ -47,8 +47,12 @@ namespace UnityEngine
 		{
 			mUrl = url;
 			mAssetBundle = new AssetBundle();
+			// a cached bundle is there on the next frame, as Unity hands it over
+			mReadyFrame = Time.frameCount + 1;
 			Complete();
 		}
+
+		int mReadyFrame;
 
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -140,7 +144,7 @@ namespace UnityEngine
 
 		public bool isDone
 		{
-			get { return mDone; }
+			get { return mDone && Time.frameCount >= mReadyFrame; }
 		}
 
 		public float progress

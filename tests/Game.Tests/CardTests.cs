@@ -34,7 +34,6 @@ namespace Game.Tests
 				GameContext.instance.setScreenHolder(main.transform, null, null);
 			}
 			PlayerLoop.RunFrames(3);
-			Console.Error.WriteLine("PROBE main=" + (GameContext.instance.getMainScreen() != null) + " ms=" + (GameContext.instance.getMainScreenScript() != null) + " holder=" + (GameContext.instance.getMainScreenScript() != null && GameContext.instance.getMainScreenScript().mPanelHolderScript != null));
 			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
 		}
 
@@ -69,7 +68,8 @@ namespace Game.Tests
 
 		static void Confirm()
 		{
-			Assert.True(CommonDialog.GetInstance().IsExec());
+			PlayerLoop.RunFrames(2);
+			Assert.True(CommonDialog.GetInstance().IsShow());
 			CommonDialog.GetInstance().OnButton(1);
 		}
 
@@ -78,9 +78,9 @@ namespace Game.Tests
 		{
 			GameServer.Account a = Main();
 			mFixture.Server.AddMoney(a, 5000);
+			string materialId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
 			Sync(a);
 			string baseId = a.Cards[0].Id.ToString();
-			string materialId = a.Cards[2].Id.ToString();
 			Holder.jumpPanel(PanelState._Stat._PowerUp);
 			PlayerLoop.RunFrames(3);
 			Pick(baseId);
@@ -94,6 +94,7 @@ namespace Game.Tests
 			int expected = fusion.GetFusionExp(fusion.GetBaseCardData(), new[] { material });
 			int price = fusion.GetFusionPrice(fusion.GetBaseCardData(), new[] { material });
 			fusion.SetMaterials(new[] { material });
+			PlayerLoop.RunFrames(2);
 			UICamera.Click(tab.Find("InnerHolder00/Tab/FusionButton").gameObject);
 			Confirm();
 			Assert.True(GameFixture.RunUntil(() => Card(materialId) == null, 300));
@@ -105,7 +106,9 @@ namespace Game.Tests
 			Fusion.FusionResultController result = tab.Find("InnerHolder02/Tab").GetComponent<Fusion.FusionResultController>();
 			Assert.True(result.gameObject.activeInHierarchy);
 			UILabel level = (UILabel)typeof(Fusion.FusionResultController).GetField("mLevelLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
-			Assert.StartsWith("Lv." + Card(baseId).mLevel, level.text);
+			// the gauge ran up to the level the exp gives
+			Assert.True(Card(baseId).mLevel > 1);
+			Assert.Equal(Card(baseId).mLevel + "/" + Card(baseId).mMaxLevel, level.text);
 		}
 
 		[Fact]
@@ -120,12 +123,34 @@ namespace Game.Tests
 			PlayerLoop.RunFrames(3);
 			Pick(id);
 			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
+			Assert.Single(((Fusion.CharaSelector)typeof(Sell.SellController).GetField("mCharaSelector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sell)).GetSelected());
 			sell.ShowDialog();
 			Confirm();
 			Assert.True(GameFixture.RunUntil(() => Card(id) == null, 300));
 			Assert.Equal(price, GameContext.instance.mPlayerData.Gp);
 			Assert.Equal(price, mFixture.Server.MoneyOf(a));
 			Assert.Null(a.FindCard(id));
+		}
+
+		[Fact]
+		public void AlbumCountsTheCardsMetAndTheBonusIsReceivedOnce()
+		{
+			GameServer.Account a = Main();
+			Holder.jumpPanel(PanelState._Stat._AlbumBonus);
+			Album.AlbumController album = UnityEngine.Object.FindObjectOfType<Album.AlbumController>();
+			Assert.True(GameFixture.RunUntil(() => album.gamgNumLabel.text.Length > 0, 300));
+			int all = mFixture.Server.Master.Table("cards").Count;
+			Assert.Equal(a.Cards.Select(c => c.MstId).Distinct().Count() + " / " + all, album.gamgNumLabel.text);
+			// three cards found: the first bonus is ready, and only once
+			GameObject go = new GameObject("AlbumBonus");
+			Album.AlbumBonusController bonus = go.AddComponent<Album.AlbumBonusController>();
+			int drinks = a.AssetCount(3, 3);
+			PlayerLoop.RunFrames(30);
+			bonus.StartReceiveBonus(1);
+			Assert.True(GameFixture.RunUntil(() => a.AssetCount(3, 3) == drinks + 1, 300));
+			bonus.StartReceiveBonus(1);
+			PlayerLoop.RunFrames(30);
+			Assert.Equal(drinks + 1, a.AssetCount(3, 3));
 		}
 
 		[Fact]

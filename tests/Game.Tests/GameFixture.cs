@@ -96,7 +96,10 @@ namespace Game.Tests
 			Tap("Boot/titleRoot/TitleButton");
 			Tap("CommonDialog/Button1");
 			Assert.True(RunUntil(() => Shown("Boot/mInputNamePanel/mInput")));
+			PlayerLoop.RunFrames(3);
 			Host.Type("Boot/mInputNamePanel/mInput", name);
+			Tap("Boot/mInputNamePanel/HomeButton");
+			Tap("PullDownDialog/Item2");
 			Tap("Boot/mInputNamePanel/OkButton");
 			Tap("CommonDialog/Button1");
 			Tap("CommonDialog/Button0");
@@ -115,6 +118,7 @@ namespace Game.Tests
 			Tap("Boot/titleRoot/TitleButton");
 			mBonusTaken = false;
 			Assert.True(RunUntil(ReportDone, 6000), "no main screen");
+			PlayerLoop.RunFrames(10);
 			return account;
 		}
 

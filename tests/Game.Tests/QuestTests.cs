@@ -10,6 +10,7 @@ namespace Game.Tests
 	public class QuestTests
 	{
 		readonly GameFixture mFixture;
+		static Transform sMain;
 
 		public QuestTests(GameFixture fixture)
 		{
@@ -24,10 +25,15 @@ namespace Game.Tests
 			// logged in, and the player's data (made on the first start) is on the device
 			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0));
 			// the quest lists loaded as the BB scene's MasterDataLoad state loads them
-			GameContext.instance.setScreenHolder(new GameObject("MainScreen").AddComponent<MainScreenScript>().transform, null, null);
+			sMain = new GameObject("MainScreen").AddComponent<MainScreenScript>().transform;
+			GameContext.instance.setScreenHolder(sMain, null, null);
 			QuestDataList quests = GameContext.instance.mQuestDataList;
 			quests.init();
 			Assert.True(GameFixture.RunUntil(() => { quests.update(); return quests.isLoadEnd(); }));
+			// what scene BB's sequence does on its start: the context's parts and the player's deck
+			GameContext.instance.init();
+			GameContext.instance.loadResources();
+			GameContext.instance.SetUserDeck(false);
 			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
 		}
 
@@ -62,7 +68,7 @@ namespace Game.Tests
 		{
 			PlayMakerFSM fsm = InState("GameScreen", state, events);
 			GameControllerScript game = fsm.gameObject.AddComponent<GameControllerScript>();
-			GameContext.instance.setScreenHolder(GameContext.instance.getMainScreen().transform, fsm.transform, null);
+			GameContext.instance.setScreenHolder(sMain, fsm.transform, null);
 			PlayerLoop.RunFrames(1);
 			return game;
 		}
@@ -108,6 +114,9 @@ namespace Game.Tests
 			int cards = GameContext.instance.mCardData.Length;
 			Assert.Equal("after_ok", StartQuest(101));
 			GameContext.instance.mPlayerStat.mStageID.mClearState = StageID.ClearState._QUEST_CLEAR;
+			// the stage keeps its record from its start (GameControllerScript.init)
+			GameContext.instance.mStatRecord.init();
+			var w = new System.IO.StreamWriter("/tmp/a7/err.txt", true); w.AutoFlush = true; Console.SetError(w);
 			GameControllerScript game = GameScreen("ClearNetworkAccess", "SUCCESS", "FAILED");
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ClearNetworkAccess", 600));
 			Assert.Equal("after_SUCCESS", game.Fsm.ActiveStateName);

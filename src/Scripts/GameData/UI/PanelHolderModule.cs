@@ -6,7 +6,7 @@ public class PanelHolderModule : MonoBehaviour
 {
 	public PanelState._Stat mStat = PanelState._Stat.NONE;
 	public PanelState._Stat mCurrentStat = PanelState._Stat.NONE;
-	public GameObject mCurrentTab;
+	[HideInInspector] public GameObject mCurrentTab;
 
 	protected class Entry
 	{

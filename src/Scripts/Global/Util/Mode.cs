@@ -43,12 +43,9 @@ namespace Util
 		private TState mNext;
 		private bool mHasNext = false;
 
-		// a screen that sets no state starts in the enum's first one, entered at the first Proc
 		public Mode(TOwner owner)
 		{
 			mOwner = owner;
-			mNext = default(TState);
-			mHasNext = true;
 		}
 
 		public TState EnumMode { get { return mState; } }

@@ -39,6 +39,7 @@ public class BattleTopControlGuildHelpVer103 : BattleTopControlBaseVer103
 		base.Start();
 
 		mMode = new Util.Mode<BattleTopControlGuildHelpVer103,STATE> (this);
+		mMode.Set(STATE.STATE_INIT);
 
 		EnableCollider (false);
 

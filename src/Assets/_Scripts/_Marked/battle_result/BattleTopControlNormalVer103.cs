@@ -35,6 +35,7 @@ public class BattleTopControlNormalVer103 : BattleTopControlBaseVer103
 	{
 		base.Start();
 		mMode = new Util.Mode<BattleTopControlNormalVer103,STATE> (this);
+		mMode.Set(STATE.STATE_INIT);
 
 		EnableCollider (false);
 

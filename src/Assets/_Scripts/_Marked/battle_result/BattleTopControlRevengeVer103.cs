@@ -39,6 +39,7 @@ public class BattleTopControlRevengeVer103 : BattleTopControlBaseVer103
 		base.Start();
 
 		mMode = new Util.Mode<BattleTopControlRevengeVer103,STATE> (this);
+		mMode.Set(STATE.STATE_INIT);
 
 		EnableCollider (false);
 

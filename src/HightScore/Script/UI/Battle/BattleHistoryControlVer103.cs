@@ -27,6 +27,7 @@ public class BattleHistoryControlVer103 : MonoBehaviour {
 
 	void Start () {
 		mMode = new Util.Mode<BattleHistoryControlVer103, STATE>(this);
+		mMode.Set(STATE.STATE_INIT);
 
 		//ページの切り替え用ボタンを非表示にしておく
 		page_root.SetActive(false);
