@@ -49,10 +49,10 @@ namespace GameHost
 			Button(entry.gameObject, "HomeButton", entry.gameObject, "ShowPullDown");
 			GameObject takeOver = Child(boot.takeOverRoot, "TakeOver");
 			TakeOverScript script = takeOver.AddComponent<TakeOverScript>();
-			foreach (UILabel label in new[] { script.passwordSettingLabel, script.passwordRecomSettingLabel, script.takeOverSendIdLabel, script.takeOverSendPasswordLabel })
-			{
-				label.gameObject.AddComponent<UIInput>();
-			}
+			Input(script.passwordSettingLabel, takeOver, "InputTextPaswordSettingEnter");
+			Input(script.passwordRecomSettingLabel, takeOver, "InputTextPaswordReconfirmSettingEnter");
+			Input(script.takeOverSendIdLabel, takeOver, "InputTextTakeOverSendIdEnter");
+			Input(script.takeOverSendPasswordLabel, takeOver, "InputTextTakeOverSendIdEnter");
 			Button(script.takeOverButton.gameObject, null, takeOver, "TakeOverClick");
 			Button(script.takeOverPasswordSettingButton.gameObject, null, takeOver, "TakeOverPasswordSettingClick");
 		}
@@ -82,6 +82,15 @@ namespace GameHost
 			message.target = target;
 			message.functionName = function;
 			return go;
+		}
+
+		// an input on a label: its submit sends the function's name to the receiver
+		public static UIInput Input(UILabel label, GameObject receiver, string function)
+		{
+			UIInput input = label.gameObject.AddComponent<UIInput>();
+			input.eventReceiver = receiver;
+			input.functionName = function;
+			return input;
 		}
 
 		static void Manager<T>() where T : MonoBehaviour

@@ -31,7 +31,13 @@ namespace UnityEngine
 				return null;
 			}
 			// a bundle's asset is named as its file was ("COMMON.bytes"); the resource is found without the extension
-			return Resources.Load(System.IO.Path.ChangeExtension(name, null), type);
+			Object found = Resources.Load(System.IO.Path.ChangeExtension(name, null), type);
+			if ((object)found == null && type == typeof(GameObject))
+			{
+				// art asked for as an object: a blank one
+				found = PlayerLoop.BlankPrefab(name);
+			}
+			return found;
 		}
 
 		public T Load<T>(string name) where T : Object

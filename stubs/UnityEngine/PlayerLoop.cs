@@ -115,6 +115,17 @@ namespace UnityEngine
 			return prefab;
 		}
 
+		// a blank object in place of art that can't be had, made once a name
+		internal static GameObject BlankPrefab(string name)
+		{
+			string key = NormalizePath("blank/" + name);
+			if (!sPrefabBuilders.ContainsKey(key))
+			{
+				sPrefabBuilders[key] = () => new GameObject(System.IO.Path.GetFileNameWithoutExtension(name));
+			}
+			return LoadPrefab(key);
+		}
+
 		public static void LoadLevel(string name)
 		{
 			sPendingScene = name;

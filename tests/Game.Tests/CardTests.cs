@@ -16,30 +16,28 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		// a new player booted and logged in, with the main screen; the server's account
+		static int sPlayers;
+
+		// a new player through the title and the login report into the main screen; the server's account
 		GameServer.Account Main()
 		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0 && GameContext.instance.mCardData != null));
-			if (GameContext.instance.getMainScreen() == null || GameContext.instance.getMainScreen().GetComponent<MainScreenScript>() == null)
-			{
-				// until the BB scene's main screen is reached from the title, the main screen as that scene holds it
-				PlayerLoop.RegisterPrefab("CardTests/MainScreen", () => {
-					GameObject g = new GameObject("MainScreen");
-					g.AddComponent<MainScreenScript>();
-					return g;
-				});
-				GameObject main = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("CardTests/MainScreen"));
-				GameContext.instance.setScreenHolder(main.transform, null, null);
-			}
-			PlayerLoop.RunFrames(3);
-			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
+			return mFixture.BootToMain("Card" + (++sPlayers));
 		}
 
 		static PanelHolderScript Holder
 		{
 			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
+		}
+
+		// the card tab from the menu bar, then one of its screens
+		static void Open(PanelState._Stat stat)
+		{
+			PanelButtonState tab = new PanelButtonState();
+			tab.mStat = PanelState._Stat._Card;
+			GameContext.instance.getMainScreenScript().makeTab(tab);
+			PlayerLoop.RunFrames(3);
+			Holder.jumpPanel(stat);
+			PlayerLoop.RunFrames(3);
 		}
 
 		// the server changes the player's money or cards; the client reads them as after any answer that carries them
@@ -81,8 +79,7 @@ namespace Game.Tests
 			string materialId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
 			Sync(a);
 			string baseId = a.Cards[0].Id.ToString();
-			Holder.jumpPanel(PanelState._Stat._PowerUp);
-			PlayerLoop.RunFrames(3);
+			Open(PanelState._Stat._PowerUp);
 			Pick(baseId);
 			Transform tab = Holder.transform.Find("CardHolder/Tab01");
 			Fusion.FusionController fusion = tab.GetComponent<Fusion.FusionController>();
@@ -119,8 +116,7 @@ namespace Game.Tests
 			Sync(a);
 			string id = spare.Id.ToString();
 			int price = Card(id).mPrice;
-			Holder.jumpPanel(PanelState._Stat._SellMember);
-			PlayerLoop.RunFrames(3);
+			Open(PanelState._Stat._SellMember);
 			Pick(id);
 			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
 			Assert.Single(((Fusion.CharaSelector)typeof(Sell.SellController).GetField("mCharaSelector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sell)).GetSelected());

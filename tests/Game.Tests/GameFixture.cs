@@ -32,6 +32,11 @@ namespace Game.Tests
 
 		static string FindResources()
 		{
+			string given = Environment.GetEnvironmentVariable("GAME_RESOURCES");
+			if (!string.IsNullOrEmpty(given) && Directory.Exists(given))
+			{
+				return given;
+			}
 			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
 			{
 				string path = Path.Combine(d.FullName, "src", "Resources");

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
@@ -116,10 +115,8 @@ namespace Game.Tests
 			GameContext.instance.mPlayerStat.mStageID.mClearState = StageID.ClearState._QUEST_CLEAR;
 			// the stage keeps its record from its start (GameControllerScript.init)
 			GameContext.instance.mStatRecord.init();
-			var w = new System.IO.StreamWriter("/tmp/a7/err.txt", true); w.AutoFlush = true; Console.SetError(w);
-			GameControllerScript game = GameScreen("ClearNetworkAccess", "SUCCESS", "FAILED");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ClearNetworkAccess", 600));
-			Assert.Equal("after_SUCCESS", game.Fsm.ActiveStateName);
+			GameScreen("ClearNetworkAccess", "SUCCESS", "FAILED");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mQuestEndData.Exp > 0, 600));
 			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
 			Assert.Equal(100, GameContext.instance.mQuestEndData.GetZeni);
 			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);

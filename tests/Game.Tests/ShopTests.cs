@@ -75,26 +75,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GachaDrawAddsTheDrawnCardForItsPrice()
+		public void GachaDrawShowsTheDrawnCardForItsPrice()
 		{
-			GameServer.Account account = Boot();
+			GameServer.Account account = mFixture.BootToMain();
+			int gold = account.AssetCount(5, 1);
 			int cards = GameContext.instance.mCardData.Length;
-			GameObject go = new GameObject("Gacha");
-			go.SetActive(false);
-			Gacha.GachaController controller = go.AddComponent<Gacha.GachaController>();
-			Gacha.GachaWebView web = go.AddComponent<Gacha.GachaWebView>();
-			web.mController = controller;
-			Hashtable draw = new Hashtable();
-			draw["gacha_type"] = "1";
-			new Util.Request().Start("gacha/proc/", draw, null, web.RecvResult);
-			Assert.True(GameFixture.RunUntil(() => controller.GetCardList() != null, 300));
+			mFixture.Tap("BB/mMainScreen/Menu/Gacha");
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
+			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.href == "game:doGacha?1"));
+			Gacha.ResultController result = null;
+			Assert.True(GameFixture.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Gacha.ResultController>()) != null && result.isActiveAndEnabled
+				&& result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text.Length > 0, 1200));
 
-			Hashtable card = (Hashtable)controller.GetCardList()[0];
 			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
-			Assert.Equal(account.Cards[cards].MstId, card["card_mst_id"]);
-			Assert.Equal(account.Cards[cards].Id.ToString(), GameContext.instance.mCardData[cards].mUniqueID);
-			Assert.Equal(2, Assets(CountGroup.GOLD_SKULL));
-			Assert.Equal(1, controller.GetItemNum2(0));
+			Assert.Equal(account.Cards[cards].MstId, GameContext.instance.mCardData[cards].mCardID.ToString());
+			Assert.Equal(gold - 3, account.AssetCount(5, 1));
+			Assert.Equal(gold - 3, Assets(CountGroup.GOLD_SKULL));
+			string name = GameServer.Master.Row(mFixture.Server.Master.List("card_keys"), (ArrayList)mFixture.Server.Master.Table("cards")[account.Cards[cards].MstId])["name"].ToString();
+			Assert.Equal(name, result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text);
 		}
 
 		[Fact]

@@ -70,6 +70,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TakeOverMovesTheAccountToANewDevice()
+		{
+			GameServer.Account account = mFixture.NewPlayer("Yuki");
+			mFixture.Restart();
+			mFixture.Boot();
+			string screen = "Boot/takeOverRoot/TakeOver/";
+			mFixture.Tap("Boot/titleRoot/TakeOverButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(screen + "passwordSettingLabel")));
+			mFixture.Host.Type(screen + "passwordSettingLabel", "secret12");
+			mFixture.Host.Type(screen + "passwordRecomSettingLabel", "secret12");
+			mFixture.Tap(screen + "takeOverPasswordSettingButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("CommonDialog/Button0")));
+			string id = GameContext.instance.mPlayerData.TakeOverId;
+			Assert.False(string.IsNullOrEmpty(id));
+
+			mFixture.NewDevice();
+			mFixture.Boot();
+			string device = MonoBehaviourSingleton<ServerManager>.GetInstance().RecordUserID;
+			Assert.NotEqual(account.Uuid, device);
+			mFixture.Tap("Boot/titleRoot/TakeOverButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(screen + "takeOverSendIdLabel")));
+			mFixture.Host.Type(screen + "takeOverSendIdLabel", id);
+			mFixture.Host.Type(screen + "takeOverSendPasswordLabel", "secret12");
+			mFixture.Tap(screen + "takeOverButton");
+			// the account answers to the new device from now on, with its player
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.Name == "Yuki"));
+			Assert.Equal(device, account.Uuid);
+		}
+
+		[Fact]
 		public void MainScreenShowsThePlayerAndTheLoginBonusIsTaken()
 		{
 			GameServer.Account account = mFixture.BootToMain("Kenta");
