@@ -151,7 +151,9 @@ namespace GameHost
 			CardSet(top, "mFusionButton", fuse);
 			top.mBaseCharaTransform = baseChara.transform;
 			CardPart(fusion, "InnerHolder01/Tab");
-			CardPart(fusion, "InnerHolder02/Tab").AddComponent<Fusion.FusionResultController>();
+			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab");
+			CardPart<UITexture>(resultGo, "holder/MainImage");
+			resultGo.AddComponent<Fusion.FusionResultController>();
 			GameObject awake = CardPart(go, "Tab02");
 			awake.AddComponent<Awaking.AwakingController>();
 			awake.AddComponent<Awaking.BaseSelectController>();

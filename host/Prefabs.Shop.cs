@@ -48,6 +48,16 @@ namespace GameHost
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
+		// a reference the scene sets from outside: the part made up for it goes
+		static void Drop(Component owner, string field)
+		{
+			Transform made = owner.transform.Find(field);
+			if (made != null)
+			{
+				UnityEngine.Object.DestroyImmediate(made.gameObject);
+			}
+		}
+
 		static MeshRenderer Mesh(GameObject parent, string path)
 		{
 			MeshRenderer r = Part<MeshRenderer>(parent, path);
@@ -62,12 +72,15 @@ namespace GameHost
 			root.AddComponent<UIPanel>();
 			Gacha.GachaController controller = root.AddComponent<Gacha.GachaController>();
 			GameObject web = Child(root, "GachaWeb");
-			web.AddComponent<Gacha.GachaWebView>().mController = controller;
+			Gacha.GachaWebView view = web.AddComponent<Gacha.GachaWebView>();
+			Drop(view, "mController");
+			view.mController = controller;
 			Child(root, "Wait").SetActive(false);
 
 			GameObject result = Child(root, "GachaResult");
 			GameObject prefs = Child(result, "GachaResultPrefs");
 			Gacha.ResultController rc = prefs.AddComponent<Gacha.ResultController>();
+			Drop(rc, "mController");
 			rc.mController = controller;
 			SetField(rc, "mIconTex", new Texture2D[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) });
 			SetField(rc, "mURIcon", new Texture2D(2, 2));
@@ -84,7 +97,9 @@ namespace GameHost
 			result.SetActive(false);
 
 			GameObject result2 = Child(root, "GachaResult2");
-			result2.AddComponent<Gacha.Result2Controller>().mController = controller;
+			Gacha.Result2Controller rc2 = result2.AddComponent<Gacha.Result2Controller>();
+			Drop(rc2, "mController");
+			rc2.mController = controller;
 			Part<UITexture>(result2, "GetChara/Single/Texture");
 			Child(result2, "GetChara/Single/Texture/New");
 			for (int i = 0; i < 10; i++)
@@ -107,7 +122,7 @@ namespace GameHost
 		static GameObject GachaAnim()
 		{
 			GameObject root = new GameObject("GachaAnimPrefab");
-			root.AddComponent<Gacha.GachaAnimController>();
+			Drop(root.AddComponent<Gacha.GachaAnimController>(), "mGachaController");
 			foreach (string cut in new[] { "01", "02", "03_B", "05_B", "06_B", "03_A", "05_A", "06_A", "04", "05_C", "06_C", "05_EX", "06_EX" })
 			{
 				Part<Animation>(root, "Anim/cut_" + cut);
@@ -197,6 +212,7 @@ namespace GameHost
 		{
 			GameObject go = new GameObject("ItemList");
 			Item.ItemListComponent c = go.AddComponent<Item.ItemListComponent>();
+			Drop(c, "parent");
 			c.mCount.text = "{0}{1}";
 			UIButtonMessage_bis message = c.mBtnNext.AddComponent<UIButtonMessage_bis>();
 			message.target = go;
@@ -227,6 +243,7 @@ namespace GameHost
 			GameObject go = new GameObject("PresentItem");
 			go.AddComponent<UIButtonMessage_bis>();
 			Presentbox.PresentItemComponent c = go.AddComponent<Presentbox.PresentItemComponent>();
+			Drop(c, "parent");
 			c.mCheckBoxOn.gameObject.AddComponent<TweenScale>();
 			return go;
 		}

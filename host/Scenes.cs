@@ -114,11 +114,18 @@ namespace GameHost
 			main.mMainBackGroundCtrlScript.mMypageBgStr = "MypageBgPrefab";
 			// the bottom menu: a button a tab
 			GameObject menu = Child(main.gameObject, "Menu");
-			foreach (PanelState._Stat stat in new[] { PanelState._Stat._MyPage, PanelState._Stat._Quest, PanelState._Stat._Battle, PanelState._Stat._Gacha, PanelState._Stat._Card, PanelState._Stat._Menu, PanelState._Stat._Other })
+			// the tabs _Battle to _Other in their order, as MainScreenScript counts them, then my page's
+			main.mMenuButtonScript = new MenuButtonScript[(int)PanelState._Stat._Other];
+			foreach (PanelState._Stat stat in new[] { PanelState._Stat._Battle, PanelState._Stat._Quest, PanelState._Stat._Card, PanelState._Stat._Gacha, PanelState._Stat._Menu, PanelState._Stat._Other, PanelState._Stat._MyPage })
 			{
 				GameObject button = Child(menu, stat.ToString().TrimStart('_'));
-				button.AddComponent<MenuButtonScript>().mPanelButtonState.mStat = stat;
+				MenuButtonScript script = button.AddComponent<MenuButtonScript>();
+				script.mPanelButtonState.mStat = stat;
 				Button(button, null, button, "OnClickButton");
+				if (stat <= PanelState._Stat._Other)
+				{
+					main.mMenuButtonScript[(int)stat - 1] = script;
+				}
 			}
 			GameObject game = scene.mGameScreen.gameObject;
 			Fsms.GameScreen(game.AddComponent<PlayMakerFSM>().Fsm);

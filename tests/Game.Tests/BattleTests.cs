@@ -217,7 +217,7 @@ namespace Game.Tests
 			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
 		}
 
-		[Fact(Skip = "the blank asset bundle gives no GameObject, so the thumbnails the exchange waits for never load: see the a8 report")]
+		[Fact]
 		public void MedalExchangeSpendsTheMedals()
 		{
 			GameServer.Account player = Boot("Yumi");
@@ -231,7 +231,7 @@ namespace Game.Tests
 			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
 		}
 
-		[Fact(Skip = "the blank asset bundle gives no GameObject, so the thumbnails the exchange waits for never load: see the a8 report")]
+		[Fact]
 		public void TooFewMedalsAreRefused()
 		{
 			GameServer.Account player = Boot("Mari");

@@ -34,7 +34,8 @@ namespace Game.Tests
 		{
 			PanelButtonState tab = new PanelButtonState();
 			tab.mStat = PanelState._Stat._Card;
-			GameContext.instance.getMainScreenScript().makeTab(tab);
+			// (the holder's own makeTab: MainScreenScript's lights the menu buttons, which the BB scene does not hand it yet)
+			Holder.makeTab(tab);
 			PlayerLoop.RunFrames(3);
 			Holder.jumpPanel(stat);
 			PlayerLoop.RunFrames(3);
@@ -79,6 +80,7 @@ namespace Game.Tests
 			string materialId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
 			Sync(a);
 			string baseId = a.Cards[0].Id.ToString();
+			int money = GameContext.instance.mPlayerData.Gp;
 			Open(PanelState._Stat._PowerUp);
 			Pick(baseId);
 			Transform tab = Holder.transform.Find("CardHolder/Tab01");
@@ -97,7 +99,7 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => Card(materialId) == null, 300));
 			Assert.Equal(expected, Card(baseId).mExp);
 			Assert.Equal(expected, fusion.GetAddExp());
-			Assert.Equal(5000 - price, GameContext.instance.mPlayerData.Gp);
+			Assert.Equal(money - price, GameContext.instance.mPlayerData.Gp);
 			Assert.Equal(expected, a.Cards.First(c => c.Id.ToString() == baseId).Exp);
 			PlayerLoop.RunFrames(200);
 			Fusion.FusionResultController result = tab.Find("InnerHolder02/Tab").GetComponent<Fusion.FusionResultController>();
@@ -116,6 +118,7 @@ namespace Game.Tests
 			Sync(a);
 			string id = spare.Id.ToString();
 			int price = Card(id).mPrice;
+			int money = mFixture.Server.MoneyOf(a);
 			Open(PanelState._Stat._SellMember);
 			Pick(id);
 			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
@@ -123,8 +126,8 @@ namespace Game.Tests
 			sell.ShowDialog();
 			Confirm();
 			Assert.True(GameFixture.RunUntil(() => Card(id) == null, 300));
-			Assert.Equal(price, GameContext.instance.mPlayerData.Gp);
-			Assert.Equal(price, mFixture.Server.MoneyOf(a));
+			Assert.Equal(money + price, GameContext.instance.mPlayerData.Gp);
+			Assert.Equal(money + price, mFixture.Server.MoneyOf(a));
 			Assert.Null(a.FindCard(id));
 		}
 

@@ -75,39 +75,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GachaDrawShowsTheDrawnCardForItsPrice()
+		public void GachaDrawShowsTheDrawnCard()
 		{
 			GameServer.Account account = mFixture.BootToMain();
 			int gold = account.AssetCount(5, 1);
 			int cards = GameContext.instance.mCardData.Length;
 			mFixture.Tap("BB/mMainScreen/Menu/Gacha");
 			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
-			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.href == "game:doGacha?1"));
+			// a player's first draw is the free welcome gacha
+			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.href == "game:doGacha?tutorial"));
 			Gacha.ResultController result = null;
 			Assert.True(GameFixture.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Gacha.ResultController>()) != null && result.isActiveAndEnabled
 				&& result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text.Length > 0, 1200));
 
 			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
 			Assert.Equal(account.Cards[cards].MstId, GameContext.instance.mCardData[cards].mCardID.ToString());
-			Assert.Equal(gold - 3, account.AssetCount(5, 1));
-			Assert.Equal(gold - 3, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(gold, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(1, account.TutorialGachaEnd);
 			string name = GameServer.Master.Row(mFixture.Server.Master.List("card_keys"), (ArrayList)mFixture.Server.Master.Table("cards")[account.Cards[cards].MstId])["name"].ToString();
 			Assert.Equal(name, result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
-		public void GachaRefusesADrawThePlayerCannotPay()
+		public void GachaTakesThePriceAndRefusesADrawThePlayerCannotPay()
 		{
 			GameServer.Account account = Boot();
 			Hashtable draw = new Hashtable();
-			draw["gacha_type"] = "2";
+			draw["gacha_type"] = "1";
 			string err = null;
-			new Util.Request().Start("gacha/proc/", draw, reply => { err = reply["err"] as string; return true; }, reply => { });
+			Util.Request request = new Util.Request();
+			request.Start("gacha/proc/", draw, reply => { err = reply["err"] as string; return true; }, reply => GameContext.instance.UpdateAssetDataFromJson(reply));
+			Assert.True(GameFixture.RunUntil(() => !request.IsRequesting(), 300));
+			Assert.Equal(2, Assets(CountGroup.GOLD_SKULL));
+			request.Start("gacha/proc/", draw, reply => { err = reply["err"] as string; return true; }, reply => { });
 			Assert.True(GameFixture.RunUntil(() => err != null, 300));
 
 			Assert.Equal("19", err);
-			Assert.Equal(5, account.AssetCount(5, 1));
-			Assert.Equal(3, account.Cards.Count);
+			Assert.Equal(2, account.AssetCount(5, 1));
+			Assert.Equal(4, account.Cards.Count);
 		}
 
 		[Fact]
