@@ -21,6 +21,27 @@ namespace GameHost
 			}
 		}
 
+		// a state that plays its animation for a while, then sends "ok" (what a Wait action of the scene does)
+		public class Wait : FsmStateAction
+		{
+			public float Seconds;
+			float mLeft;
+
+			public override void OnEnter()
+			{
+				mLeft = Seconds;
+			}
+
+			public override void OnUpdate()
+			{
+				mLeft -= UnityEngine.Time.deltaTime;
+				if (mLeft <= 0f)
+				{
+					Fsm.Event("ok");
+				}
+			}
+		}
+
 		// GameControllerScript on mGameScreen: opening, walk to the enemy, the shooting loop (VsEnemy), fever, boss and last shot,
 		// then the clear or the game over, the end on the server (ClearNetworkAccess) and the result prefab, which sends "ok"/"event"/"TRUE" back
 		static partial void GameController(Fsm fsm)
@@ -143,6 +164,11 @@ namespace GameHost
 				TutorialClose ok close");
 			// the result prefab is made when the stage has ended on the server
 			fsm.GetState("Result").AddAction(new MakePrefab { Path = "QuestResult/QuestResultPrefab" });
+			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
+			foreach (string state in new[] { "EnemyFall", "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
+			{
+				fsm.GetState(state).AddAction(new Wait { Seconds = 0.5f });
+			}
 		}
 
 		// QuestResultScript (the quest/VS result prefab): the result, money and the items won one by one, new cards shown, then exit

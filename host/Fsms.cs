@@ -70,6 +70,7 @@ namespace GameHost
 				ClearDemoLoad ok ClearDemo
 				ClearDemo ok ModeCheck
 				Tutorial ok ModeCheck
+				Tutorial Game NetworkAccessGameScreen
 				GameAccessErr ok MainScreen
 				GameAccessErr UpdateMessage UpdateMessageErr
 				UpdateMessageErr ok MainScreen

@@ -13,6 +13,9 @@ namespace GameHost
 				BattleTopMenuControlVer103 menu = Panel<BattleTopMenuControlVer103>("_Battle");
 				menu.rankingMenuTop.AddComponent<BoxCollider>();
 				menu.battle_top_banner_dl.gameObject.SetActive(false);
+				Scenes.Button(menu.gameObject, "PlayerSelectButton", menu.gameObject, "PlayerSelectButtonClick");
+				Scenes.Button(menu.gameObject, "RankingButton", menu.gameObject, "BattleRankingMenuButtonClick");
+				Scenes.Button(menu.gameObject, "MedalExchangeButton", menu.gameObject, "BattleMedalExchangeMenuButtonClick");
 				return Root(menu);
 			});
 			PlayerLoop.RegisterPrefab("BattleRankingAnnounceContent", () => new GameObject("BattleRankingAnnounceContent").AddComponent<BattleRankingAnnounceDialog>().gameObject);

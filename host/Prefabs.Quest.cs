@@ -1,4 +1,4 @@
-// The start: the quest screens' prefabs (helper rows, the qualify dialog, the stamina panel, the opening and the result parts) as the scene files hold them
+// The start: the quest screens' prefabs (the quest lists and their buttons, helper rows, the deck select, the qualify dialog, the stamina panel, the opening and the result parts) as the scene files hold them
 using System;
 using HutongGames.PlayMaker;
 using UnityEngine;
@@ -9,16 +9,102 @@ namespace GameHost
 	{
 		static partial void RegisterQuest()
 		{
-			Add<PanelFriendSelectScript>("Panel/_QuestFriendSelect");
+			PlayerLoop.RegisterPrefab("Panel/PanelHolderPrefab", PanelHolder);
+			PlayerLoop.RegisterPrefab("Quest/QuestStageNode", () => ListNode("QuestStageNode", PanelState._Stat._QuestStageSelect, "QuestStagePanel"));
+			PlayerLoop.RegisterPrefab("Quest/QuestAreaNode", () => ListNode("QuestAreaNode", PanelState._Stat._QuestAreaSelect, "QuestAreaPanel"));
+			PlayerLoop.RegisterPrefab("Panel/PanelTabPrefab", () => new GameObject("PanelTab").AddComponent<PanelAddStatScript>().gameObject);
+			PlayerLoop.RegisterPrefab("Panel/QuestStagePanel", StageButton);
+			PlayerLoop.RegisterPrefab("Panel/QuestAreaPanel", AreaButton);
+			PlayerLoop.RegisterPrefab("Panel/_QuestAreaSelect", HelperSelect);
+			PlayerLoop.RegisterPrefab("Panel/_QuestFriendSelect", QuestDeckSelect);
 			PlayerLoop.RegisterPrefab("Panel/SelectFriendPanelPrefab", HelperRow);
 			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
 			Add<StaminaRecoverPanelControllScript>("Panel/StaminaRecoverPanel");
+			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", () => WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult));
 			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", () => WithFsm<EventResultScript>("EventResultPrefab", Fsms.EventResult));
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
 			Add<NewComerScript>("QuestResult/NewComerDispPrefab");
 			Add<NewChallengerDispScript>("QuestResult/NewChallengerPrefab");
+		}
+
+		// the main screen's panel holder with a quest list maker a category; the makers' chapters and quests are list nodes
+		static GameObject PanelHolder()
+		{
+			GameObject go = new GameObject("PanelHolderPrefab");
+			PanelHolderScript holder = go.AddComponent<PanelHolderScript>();
+			int count = (int)QuestDataList.Category.CategoryMax;
+			holder.mQuestPanelMakerScript = new QuestPanelMakerScript[count];
+			for (int i = 0; i < count; i++)
+			{
+				GameObject maker = Scenes.Child(go, "QuestHolder" + i);
+				maker.SetActive(false);
+				QuestPanelMakerScript script = maker.AddComponent<QuestPanelMakerScript>();
+				script.mStagePrefab = Resources.Load("Quest/QuestStageNode") as GameObject;
+				script.mAreaPrefab = Resources.Load("Quest/QuestAreaNode") as GameObject;
+				holder.mQuestPanelMakerScript[i] = script;
+			}
+			return go;
+		}
+
+		// a node of the quest lists: the state it leads to and the button prefab that shows it in a list
+		static GameObject ListNode(string name, PanelState._Stat stat, string button)
+		{
+			GameObject go = new GameObject(name);
+			PanelMakerScript maker = go.AddComponent<PanelMakerScript>();
+			maker.mPanelMakeList.mStat = stat;
+			maker.mPanelMakeList.mPanelObjectName = button;
+			return go;
+		}
+
+		// a chapter's button: its name, new and cleared marks, boss and background pictures
+		static GameObject StageButton()
+		{
+			GameObject go = new GameObject("QuestStagePanel");
+			PanelButtonScript button = go.AddComponent<PanelButtonScript>();
+			button.mPanelButtonState = new PanelButtonState();
+			button.mBadgeStat = Badge(button);
+			PanelButtonQuestStageScript stage = go.AddComponent<PanelButtonQuestStageScript>();
+			stage.mPanelButtonScript = button;
+			Tap(go, "OnClickSelectStageSet");
+			return go;
+		}
+
+		// a quest's button: name, stamina, boss attribute, clear marks; a tap goes to the helper select
+		static GameObject AreaButton()
+		{
+			GameObject go = new GameObject("QuestAreaPanel");
+			PanelButtonScript button = go.AddComponent<PanelButtonScript>();
+			button.mPanelButtonState = new PanelButtonState();
+			button.mBadgeStat = Badge(button);
+			button.mJumpStat = PanelState._Stat._QuestAreaSelect;
+			PanelButtonQuestAreaScript area = go.AddComponent<PanelButtonQuestAreaScript>();
+			area.mPanelButtonScript = button;
+			area.mClearSprName = new[] { "quest_clear_complete", "quest_clear" };
+			area.mStarSprite = new GameObject[3];
+			for (int i = 0; i < area.mStarSprite.Length; i++)
+			{
+				area.mStarSprite[i] = Scenes.Child(go, "Star" + i);
+			}
+			area.recoverPanelPrefab = Resources.Load("Panel/StaminaRecoverPanel") as GameObject;
+			Tap(go, "OnClickSelectAreaSet");
+			Scenes.Button(area.mDetailButtonObj, null, go, "questDetailButtonClick");
+			return go;
+		}
+
+		// the helper list of a quest: a chosen helper leads on to the deck select
+		static GameObject HelperSelect()
+		{
+			GameObject go = new GameObject("_QuestAreaSelect");
+			PanelFriendSelectScript select = go.AddComponent<PanelFriendSelectScript>();
+			select.sortString = new[] { "Level", "Attack" };
+			select.matchingList = new[] { Fusion.CharaPanelController.InfoType.IT_LEVEL, Fusion.CharaPanelController.InfoType.IT_ATTACK };
+			PanelButtonScript button = go.AddComponent<PanelButtonScript>();
+			button.mPanelButtonState = new PanelButtonState();
+			button.mBadgeStat = Badge(button);
+			button.mJumpStat = PanelState._Stat._QuestFriendSelect;
+			return go;
 		}
 
 		// a helper's row: the row script, its press-or-hold button and the box its height is read from
@@ -31,15 +117,31 @@ namespace GameHost
 			return go;
 		}
 
-		// a PlayMaker-driven prefab: its FSM table first, then the script whose state methods it runs
+		// the deck select before a quest: a squad a page, the start button
+		static GameObject QuestDeckSelect()
+		{
+			QuestDeckSelectControl select = Panel<QuestDeckSelectControl>("_QuestFriendSelect");
+			QuestDeckControl deck = select.deckControlOriginal;
+			deck.gangObject = new DeckMemberComponent[0];
+			GameObject decide = Scenes.Child(select.gameObject, "DecideButton");
+			decide.AddComponent<QuestDecideScript>();
+			Tap(decide, "OnClickButton");
+			return Digits(Root(select));
+		}
+
+		// the tips shown while the quest starts: a tap goes on
+		static GameObject Tips()
+		{
+			GameObject go = new GameObject("TipsBGPrefab");
+			go.AddComponent<TipsBGScript>();
+			Tap(go, "OnClickButton");
+			return go;
+		}
+
+		// a PlayMaker-driven prefab: its FSM table (made for each copy), then the script whose state methods it runs
 		static GameObject WithFsm<T>(string name, Action<Fsm> table) where T : Component
 		{
-			GameObject go = new GameObject(name);
-			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-			if (table != null)
-			{
-				table(fsm.Fsm);
-			}
+			GameObject go = WithTable(new GameObject(name), table);
 			go.AddComponent<T>();
 			return go;
 		}

@@ -1,4 +1,4 @@
-// The start: the prefabs of the bookmark, user search, greeting and profile screens, with the parts their code reaches
+// The start: the menu and other tabs of the main screen, with the screens the panel holder keeps in its tree, and the prefabs of the bookmark, user search, greeting, profile and user data screens
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -16,6 +16,82 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserSearch", UserSearchPanel);
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserProfile", UserProfilePanel);
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserData", UserDataPanel);
+			PlayerLoop.RegisterPrefab("Panel/_Menu", () => TabPanel("_Menu", MenuButtons));
+			PlayerLoop.RegisterPrefab("Panel/_Other", () => TabPanel("_Other", OtherButtons));
+			PlayerLoop.RegisterPrefab("Panel/MenuHolder", () => Holder("MenuHolder", MenuTabs));
+			PlayerLoop.RegisterPrefab("Panel/SubHolder", () => Holder("SubHolder", SubTabs));
+		}
+
+		// the menu tab's buttons: a screen the panel holder keeps in its own tree (MenuHolder/TabNN), or a panel of its own
+		static readonly string[,] MenuButtons = {
+			{ "EventNotice", "MenuHolder/Tab00" },
+			{ "EventOpen", "MenuHolder/Tab01" },
+			{ "EventClosed", "MenuHolder/Tab02" },
+			{ "UserData", "MenuHolder/Tab04" },
+			{ "Profile", "MenuHolder/Tab05" },
+			{ "Bookmark", "MenuHolder/Tab06" },
+			{ "Guild", "_Guild" },
+			{ "Album", "_AlbumBonus" },
+		};
+
+		static readonly string[,] OtherButtons = {
+			{ "CodeInput", "MenuHolder/Tab07" },
+			{ "Invite", "MenuHolder/Tab08" },
+		};
+
+		// the screens of the holder's tree and the prefab each shows while it is open
+		static readonly string[,] MenuTabs = {
+			{ "Tab00", "Panel/Event/EventNotice" },
+			{ "Tab01", "Panel/Event/EventOpen" },
+			{ "Tab02", "Panel/Event/EventClosed" },
+			{ "Tab04", "Panel/Menu/UserData" },
+			{ "Tab05", "Panel/Menu/UserProfile" },
+			{ "Tab06", "Panel/Menu/BookmarkUser" },
+			{ "Tab07", "Panel/Menu/CodeInput" },
+			{ "Tab08", "Panel/Menu/Invite" },
+		};
+
+		static readonly string[,] SubTabs = {
+			{ "UserSearchHolder", "Panel/Menu/UserSearch" },
+		};
+
+		// a tab of the bottom menu: its help button, and a list of panel buttons (PanelButtonScript, OnClickSelect00)
+		static GameObject TabPanel(string name, string[,] buttons)
+		{
+			GameObject go = new GameObject(name);
+			PanelAddStatScript stat = go.AddComponent<PanelAddStatScript>();
+			Scenes.Button(stat.mHelpButton, null, go, "OnClickHelp");
+			for (int i = 0; i < buttons.GetLength(0); i++)
+			{
+				GameObject b = Button(go, buttons[i, 0], null, "OnClickSelect00");
+				b.AddComponent<BoxCollider>();
+				PanelButtonScript panel = b.AddComponent<PanelButtonScript>();
+				b.GetComponent<UIButtonMessage>().target = b;
+				panel.mPanelButtonState.mStat = go.name == "_Menu" ? PanelState._Stat._Menu : PanelState._Stat._Other;
+				panel.mPanelButtonState.mIndex = i;
+				string to = buttons[i, 1];
+				if (to.StartsWith("_", StringComparison.Ordinal))
+				{
+					panel.mJumpStat = (PanelState._Stat)Enum.Parse(typeof(PanelState._Stat), to);
+				}
+				else
+				{
+					b.AddComponent<HolderLink>().mPath = to;
+				}
+			}
+			return go;
+		}
+
+		static GameObject Holder(string name, string[,] tabs)
+		{
+			GameObject go = new GameObject(name);
+			for (int i = 0; i < tabs.GetLength(0); i++)
+			{
+				GameObject tab = Scenes.Child(go, tabs[i, 0]);
+				tab.AddComponent<HolderContent>().mPrefab = tabs[i, 1];
+				tab.SetActive(false);
+			}
+			return go;
 		}
 
 		// a child that sends its tap to a method of the target
@@ -75,7 +151,7 @@ namespace GameHost
 			c.mBtnPagePrev.GetComponent<UIButtonMessage>().functionName = "OnClickPagerPrev";
 			c.mBtnPageNext.gameObject.AddComponent<UIButtonMessage>().target = c.gameObject;
 			c.mBtnPageNext.GetComponent<UIButtonMessage>().functionName = "OnClickPagerNext";
-			Button(c.mTopArea.gameObject, "BtnUserSearch", c.gameObject, "UserSearchClick");
+			Button(c.gameObject, "BtnUserSearch", c.gameObject, "UserSearchClick");
 			return root;
 		}
 
@@ -111,6 +187,50 @@ namespace GameHost
 			Button(root, "BtnCoin", root, "OnClickPurchaseCoin");
 			Button(root, "BtnAgeLimit", root, "OnClickExchangePiece");
 			return root;
+		}
+	}
+
+	// Points a panel button at a screen of the panel holder's tree, making the holder's MenuHolder and SubHolder once, as the scene held them.
+	public class HolderLink : MonoBehaviour
+	{
+		public string mPath;
+
+		void Start()
+		{
+			Transform holder = GameContext.instance.getMainScreenScript().mPanelHolderScript.transform;
+			foreach (string part in new[] { "MenuHolder", "SubHolder" })
+			{
+				if (holder.Find(part) == null)
+				{
+					GameObject made = Instantiate(Resources.Load("Panel/" + part) as GameObject) as GameObject;
+					made.name = part;
+					made.transform.parent = holder;
+				}
+			}
+			GetComponent<PanelButtonScript>().setChildTrans(holder.Find(mPath));
+		}
+	}
+
+	// A screen of the holder's tree: its prefab is made while it shows and goes when it hides.
+	public class HolderContent : MonoBehaviour
+	{
+		public string mPrefab;
+		GameObject mMade;
+
+		void OnEnable()
+		{
+			mMade = Instantiate(Resources.Load(mPrefab) as GameObject) as GameObject;
+			mMade.name = System.IO.Path.GetFileName(mPrefab);
+			mMade.transform.parent = transform;
+		}
+
+		void OnDisable()
+		{
+			if (mMade != null)
+			{
+				Destroy(mMade);
+				mMade = null;
+			}
 		}
 	}
 }

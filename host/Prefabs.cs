@@ -8,7 +8,6 @@ namespace GameHost
 	{
 		public static void Register()
 		{
-			Add<PanelHolderScript>("Panel/PanelHolderPrefab");
 			PlayerLoop.RegisterPrefab("AudioDBPrefab", AudioDBPrefab);
 			PlayerLoop.RegisterPrefab("BattleCalc", BattleCalc);
 			PlayerLoop.RegisterPrefab("MypageBgPrefab", () => new GameObject("MypageBg"));

@@ -129,7 +129,7 @@ namespace GameHost
 			}
 			GameObject game = scene.mGameScreen.gameObject;
 			Fsms.GameScreen(game.AddComponent<PlayMakerFSM>().Fsm);
-			game.AddComponent<GameControllerScript>();
+			GameScreen.Build(game.AddComponent<GameControllerScript>());
 			// the login report runs while the scene's ReportScreen state does
 			GameObject report = Child(root, "ReportScreen");
 			Fsms.ReportScreen(report.AddComponent<PlayMakerFSM>().Fsm);

@@ -35,6 +35,9 @@ namespace GameServer
 			public int LoseMoney;
 			public BattleRecord Record;
 			public BattleRecord DefenderRecord;
+			// the stage and the opponent's squad as the start answered them, for a resume
+			public System.Collections.Hashtable Stage;
+			public System.Collections.ArrayList Enemies;
 		}
 
 		public List<BattleRecord> BattleHistory = new List<BattleRecord>();

@@ -70,6 +70,8 @@ namespace GameServer
 			mHandlers["battle/playerSelect/revenge/"] = r => PlayerSelect(r, "revenge");
 			mHandlers["battle/playerSelect/guildhelp/"] = r => PlayerSelect(r, "guildhelp");
 			mHandlers["battle/startBattle/"] = StartBattle;
+			mHandlers["battle/resumeBattle/"] = ResumeBattle;
+			mHandlers["battle/endBattle/"] = EndBattle;
 			mHandlers["battle/battleHistory/"] = BattleHistory;
 			mHandlers["battle/rankingTop/"] = RankingTopPage;
 			mHandlers["battle/rankingLatest/"] = RankingLatest;
@@ -280,13 +282,8 @@ namespace GameServer
 
 		// ---- menu and opponents ----
 
-		private object BattleMenu(Request r)
+		private Hashtable BattleSystemBlock()
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
-			RollWeek(r.User);
 			Hashtable system = new Hashtable();
 			system["event_type"] = "0";
 			system["free_battle_start_datetime"] = BattleTable["free_battle_start"];
@@ -294,8 +291,18 @@ namespace GameServer
 			system["battle_bounus_revenge_odds"] = BattleTable["revenge_odds"];
 			system["battle_bounus_guild_help_odds"] = BattleTable["guild_help_odds"];
 			system["meda_exchange_icon"] = BattleTable["medal_exchange_icon"];
+			return system;
+		}
+
+		private object BattleMenu(Request r)
+		{
+			if (r.User == null)
+			{
+				return Error("2");
+			}
+			RollWeek(r.User);
 			Hashtable h = new Hashtable();
-			h["battle_system_data"] = system;
+			h["battle_system_data"] = BattleSystemBlock();
 			List<ArrayList> ranking = RankingRows(r.User, -1);
 			if (ranking.Count > 0)
 			{
@@ -464,6 +471,8 @@ namespace GameServer
 				e["score"] = S(100 * (i + 1));
 				enemies.Add(e);
 			}
+			fight.Stage = stage;
+			fight.Enemies = enemies;
 			Hashtable opponent = new Hashtable();
 			opponent["vs_player"] = vs;
 			opponent["deck_data"] = deckData;
@@ -473,6 +482,47 @@ namespace GameServer
 			h["enemy_list"] = enemies;
 			h["user_data"] = UserData(me);
 			h["asset_data"] = AssetBlock(me);
+			return h;
+		}
+
+		// The fight the client was in when it stopped: its stage and the opponent's squad again, nothing spent again.
+		private object ResumeBattle(Request r)
+		{
+			if (r.User == null)
+			{
+				return Error("2");
+			}
+			Account.BattleFight fight = r.User.CurrentFight;
+			if (fight == null || fight.OpponentId != Text(r.Data, "vs_player_public_id"))
+			{
+				return Error(ERR_NO_OPPONENT);
+			}
+			Hashtable h = new Hashtable();
+			h["battle_system_data"] = BattleSystemBlock();
+			h["user_data"] = UserData(r.User);
+			h["asset_data"] = AssetBlock(r.User);
+			h["battle_stage"] = fight.Stage;
+			h["enemy_list"] = fight.Enemies;
+			return h;
+		}
+
+		// The end of the fight the client sends ("win", "lose", "retired", "timeup"), with the player's new data.
+		private object EndBattle(Request r)
+		{
+			if (r.User == null)
+			{
+				return Error("2");
+			}
+			string result = Text(r.Data, "result");
+			if (Array.IndexOf(new[] { "win", "lose", "retired", "timeup" }, result) < 0 || r.User.CurrentFight == null
+				|| r.User.CurrentFight.OpponentId != Text(r.Data, "vs_player_public_id"))
+			{
+				return Error(ERR_NO_OPPONENT);
+			}
+			Hashtable h = FinishBattle(r.User, result);
+			h["user_data"] = UserData(r.User);
+			h["asset_data"] = AssetBlock(r.User);
+			h["deck_data"] = DeckBlock(r.User);
 			return h;
 		}
 

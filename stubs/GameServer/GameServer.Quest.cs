@@ -227,16 +227,10 @@ namespace GameServer
 				}
 			}
 			Hashtable h = new Hashtable();
-			h["user_data"] = QuestResumeFlag(a, UserData(a));
+			h["user_data"] = UserData(a);
 			AddStage(h, a, questId);
 			h["quest_info"] = QuestProgressList(a)["quest_info"];
 			return h;
-		}
-
-		private Hashtable QuestResumeFlag(Account a, Hashtable user)
-		{
-			user["quest_resume"] = a.QuestInPlay != null ? "1" : "0";
-			return user;
 		}
 
 		// The quest in play again after a break: the same enemies, no stamina spent.
@@ -253,7 +247,7 @@ namespace GameServer
 				return Error(ERR_NOT_IN_QUEST);
 			}
 			Hashtable h = new Hashtable();
-			h["user_data"] = QuestResumeFlag(a, UserData(a));
+			h["user_data"] = UserData(a);
 			AddStage(h, a, questId);
 			return h;
 		}
@@ -452,7 +446,7 @@ namespace GameServer
 			command["addList"] = rows;
 			h["card_command"] = command;
 			AddBakusouResult(h, a, questId, clear, r.Data);
-			h["user_data"] = QuestResumeFlag(a, UserData(a));
+			h["user_data"] = UserData(a);
 			h["asset_data"] = AssetBlock(a);
 			h["deck_data"] = DeckBlock(a);
 			h["quest_info"] = QuestProgressList(a)["quest_info"];

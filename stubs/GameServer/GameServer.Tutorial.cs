@@ -1,4 +1,4 @@
-// Stand-in for the game server: the tutorial's starter character choice (its progress is kept by updateTutorial/).
+// Stand-in for the game server: the tutorial's starter character choice and its progress (updateTutorial/).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -11,6 +11,35 @@ namespace GameServer
 		{
 			mHandlers["card/getSelectableCharacter/"] = SelectableCharacter;
 			mHandlers["card/setInitialCharacter/"] = SetInitialCharacter;
+			mHandlers["updateTutorial/"] = TutorialStep;
+		}
+
+		// the tutorial's steps: 0 the starter choice, 1 and 2 the first stages, 3 and 4 the how-to over the menus and a quest,
+		// 5 the last stage, 6 the summary; past it the tutorial is over
+		public const int TutorialLastStep = 6;
+
+		// the client reports the step it has finished; that step (and only that one) moves the player on to the next
+		private object TutorialStep(Request r)
+		{
+			if (r.User == null)
+			{
+				return Error("2");
+			}
+			Account a = r.User;
+			if (a.TutorialEnd == 0 && a.TutorialIndex > 0 && Master.ToInt(r.Data["tutorial_index"]) == a.TutorialIndex)
+			{
+				a.TutorialEndIndex = a.TutorialIndex;
+				if (a.TutorialIndex >= TutorialLastStep)
+				{
+					a.TutorialEnd = 1;
+				}
+				else
+				{
+					a.TutorialIndex++;
+				}
+			}
+			a.TutorialGachaEnd = Math.Max(a.TutorialGachaEnd, Master.ToInt(r.Data["tutorial_gacha_end"]));
+			return UserData(a);
 		}
 
 		private object SelectableCharacter(Request r)

@@ -93,6 +93,7 @@ namespace GameServer
 			mHandlers["report/"] = Report;
 			mHandlers["reportBackground/"] = ReportBackground;
 			mHandlers["myPage/"] = MyPage;
+			mHandlers["interruptScene/end/"] = InterruptSceneEnd;
 			mPages["help/acceptable_policy/"] = mPageMaker.AcceptablePolicy;
 			mPages["maintenance/disp/"] = mPageMaker.MaintenancePage;
 			mPages["gameversion/Update/"] = mPageMaker.GameVersionUpdate;
@@ -551,7 +552,7 @@ namespace GameServer
 			u["battle_win_num"] = S(a.BattleWin);
 			u["battle_entry_count"] = S(a.BattleEntry);
 			u["battle_resume"] = "0";
-			u["quest_resume"] = "0";
+			u["quest_resume"] = a.QuestInPlay != null ? "1" : "0";
 			u["team_id"] = "0";
 			u["bookmark_num"] = S(a.Bookmarks.Count);
 			u["bookmark_num_max"] = S(a.BookmarkMax);
@@ -1073,8 +1074,66 @@ namespace GameServer
 			badge["album_bonus"] = "0";
 			h["menu_badge_num"] = badge;
 			h["loginbounus_access"] = LoginBonusDue(a);
-			h["irc"] = new ArrayList();
+			h["irc"] = InterruptScenes(a);
 			return h;
+		}
+
+		// The scenes of the master data that the player has not seen and may see now; each reports its end to its own address.
+		private ArrayList InterruptScenes(Account a)
+		{
+			ArrayList list = new ArrayList();
+			foreach (Hashtable row in mMaster.List("interrupt_scenes"))
+			{
+				string id = row["id"].ToString();
+				if (a.ScenesSeen.Contains(id) || a.TutorialEnd == 0 || mMaster.LevelForExp(a.Exp) < Master.ToInt(row["min_lv"]))
+				{
+					continue;
+				}
+				Hashtable end = new Hashtable();
+				end["sid"] = a.Sid;
+				end["scene_id"] = id;
+				ArrayList data = new ArrayList();
+				ArrayList messages = row["messages"] as ArrayList;
+				ArrayList cards = row["cards"] as ArrayList;
+				for (int i = 0; i < cards.Count; i++)
+				{
+					Hashtable card = mMaster.Card(cards[i].ToString());
+					Hashtable chara = new Hashtable();
+					chara["charaName"] = card["name"];
+					chara["charaImage"] = card["image"];
+					chara["message"] = messages[i];
+					chara["rarity"] = card["rarity"];
+					chara["attribute"] = card["attribute"];
+					data.Add(chara);
+				}
+				Hashtable arg = new Hashtable();
+				arg["data"] = data;
+				Hashtable scene = new Hashtable();
+				scene["abn"] = row["abn"];
+				scene["pfn"] = row["pfn"];
+				scene["et"] = row["end"];
+				scene["pm"] = "interruptScene/end/" + Encode(end);
+				scene["arg"] = Dorbetor.NewJSON.JsonEncode(arg);
+				list.Add(scene);
+			}
+			return list;
+		}
+
+		private object InterruptSceneEnd(Request r)
+		{
+			if (r.User == null)
+			{
+				return Error("2");
+			}
+			string id = Text(r.Data, "scene_id");
+			foreach (Hashtable row in mMaster.List("interrupt_scenes"))
+			{
+				if (row["id"].ToString() == id)
+				{
+					r.User.ScenesSeen.Add(id);
+				}
+			}
+			return new Hashtable();
 		}
 
 		private object ReportOnce(Request r)

@@ -97,6 +97,31 @@ namespace HutongGames.PlayMaker
 			t.ToState = toState;
 		}
 
+		// the same states, transitions and actions, for another owner
+		internal Fsm CopyFor(MonoBehaviour owner)
+		{
+			Fsm copy = new Fsm(owner);
+			copy.Name = Name;
+			foreach (FsmState s in mStates)
+			{
+				copy.AddState(s.Name);
+			}
+			foreach (FsmState s in mStates)
+			{
+				foreach (FsmTransition t in s.Transitions)
+				{
+					copy.AddTransition(s.Name, t.EventName, t.ToState);
+				}
+				List<FsmStateAction> actions = new List<FsmStateAction>();
+				foreach (FsmStateAction a in s.Actions)
+				{
+					actions.Add(a.Copy());
+				}
+				copy.GetState(s.Name).Actions = actions.ToArray();
+			}
+			return copy;
+		}
+
 		public void Start()
 		{
 			if (mStarted)

@@ -35,6 +35,11 @@ namespace HutongGames.PlayMaker
 			mState = state;
 		}
 
+		internal FsmStateAction Copy()
+		{
+			return (FsmStateAction)MemberwiseClone();
+		}
+
 		internal void Entering()
 		{
 			mFinished = false;

@@ -14,6 +14,11 @@ public class PlayMakerFSM : MonoBehaviour
 			{
 				mFsm = new Fsm(this);
 			}
+			else if (mFsm.Owner != this)
+			{
+				// a copy of a prefab runs an FSM of its own, as Unity copies the serialized FSM
+				mFsm = mFsm.CopyFor(this);
+			}
 			return mFsm;
 		}
 	}

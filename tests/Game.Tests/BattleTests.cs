@@ -196,53 +196,62 @@ namespace Game.Tests
 		[Fact]
 		public void RankingTopPlacesThePlayerByTheWeeksPoints()
 		{
-			GameServer.Account player = Boot("Hiro");
+			GameServer.Account player = mFixture.BootToMain("Hiro");
 			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
 			player.BattleWeekPt = 100000;
-			BattleRankingTopControl ranking = Open<BattleRankingTopControl>(PanelState._Stat._BattleRanking);
+			mFixture.Tap("BB/mMainScreen/Menu/Battle");
+			mFixture.Tap(MENU + "RankingButton");
+			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
 			Assert.True(GameFixture.RunUntil(() => ranking.mLabelCalcSpan.text.Length > 0, 300));
 			Assert.Equal("1 位", ranking.mLabelOrder.text);
 			Assert.Equal("100,000 pt", ranking.mLabelBP.text);
 			Assert.True(GameContext.instance.mBattleRankingCurrentTopData[0].mIsMe);
 		}
 
-		// the medal exchange laid out for a player the server has given six silver medals
+		// the medal exchange, reached from the battle tab, laid out for a player the server has given six silver medals
 		MedalExchangeItemComponent MedalItem(GameServer.Account player, string name)
 		{
 			player.AddAsset(3, 8, 6, mFixture.Server.Master);
 			GameContext.instance.UpdateAssetDataFromJson(new Hashtable { { "asset_data", mFixture.Server.AssetBlock(player) } });
-			MedalExchangePanelController medal = Open<MedalExchangePanelController>(PanelState._Stat._BattleMedalExchange);
-			Assert.True(GameFixture.RunUntil(() => medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0, 300));
+			mFixture.Tap("BB/mMainScreen/Menu/Battle");
+			mFixture.Tap(MENU + "MedalExchangeButton");
+			MedalExchangePanelController medal = Shown<MedalExchangePanelController>();
+			// the list slid in
+			Assert.True(GameFixture.RunUntil(() => medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0
+				&& !medal.mListArea.GetComponent<TweenPosition>().enabled, 300));
+			PlayerLoop.RunFrames(2);
 			Assert.Equal("6枚", medal.mLabelMedalNum1.text);
 			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
 		}
 
+		const string MENU = "BB/mMainScreen/PanelHolderPrefab(Clone)/_Battle/BattleTopMenuControlVer103/";
+
 		[Fact]
 		public void MedalExchangeSpendsTheMedals()
 		{
-			GameServer.Account player = Boot("Yumi");
+			GameServer.Account player = mFixture.BootToMain("Yumi");
 			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 3);
+			int drinks = player.AssetCount(3, 5003);
 			Press(drink, "OnClickExchangeItemExec");
-			CommonDialog.GetInstance().OnButton(1);
+			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
 			Assert.Equal(1, player.AssetCount(3, 8));
-			Assert.Equal(drinks + 1, player.AssetCount(3, 3));
+			Assert.Equal(drinks + 1, player.AssetCount(3, 5003));
 			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
 		}
 
 		[Fact]
 		public void TooFewMedalsAreRefused()
 		{
-			GameServer.Account player = Boot("Mari");
+			GameServer.Account player = mFixture.BootToMain("Mari");
 			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 3);
+			int drinks = player.AssetCount(3, 5003);
 			// the medals spent elsewhere after the list was laid out: the server refuses, the code shows its own answer
 			player.AddAsset(3, 8, -6, mFixture.Server.Master);
 			Press(drink, "OnClickExchangeItemExec");
-			CommonDialog.GetInstance().OnButton(1);
+			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 203, 300));
-			Assert.Equal(drinks, player.AssetCount(3, 3));
+			Assert.Equal(drinks, player.AssetCount(3, 5003));
 			Assert.Equal(0, player.AssetCount(3, 8));
 		}
 	}

@@ -143,13 +143,13 @@ namespace Game.Tests
 			// three cards found: the first bonus is ready, and only once
 			GameObject go = new GameObject("AlbumBonus");
 			Album.AlbumBonusController bonus = go.AddComponent<Album.AlbumBonusController>();
-			int drinks = a.AssetCount(3, 3);
+			int drinks = a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
 			PlayerLoop.RunFrames(30);
 			bonus.StartReceiveBonus(1);
-			Assert.True(GameFixture.RunUntil(() => a.AssetCount(3, 3) == drinks + 1, 300));
+			Assert.True(GameFixture.RunUntil(() => a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE) == drinks + 1, 300));
 			bonus.StartReceiveBonus(1);
 			PlayerLoop.RunFrames(30);
-			Assert.Equal(drinks + 1, a.AssetCount(3, 3));
+			Assert.Equal(drinks + 1, a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
 		}
 
 		[Fact]

@@ -190,7 +190,7 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
 
 			Assert.Equal(113, CommonDialog.GetInstance().getID());
-			Assert.Equal(1, account.AssetCount(3, 3));
+			Assert.Equal(1, account.AssetCount(3, (int)CountGroup.STAMINA_CURE));
 		}
 
 		[Fact]

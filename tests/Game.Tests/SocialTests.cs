@@ -7,6 +7,10 @@ namespace Game.Tests
 	[Collection("Game")]
 	public class SocialTests
 	{
+		const string Holder = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+		const string List = Holder + "MenuHolder/Tab06/BookmarkUser/Contents/";
+		const string Search = Holder + "SubHolder/UserSearchHolder/UserSearch/";
+
 		readonly GameFixture mFixture;
 
 		public SocialTests(GameFixture fixture)
@@ -14,64 +18,106 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		// a new device booted until it is logged in, and the server's record of its player
-		GameServer.Account Boot(string name)
+		// a tab of the bottom menu, then one of its buttons
+		void Open(string tab, string button)
 		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
-			PlayerLoop.RunFrames(100);
-			GameServer.Account a = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-			a.Name = name;
-			return a;
+			mFixture.Tap("BB/mMainScreen/Menu/" + tab);
+			mFixture.Tap(Holder + "_" + tab + "/" + button);
 		}
 
-		static GameObject Open(string panel)
+		void SearchFor(string id)
 		{
-			GameObject go = UnityEngine.Object.Instantiate(Resources.Load(panel) as GameObject) as GameObject;
-			PlayerLoop.RunFrames(2);
-			return go;
+			mFixture.Host.Type(Search + "mInputLabel", id);
+			mFixture.Tap(Search + "BtnSearch");
+			PlayerLoop.RunFrames(30);
 		}
 
-		static void Tap(GameObject root, string path)
+		static string Label(string path)
 		{
-			Assert.True(UICamera.Click(root.transform.Find(path).gameObject), path);
-			PlayerLoop.RunFrames(2);
-		}
-
-		// types the id and taps search; true when the answer shows the root expected
-		static bool Search(BookmarkUser.UserSearchPanelControl search, string id, GameObject shown)
-		{
-			search.mInputLabel.GetComponent<UIInput>().value = id;
-			Tap(search.gameObject, "BtnSearch");
-			return GameFixture.RunUntil(() => shown.activeSelf, 300);
+			return GameHost.Commands.Find(path).GetComponent<UILabel>().text;
 		}
 
 		[Fact]
-		public void SearchBookmarkAndGreetAPlayer()
+		public void SearchBookmarkGreetAndRemoveAPlayer()
 		{
-			GameServer.Account friend = Boot("Kenji");
-			GameServer.Account me = Boot("Taro");
-			BookmarkUser.UserSearchPanelControl search = Open("Panel/Menu/UserSearch").GetComponent<BookmarkUser.UserSearchPanelControl>();
+			GameServer.Account friend = mFixture.BootToMain("Friend");
+			GameServer.Account me = mFixture.BootToMain("Seeker");
+			Open("Menu", "Bookmark");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(List + "mEmptyObj"), 300));
+			mFixture.Tap(List + "BtnUserSearch");
 
-			Assert.True(Search(search, "100000000", search.mWarnRoot));
-			Assert.True(Search(search, friend.PublicId, search.mUserRoot));
-			BookmarkUser.BookmarkedUserPanelComponent row = search.GetComponentInChildren<BookmarkUser.BookmarkedUserPanelComponent>();
-			Assert.Equal("Kenji", row.mName.text);
-			Assert.True(search.mAddBtn.activeSelf);
-			Tap(search.mAddBtn, "Btn");
-			Tap(CommonDialog.GetInstance().gameObject, "Button1");
-			Assert.True(GameFixture.RunUntil(() => search.mRemoveBtn.activeSelf, 300));
+			SearchFor("100000000");
+			Assert.True(GameFixture.Shown(Search + "mWarnRoot"));
+			SearchFor(friend.PublicId);
+			Assert.Equal("Friend", Label(Search + "mUserRoot/BookmarkedUserPanel/mName"));
+			mFixture.Tap(Search + "mAddBtn/Btn");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Search + "mRemoveBtn"), 300));
 			Assert.Equal(new[] { friend.PublicId }, me.Bookmarks.ToArray());
-			Assert.Equal("1 / 20", search.mBookMarkNum.text);
+			Assert.Equal("1 / 20", Label(Search + "mBookMarkNum"));
+			mFixture.Tap("CommonDialog/Button0");
 
-			Tap(row.gameObject, "BtnGreeting");
-			GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100);
+			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
 			GreetingDialog.GetInstance().inputText.value = "Hello!";
-			Tap(CommonDialog.GetInstance().gameObject, "Button0");
+			mFixture.Tap("CommonDialog/Button0");
 			Assert.True(GameFixture.RunUntil(() => friend.Greetings.Count == 1, 300));
 			Assert.Equal("Hello!", friend.Greetings[0].Message);
 			Assert.Equal(me.PublicId, friend.Greetings[0].FromPublicId);
+			mFixture.Tap("CommonDialog/Button0");
+
+			// the list now holds the friend: the row opens the profile, and removes them
+			Open("Menu", "Bookmark");
+			string row = List + "mListHolder/BookmarkedUserPanel(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(row + "mName"), 300), GameHost.Commands.Show());
+			Assert.Equal("Friend", Label(row + "mName"));
+			Assert.Equal("1 / 20", Label(List + "mLabelNum"));
+			mFixture.Tap(row + "BtnProfile");
+			Assert.True(AnyoneProfileFloatPanel.IsShowDialog());
+			Assert.Equal(friend.PublicId, Label("AnyoneProfileFloatPanel/PublicId"));
+			mFixture.Tap("AnyoneProfileFloatPanel/CloseButton");
+			mFixture.Tap(row + "BtnRemove");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(List + "mEmptyObj"), 300));
+			Assert.Empty(me.Bookmarks);
+		}
+
+		[Fact]
+		public void TheProfileShowsTheRecordAndGreetingsAndUserDataTheCoinSplit()
+		{
+			GameServer.Account greeter = mFixture.BootToMain("Greeter");
+			GameServer.Account me = mFixture.BootToMain("Profiler");
+			me.Greetings.Insert(0, new GameServer.Account.Greeting { FromPublicId = greeter.PublicId, Message = "Good game!", Date = DateTime.UtcNow });
+			me.BattleEntry = 7;
+			me.BattleWin = 4;
+			Open("Menu", "Profile");
+			string profile = Holder + "MenuHolder/Tab05/UserProfile/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(profile + "mRecord") && Label(profile + "mRecord").Length > 0, 300));
+			Assert.Contains("7戦4勝", Label(profile + "mRecord"));
+			Assert.Equal(me.PublicId, Label(profile + "mUserID"));
+			Assert.Equal("Greeter", Label(profile + "mGreetingBox/GreetedPanel(Clone)/mName"));
+			Assert.Equal("Good game!", Label(profile + "mGreetingBox/GreetedPanel(Clone)/mMessage"));
+
+			me.Assets[GameServer.Account.AssetKey(5, 1)] = 10;
+			me.CoinsBought = 3;
+			Open("Menu", "UserData");
+			mFixture.Tap(Holder + "MenuHolder/Tab04/UserData/BtnCoin");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			string text = CommonDialog.GetInstance().contensLabel.text;
+			Assert.Contains("購入分：3個", text);
+			Assert.Contains("無料配布分：7個", text);
+			Assert.Equal(10, GameContext.instance.GetAssetCount(Item.CountGroup.GOLD_SKULL));
+			mFixture.Tap("CommonDialog/Button0");
+			// the age limit, asked through PurchaseManager as the coin shop does
+			mFixture.Tap(Holder + "MenuHolder/Tab04/UserData/BtnAgeLimit");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == (int)CommonDialog.DIALOG_TYPE.COMP_1_BTN_OK_YOUR_BIRTH_UPDATE_IS_COMPLATED, 300));
+			Assert.NotNull(me.AgeYear);
+			mFixture.Tap("CommonDialog/Button0");
+			// the store plugin keeps the age for the app's life; the next test is another device
+			foreach (string field in new[] { "bConfrimAgeLimit", "mAgeLimitInputYear", "mAgeLimitInputMonth" })
+			{
+				typeof(Purchase).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			}
 		}
 	}
 }

@@ -14,51 +14,116 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		static void Tap(GameObject root, string path)
+		static string SceneState()
 		{
-			UICamera.Click(root.transform.Find(path).gameObject);
-			PlayerLoop.RunFrames(2);
+			return GameObject.Find("BB").GetComponent<PlayMakerFSM>().ActiveStateName;
+		}
+
+		// the tutorial's stage has been asked of the server: the scene has left its tutorial state for the game screen
+		bool StageStarted(GameServer.Account me)
+		{
+			return me.QuestInPlay == "101" && SceneState() != "Tutorial";
 		}
 
 		[Fact]
-		public void ANewPlayerChoosesAStarterCharacter()
+		public void ANewPlayerChoosesAStarterAndGoesOnToTheTutorialStage()
 		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
-			PlayerLoop.RunFrames(100);
-			GameServer.Account me = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-			GameObject mng = UnityEngine.Object.Instantiate(Resources.Load("Tutorial/TutorialMngPrefab") as GameObject) as GameObject;
-			TutorialCharSelScript sel = mng.GetComponent<TutorialCharSelScript>();
+			GameServer.Account me = mFixture.NewPlayer("Starter");
+			Assert.True(GameFixture.RunUntil(() => SceneState() == "Tutorial"));
+			TutorialCharSelScript sel = null;
+			Assert.True(GameFixture.RunUntil(() => (sel = UnityEngine.Object.FindObjectOfType<TutorialCharSelScript>()) != null));
+			GameObject mng = sel.gameObject;
 			// the opening's pages and the guide's words, each tapped on when it may be, until the choice waits
 			bool guided = false;
-			for (int i = 0; i < 60; i++)
-			{
-				PlayerLoop.RunFrames(120);
+			Assert.True(GameFixture.RunUntil(() => {
 				bool window = GameObject.Find("HowToWindow(Clone)") != null;
 				guided |= window;
 				if (guided && !window && !sel.mBlackBG.activeSelf)
 				{
-					break;
+					return true;
 				}
-				Tap(mng, "ButtonMap");
-				Tap(mng, "ButtonBG");
-			}
-			Assert.True(guided);
+				UICamera.Click(mng.transform.Find("ButtonMap").gameObject);
+				UICamera.Click(mng.transform.Find("ButtonBG").gameObject);
+				PlayerLoop.RunFrames(30);
+				return false;
+			}));
 			PlayerLoop.RunFrames(60);
 			Assert.Equal("Hanako", sel.mCharacter[1].mLabelName.text);
-			Tap(mng, "ButtonR");
+			UICamera.Click(mng.transform.Find("ButtonR").gameObject);
+			PlayerLoop.RunFrames(2);
 			Assert.Equal("2 / 3", sel.mLabel.text);
-			Tap(mng, "ButtonOK");
-			Tap(CommonDialog.GetInstance().gameObject, "Button1");
-			Assert.True(GameFixture.RunUntil(() => sel.isEnd(), 600));
+			UICamera.Click(mng.transform.Find("ButtonOK").gameObject);
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => StageStarted(me), 600));
 			GameServer.Account.Card card = me.Cards[me.Cards.Count - 1];
 			Assert.Equal("1002", card.MstId);
 			Assert.Equal(card.Id.ToString(), me.Decks[0][0]);
 			Assert.Equal(1, GameContext.instance.mPlayerData.TutorialIndex);
 			Assert.Contains(GameContext.instance.mCardData, c => c.mCardID == 1002);
-			UnityEngine.Object.Destroy(mng);
-			PlayerLoop.RunFrames(2);
+		}
+
+		[Fact]
+		public void ARestartResumesAtTheSavedStep()
+		{
+			GameServer.Account me = mFixture.NewPlayer("Resumer");
+			// the starter was chosen on the last start: the server keeps the step
+			me.TutorialIndex = 1;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(() => PlayerLoop.LoadedLevelName == "BB"));
+			Assert.True(GameFixture.RunUntil(() => StageStarted(me)));
+			Assert.Equal(1, GameContext.instance.mPlayerData.TutorialIndex);
+			// no second choice was offered
+			Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialCharSelScript>());
+		}
+	
+		[Fact]
+		public void TheHowToPointsAtTheNextMenuAndSavesTheStepWhenItIsTapped()
+		{
+			GameServer.Account me = mFixture.NewPlayer("Guided");
+			// the stages are behind the player: the how-to's step
+			me.TutorialIndex = 3;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			HowToMngScript howTo = GameContext.instance.getMainScreenScript().mHowToMngScript;
+			PlayMakerFSM fsm = howTo.GetComponent<PlayMakerFSM>();
+			// the guide's words, then the card menu (its starter and two more cards: the power-up) is pointed at
+			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
+			PlayerLoop.RunFrames(40);
+			UICamera.Click(howTo.mBlackBGHolder);
+			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressPowerUp", 10));
+			Assert.Equal(3, me.TutorialIndex);
+			mFixture.Tap("BB/mMainScreen/Menu/Card");
+			Assert.True(GameFixture.RunUntil(() => howTo == null));
+			Assert.Equal(4, me.TutorialIndex);
+			Assert.Equal(4, GameContext.instance.mPlayerData.TutorialIndex);
+		}
+
+		[Fact]
+		public void TheSummaryEndsTheTutorial()
+		{
+			GameServer.Account me = mFixture.NewPlayer("Summary");
+			me.TutorialIndex = 6;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			TutorialSummaryScript summary = null;
+			Assert.True(GameFixture.RunUntil(() => (summary = UnityEngine.Object.FindObjectOfType<TutorialSummaryScript>()) != null));
+			for (int i = 0; i < 3; i++)
+			{
+				UICamera.Click(summary.transform.Find("Next").gameObject);
+			}
+			Assert.True(GameFixture.RunUntil(() => me.TutorialEnd == 1));
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.TutorialEnd));
+			Assert.Equal(6, me.TutorialEndIndex);
+			// the guide gone, the main screen goes on as for any player
+			PlayerLoop.RunFrames(300);
+			Assert.Equal("MainScreen", SceneState());
+			Assert.Null(GameContext.instance.getMainScreenScript().mHowToMngScript);
 		}
 	}
 }

@@ -9,6 +9,8 @@ namespace Game.Tests
 	[Collection("Game")]
 	public class WebTests
 	{
+		const string Holder = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+
 		readonly GameFixture mFixture;
 
 		public WebTests(GameFixture fixture)
@@ -16,19 +18,21 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		GameServer.Account Boot()
+		PanelHolderScript Panels
 		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat));
-			PlayerLoop.RunFrames(100);
-			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
+			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
 		}
 
-		// opens the panel and waits for its page
-		static NativeWebView Open(string panel)
+		// a tab of the bottom menu, one of its buttons, and the page it opens
+		NativeWebView Open(string tab, string button)
 		{
-			UnityEngine.Object.Instantiate(Resources.Load(panel) as GameObject);
+			mFixture.Tap("BB/mMainScreen/Menu/" + tab);
+			mFixture.Tap(Holder + "_" + tab + "/" + button);
+			return Page();
+		}
+
+		static NativeWebView Page()
+		{
 			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Status == 200, 600));
 			return NativeWebView.Current;
 		}
@@ -38,27 +42,76 @@ namespace Game.Tests
 			int n = view.Links.FindIndex(l => l.text.StartsWith(text, StringComparison.Ordinal));
 			Assert.True(n >= 0, text);
 			view.Follow(n);
-			PlayerLoop.RunFrames(2);
+			PlayerLoop.RunFrames(5);
+		}
+
+		// what Application.OpenURL prints while the action runs
+		static string Printed(Action action)
+		{
+			TextWriter console = Console.Out;
+			StringWriter printed = new StringWriter();
+			Console.SetOut(printed);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return printed.ToString();
 		}
 
 		[Fact]
-		public void TheOpenEventPageShowsTheTopPlayersProfile()
+		public void EventPagesShowTheRankingAndJumpToTheirScreens()
 		{
-			GameServer.Account me = Boot();
-			me.Name = "Taro";
+			GameServer.Account me = mFixture.BootToMain("Eventer");
 			me.BattlePoint = 999999;
-			NativeWebView view = Open("Panel/Event/EventOpen");
+			Assert.Contains("Summer festival", Open("Menu", "EventNotice").Html);
+			Assert.Contains("Your rank: 1 (999999pt)", Open("Menu", "EventClosed").Html);
+
+			NativeWebView view = Open("Menu", "EventOpen");
 			Assert.Contains("East side showdown", view.Html);
-			Follow(view, "1. Taro");
-			Assert.True(GameFixture.RunUntil(() => AnyoneProfileFloatPanel.IsShowDialog(), 60));
-			Assert.Equal(me.PublicId, AnyoneProfileFloatPanel.GetInstance().transform.Find("PublicId").GetComponent<UILabel>().text);
+			Follow(view, "1. Eventer");
+			Assert.True(AnyoneProfileFloatPanel.IsShowDialog());
+			Assert.Equal(me.PublicId, GameHost.Commands.Find("AnyoneProfileFloatPanel/PublicId").GetComponent<UILabel>().text);
+			mFixture.Tap("AnyoneProfileFloatPanel/CloseButton");
+			Follow(view, "The organizing guild");
+			Assert.True(GameFixture.RunUntil(() => GuildProfile.IsShowDialog(), 300));
+			Assert.Equal("Iron Fists", GuildProfile.GetInstance().guildNameLabel.text);
+			GuildProfile.GetInstance().Backtap();
+			Assert.True(GameFixture.RunUntil(() => !GuildProfile.IsExecDialog(), 300));
+			Follow(view, "Go to VS battle");
+			Assert.Equal(PanelState._Stat._BattlePlayerSelect, Panels.getCurrentState());
+			Assert.Equal(QuestDataList.Category.Normal_Stage, GameContext.instance.mQuestCategory);
+		}
+
+		[Fact]
+		public void HelpOpensOutsideAddressesInTheBrowserAndClosesToTheMenu()
+		{
+			mFixture.BootToMain("Helper");
+			NativeWebView view = Open("Other", "mHelpButton");
+			Assert.Equal(PanelState._Stat._Other, GameContext.instance.guide_back_status);
+			Assert.Contains("OpenURL: https://support.example.com/faq", Printed(() => Follow(view, "Contact support")));
+			Follow(view, "Close");
+			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._Menu, 60));
+			Assert.Null(NativeWebView.Current);
+
+			// the main screen's own help window
+			MainScreenScript main = GameContext.instance.getMainScreenScript();
+			main.openHelpWin("help/top/");
+			PlayerLoop.RunFrames(2);
+			Assert.Equal("help/top/", main.mHelpPanelScript.mLabel.text);
+			Assert.NotNull(main.mHelpPanelScript.transform.Find("testPrefab(Clone)"));
+			main.OnClickHelpClose();
+			Assert.False(main.mHelpPanelScript.gameObject.activeSelf);
 		}
 
 		[Fact]
 		public void ASerialCodeGivesItsPresentOnce()
 		{
-			GameServer.Account me = Boot();
-			NativeWebView view = Open("Panel/Menu/CodeInput");
+			GameServer.Account me = mFixture.BootToMain("Coder");
+			NativeWebView view = Open("Other", "CodeInput");
 			string action = System.Net.WebUtility.HtmlDecode(Regex.Match(view.Html, "<form action=\"([^\"]*)\"").Groups[1].Value);
 			Func<string, string> send = code => {
 				view.Load(action + "?code=" + code);
@@ -71,25 +124,38 @@ namespace Game.Tests
 			Assert.Contains("does not exist", send("NOSUCHCODE"));
 			GameServer.Account.Present present = Assert.Single(me.Presents, p => p.Message == "Serial code WELCOME2015");
 			Assert.Equal(5, present.Count);
+			Follow(view, "Back to my page");
+			Assert.Equal(PanelState._Stat._MyPage, Panels.getCurrentState());
 		}
 
 		[Fact]
-		public void HelpSendsOutsideAddressesToTheBrowser()
+		public void TheInviteCodeIsSharedAndAcceptedByAFriend()
 		{
-			Boot();
-			NativeWebView view = Open("Panel/_GuideHelp");
-			TextWriter console = Console.Out;
-			StringWriter printed = new StringWriter();
-			Console.SetOut(printed);
-			try
-			{
-				Follow(view, "Contact support");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("OpenURL: https://support.example.com/faq", printed.ToString());
+			mFixture.BootToMain("Inviter");
+			mFixture.Tap("BB/mMainScreen/Menu/Other");
+			mFixture.Tap(Holder + "_Other/Invite");
+			string panel = Holder + "MenuHolder/Tab08/Invite/";
+			Func<string> shown = () => GameFixture.Shown(panel + "mLabelInviteCode") ? GameHost.Commands.Find(panel + "mLabelInviteCode").GetComponent<UILabel>().text : string.Empty;
+			Assert.True(GameFixture.RunUntil(() => shown().Length == 8, 300));
+			string code = shown();
+			Assert.Equal("0 / 10", GameHost.Commands.Find(panel + "mLabelInvitedNum").GetComponent<UILabel>().text);
+			mFixture.Tap(panel + "BtnCopy");
+			Assert.Equal(code, CopyClipBoardPlugin.Text);
+			string tweet = Uri.UnescapeDataString(Printed(() => mFixture.Tap(panel + "BtnTwitter")));
+			Assert.Contains("OpenURL: http://twitter.com/intent/tweet?text=", tweet);
+			Assert.Contains("cid=INV01&code=" + code, tweet);
+			string line = Uri.UnescapeDataString(Printed(() => mFixture.Tap(panel + "BtnLine")));
+			Assert.Contains("OpenURL: http://line.me/R/msg/text/?", line);
+			Assert.Contains("cid=INV01&code=" + code, line);
+
+			// a friend's game started from the invite address accepts the code at the title
+			mFixture.BootToMain("Invitee");
+			PlayerPrefs.SetString("UrlScheme", "squads.atom://invite?cid=INV01&code=" + code);
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 600));
+			Assert.Contains("招待コード " + code + " を受け付けました。", GameHost.Commands.Show());
 		}
 	}
 }

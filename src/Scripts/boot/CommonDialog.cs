@@ -449,8 +449,9 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 			{
 				continue;
 			}
-			if (a.mOldParent != null)
+			if (a.mOldParent != null || mForced)
 			{
+				// a forced close leaves the attached object to its owner
 				a.mTrans.parent = a.mOldParent;
 			}
 			else
@@ -466,8 +467,12 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 	public void ForceClose()
 	{
 		buildView();
+		mForced = true;
 		clear();
+		mForced = false;
 	}
+
+	bool mForced;
 
 	// the back key: as the close button, else the last button
 	public void BackKeyForceClose()

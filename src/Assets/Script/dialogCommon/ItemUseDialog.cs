@@ -235,7 +235,7 @@ namespace Item
                     }
                     else
                     {
-                        CommonDialog.GetInstance().SetNextCallBack(() => ItemUseDialogController.GetInstance().SendServerRequest("asset/useItem/", "count_group", ((int)CountGroup.STAMINA_CURE).ToString(), 17));
+                        CommonDialog.GetInstance().SetNextCallBack(() => ItemUseDialogController.GetInstance().SendServerRequest("asset/useItem/", "count_group", 5003.ToString(), 17));
                     }
                     return -1;
                 });
@@ -308,7 +308,7 @@ namespace Item
                     }
                     else
                     {
-                        CommonDialog.GetInstance().SetNextCallBack(() => ItemUseDialogController.GetInstance().SendServerRequest("asset/useItem/", "count_group", ((int)CountGroup.STAMINA_CURE_MINI).ToString(), 17));
+                        CommonDialog.GetInstance().SetNextCallBack(() => ItemUseDialogController.GetInstance().SendServerRequest("asset/useItem/", "count_group", 5005.ToString(), 17));
                     }
                     return -1;
                 });

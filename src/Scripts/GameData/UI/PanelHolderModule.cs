@@ -164,6 +164,7 @@ public class PanelHolderModule : MonoBehaviour
 	// hides (or, for a panel made from a prefab, destroys) the current panel, keeping it in the history when asked
 	void leaveCurrent(bool remember)
 	{
+		onLeave();
 		if (mCurrent == null)
 		{
 			return;
@@ -205,5 +206,10 @@ public class PanelHolderModule : MonoBehaviour
 			mStat = e.mStat;
 		}
 		mCurrentStat = mStat;
+		onShow(e.mObject);
 	}
+
+	protected virtual void onShow(GameObject obj) {}
+
+	protected virtual void onLeave() {}
 }

@@ -6,6 +6,7 @@ public class PanelHolderScript : PanelHolderModule
 	public QuestPanelMakerScript[] mQuestPanelMakerScript = new QuestPanelMakerScript[0];
 
 	float mPanelHeight;
+	PanelAddStatScript mList;
 
 	void Awake()
 	{
@@ -21,6 +22,76 @@ public class PanelHolderScript : PanelHolderModule
 				mQuestPanelMakerScript[i] = go.AddComponent<QuestPanelMakerScript>();
 			}
 		}
+		for (int i = 0; i < mQuestPanelMakerScript.Length; i++)
+		{
+			if (mQuestPanelMakerScript[i] != null && mQuestPanelMakerScript[i].GetComponent<PanelStateScript>() == null)
+			{
+				PanelState._Stat[] tabs = { PanelState._Stat._Quest, PanelState._Stat._QuestEvent, PanelState._Stat._QuestSideStory };
+				mQuestPanelMakerScript[i].gameObject.AddComponent<PanelStateScript>().mStat = i < tabs.Length ? tabs[i] : PanelState._Stat.NONE;
+			}
+		}
+	}
+
+	// a quest category's tab shows its chapter list, built from the quest lists
+	public override bool jumpPanel(PanelState._Stat stat)
+	{
+		for (int i = 0; i < mQuestPanelMakerScript.Length; i++)
+		{
+			PanelStateScript state = mQuestPanelMakerScript[i] != null ? mQuestPanelMakerScript[i].GetComponent<PanelStateScript>() : null;
+			if (state != null && state.mStat == stat)
+			{
+				GameContext.instance.mQuestCategory = (QuestDataList.Category)i;
+				updateQuestSelectPanelStatus();
+				mStat = stat;
+				makePanel(mQuestPanelMakerScript[i].transform, null);
+				return true;
+			}
+		}
+		return base.jumpPanel(stat);
+	}
+
+	// a node of the quest lists shown: each child it makes a panel of becomes a button of the main screen's list
+	protected override void onShow(GameObject obj)
+	{
+		onLeave();
+		if (obj == null || obj.GetComponentInChildren<PanelMakerScript>(true) == null)
+		{
+			return;
+		}
+		GameObject tab = Resources.Load("Panel/PanelTabPrefab") as GameObject;
+		tab = tab != null ? Instantiate(tab) as GameObject : new GameObject("PanelTab", typeof(PanelAddStatScript));
+		tab.transform.parent = transform;
+		mList = tab.GetComponent<PanelAddStatScript>();
+		int index = 0;
+		foreach (Transform child in obj.transform)
+		{
+			if (index == 0)
+			{
+				mList.initPanels(child);
+			}
+			if (mList.addPanels(child, index, null))
+			{
+				mList.getPanelObj(mList.getTotalPanelObj() - 1).name = child.name;
+				index++;
+			}
+		}
+	}
+
+	protected override void onLeave()
+	{
+		if (mList == null)
+		{
+			return;
+		}
+		foreach (GameObject made in mList.mMakeObj)
+		{
+			if (made != null)
+			{
+				Destroy(made);
+			}
+		}
+		Destroy(mList.gameObject);
+		mList = null;
 	}
 
 	// the height of the scrolled contents of the current panel
