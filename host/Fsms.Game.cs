@@ -42,6 +42,21 @@ namespace GameHost
 			}
 		}
 
+		// the enemy's fall: a boss stays down for the last attack, the others are beaten out
+		public class EnemyFallWait : Wait
+		{
+			public override void OnUpdate()
+			{
+				GameControllerScript game = Owner.GetComponent<GameControllerScript>();
+				if (game != null && game.mIsBoss)
+				{
+					Fsm.Event("BOSS");
+					return;
+				}
+				base.OnUpdate();
+			}
+		}
+
 		// GameControllerScript on mGameScreen: opening, walk to the enemy, the shooting loop (VsEnemy), fever, boss and last shot,
 		// then the clear or the game over, the end on the server (ClearNetworkAccess) and the result prefab, which sends "ok"/"event"/"TRUE" back
 		static partial void GameController(Fsm fsm)
@@ -109,6 +124,7 @@ namespace GameHost
 				LifeCheck FALSE GameMode_Dead
 				TurnAdd ok MakeTarget
 				EnemyFall ok BeatOut
+				EnemyFall BOSS AddScore
 				BeatOut ok AddScore
 				AddScore ok ItemDropCheck
 				ItemDropCheck TRUE ItemDrop
@@ -116,10 +132,10 @@ namespace GameHost
 				ItemDrop ok EnemyAllDead
 				EnemyAllDead Yes BossCheck
 				EnemyAllDead No MakeTarget
-				BossCheck TRUE StageClearCheck
+				BossCheck TRUE BossLastAttack
 				BossCheck FALSE DeadWait
-				BossCheck LastBattleTrough BossLastAttack
-				DeadWait ok Walk
+				BossCheck LastBattleTrough StageClearCheck
+				DeadWait ok StageClearCheck
 				BossLastAttack SUCCESS StageClearCheck
 				BossLastAttack FAILED BossFailed
 				BossFailed ok BossFailedNext
@@ -165,10 +181,11 @@ namespace GameHost
 			// the result prefab is made when the stage has ended on the server
 			fsm.GetState("Result").AddAction(new MakePrefab { Path = "QuestResult/QuestResultPrefab" });
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
-			foreach (string state in new[] { "EnemyFall", "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
+			foreach (string state in new[] { "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
 			{
 				fsm.GetState(state).AddAction(new Wait { Seconds = 0.5f });
 			}
+			fsm.GetState("EnemyFall").AddAction(new EnemyFallWait { Seconds = 0.5f });
 		}
 
 		// QuestResultScript (the quest/VS result prefab): the result, money and the items won one by one, new cards shown, then exit

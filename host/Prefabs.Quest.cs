@@ -21,7 +21,7 @@ namespace GameHost
 			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
 			Add<StaminaRecoverPanelControllScript>("Panel/StaminaRecoverPanel");
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
-			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", () => WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult));
+			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", () => Arrays(WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>(), 3));
 			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", () => WithFsm<EventResultScript>("EventResultPrefab", Fsms.EventResult));
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
@@ -136,6 +136,29 @@ namespace GameHost
 			go.AddComponent<TipsBGScript>();
 			Tap(go, "OnClickButton");
 			return go;
+		}
+
+		// the script's view lists, each with n parts (stars, item slots, the battle types)
+		static GameObject Arrays(MonoBehaviour owner, int n)
+		{
+			foreach (System.Reflection.FieldInfo f in owner.GetType().GetFields())
+			{
+				Type e = f.FieldType.GetElementType();
+				Array current = f.GetValue(owner) as Array;
+				bool plain = e != null && e.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(e) && e != typeof(string) && e.GetConstructor(Type.EmptyTypes) != null;
+				if (e == null || (!plain && e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) || (current != null && current.Length > 0 && current.GetValue(0) != null))
+				{
+					continue;
+				}
+				Array parts = Array.CreateInstance(e, current != null && current.Length > 0 ? current.Length : n);
+				for (int i = 0; i < parts.Length; i++)
+				{
+					GameObject part = Scenes.Child(owner.gameObject, f.Name + i);
+					parts.SetValue(plain ? Parts(Activator.CreateInstance(e), part) : e == typeof(GameObject) ? (object)part : part.AddComponent(e), i);
+				}
+				f.SetValue(owner, parts);
+			}
+			return owner.gameObject;
 		}
 
 		// a PlayMaker-driven prefab: its FSM table (made for each copy), then the script whose state methods it runs

@@ -367,7 +367,7 @@ namespace GameServer
 					Account.Card card = a.AddCard(item, mMaster);
 					added.Add(card.Id);
 					Hashtable it = new Hashtable();
-					it["id"] = item;
+					it["id"] = card.Id;
 					it["type"] = "3";
 					it["num"] = S(Math.Max(1, Master.ToInt(e["item_num"])));
 					it["count_group"] = "0";

@@ -109,7 +109,7 @@ namespace Game.Tests
 			Tap("CommonDialog/Button1");
 			Tap("CommonDialog/Button0");
 			Assert.True(RunUntil(() => PlayerLoop.LoadedLevelName == "BB"), "no BB");
-			return Server.Accounts.Find(a => a.Name == name);
+			return Server.Accounts.FindLast(a => a.Name == name);
 		}
 
 		// a player past the tutorial, started again, through the login report into the main screen's my page

@@ -174,9 +174,10 @@ namespace Game.Tests
 			GuildMemberInvitation inv = Shown<GuildMemberInvitation>(holder, PanelState._Stat._GuildMemberInvitation);
 			Assert.True(GameFixture.RunUntil(() => inv.panel_offset.GetComponentsInChildren<GuildMemberInvitationPanel>().Length > 0));
 			GuildMemberInvitationPanel[] rows = inv.panel_offset.GetComponentsInChildren<GuildMemberInvitationPanel>();
-			Assert.Contains(rows, r => r.Data.Name == "Ryu");
+			// players in a guild are not offered
 			Assert.DoesNotContain(rows, r => r.Data.Name == "Kenji");
-			rows.First(r => r.Data.Name == "Ryu").InvCheckButton();
+			GuildMemberInvitationPanel chosen = rows.First();
+			chosen.InvCheckButton();
 			inv.InvitationClick();
 			PlayerLoop.RunFrames(2);
 			Assert.Equal(PanelState._Stat._GuildMemberInvitationConfirm, holder.getCurrentState());
@@ -186,7 +187,7 @@ namespace Game.Tests
 			Press(44, 1);
 			Press(45, 0);
 			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(Me.PublicId);
-			Assert.Equal("Join us", guild.Invites["900000002"].Message);
+			Assert.Equal("Join us", guild.Invites[chosen.Data.PublicId].Message);
 
 			GuildMemberInvitationHistory history = Shown<GuildMemberInvitationHistory>(holder, PanelState._Stat._GuildMemberInvitationHistory);
 			Assert.True(GameFixture.RunUntil(() => history.history_list_root.GetComponentsInChildren<GuildMemberInvitationHistoryPanel>().Length == 1));

@@ -46,7 +46,7 @@ namespace Game.Tests
 			for (int f = 0; f < 12; f++) { foreach (var b in UnityEngine.Object.FindObjectsOfType<PlayerShotScript>()) err.WriteLine("BALL " + b.transform.position + " " + b.rigidbody.velocity); PlayerLoop.RunFrames(5); }
 			var gfsm = GameObject.Find("BB").transform.Find("mGameScreen").GetComponent<PlayMakerFSM>();
 			string last = "";
-			for (int f = 0; f < 900; f++) { if (gfsm.Fsm.ActiveStateName != last) { last = gfsm.Fsm.ActiveStateName; err.WriteLine("STATE " + f + " " + last + " step " + GameContext.instance.getStepIDNum()); } if (last == "VsEnemy" && f % 20 == 0) mFixture.Host.Click("BB/mGameScreen/ShotButton"); else PlayerLoop.RunFrames(1); }
+			for (int f = 0; f < 4000; f++) { if (gfsm.Fsm.ActiveStateName != last) { last = gfsm.Fsm.ActiveStateName; err.WriteLine("STATE " + f + " " + last + " step " + GameContext.instance.getStepIDNum()); } if ((last == "VsEnemy" || last == "BossLastAttack") && f % 20 == 0) mFixture.Host.Click("BB/mGameScreen/ShotButton"); else PlayerLoop.RunFrames(1); }
 			for (int i = 0; i < 0; i++)
 			{
 				mFixture.Host.Click("BB/mGameScreen/ShotButton");

@@ -123,7 +123,7 @@ namespace Game.Tests
 			// the guide gone, the main screen goes on as for any player
 			PlayerLoop.RunFrames(300);
 			Assert.Equal("MainScreen", SceneState());
-			Assert.Null(GameContext.instance.getMainScreenScript().mHowToMngScript);
+			Assert.True(GameContext.instance.getMainScreenScript().mHowToMngScript == null);
 		}
 	}
 }

@@ -41,14 +41,14 @@ namespace Game.Tests
 		[Fact]
 		public void JumpPanelShowsThePanelOfTheStatAndDropsThePreviousOne()
 		{
-			PlayerLoop.RegisterPrefab("Panel/" + PanelState._Stat._Quest, () => new GameObject("QuestPanel"));
+			PlayerLoop.RegisterPrefab("Panel/" + PanelState._Stat._Shop, () => new GameObject("ShopPanel"));
 			PlayerLoop.RegisterPrefab("Panel/" + PanelState._Stat._Card, () => new GameObject("CardPanel"));
 			PanelHolderScript holder = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
 
-			Assert.True(holder.jumpPanel(PanelState._Stat._Quest));
+			Assert.True(holder.jumpPanel(PanelState._Stat._Shop));
 			Assert.True(holder.jumpPanel(PanelState._Stat._Card));
 			PlayerLoop.RunFrames(1);
-			Assert.Null(holder.transform.Find("_Quest"));
+			Assert.Null(holder.transform.Find("_Shop"));
 			Assert.True(holder.transform.Find("_Card").gameObject.activeInHierarchy);
 			Assert.Equal(PanelState._Stat._Card, holder.getCurrentState());
 
@@ -56,8 +56,8 @@ namespace Game.Tests
 			holder.pressRevButton();
 			PlayerLoop.RunFrames(1);
 			Assert.Null(holder.transform.Find("_Card"));
-			Assert.NotNull(holder.transform.Find("_Quest"));
-			Assert.Equal(PanelState._Stat._Quest, holder.getCurrentState());
+			Assert.NotNull(holder.transform.Find("_Shop"));
+			Assert.Equal(PanelState._Stat._Shop, holder.getCurrentState());
 		}
 
 		// a screen driven by its FSM: Idle waits one update, Run one more, End has no methods
