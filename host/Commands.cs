@@ -10,6 +10,8 @@ namespace GameHost
 	public class Commands
 	{
 		private TextWriter mOut;
+		// the frames run after a tap or a text, a third of a second
+		const int AFTER = 10;
 
 		public Commands(TextWriter output)
 		{
@@ -89,7 +91,8 @@ namespace GameHost
 				mOut.WriteLine("not clickable: " + path);
 				return false;
 			}
-			PlayerLoop.RunFrames(1);
+			// a player's next look comes a moment later
+			PlayerLoop.RunFrames(AFTER);
 			return true;
 		}
 
@@ -104,7 +107,7 @@ namespace GameHost
 			}
 			input.value = text;
 			input.Submit();
-			PlayerLoop.RunFrames(1);
+			PlayerLoop.RunFrames(AFTER);
 			return true;
 		}
 

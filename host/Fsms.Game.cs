@@ -213,16 +213,17 @@ namespace GameHost
 				AssetType TICKET AnotherItemDisp
 				AssetType EVENT_ITEM AnotherItemDisp
 				AssetType ok AnotherItemDisp
-				ItemCardDisp ok ItemDisp
-				AnotherItemDisp ok ItemDisp
+				ItemCardDisp ok ItemOpen
+				AnotherItemDisp ok ItemOpen
+				ItemOpen ok Next
+				Next ok ItemDisp
 				ButtonWait ok IsNewCard
 				IsNewCard ok exit
 				IsNewCard yes NewCardLoad
 				IsNewCard no NextNewCard
 				IsNewCard ITEM NextNewCard
 				NewCardLoad ok NewCardDisp
-				NewCardDisp ok Next
-				Next ok IsNewCard
+				NewCardDisp ok NextNewCard
 				NextNewCard ok IsNewCard");
 		}
 

@@ -21,7 +21,7 @@ namespace GameHost
 			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
 			Add<StaminaRecoverPanelControllScript>("Panel/StaminaRecoverPanel");
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
-			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", () => Arrays(WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>(), 3));
+			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
 			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", () => WithFsm<EventResultScript>("EventResultPrefab", Fsms.EventResult));
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
@@ -136,6 +136,14 @@ namespace GameHost
 			go.AddComponent<TipsBGScript>();
 			Tap(go, "OnClickButton");
 			return go;
+		}
+
+		// the quest result: stars, money counted up, the drops one by one; the button goes on
+		static GameObject QuestResult()
+		{
+			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
+			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
+			return Arrays(result, 3);
 		}
 
 		// the script's view lists, each with n parts (stars, item slots, the battle types)

@@ -9,53 +9,150 @@ namespace Game.Tests
 	public class QuestTests
 	{
 		readonly GameFixture mFixture;
+		static Transform sMain;
 
 		public QuestTests(GameFixture fixture)
 		{
 			mFixture = fixture;
 		}
 
+		// a new device booted until it is logged in, and the server's record of its player
+		GameServer.Account Boot()
+		{
+			mFixture.NewDevice();
+			Application.LoadLevel("Boot");
+			// logged in, and the player's data (made on the first start) is on the device
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0));
+			// the quest lists loaded as the BB scene's MasterDataLoad state loads them
+			sMain = new GameObject("MainScreen").AddComponent<MainScreenScript>().transform;
+			GameContext.instance.setScreenHolder(sMain, null, null);
+			QuestDataList quests = GameContext.instance.mQuestDataList;
+			quests.init();
+			Assert.True(GameFixture.RunUntil(() => { quests.update(); return quests.isLoadEnd(); }));
+			// what scene BB's sequence does on its start: the context's parts and the player's deck
+			GameContext.instance.init();
+			GameContext.instance.loadResources();
+			GameContext.instance.SetUserDeck(false);
+			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
+		}
+
+		// an FSM standing in one state, each event it may send leading to a state named after it
+		static PlayMakerFSM InState(string name, string state, params string[] events)
+		{
+			GameObject go = new GameObject(name);
+			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+			fsm.Fsm.AddState(state);
+			foreach (string e in events)
+			{
+				fsm.Fsm.AddState("after_" + e);
+				fsm.Fsm.AddTransition(state, e, "after_" + e);
+			}
+			return fsm;
+		}
+
+		// the quest started as SceneControllerScript starts it; the FSM state it went to
+		static string StartQuest(int questId)
+		{
+			Play(questId);
+			PlayMakerFSM fsm = InState("Sequence", "NetworkAccessGameScreen", "ok", "NetWorkErr");
+			// the FSM starts in its state and the sequence runs that state's Enter
+			fsm.gameObject.AddComponent<SceneControllerScript>();
+			PlayerLoop.RunFrames(1);
+			GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600);
+			return fsm.Fsm.ActiveStateName;
+		}
+
+		// the game screen in one of its states, as GameContext finds it
+		static GameControllerScript GameScreen(string state, params string[] events)
+		{
+			PlayMakerFSM fsm = InState("GameScreen", state, events);
+			GameControllerScript game = fsm.gameObject.AddComponent<GameControllerScript>();
+			GameContext.instance.setScreenHolder(sMain, fsm.transform, null);
+			PlayerLoop.RunFrames(1);
+			return game;
+		}
+
+		static void Play(int questId)
+		{
+			GameContext.instance.mQuestCategory = QuestDataList.Category.Normal_Stage;
+			GameContext.instance.setQuestMastId(questId);
+			GameContext.instance.setGameMode(StageID.MODE.MODE_QUEST);
+		}
+
+		static PlayMakerFSM Fsm(string path)
+		{
+			return GameHost.Commands.Find(path).GetComponent<PlayMakerFSM>();
+		}
+
+		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, back to the main screen
 		[Fact]
-		public void Explore()
+		public void AQuestIsChosenPlayedClearedAndShownFromTheMainScreen()
 		{
 			GameServer.Account player = mFixture.BootToMain("Quester");
-			var err = new System.IO.StreamWriter("/tmp/b7/err.txt") { AutoFlush = true };
-			Console.SetError(err);
+			int stamina = player.Stamina;
+			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/Quest");
-			PlayerLoop.RunFrames(30);
-			System.IO.File.WriteAllText("/tmp/b7/show1.txt", GameHost.Commands.Show());
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			PlayerLoop.RunFrames(30);
-			System.IO.File.WriteAllText("/tmp/b7/show2.txt", GameHost.Commands.Show());
+			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
-			PlayerLoop.RunFrames(60);
-			System.IO.File.WriteAllText("/tmp/b7/show3.txt", GameHost.Commands.Show());
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
-			PlayerLoop.RunFrames(60);
-			System.IO.File.WriteAllText("/tmp/b7/show4.txt", GameHost.Commands.Show());
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
-			PlayerLoop.RunFrames(60);
-			System.IO.File.WriteAllText("/tmp/b7/show5.txt", GameHost.Commands.Show());
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
-			PlayerLoop.RunFrames(200);
-			System.IO.File.WriteAllText("/tmp/b7/show6.txt", GameHost.Commands.Show());
-			foreach (var c in UnityEngine.Object.FindObjectsOfType<LauncherScript>()) { string path = c.name; for (var t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path; err.WriteLine("LAUNCHER " + path + " " + (c.mGuideLine == null)); }
-			foreach (var c in UnityEngine.Object.FindObjectsOfType<GameControllerScript>()) { string path = c.name; for (var t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path; err.WriteLine("GAME " + path); }
-			foreach (var pin in UnityEngine.Object.FindObjectsOfType<TargetObjScript>()) err.WriteLine("PIN " + pin.name + " " + pin.transform.position + " dmg " + pin.mDamagePoint + " enemy " + pin.mEnemyIndex);
-			mFixture.Host.Click("BB/mGameScreen/ShotButton");
-			for (int f = 0; f < 12; f++) { foreach (var b in UnityEngine.Object.FindObjectsOfType<PlayerShotScript>()) err.WriteLine("BALL " + b.transform.position + " " + b.rigidbody.velocity); PlayerLoop.RunFrames(5); }
-			var gfsm = GameObject.Find("BB").transform.Find("mGameScreen").GetComponent<PlayMakerFSM>();
-			string last = "";
-			for (int f = 0; f < 4000; f++) { if (gfsm.Fsm.ActiveStateName != last) { last = gfsm.Fsm.ActiveStateName; err.WriteLine("STATE " + f + " " + last + " step " + GameContext.instance.getStepIDNum()); } if ((last == "VsEnemy" || last == "BossLastAttack") && f % 20 == 0) mFixture.Host.Click("BB/mGameScreen/ShotButton"); else PlayerLoop.RunFrames(1); }
-			for (int i = 0; i < 0; i++)
-			{
-				mFixture.Host.Click("BB/mGameScreen/ShotButton");
-				PlayerLoop.RunFrames(60);
-				err.WriteLine("SHOT " + i + " " + GameObject.Find("BB").transform.Find("mGameScreen").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName + " score " + GameContext.instance.mPlayerStat._score + " step " + GameContext.instance.getStepIDNum() + " life " + GameContext.instance.mPlayerStat.Life + " scene " + GameObject.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
-			}
-			System.IO.File.WriteAllText("/tmp/b7/show7.txt", GameHost.Commands.Show());
-			err.WriteLine("GAMEFSM " + GameObject.Find("BB").transform.Find("mGameScreen").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
-			err.WriteLine("FSM " + GameObject.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			Assert.Equal(stamina - 3, player.Stamina);
+			Assert.Equal("101", player.QuestInPlay);
+			// a shot every 20 frames while the stage takes shots, until the result shows
+			int frame = 0;
+			Assert.True(GameFixture.RunUntil(() => {
+				string state = game.Fsm.ActiveStateName;
+				if ((state == "VsEnemy" || state == "BossLastAttack") && ++frame % 20 == 0)
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				return GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+			Assert.True(GameContext.instance.mPlayerStat._score > 0);
+			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
+			// the quest's own money and what the stage's coins gave
+			int zeni = GameContext.instance.mQuestEndData.GetZeni;
+			Assert.True(zeni > 100);
+			Assert.Equal(money + zeni, player.AssetCount(3, 2));
+			Assert.Contains("101", player.ClearedQuests);
+			Assert.Null(player.QuestInPlay);
+			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
+		}
+
+		[Fact]
+		public void TooLittleStaminaIsRefusedAndNothingIsSpent()
+		{
+			GameServer.Account player = Boot();
+			player.Stamina = 2;
+			player.StaminaDate = DateTime.UtcNow;
+			Assert.Equal("after_NetWorkErr", StartQuest(101));
+			Assert.Equal(2, player.Stamina);
+			Assert.Null(player.QuestInPlay);
+			Assert.Null(GameContext.instance.mQuestEnemyParam);
+		}
+
+		[Fact]
+		public void AContinueSpendsAGoldSkullAndIsRefusedWithoutOne()
+		{
+			GameServer.Account player = Boot();
+			Assert.Equal("after_ok", StartQuest(101));
+			int skulls = player.AssetCount(5, 1);
+			GameControllerScript game = GameScreen("ContinueAccess", "TRUE", "FALSE");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
+			Assert.Equal("after_TRUE", game.Fsm.ActiveStateName);
+			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
+			Assert.Equal(skulls - 1, GameContext.instance.GetAssetCount(Item.CountGroup.GOLD_SKULL));
+			player.AddAsset(5, 1, -player.AssetCount(5, 1), mFixture.Server.Master);
+			game = GameScreen("ContinueAccess", "TRUE", "FALSE");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
+			Assert.Equal("after_FALSE", game.Fsm.ActiveStateName);
 		}
 	}
 }
