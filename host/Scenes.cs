@@ -118,7 +118,8 @@ namespace GameHost
 			main.mMenuButtonScript = new MenuButtonScript[(int)PanelState._Stat._Other];
 			foreach (PanelState._Stat stat in new[] { PanelState._Stat._Battle, PanelState._Stat._Quest, PanelState._Stat._Card, PanelState._Stat._Gacha, PanelState._Stat._Menu, PanelState._Stat._Other, PanelState._Stat._MyPage })
 			{
-				GameObject button = Child(menu, stat.ToString().TrimStart('_'));
+				// named as the scene names them: HowToMngScript finds "buttonGacha"
+				GameObject button = Child(menu, "button" + stat.ToString().TrimStart('_'));
 				MenuButtonScript script = button.AddComponent<MenuButtonScript>();
 				script.mPanelButtonState.mStat = stat;
 				Button(button, null, button, "OnClickButton");

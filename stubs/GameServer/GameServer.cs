@@ -84,7 +84,6 @@ namespace GameServer
 			mHandlers["setNameAndLocalRegion/"] = SetName;
 			mHandlers["takeOver/setting/"] = TakeOverSetting;
 			mHandlers["takeOver/submit/"] = TakeOverSubmit;
-			mHandlers["updateTutorial/"] = UpdateTutorial;
 			mHandlers["quest/getMasterInfo/"] = QuestMaster;
 			mHandlers["quest/getDataInfo/"] = QuestUserData;
 			mHandlers["quest/getInfo/"] = QuestInfo;
@@ -887,21 +886,6 @@ namespace GameServer
 			h["sid"] = target.Sid;
 			AddAllUserData(h, target);
 			return h;
-		}
-
-		private object UpdateTutorial(Request r)
-		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
-			Account a = r.User;
-			a.TutorialIndex = Math.Max(a.TutorialIndex, Master.ToInt(r.Data["tutorial_index"]));
-			a.TutorialEndIndex = Math.Max(a.TutorialEndIndex, Master.ToInt(r.Data["tutorial_end_index"]));
-			a.TutorialEnd = Math.Max(a.TutorialEnd, Master.ToInt(r.Data["tutorial_end"]));
-			a.TutorialGachaEnd = Math.Max(a.TutorialGachaEnd, Master.ToInt(r.Data["tutorial_gacha_end"]));
-			// the answer is the account's data itself, read straight into UserAccountData
-			return UserData(a);
 		}
 
 		// ---- quests ----

@@ -199,7 +199,7 @@ namespace Game.Tests
 			GameServer.Account player = mFixture.BootToMain("Hiro");
 			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
 			player.BattleWeekPt = 100000;
-			mFixture.Tap("BB/mMainScreen/Menu/Battle");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "RankingButton");
 			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
 			Assert.True(GameFixture.RunUntil(() => ranking.mLabelCalcSpan.text.Length > 0, 300));
@@ -213,7 +213,7 @@ namespace Game.Tests
 		{
 			player.AddAsset(3, 8, 6, mFixture.Server.Master);
 			GameContext.instance.UpdateAssetDataFromJson(new Hashtable { { "asset_data", mFixture.Server.AssetBlock(player) } });
-			mFixture.Tap("BB/mMainScreen/Menu/Battle");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "MedalExchangeButton");
 			MedalExchangePanelController medal = Shown<MedalExchangePanelController>();
 			// the list slid in

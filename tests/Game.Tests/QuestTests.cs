@@ -91,7 +91,7 @@ namespace Game.Tests
 			GameServer.Account player = mFixture.BootToMain("Quester");
 			int stamina = player.Stamina;
 			int money = player.AssetCount(3, 2);
-			mFixture.Tap("BB/mMainScreen/Menu/Quest");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");

@@ -80,7 +80,7 @@ namespace Game.Tests
 			GameServer.Account account = mFixture.BootToMain();
 			int gold = account.AssetCount(5, 1);
 			int cards = GameContext.instance.mCardData.Length;
-			mFixture.Tap("BB/mMainScreen/Menu/Gacha");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonGacha");
 			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
 			// a player's first draw is the free welcome gacha
 			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.href == "game:doGacha?tutorial"));

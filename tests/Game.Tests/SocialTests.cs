@@ -21,7 +21,7 @@ namespace Game.Tests
 		// a tab of the bottom menu, then one of its buttons
 		void Open(string tab, string button)
 		{
-			mFixture.Tap("BB/mMainScreen/Menu/" + tab);
+			mFixture.Tap("BB/mMainScreen/Menu/button" + tab);
 			mFixture.Tap(Holder + "_" + tab + "/" + button);
 		}
 

@@ -96,7 +96,7 @@ namespace Game.Tests
 			UICamera.Click(howTo.mBlackBGHolder);
 			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressPowerUp", 10));
 			Assert.Equal(3, me.TutorialIndex);
-			mFixture.Tap("BB/mMainScreen/Menu/Card");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
 			Assert.True(GameFixture.RunUntil(() => howTo == null));
 			Assert.Equal(4, me.TutorialIndex);
 			Assert.Equal(4, GameContext.instance.mPlayerData.TutorialIndex);

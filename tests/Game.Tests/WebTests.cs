@@ -26,7 +26,7 @@ namespace Game.Tests
 		// a tab of the bottom menu, one of its buttons, and the page it opens
 		NativeWebView Open(string tab, string button)
 		{
-			mFixture.Tap("BB/mMainScreen/Menu/" + tab);
+			mFixture.Tap("BB/mMainScreen/Menu/button" + tab);
 			mFixture.Tap(Holder + "_" + tab + "/" + button);
 			return Page();
 		}
@@ -132,7 +132,7 @@ namespace Game.Tests
 		public void TheInviteCodeIsSharedAndAcceptedByAFriend()
 		{
 			mFixture.BootToMain("Inviter");
-			mFixture.Tap("BB/mMainScreen/Menu/Other");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonOther");
 			mFixture.Tap(Holder + "_Other/Invite");
 			string panel = Holder + "MenuHolder/Tab08/Invite/";
 			Func<string> shown = () => GameFixture.Shown(panel + "mLabelInviteCode") ? GameHost.Commands.Find(panel + "mLabelInviteCode").GetComponent<UILabel>().text : string.Empty;

@@ -87,7 +87,6 @@ namespace Util
 				}
 				mState = target;
 				mHasState = true;
-				if (System.Environment.GetEnvironmentVariable("GAME_TRACE") != null) System.Console.Error.WriteLine("TRACE " + typeof(TOwner).Name + " -> " + target);
 				Call(mState, "_Init");
 			}
 			if (mHasState && !mHasNext)
