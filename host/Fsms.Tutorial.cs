@@ -63,6 +63,8 @@ namespace GameHost
 				// the tutorial's stage is the first quest, played with the tutorial's script over it
 				GameContext.instance.mQuestCategory = QuestDataList.Category.Normal_Stage;
 				GameContext.instance.setQuestMastId(101);
+				GameContext.instance.setStageID("Q0001");
+				GameContext.instance.setAreaID("A0001");
 				GameContext.instance.setGameMode(StageID.MODE.MODE_QUEST);
 				GameContext.instance.mOpeningPrefab = string.Empty;
 				GameContext.instance.SetUserDeck(false);

@@ -117,6 +117,7 @@ namespace GameHost
 			// the play area takes the tap that shoots (a touch anywhere on it)
 			GameObject shot = Scenes.Button(game.gameObject, "ShotButton", player.gameObject, "OnClickButton");
 			shot.AddComponent<BoxCollider>().size = new Vector3(640f, 1136f, 1f);
+			shot.AddComponent<TouchArea>();
 
 			// the numbers copy their first digit; the background walks and stops by its two clips; the bottom's fire is a particle
 			foreach (ComboNumDispScript number in game.GetComponentsInChildren<ComboNumDispScript>(true))
@@ -198,6 +199,28 @@ namespace GameHost
 				made = true;
 			}
 			return made;
+		}
+
+		// what NGUI's camera does for the play area: a finger down on the screen presses it, lifted there it is a tap
+		class TouchArea : MonoBehaviour
+		{
+			bool mPressed;
+
+			void Update()
+			{
+				Vector3 p = Input.mousePosition;
+				if (Input.GetMouseButtonDown(0) && p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height)
+				{
+					mPressed = true;
+					gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				}
+				else if (mPressed && Input.GetMouseButtonUp(0))
+				{
+					mPressed = false;
+					gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+					gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 
 		// the places of a row of n enemies across the screen

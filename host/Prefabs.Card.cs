@@ -13,7 +13,9 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("CharaSelectorPrefs", CharaSelector);
 			PlayerLoop.RegisterPrefab("ProfilePrefs", Profile);
 			PlayerLoop.RegisterPrefab("Panel/CardHolder", CardHolder);
-			PlayerLoop.RegisterPrefab("Panel/_Card", () => CardTab(null));
+			PlayerLoop.RegisterPrefab("Panel/_Card", CardTop);
+			PlayerLoop.RegisterPrefab("Panel/AwakeTop", AwakeTop);
+			PlayerLoop.RegisterPrefab("Panel/AwakeResult", AwakeResult);
 			PlayerLoop.RegisterPrefab("Panel/_PowerUp", () => CardTab("Tab01"));
 			PlayerLoop.RegisterPrefab("Panel/_SellMember", SellPanel);
 			PlayerLoop.RegisterPrefab("Panel/OverGangboxPanel", OverGangbox);
@@ -130,7 +132,10 @@ namespace GameHost
 			}
 			CardPart<Fusion.GaugeController>(top, "StatusTopRoot/Exp/Exp");
 			CardPart(top, "StatusTopRoot/Exp/Exp/Bar");
-			go.AddComponent<ProfileController>();
+			ProfileController profile = go.AddComponent<ProfileController>();
+			GameObject lockButton = CardButton(top, "LockButton");
+			lockButton.GetComponent<UIButtonMessage>().target = go;
+			lockButton.GetComponent<UIButtonMessage>().functionName = "ToggleLock";
 			return go;
 		}
 
@@ -157,14 +162,10 @@ namespace GameHost
 			GameObject awake = CardPart(go, "Tab02");
 			awake.AddComponent<Awaking.AwakingController>();
 			awake.AddComponent<Awaking.BaseSelectController>();
-			GameObject awakeTop = CardPart(awake, "InnerHolder00/Tab");
-			CardPart<UITexture>(awakeTop, "MainImage");
-			CardButton(awakeTop, "Button");
-			CardPart(awakeTop, "Waiting");
-			CardPart<UILabel>(awakeTop, "Base/Value");
-			awakeTop.AddComponent<Awaking.AwakeController>();
+			// the top and the result are made each time they show (their Start reads the base, the material and the new card)
+			CardContent(awake, "InnerHolder00/Tab", "Panel/AwakeTop");
 			CardPart(awake, "InnerHolder01/Tab").AddComponent<Awaking.MaterialSelectController>();
-			CardPart(awake, "InnerHolder02/Tab").AddComponent<Awaking.ResultController>();
+			CardContent(awake, "InnerHolder02/Tab", "Panel/AwakeResult");
 			foreach (Transform tab in go.transform)
 			{
 				foreach (Transform inner in tab)
@@ -172,6 +173,77 @@ namespace GameHost
 					inner.gameObject.SetActive(false);
 				}
 				tab.gameObject.SetActive(false);
+			}
+			return go;
+		}
+
+		static void CardContent(GameObject root, string path, string prefab)
+		{
+			GameObject tab = CardPart(root, path);
+			tab.SetActive(false);
+			tab.AddComponent<HolderContent>().mPrefab = prefab;
+		}
+
+		// the awakening's top: the base's status, the material button, the price and the awake button
+		static GameObject AwakeTop()
+		{
+			GameObject go = new GameObject("AwakeTop");
+			CardPart<UITexture>(go, "MainImage");
+			GameObject button = CardButton(go, "Button");
+			CardPart(go, "Waiting");
+			CardPart<UILabel>(go, "Base/Value");
+			Awaking.AwakeController top = go.AddComponent<Awaking.AwakeController>();
+			button.GetComponent<UIButtonMessage>().target = go;
+			button.GetComponent<UIButtonMessage>().functionName = "DoAwake";
+			top.mMaterialSelectButton.AddComponent<BoxCollider>();
+			UIButtonMessage select = top.mMaterialSelectButton.AddComponent<UIButtonMessage>();
+			select.target = go;
+			select.functionName = "GoToMaterialSelect";
+			return go;
+		}
+
+		// the awakening's result: the old and the new card's values side by side, an up mark for each that grew
+		static GameObject AwakeResult()
+		{
+			GameObject go = new GameObject("AwakeResult");
+			CardPart<UITexture>(go, "Box/MainImage");
+			CardPart<UILabel>(go, "Box/OldValue");
+			CardPart<UILabel>(go, "Box/NewValue");
+			GameObject[] ups = new GameObject[6];
+			for (int i = 0; i < ups.Length; i++)
+			{
+				ups[i] = CardPart(go, "Box/Up" + i);
+			}
+			CardSet(go.AddComponent<Awaking.ResultController>(), "mUpIcons", ups);
+			return go;
+		}
+
+		// the card tab: the card box, and the buttons to fusion, awakening, sale and the decks
+		static GameObject CardTop()
+		{
+			GameObject go = CardTab(null);
+			string[,] buttons = {
+				{ "PowerUpButton", "_PowerUp" },
+				{ "AwakeButton", "Tab02" },
+				{ "SellButton", "_SellMember" },
+				{ "DeckButton", "_MemberSelect" },
+			};
+			for (int i = 0; i < buttons.GetLength(0); i++)
+			{
+				GameObject b = CardButton(go, "Menu/" + buttons[i, 0]);
+				PanelButtonScript panel = b.AddComponent<PanelButtonScript>();
+				b.GetComponent<UIButtonMessage>().target = b;
+				b.GetComponent<UIButtonMessage>().functionName = "OnClickSelect00";
+				panel.mPanelButtonState.mStat = PanelState._Stat._Card;
+				panel.mPanelButtonState.mIndex = i;
+				if (buttons[i, 1].StartsWith("_", StringComparison.Ordinal))
+				{
+					panel.mJumpStat = (PanelState._Stat)Enum.Parse(typeof(PanelState._Stat), buttons[i, 1]);
+				}
+				else
+				{
+					b.AddComponent<CardHolderOpener>().mTab = buttons[i, 1];
+				}
 			}
 			return go;
 		}
@@ -264,7 +336,8 @@ namespace GameHost
 		}
 	}
 
-	// Opens a step of the card holder that the main screen's panel holder keeps (made once, as the scene held it).
+	// Opens a step of the card holder that the main screen's panel holder keeps (made once, as the scene held it):
+	// at once on a screen of its own, or on a tap of the panel button it sits on.
 	public class CardHolderOpener : MonoBehaviour
 	{
 		public string mTab;
@@ -279,6 +352,12 @@ namespace GameHost
 				made.name = "CardHolder";
 				made.transform.parent = holder.transform;
 				cards = made.transform;
+			}
+			PanelButtonScript button = GetComponent<PanelButtonScript>();
+			if (button != null)
+			{
+				button.setChildTrans(cards.Find(mTab));
+				return;
 			}
 			holder.jumpPanelFromTo(transform, cards.Find(mTab));
 		}

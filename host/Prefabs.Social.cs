@@ -37,6 +37,7 @@ namespace GameHost
 		static readonly string[,] OtherButtons = {
 			{ "CodeInput", "MenuHolder/Tab07" },
 			{ "Invite", "MenuHolder/Tab08" },
+			{ "Config", "MenuHolder/Tab09" },
 		};
 
 		// the screens of the holder's tree and the prefab each shows while it is open
@@ -49,6 +50,7 @@ namespace GameHost
 			{ "Tab06", "Panel/Menu/BookmarkUser" },
 			{ "Tab07", "Panel/Menu/CodeInput" },
 			{ "Tab08", "Panel/Menu/Invite" },
+			{ "Tab09", "Panel/Menu/Config" },
 		};
 
 		static readonly string[,] SubTabs = {

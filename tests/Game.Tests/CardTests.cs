@@ -56,10 +56,10 @@ namespace Game.Tests
 			return GameContext.instance.mCardData.FirstOrDefault(c => c.mUniqueID == uniqueId);
 		}
 
-		// taps the picker's panel of the card
-		static void Pick(string uniqueId)
+		// taps the picker's panel of the card (in the picker under the root, if given)
+		static void Pick(string uniqueId, Transform root = null)
 		{
-			Fusion.CharaPanelController panel = UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>()
+			Fusion.CharaPanelController panel = (root != null ? root.GetComponentsInChildren<Fusion.CharaPanelController>() : UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>())
 				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == uniqueId && p.gameObject.activeInHierarchy);
 			UICamera.Click(panel.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject);
 			PlayerLoop.RunFrames(2);
@@ -108,6 +108,104 @@ namespace Game.Tests
 			// the gauge ran up to the level the exp gives
 			Assert.True(Card(baseId).mLevel > 1);
 			Assert.Equal(Card(baseId).mLevel + "/" + Card(baseId).mMaxLevel, level.text);
+		}
+
+		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+
+		// the card tab from the bottom menu
+		void CardMenu()
+		{
+			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_Card/Menu/AwakeButton"), 300));
+		}
+
+		[Fact]
+		public void AwakeningTurnsTwoCopiesIntoTheAwakenedCard()
+		{
+			GameServer.Account a = Main();
+			mFixture.Server.AddMoney(a, 5000);
+			string baseId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
+			string materialId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
+			Sync(a);
+			int money = GameContext.instance.mPlayerData.Gp;
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
+			Pick(baseId);
+			Awaking.AwakeController top = null;
+			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null, 300));
+			Assert.Equal(baseId, top.GetBase().mUniqueID);
+			UICamera.Click(top.mMaterialSelectButton);
+			PlayerLoop.RunFrames(3);
+			Pick(materialId, Holder.transform.Find("CardHolder/Tab02/InnerHolder01/Tab"));
+			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null && top.GetMaterial() != null, 300));
+			PlayerLoop.RunFrames(2);
+			UICamera.Click(top.transform.Find("Button").gameObject);
+			Assert.True(GameFixture.RunUntil(() => Card(baseId) == null && Card(materialId) == null, 300));
+			_Card.CardData awaked = GameContext.instance.mCardData.Single(c => c.mCardID == 1012);
+			Assert.Equal(money - 1000, GameContext.instance.mPlayerData.Gp);
+			Assert.Equal(awaked.mUniqueID, a.Cards.Single(c => c.MstId == "1012").Id.ToString());
+			Awaking.ResultController result = null;
+			Assert.True(GameFixture.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Awaking.ResultController>()) != null, 300));
+			PlayerLoop.RunFrames(2);
+			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, result.transform.Find("Box/NewValue").GetComponent<UILabel>().text);
+		}
+
+		[Fact]
+		public void BoxOpensTheProfileWithItsTextAndLocksTheCard()
+		{
+			GameServer.Account a = Main();
+			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
+			Sync(a);
+			string id = spare.Id.ToString();
+			CardMenu();
+			// a press held on the card in the box opens its profile
+			GameObject button = GameObject.Find(Holder_ + "_Card/Box").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == id)
+				.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject;
+			button.SendMessage("OnPress", true);
+			Assert.True(GameFixture.RunUntil(() => ProfileController.GetInstance() != null, 120));
+			button.SendMessage("OnPress", false);
+			ProfileController profile = ProfileController.GetInstance();
+			UILabel title = (UILabel)typeof(ProfileController).GetField("mTitle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(profile);
+			Assert.True(GameFixture.RunUntil(() => title.text.Length > 0, 300));
+			Assert.Equal(mFixture.Server.Master.Card("1004")["title"].ToString(), title.text);
+			UICamera.Click(profile.transform.Find("Camera/ProfilePageTop/ProfileTopRoot/LockButton").gameObject);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow(), 300));
+			Assert.True(spare.Protected);
+			Assert.Equal(1, Card(id).mProtected);
+		}
+
+		[Fact]
+		public void DeckMemberChangedThroughTheMemberSelectIsSaved()
+		{
+			GameServer.Account a = Main();
+			GameServer.Account.Card fresh = a.AddCard("1011", mFixture.Server.Master);
+			GameServer.Account.Card big = a.AddCard("1005", mFixture.Server.Master);
+			a.MaxDeckCost = a.Cards.Where(c => a.Decks[0].Contains(c.Id.ToString())).Sum(c => Cost(c.MstId)) + 5;
+			Sync(a);
+			string id = fresh.Id.ToString();
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			DeckEdit.DeckTopControl top = null;
+			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<DeckEdit.DeckTopControl>()) != null, 300));
+			// the member's change button of the first deck's fourth member
+			top.OnClickMemberChange(0, 3);
+			DeckEdit.DeckMemberSelectController select = null;
+			Assert.True(GameFixture.RunUntil(() => (select = UnityEngine.Object.FindObjectOfType<DeckEdit.DeckMemberSelectController>()) != null, 300));
+			PlayerLoop.RunFrames(3);
+			// a card over the cost left is not offered
+			Assert.DoesNotContain(select.GetComponentsInChildren<Fusion.CharaPanelController>(), p => p.GetCardData() != null && p.GetCardData().mUniqueID == big.Id.ToString());
+			foreach (var p in select.GetComponentsInChildren<Fusion.CharaPanelController>()) Console.Error.WriteLine("DBG " + (p.GetCardData() == null ? "null" : p.GetCardData().mUniqueID + " " + p.GetCardData().mCost) + " " + p.gameObject.activeInHierarchy);
+			Console.Error.WriteLine("DBG want " + id + " deck " + string.Join(",", a.Decks[0]) + " max " + a.MaxDeckCost + " cards " + a.Cards.Count);
+			Pick(id, select.transform);
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][3] == id, 300));
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeckEdit.DeckTopControl>() != null, 300));
+			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[3].mUniqueID);
+		}
+
+		int Cost(string mstId)
+		{
+			return GameServer.Master.ToInt(mFixture.Server.Master.Card(mstId)["cost"]);
 		}
 
 		[Fact]

@@ -14,15 +14,15 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		// the settings panel opened from the menu, as a menu button's panel is made
-		static GameObject OpenSettings()
+		// the settings panel opened from the other tab of the menu
+		GameObject OpenSettings()
 		{
-			MainScreenScript main = GameContext.instance.getMainScreenScript();
-			GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("Panel/Menu/Config") as GameObject) as GameObject;
-			panel.transform.parent = main.mPanelHolderScript.transform;
-			main.makePanel(panel.transform, null);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonOther");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_Other/Config");
+			string path = "BB/mMainScreen/PanelHolderPrefab(Clone)/MenuHolder/Tab09/Config";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(path), 300));
 			PlayerLoop.RunFrames(2);
-			return panel;
+			return GameHost.Commands.Find(path);
 		}
 
 		static void Tap(GameObject root, string path)

@@ -62,22 +62,54 @@ namespace Game.Tests
 			Assert.Contains(GameContext.instance.mCardData, c => c.mCardID == 1002);
 		}
 
+		// a restart at the saved step (the second stage): no second choice, the stage's own guide words tapped through,
+		// the stage shot to its end, the step saved with updateTutorial/, then the main screen with the how-to over it
 		[Fact]
-		public void ARestartResumesAtTheSavedStep()
+		public void TheTutorialStageResumesAtTheSavedStepPlaysToItsEndAndTheMainScreenOpens()
 		{
-			GameServer.Account me = mFixture.NewPlayer("Resumer");
-			// the starter was chosen on the last start: the server keeps the step
-			me.TutorialIndex = 1;
+			GameServer.Account me = mFixture.NewPlayer("Stager");
+			me.TutorialIndex = 2;
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
-			Assert.True(GameFixture.RunUntil(() => PlayerLoop.LoadedLevelName == "BB"));
 			Assert.True(GameFixture.RunUntil(() => StageStarted(me)));
-			Assert.Equal(1, GameContext.instance.mPlayerData.TutorialIndex);
-			// no second choice was offered
 			Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialCharSelScript>());
+			int frame = 0;
+			string states = "";
+			Assert.True(GameFixture.RunUntil(() => {
+				PlayMakerFSM game = GameObject.Find("BB/mGameScreen")?.GetComponent<PlayMakerFSM>();
+				TutorialGameScript tutorial = UnityEngine.Object.FindObjectOfType<TutorialGameScript>();
+				string state = tutorial == null ? "" : tutorial.GetComponent<PlayMakerFSM>().ActiveStateName;
+				if (!states.EndsWith(" " + state))
+				{
+					states += " " + state;
+				}
+				if (++frame % 20 != 0)
+				{
+					return false;
+				}
+				// the guide's words wait for a tap on the screen-wide button; else a shot while the stage takes them
+				if (tutorial != null && tutorial.mBGCollisionObj.activeInHierarchy)
+				{
+					UICamera.Click(tutorial.mBGCollisionObj);
+				}
+				else if (game != null && (game.ActiveStateName == "VsEnemy" || game.ActiveStateName == "BossLastAttack"))
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				if (GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"))
+				{
+					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+				}
+				return mFixture.ReportDone();
+			}, 12000), states);
+			Assert.Contains(" StateCheck S01_01 S01_02 HowToDefeat SendData01 ", states);
+			Assert.Equal(3, me.TutorialIndex);
+			Assert.Equal(2, me.TutorialEndIndex);
+			Assert.Equal(3, GameContext.instance.mPlayerData.TutorialIndex);
+			Assert.NotNull(GameContext.instance.getMainScreenScript().mHowToMngScript);
 		}
-	
+
 		[Fact]
 		public void TheHowToPointsAtTheNextMenuAndSavesTheStepWhenItIsTapped()
 		{
