@@ -21,6 +21,22 @@ namespace GameHost
 			}
 		}
 
+		// the event result prefab in place of the quest result: BattleEventResult for a VS event's squads, EventResult for the Bakusou quest
+		public class MakeEventResult : MakePrefab
+		{
+			public override void OnEnter()
+			{
+				UnityEngine.Transform quest = Owner.transform.Find("QuestResultPrefab(Clone)");
+				if (quest != null)
+				{
+					UnityEngine.Object.Destroy(quest.gameObject);
+				}
+				BattleEndData battle = GameContext.instance.mBattleEndData;
+				Path = battle != null && battle.bestSquadsResult != null ? "QuestResult/BattleEventResultPrefab" : "QuestResult/EventResultPrefab";
+				base.OnEnter();
+			}
+		}
+
 		// a state that plays its animation for a while, then sends "ok" (what a Wait action of the scene does)
 		public class Wait : FsmStateAction
 		{
@@ -172,7 +188,8 @@ namespace GameHost
 				ClearNetworkAccess FAILED FailedRetryDisp
 				FailedRetryDisp Yes ClearNetworkAccess
 				Result ok CloseCheck
-				Result event CloseCheck
+				Result event EventResult
+				EventResult ok CloseCheck
 				Result TRUE CloseCheck
 				CloseCheck ok close
 				CloseCheck Tutorial TutorialEndWait
@@ -180,6 +197,8 @@ namespace GameHost
 				TutorialClose ok close");
 			// the result prefab is made when the stage has ended on the server
 			fsm.GetState("Result").AddAction(new MakePrefab { Path = "QuestResult/QuestResultPrefab" });
+			// an event stage's points after the quest result: the Bakusou result, or the VS event's
+			fsm.GetState("EventResult").AddAction(new MakeEventResult());
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
 			foreach (string state in new[] { "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
 			{

@@ -288,6 +288,15 @@ namespace GameHost
 			DeckEdit.DeckTopControl top = go.AddComponent<DeckEdit.DeckTopControl>();
 			top.mCenterOnChild.gameObject.AddComponent<UIScrollView>();
 			top.mLabelSubDeckDialogNum.text = "{0}";
+			// a deck's panel: the five members' pictures and levels
+			DeckEdit.DeckPanelComponent panel = top.mDeckPanelOriginal;
+			panel.mMemberCard = new UITexture[5];
+			panel.mMemberLv = new UILabel[5];
+			for (int i = 0; i < 5; i++)
+			{
+				panel.mMemberCard[i] = CardPart<UITexture>(panel.gameObject, "Member" + i + "/Card");
+				panel.mMemberLv[i] = CardPart<UILabel>(panel.gameObject, "Member" + i + "/Lv/Label");
+			}
 			return go;
 		}
 
@@ -295,6 +304,9 @@ namespace GameHost
 		{
 			GameObject go = CardTab(null);
 			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
+			// the tab's back button, which the member select points at itself
+			go.AddComponent<PanelAddStatScript>();
+			CardPart(go, "holder/buttonRev").AddComponent<UIButtonMessage_bis>();
 			CardPart(go, "Select").AddComponent<DeckEdit.DeckMemberSelectController>();
 			return go;
 		}

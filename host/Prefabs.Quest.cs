@@ -23,7 +23,8 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
 			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
-			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", () => WithFsm<EventResultScript>("EventResultPrefab", Fsms.EventResult));
+			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", EventResult);
+			PlayerLoop.RegisterPrefab("QuestResult/EventRewardPrefab", EventReward);
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
 			Add<NewComerScript>("QuestResult/NewComerDispPrefab");
 			Add<NewChallengerDispScript>("QuestResult/NewChallengerPrefab");
@@ -144,6 +145,33 @@ namespace GameHost
 			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
 			return Arrays(result, 3);
+		}
+
+		// the event quest's result: clear points, achievement and box bonuses, the multiple and the distance run, each counted up; the next reward's distance; the OK button
+		static GameObject EventResult()
+		{
+			EventResultScript result = WithFsm<EventResultScript>("EventResultPrefab", Fsms.EventResult).GetComponent<EventResultScript>();
+			Arrays(result, 5);
+			foreach (EVResultNumDisp num in result.mEVResultNumDisp)
+			{
+				num.mLabel.text = "{0}km";
+			}
+			result.mLabelGetItemName.text = "Next: {0}";
+			result.mLabelGetItemNum.text = "x{0}";
+			result.mLabelDistance.text = "{0}km to go";
+			result.mItemGetAnimation = Resources.Load("QuestResult/EventRewardPrefab") as GameObject;
+			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickOkButton");
+			return result.gameObject;
+		}
+
+		// a reward reached on the way: the distance it lay at, the item; a tap goes on
+		static GameObject EventReward()
+		{
+			GameObject go = new GameObject("EventRewardPrefab");
+			evBakusouShinozakiScript reward = go.AddComponent<evBakusouShinozakiScript>();
+			reward.mLabelDistance.text = "{0}km reached";
+			Tap(go, "GoNext");
+			return go;
 		}
 
 		// the script's view lists, each with n parts (stars, item slots, the battle types)

@@ -503,9 +503,10 @@ namespace GameServer
 			result["achievement_bonus"] = S(achievement);
 			result["treasure_bonus"] = S(treasure);
 			result["multiple"] = S(multiple);
-			result["distance_covered"] = S(clear ? Master.ToInt(ev["distance"]) : 0);
+			// the points are the metres run: this run's, and all the runs' so far
+			result["distance_covered"] = S(total);
 			result["total"] = S(a.EventPoint);
-			result["texture_url"] = string.Empty;
+			result["texture_url"] = ev["texture_url"];
 			result["texture_name"] = ev["texture_name"];
 			ArrayList reached = new ArrayList();
 			Hashtable next = null;

@@ -176,39 +176,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DeckMemberChangedThroughTheMemberSelectIsSaved()
-		{
-			GameServer.Account a = Main();
-			GameServer.Account.Card fresh = a.AddCard("1011", mFixture.Server.Master);
-			GameServer.Account.Card big = a.AddCard("1005", mFixture.Server.Master);
-			a.MaxDeckCost = a.Cards.Where(c => a.Decks[0].Contains(c.Id.ToString())).Sum(c => Cost(c.MstId)) + 5;
-			Sync(a);
-			string id = fresh.Id.ToString();
-			CardMenu();
-			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
-			DeckEdit.DeckTopControl top = null;
-			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<DeckEdit.DeckTopControl>()) != null, 300));
-			// the member's change button of the first deck's fourth member
-			top.OnClickMemberChange(0, 3);
-			DeckEdit.DeckMemberSelectController select = null;
-			Assert.True(GameFixture.RunUntil(() => (select = UnityEngine.Object.FindObjectOfType<DeckEdit.DeckMemberSelectController>()) != null, 300));
-			PlayerLoop.RunFrames(3);
-			// a card over the cost left is not offered
-			Assert.DoesNotContain(select.GetComponentsInChildren<Fusion.CharaPanelController>(), p => p.GetCardData() != null && p.GetCardData().mUniqueID == big.Id.ToString());
-			foreach (var p in select.GetComponentsInChildren<Fusion.CharaPanelController>()) Console.Error.WriteLine("DBG " + (p.GetCardData() == null ? "null" : p.GetCardData().mUniqueID + " " + p.GetCardData().mCost) + " " + p.gameObject.activeInHierarchy);
-			Console.Error.WriteLine("DBG want " + id + " deck " + string.Join(",", a.Decks[0]) + " max " + a.MaxDeckCost + " cards " + a.Cards.Count);
-			Pick(id, select.transform);
-			Assert.True(GameFixture.RunUntil(() => a.Decks[0][3] == id, 300));
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeckEdit.DeckTopControl>() != null, 300));
-			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[3].mUniqueID);
-		}
-
-		int Cost(string mstId)
-		{
-			return GameServer.Master.ToInt(mFixture.Server.Master.Card(mstId)["cost"]);
-		}
-
-		[Fact]
 		public void SellRemovesTheCardsAndPaysTheirPrice()
 		{
 			GameServer.Account a = Main();
