@@ -265,7 +265,7 @@ namespace GameHost
 				GuestDataDisp ok Exit");
 		}
 
-		// EventResultScript and BattleEventResultScript: the points counted up, each reward got, then the OK button
+		// EventResultScript and BattleEventResultScript: the points counted up, the distance to each reward, each reached one got, then the OK button
 		public static void EventResult(Fsm fsm)
 		{
 			Table(fsm, @"
@@ -274,7 +274,7 @@ namespace GameHost
 				ItemCheck getItem GetItem
 				ItemCheck no ButtonWait
 				GetItem ok DispEnd
-				DispEnd no GetItem
+				DispEnd no DispDistance
 				DispEnd ok ButtonWait");
 		}
 

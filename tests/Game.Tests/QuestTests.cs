@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
@@ -84,6 +85,29 @@ namespace Game.Tests
 			return GameHost.Commands.Find(path).GetComponent<PlayMakerFSM>();
 		}
 
+		// a quest of the list shown, the first helper, the deck's start; the stage shot through until it has ended on the server
+		void PlayStage(GameServer.Account player, string quest, string questId)
+		{
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/" + quest);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			Assert.Equal(questId, player.QuestInPlay);
+			// a shot every 20 frames while the stage takes shots, until the stage has ended
+			int frame = 0;
+			Assert.True(GameFixture.RunUntil(() => {
+				string state = game.Fsm.ActiveStateName;
+				if ((state == "VsEnemy" || state == "BossLastAttack") && ++frame % 20 == 0)
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				return state == "Result";
+			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+		}
+
 		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, back to the main screen
 		[Fact]
 		public void AQuestIsChosenPlayedClearedAndShownFromTheMainScreen()
@@ -94,25 +118,9 @@ namespace Game.Tests
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
-			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
-			PlayMakerFSM game = Fsm("BB/mGameScreen");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			PlayStage(player, "A0001", "101");
 			Assert.Equal(stamina - 3, player.Stamina);
-			Assert.Equal("101", player.QuestInPlay);
-			// a shot every 20 frames while the stage takes shots, until the result shows
-			int frame = 0;
-			Assert.True(GameFixture.RunUntil(() => {
-				string state = game.Fsm.ActiveStateName;
-				if ((state == "VsEnemy" || state == "BossLastAttack") && ++frame % 20 == 0)
-				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
-				}
-				return GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
-			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
 			Assert.True(GameContext.instance.mPlayerStat._score > 0);
 			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
 			// the quest's own money and what the stage's coins gave
@@ -124,6 +132,49 @@ namespace Game.Tests
 			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
 			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
+		}
+
+		// the event page's jump to the event quests, the Bakusou stage played; its points counted up as the metres run, the reward reached popped up, the next one's distance
+		[Fact]
+		public void AnEventQuestIsPlayedAndItsDistanceAndRewardsShown()
+		{
+			GameServer.Account player = mFixture.BootToMain("Runner");
+			int drinks = player.AssetCount(3, 3);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_Menu/EventOpen");
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Exists(l => l.text == "Go to the event quest"), 600));
+			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.text == "Go to the event quest"));
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0002");
+			Assert.Equal(QuestDataList.Category.Special_Stage, GameContext.instance.mQuestCategory);
+			PlayStage(player, "A0004", "201");
+			string result = "BB/mGameScreen/EventResultPrefab(Clone)";
+			string popup = "BB/mGameScreen/mEffectHolder/EventRewardPrefab(Clone)";
+			string reached = null;
+			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => {
+				if (reached == null && GameFixture.Shown(popup))
+				{
+					reached = GameHost.Commands.Find(popup).GetComponent<evBakusouShinozakiScript>().mLabelRewardItem.text;
+					mFixture.Host.Click(popup);
+				}
+				return GameFixture.Shown(result) && Fsm(result).Fsm.ActiveStateName == "ButtonWait";
+			}, 3000), "no event result");
+			// what the stage sent of its boxes, and what the server made of it
+			int opened = GameContext.instance.mBakusouEventTresureBoxParam.mParam.Count(b => b.isOpen);
+			QuestEndData.BakusouResult run = GameContext.instance.mQuestEndData.bakusouResult;
+			Assert.Equal(opened * 50, run.treasureBonus);
+			Assert.Equal((100 + 20 + run.treasureBonus) * 2, run.distanceCovered);
+			Assert.Equal(player.EventPoint, run.total);
+			Assert.Equal((run.distanceCovered / 1000f).ToString("f3") + "km", GameHost.Commands.Find(result + "/mEVResultNumDisp4/mLabel").GetComponent<UILabel>().text);
+			// 200 m reached: the drink given; the skull at 500 m is next
+			Assert.Equal("Stamina drink×1", reached);
+			Assert.Equal(drinks + 1, player.AssetCount(3, 3));
+			Assert.Equal("Next: Gold skull", GameHost.Commands.Find(result + "/mLabelGetItemName").GetComponent<UILabel>().text);
+			Assert.Equal(((500 - run.total) / 1000f).ToString("f3") + "km to go", GameHost.Commands.Find(result + "/mLabelDistance").GetComponent<UILabel>().text);
+			// OK closes the stage; the scene goes on to the report (where the event's story, owed since its page was seen, plays)
+			mFixture.Tap(result + "/mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "ReportScreen", 3000), "not closed: " + Fsm("BB").Fsm.ActiveStateName);
 		}
 
 		[Fact]
