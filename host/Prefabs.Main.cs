@@ -10,6 +10,19 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_MyPage", MyPage);
 			// the gacha commercial that the login report plays when the server schedules it (bundle Interrupt/gacha_cm01)
 			PlayerLoop.RegisterPrefab("Gacha_cm", GachaCm);
+			// an event's story (bundle interrupt/event02): with no art to play, it waits for Skip
+			PlayerLoop.RegisterPrefab("EventStory02", EventStory);
+		}
+
+		static GameObject EventStory()
+		{
+			GameObject go = new GameObject("EventStory02");
+			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+			Fsms.Table(fsm.Fsm, "Begin");
+			fsm.Fsm.GetState("Begin").AddAction(new HutongGames.PlayMaker.Actions.SendMessage { functionName = "BeginScene" });
+			go.AddComponent<InterruptedSceneControl>();
+			Scenes.Button(go, "SkipButton", go, "AllSkipClick");
+			return go;
 		}
 
 		// the gacha commercial: its FSM starts the scene once the scene control has fitted it to the screen;

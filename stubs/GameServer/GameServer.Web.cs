@@ -103,7 +103,10 @@ namespace GameServer
 				scene["abn"] = e["story_abn"].ToString();
 				scene["pfn"] = e["story_pfn"].ToString();
 				scene["et"] = e["end"].ToString();
-				scene["pm"] = e["story_end"].ToString();
+				Hashtable end = new Hashtable();
+				end["sid"] = r.User.Sid;
+				end["scene_id"] = "event" + e["id"];
+				scene["pm"] = "interruptScene/end/" + Encode(end);
 				scene["arg"] = string.Empty;
 				body.Append(Pages.Call("Watch the story", "eventStory", Packed("irc", new ArrayList { scene })));
 				Hashtable data = SystemData(r);

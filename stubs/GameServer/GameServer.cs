@@ -1109,13 +1109,11 @@ namespace GameServer
 			{
 				return Error("2");
 			}
+			// a scheduled scene or an event's story, seen to its end
 			string id = Text(r.Data, "scene_id");
-			foreach (Hashtable row in mMaster.List("interrupt_scenes"))
+			if (!string.IsNullOrEmpty(id))
 			{
-				if (row["id"].ToString() == id)
-				{
-					r.User.ScenesSeen.Add(id);
-				}
+				r.User.ScenesSeen.Add(id);
 			}
 			return new Hashtable();
 		}

@@ -139,7 +139,7 @@ namespace Game.Tests
 		public void AnEventQuestIsPlayedAndItsDistanceAndRewardsShown()
 		{
 			GameServer.Account player = mFixture.BootToMain("Runner");
-			int drinks = player.AssetCount(3, 3);
+			int drinks = player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_Menu/EventOpen");
 			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Exists(l => l.text == "Go to the event quest"), 600));
@@ -169,12 +169,14 @@ namespace Game.Tests
 			Assert.Equal((run.distanceCovered / 1000f).ToString("f3") + "km", GameHost.Commands.Find(result + "/mEVResultNumDisp4/mLabel").GetComponent<UILabel>().text);
 			// 200 m reached: the drink given; the skull at 500 m is next
 			Assert.Equal("Stamina drink×1", reached);
-			Assert.Equal(drinks + 1, player.AssetCount(3, 3));
+			Assert.Equal(drinks + 1, player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
 			Assert.Equal("Next: Gold skull", GameHost.Commands.Find(result + "/mLabelGetItemName").GetComponent<UILabel>().text);
 			Assert.Equal(((500 - run.total) / 1000f).ToString("f3") + "km to go", GameHost.Commands.Find(result + "/mLabelDistance").GetComponent<UILabel>().text);
-			// OK closes the stage; the scene goes on to the report (where the event's story, owed since its page was seen, plays)
+			// OK closes the stage; the report plays the gacha commercial the server schedules from level 2 on, Skip ends it and the main screen comes back
 			mFixture.Tap(result + "/mButtonObj");
-			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "ReportScreen", 3000), "not closed: " + Fsm("BB").Fsm.ActiveStateName);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>() != null, 3000), "no story");
+			UICamera.Click(UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>().transform.Find("SkipButton").gameObject);
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back: " + Fsm("BB").Fsm.ActiveStateName);
 		}
 
 		[Fact]
