@@ -21,6 +21,16 @@ namespace GameHost
 			}
 		}
 
+		// the result prefab of the game's mode: the quest's, or the VS battle's
+		public class MakeResult : MakePrefab
+		{
+			public override void OnEnter()
+			{
+				Path = GameContext.instance.getGameMode() == StageID.MODE.MODE_VS_BATTLE ? "QuestResult/VSResultPrefab" : "QuestResult/QuestResultPrefab";
+				base.OnEnter();
+			}
+		}
+
 		// the event result prefab in place of the quest result: BattleEventResult for a VS event's squads, EventResult for the Bakusou quest
 		public class MakeEventResult : MakePrefab
 		{
@@ -55,6 +65,15 @@ namespace GameHost
 				{
 					Fsm.Event("ok");
 				}
+			}
+		}
+
+		// a state that goes on by the game's mode (MODE_QUEST or MODE_VSBATTLE), as GameMode_Start02 does
+		public class ModeBranch : FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				Fsm.Event(GameContext.instance.getGameModeString());
 			}
 		}
 
@@ -108,7 +127,10 @@ namespace GameHost
 				Walk ok Encount
 				Walk FAILED WalkErr
 				WalkErr ok Walk
-				Encount ok BossCheckBefore
+				Encount ok GameMode_Start02
+				GameMode_Start02 MODE_QUEST BossCheckBefore
+				GameMode_Start02 MODE_VSBATTLE VsStart
+				VsStart ok MakeTarget
 				BossCheckBefore TRUE BossEncount
 				BossCheckBefore FALSE MakeTarget
 				BossCheckBefore ResumeCheck MakeTarget
@@ -146,7 +168,9 @@ namespace GameHost
 				ItemDropCheck TRUE ItemDrop
 				ItemDropCheck FALSE EnemyAllDead
 				ItemDrop ok EnemyAllDead
-				EnemyAllDead Yes BossCheck
+				EnemyAllDead Yes AllDeadMode
+				AllDeadMode MODE_QUEST BossCheck
+				AllDeadMode MODE_VSBATTLE StageClearCheck
 				EnemyAllDead No MakeTarget
 				BossCheck TRUE BossLastAttack
 				BossCheck FALSE DeadWait
@@ -196,7 +220,7 @@ namespace GameHost
 				TutorialEndWait ok TutorialClose
 				TutorialClose ok close");
 			// the result prefab is made when the stage has ended on the server
-			fsm.GetState("Result").AddAction(new MakePrefab { Path = "QuestResult/QuestResultPrefab" });
+			fsm.GetState("Result").AddAction(new MakeResult());
 			// an event stage's points after the quest result: the Bakusou result, or the VS event's
 			fsm.GetState("EventResult").AddAction(new MakeEventResult());
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
@@ -204,6 +228,8 @@ namespace GameHost
 			{
 				fsm.GetState(state).AddAction(new Wait { Seconds = 0.5f });
 			}
+			// a VS squad beaten is the win: no boss's last shot
+			fsm.GetState("AllDeadMode").AddAction(new ModeBranch());
 			fsm.GetState("EnemyFall").AddAction(new EnemyFallWait { Seconds = 0.5f });
 		}
 

@@ -18,6 +18,7 @@ namespace GameHost
 				Scenes.Button(menu.gameObject, "MedalExchangeButton", menu.gameObject, "BattleMedalExchangeMenuButtonClick");
 				return Root(menu);
 			});
+			PlayerLoop.RegisterPrefab("QuestResult/VSResultPrefab", VsResult);
 			PlayerLoop.RegisterPrefab("BattleRankingAnnounceContent", () => new GameObject("BattleRankingAnnounceContent").AddComponent<BattleRankingAnnounceDialog>().gameObject);
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerSelect", () => {
 				BattleTopControlNormalVer103 top = Panel<BattleTopControlNormalVer103>("_BattlePlayerSelect");
@@ -82,6 +83,21 @@ namespace GameHost
 				medal.mMedalExchangeItemPrefab = item.gameObject;
 				return Root(medal);
 			});
+		}
+
+		// the quest result prefab in VS mode: the opponent, the points and their odds, the two squads' power, each label a format
+		static GameObject VsResult()
+		{
+			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
+			string[] texts = { "VS {0}", "{0} pt", "Grade {0}", "x{0}", "Rescue x{0}", "Revenge x{0}", "+{0} pt", "{0} pt", "Next: {0} pt", "Next: {0} wins", "{0}", "{0}" };
+			result.mLabelVS = new UILabel[texts.Length];
+			for (int i = 0; i < texts.Length; i++)
+			{
+				result.mLabelVS[i] = Scenes.Child(result.gameObject, "mLabelVS" + i).AddComponent<UILabel>();
+				result.mLabelVS[i].text = texts[i];
+			}
+			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
+			return Arrays(result, 3);
 		}
 
 		// an opponent's row, a prefab of its own: tapped, it keeps the opponent and jumps to the deck confirm panel

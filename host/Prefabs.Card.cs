@@ -296,7 +296,21 @@ namespace GameHost
 			{
 				panel.mMemberCard[i] = CardPart<UITexture>(panel.gameObject, "Member" + i + "/Card");
 				panel.mMemberLv[i] = CardPart<UILabel>(panel.gameObject, "Member" + i + "/Lv/Label");
+				GameObject change = CardButton(panel.gameObject, "Member" + i + "/ChangeButton");
+				change.GetComponent<UIButtonMessage>().target = panel.gameObject;
+				change.GetComponent<UIButtonMessage>().functionName = "OnClickMemberChange_" + i;
 			}
+			// the total power: its title and a sprite a digit (deeper than the scene's parts are made up)
+			TotalPowerComponent power = panel.mTotalPower;
+			if (power.mTitle == null)
+			{
+				power.mTitle = CardPart<UISprite>(power.gameObject, "mTitle");
+			}
+			if (power.mNum.mBaseObj == null)
+			{
+				power.mNum.mBaseObj = CardPart(power.mNum.gameObject, "mBaseObj");
+			}
+			Number(power.mNum);
 			return go;
 		}
 
@@ -304,9 +318,11 @@ namespace GameHost
 		{
 			GameObject go = CardTab(null);
 			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
-			// the tab's back button, which the member select points at itself
-			go.AddComponent<PanelAddStatScript>();
-			CardPart(go, "holder/buttonRev").AddComponent<UIButtonMessage_bis>();
+			// the tab's header with its back button, which the member select points at itself: it stands in the tab holder
+			GameObject header = CardPart(go, "Header");
+			header.AddComponent<PanelAddStatScript>();
+			CardPart(header, "holder/buttonRev").AddComponent<UIButtonMessage_bis>();
+			go.AddComponent<TabHeader>().mHeader = header;
 			CardPart(go, "Select").AddComponent<DeckEdit.DeckMemberSelectController>();
 			return go;
 		}
@@ -345,6 +361,25 @@ namespace GameHost
 			cellPart.parentController = album;
 			album.listCellPref = cell;
 			return go;
+		}
+	}
+
+	// A tab's header (its PanelAddStatScript and back button) shown in the scene's tab holder while the tab is, as the panel system placed it
+	public class TabHeader : MonoBehaviour
+	{
+		public GameObject mHeader;
+
+		void Awake()
+		{
+			mHeader.transform.parent = GameContext.instance.getTabHolder().transform;
+		}
+
+		void OnDestroy()
+		{
+			if (mHeader != null)
+			{
+				Destroy(mHeader);
+			}
 		}
 	}
 

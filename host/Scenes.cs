@@ -24,6 +24,8 @@ namespace GameHost
 				context.gameObject.AddComponent<AudioListener>();
 				context.mAudioDB = null;
 				context.mBattleCalc = null;
+				// the tab holder: made under the main screen's "holderTop" when a tab needs it (getTabHolder)
+				context.mTabHolder = null;
 			}
 			// the managers stand in the scene before bootScript, so that they start first
 			Manager<ServerManager>();
@@ -112,6 +114,7 @@ namespace GameHost
 			scene.mFSM = fsm;
 			MainScreenScript main = scene.mMainScreen.gameObject.AddComponent<MainScreenScript>();
 			main.mMainBackGroundCtrlScript.mMypageBgStr = "MypageBgPrefab";
+			Child(main.gameObject, "holderTop");
 			// the bottom menu: a button a tab
 			GameObject menu = Child(main.gameObject, "Menu");
 			// the tabs _Battle to _Other in their order, as MainScreenScript counts them, then my page's

@@ -471,6 +471,11 @@ namespace GameServer
 				e["score"] = S(100 * (i + 1));
 				enemies.Add(e);
 			}
+			// the squad's six main places: an empty place is a card without id
+			for (int i = o.Deck.Count; i < 6; i++)
+			{
+				deckData["main_card_id" + S(i)] = new Hashtable { { "card_mst_id", "0" } };
+			}
 			fight.Stage = stage;
 			fight.Enemies = enemies;
 			Hashtable opponent = new Hashtable();
@@ -583,7 +588,11 @@ namespace GameServer
 				}
 			}
 			GradeUp(me);
+			// the money the opponent's row promised for a win or a loss
+			int money = win ? fight.WinMoney : fight.LoseMoney;
+			me.AddAsset(QuestInt("money_asset_type_id"), QuestInt("money_count_group"), money, mMaster);
 			Hashtable h = new Hashtable();
+			h["get_zeni"] = S(money);
 			h["battle_base_point"] = S(win ? BattleInt("win_point") : 0);
 			h["battle_point"] = S(Math.Abs(add));
 			h["add_battle_point"] = S(add);

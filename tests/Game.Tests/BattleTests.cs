@@ -119,27 +119,53 @@ namespace Game.Tests
 			return fsm;
 		}
 
+		// the battle tab, an opponent, the deck's start (a ticket spent); the VS stage shot through; its end on the server, the result, back to the main screen
 		[Fact]
-		public void BattleTopListsOpponentsAndStartingSpendsATicket()
+		public void AVsBattleIsPlayedToItsResult()
 		{
-			GameServer.Account player = Boot("Taro");
-			BattleTopMenuControlVer103 menu = Menu();
-			Assert.Equal("5", menu.battleTiketNumLabel.text);
-			Assert.Equal(1.5f, GameContext.instance.mBattleSystemData.RevengeOdds);
-			Press(menu, "PlayerSelectButtonClick");
-			BattleTopControlNormalVer103 top = Shown<BattleTopControlNormalVer103>();
-			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
-			Assert.False(top.revengeButtonOn.activeSelf);
-			string rival = rows[0].nameLabel.text;
-			Assert.False(string.IsNullOrEmpty(rival));
-
-			PlayMakerFSM fsm = Fight(rows[0]);
-			Assert.Equal("after_ok", fsm.Fsm.ActiveStateName);
+			GameServer.Account player = mFixture.BootToMain("Ken");
+			// ten points: the server's own Mika (ten points, one card) is offered first
+			player.BattlePoint = 10;
+			int money = player.AssetCount(3, 2);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
+			Assert.Equal("5", Shown<BattleTopMenuControlVer103>().battleTiketNumLabel.text);
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			Assert.Equal("Mika", rows[0].nameLabel.text);
+			Assert.True(UICamera.Click(rows[0].gameObject));
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>();
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage: " + game.Fsm.ActiveStateName);
 			Assert.Equal(4, player.AssetCount(3, 5));
 			Assert.Equal(4, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_TICKET));
-			Assert.Equal(rival, GameContext.instance.mBattleOpponentData.PlayerData.Name);
-			Assert.NotEmpty(GameContext.instance.mBattleOpponentData.MainDeckData);
-			Assert.NotNull(GameContext.instance.mQuestEnemyParam);
+			// a shot every 20 frames while the stage takes shots, until the result
+			int frame = 0;
+			Assert.True(GameFixture.RunUntil(() => {
+				string state = game.Fsm.ActiveStateName;
+				if (state == "VsEnemy" && ++frame % 20 == 0)
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				return state == "Result";
+			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+			// won: the server's record of the fight, and the result shown from its answer
+			GameServer.Account.BattleRecord fight = player.BattleHistory[player.BattleHistory.Count - 1];
+			Assert.Equal(1, fight.Result);
+			Assert.Equal("900000004", fight.OpponentId);
+			int points = GameContext.instance.mBattleEndData.AddBattlePoint;
+			Assert.Equal(30, points);
+			Assert.Equal(10 + points, player.BattlePoint);
+			Assert.Equal(money + 200, player.AssetCount(3, 2));
+			string result = "BB/mGameScreen/QuestResultPrefab(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result + "mButtonObj")
+				&& GameHost.Commands.Find(result + "mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait", 3000), "no result screen");
+			Assert.Equal("VS Mika", GameHost.Commands.Find(result + "mLabelVS0").GetComponent<UILabel>().text);
+			Assert.Equal("30 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
+			mFixture.Tap(result + "mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
 		}
 
 		[Fact]

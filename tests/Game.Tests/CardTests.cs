@@ -218,6 +218,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DeckMemberChangedOnTheScreenIsSavedAndThePowerSummed()
+		{
+			GameServer.Account a = Main();
+			string id = a.AddCard("1004", mFixture.Server.Master).Id.ToString();
+			string big = a.AddCard("1005", mFixture.Server.Master).Id.ToString();
+			Sync(a);
+			int slot = Array.FindIndex(a.Decks[0], m => m == "0");
+			// room for the one card and not for the other
+			a.MaxDeckCost = _Card.DeckStatus.GetCost(0) + 9;
+			Sync(a);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			string panel = Holder_ + "_MemberSelect/mDeckPanelOriginal/";
+			mFixture.Tap(panel + "Member" + slot + "/ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeckEdit.DeckMemberSelectController>() != null, 300));
+			PlayerLoop.RunFrames(3);
+			// the card over the cost is marked so
+			Assert.True(UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>().Single(p => p.GetCardData() != null && p.GetCardData().mUniqueID == big).transform.Find("isCostOver").gameObject.activeSelf);
+			Pick(id);
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][slot] == id && GameFixture.Shown(panel + "Member" + slot + "/ChangeButton"), 300));
+			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[slot].mUniqueID);
+			DeckEdit.DeckPanelComponent deck = GameObject.Find(panel.TrimEnd('/')).GetComponent<DeckEdit.DeckPanelComponent>();
+			PlayerLoop.RunFrames(2);
+			string power = _Card.DeckStatus.Get(0).totalPower.ToString();
+			Assert.Equal(power, string.Concat(deck.mTotalPower.mNum.mSprite.Reverse().Where(d => d.spriteName != "null").Select(d => d.spriteName.Substring(d.spriteName.Length - 1))));
+			Assert.Equal(string.Format("コスト：{0}/{0}", a.MaxDeckCost), deck.mLabelCost.text);
+		}
+
+		[Fact]
 		public void DeckCommitOverTheCostIsRefusedAndTheDeckStays()
 		{
 			GameServer.Account a = Main();
