@@ -35,8 +35,12 @@ namespace GameServer
 			public Account User;
 		}
 
-		// which guild an account belongs to (the guild area sets it); guild help lists fights lost by guild mates
-		public Func<Account, string> BattleGuildOf = a => null;
+		// guild help lists fights lost by guild mates: the guild an account belongs to
+		private string BattleGuildOf(Account a)
+		{
+			Guild g = GuildOf(a.PublicId);
+			return g == null ? null : g.Id.ToString();
+		}
 
 		private int mNextBattleRecordId = 1;
 
