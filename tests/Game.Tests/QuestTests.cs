@@ -179,6 +179,30 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back: " + Fsm("BB").Fsm.ActiveStateName);
 		}
 
+		// a quest broken off mid-stage: the device started again offers the resume, and the stage goes on from its saved point without stamina spent again
+		[Fact]
+		public void AStageBrokenOffIsResumedAfterARestart()
+		{
+			GameServer.Account player = mFixture.BootToMain("Breaker");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			int stamina = player.Stamina;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 3000), "not resumed");
+			Assert.True(GameContext.instance.mIsResume);
+			Assert.Equal(101, GameContext.instance.QuestMstID);
+			Assert.Equal(stamina, player.Stamina);
+			Assert.Equal("101", player.QuestInPlay);
+		}
+
 		[Fact]
 		public void TooLittleStaminaIsRefusedAndNothingIsSpent()
 		{
