@@ -115,14 +115,15 @@ namespace GameHost
 				BGMStart ok Start
 				Start ok StatusRefrection
 				Start ResumeCheck ResumePoint
-				ResumePoint ok EnemyResumePoint
+				ResumePoint ok StatusRefrection
 				ResumePoint FALSE ResumePointAlert
-				ResumePointAlert ok EnemyResumePoint
+				ResumePointAlert ok StatusRefrection
 				EnemyResumePoint ok ResumePointDamageCheck
-				EnemyResumePoint IsBoss BossCheckBefore
+				EnemyResumePoint IsBoss ResumePointDamageCheck
 				ResumePointDamageCheck Yes ResumePointDamageCheckWait
 				ResumePointDamageCheck No MakeTarget
-				ResumePointDamageCheckWait Yes MakeTarget
+				ResumePointDamageCheckWait Yes BossLastAttack
+				ResumePointDamageCheckWait TURN_CHANGE AttackPowerDisp01
 				StatusRefrection ok Walk
 				Walk ok Encount
 				Walk FAILED WalkErr
@@ -133,7 +134,7 @@ namespace GameHost
 				VsStart ok MakeTarget
 				BossCheckBefore TRUE BossEncount
 				BossCheckBefore FALSE MakeTarget
-				BossCheckBefore ResumeCheck MakeTarget
+				BossCheckBefore ResumeCheck EnemyResumePoint
 				BossEncount ok BossTargetLoad
 				BossTargetLoad ok BossBGMStart
 				BossBGMStart ok MakeTarget

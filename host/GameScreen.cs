@@ -105,12 +105,12 @@ namespace GameHost
 				enemy.GetComponent<NormalEnemyScript>().mEnemyStatusDispScript = null;
 			}
 
-			// the score and the coins
+			// the score, the coins and the items dropped
 			ScoreDispScript score = game.mScoreDispScript;
-			score.mScoreTextDisp = new ScoreTextDisp[2];
+			score.mScoreTextDisp = new ScoreTextDisp[3];
 			for (int i = 0; i < score.mScoreTextDisp.Length; i++)
 			{
-				GameObject text = Scenes.Child(score.gameObject, i == 0 ? "Score" : "Coin");
+				GameObject text = Scenes.Child(score.gameObject, new[] { "Score", "Coin", "Item" }[i]);
 				score.mScoreTextDisp[i] = new ScoreTextDisp { mScoreText = text.AddComponent<UILabel>(), mTweenScale = text.AddComponent<TweenScale>() };
 			}
 
@@ -280,7 +280,8 @@ namespace GameHost
 		static GameObject MakeTarget(string name)
 		{
 			GameObject go = new GameObject(name);
-			TargetResumeScript resume = go.AddComponent<TargetResumeScript>();
+			// only the coins, boxes and hearts keep their hit points (a digit each) for the resume
+			TargetResumeScript resume = null;
 			switch (name)
 			{
 			case "chacker":
@@ -294,6 +295,7 @@ namespace GameHost
 				SphereCollider coin = go.AddComponent<SphereCollider>();
 				coin.radius = 16f;
 				coin.isTrigger = true;
+				resume = go.AddComponent<TargetResumeScript>();
 				go.AddComponent<TargetCoinScript>();
 				break;
 			case "boxGld":
@@ -301,11 +303,15 @@ namespace GameHost
 			case "boxFev":
 			case "boxEv":
 				go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 40f);
-				go.AddComponent<TargetTBoxScript>();
+				resume = go.AddComponent<TargetResumeScript>();
+				TargetTBoxScript box = go.AddComponent<TargetTBoxScript>();
+				box.mHitPoint = box.mHitPointBase = 1f;
 				break;
 			case "life":
 				go.AddComponent<SphereCollider>().radius = 16f;
-				go.AddComponent<TargetHeartScript>();
+				resume = go.AddComponent<TargetResumeScript>();
+				TargetHeartScript heart = go.AddComponent<TargetHeartScript>();
+				heart.mHitPoint = heart.mHitPointBase = 1f;
 				break;
 			case "barB":
 			case "barR":
@@ -333,6 +339,16 @@ namespace GameHost
 				{
 					f.SetValue(mb, resume);
 				}
+			}
+			if (resume != null)
+			{
+				resume.mHitPoint = 1f;
+			}
+			// the engine's made-up stand-in for the reference would count as a target of its own
+			Transform madeUp = go.transform.Find("mTargetResumeScript");
+			if (madeUp != null)
+			{
+				UnityEngine.Object.DestroyImmediate(madeUp.gameObject);
 			}
 			return go;
 		}

@@ -196,7 +196,7 @@ namespace Game.Tests
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
 			mFixture.Tap("CommonDialog/Button1");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 3000), "not resumed");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 3000), "not resumed: " + Fsm("BB").Fsm.ActiveStateName);
 			Assert.True(GameContext.instance.mIsResume);
 			Assert.Equal(101, GameContext.instance.QuestMstID);
 			Assert.Equal(stamina, player.Stamina);
