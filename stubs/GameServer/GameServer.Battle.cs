@@ -424,7 +424,15 @@ namespace GameServer
 			{
 				guildHelpId = null;
 			}
-			if (!FreeBattleNow())
+			// a challenger met after an event quest: the one the quest's end named, once, without a ticket
+			string encounter;
+			bool encount = (Text(r.Data, "encount_battle") ?? string.Empty).ToLowerInvariant() is "true" or "1";
+			if (encount && (!mEncounters.TryGetValue(me, out encounter) || encounter != o.Id))
+			{
+				return Error(ERR_NO_OPPONENT);
+			}
+			mEncounters.Remove(me);
+			if (!encount && !FreeBattleNow())
 			{
 				if (me.AssetCount(3, 5) <= 0)
 				{
@@ -456,12 +464,11 @@ namespace GameServer
 			me.CurrentFight = fight;
 
 			Hashtable stage = Master.Copy(mMaster.List("battle_stages")[me.BattleEntry % mMaster.List("battle_stages").Count]) as Hashtable;
-			Hashtable deckData = new Hashtable();
+			Hashtable deckData = OpponentDeck(o);
 			ArrayList enemies = new ArrayList();
 			for (int i = 0; i < o.Deck.Count; i++)
 			{
 				Hashtable card = mMaster.Card(o.Deck[i]);
-				deckData["main_card_id" + S(i)] = card;
 				Hashtable e = new Hashtable();
 				e["enemy_mst_id"] = o.Deck[i];
 				e["wave"] = "1";
@@ -475,11 +482,6 @@ namespace GameServer
 				e["score"] = S(100 * (i + 1));
 				enemies.Add(e);
 			}
-			// the squad's six main places: an empty place is a card without id
-			for (int i = o.Deck.Count; i < 6; i++)
-			{
-				deckData["main_card_id" + S(i)] = new Hashtable { { "card_mst_id", "0" } };
-			}
 			fight.Stage = stage;
 			fight.Enemies = enemies;
 			Hashtable opponent = new Hashtable();
@@ -492,6 +494,17 @@ namespace GameServer
 			h["user_data"] = UserData(me);
 			h["asset_data"] = AssetBlock(me);
 			return h;
+		}
+
+		// The opponent's squad as the client reads it: six main places, an empty place a card without id.
+		private Hashtable OpponentDeck(Opponent o)
+		{
+			Hashtable deckData = new Hashtable();
+			for (int i = 0; i < 6; i++)
+			{
+				deckData["main_card_id" + S(i)] = i < o.Deck.Count ? mMaster.Card(o.Deck[i]) : new Hashtable { { "card_mst_id", "0" } };
+			}
+			return deckData;
 		}
 
 		// The fight the client was in when it stopped: its stage and the opponent's squad again, nothing spent again.

@@ -530,6 +530,27 @@ namespace GameServer
 			}
 			h["bakusou_result"] = result;
 			a.QuestTreasureMeters.Clear();
+			// the run that passes the event's challenger mark brings a rival: the player nearest in battle points
+			int mark = Master.ToInt(ev["challenger_point"]);
+			if (mark > 0 && before < mark && mark <= a.EventPoint)
+			{
+				List<Opponent> rivals = AllOpponents().FindAll(o => o.Id != a.PublicId && o.Deck.Count > 0);
+				rivals.Sort((x, y) => (x.User == null).CompareTo(y.User == null) != 0 ? (x.User == null).CompareTo(y.User == null) : Math.Abs(x.Point - a.BattlePoint).CompareTo(Math.Abs(y.Point - a.BattlePoint)));
+				if (rivals.Count > 0)
+				{
+					Opponent rival = rivals[0];
+					mEncounters[a] = rival.Id;
+					Hashtable opponent = new Hashtable();
+					opponent["vs_player"] = VsPlayer(a, rival, 0, null);
+					opponent["deck_data"] = OpponentDeck(rival);
+					h["encount_battle"] = true;
+					h["battle_opponent_data"] = opponent;
+					h["battle_system_data"] = BattleSystemBlock();
+				}
+			}
 		}
+
+		// the rival each player met after an event quest, until the fight starts
+		private readonly Dictionary<Account, string> mEncounters = new Dictionary<Account, string>();
 	}
 }

@@ -140,14 +140,7 @@ namespace Game.Tests
 		{
 			GameServer.Account player = mFixture.BootToMain("Runner");
 			int drinks = player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
-			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_Menu/EventOpen");
-			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Exists(l => l.text == "Go to the event quest"), 600));
-			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.text == "Go to the event quest"));
-			PlayerLoop.RunFrames(30);
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0002");
-			Assert.Equal(QuestDataList.Category.Special_Stage, GameContext.instance.mQuestCategory);
-			PlayStage(player, "A0004", "201");
+			PlayEventStage(player);
 			string result = "BB/mGameScreen/EventResultPrefab(Clone)";
 			string popup = "BB/mGameScreen/mEffectHolder/EventRewardPrefab(Clone)";
 			string reached = null;
@@ -177,6 +170,41 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>() != null, 3000), "no story");
 			UICamera.Click(UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>().transform.Find("SkipButton").gameObject);
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back: " + Fsm("BB").Fsm.ActiveStateName);
+		}
+
+		// the event page's jump to the event quests, the Bakusou stage played to its end
+		void PlayEventStage(GameServer.Account player)
+		{
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_Menu/EventOpen");
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Exists(l => l.text == "Go to the event quest"), 600));
+			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.text == "Go to the event quest"));
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0002");
+			Assert.Equal(QuestDataList.Category.Special_Stage, GameContext.instance.mQuestCategory);
+			PlayStage(player, "A0004", "201");
+		}
+
+		// the Bakusou run that passes the challenger mark (1000 points): a rival named by the quest's end, the scene goes from the result straight into the VS fight with them, no ticket spent
+		[Fact]
+		public void AnEventClearPastTheChallengerMarkLeadsIntoTheEncounterBattle()
+		{
+			GameServer.Account player = mFixture.BootToMain("Challenged");
+			player.EventPoint = 900;
+			int tickets = player.AssetCount(3, 5);
+			PlayEventStage(player);
+			Assert.True(GameContext.instance.mPlayerStat.EncountBattle);
+			string rival = GameContext.instance.mBattleOpponentData.PlayerData.PublicId;
+			Assert.NotEqual(player.PublicId, rival);
+			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			string result = "BB/mGameScreen/EventResultPrefab(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result) && Fsm(result).Fsm.ActiveStateName == "ButtonWait", 3000), "no event result");
+			mFixture.Tap(result + "/mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => player.CurrentFight != null, 3000), "no encounter: " + Fsm("BB").Fsm.ActiveStateName);
+			Assert.Equal(rival, player.CurrentFight.OpponentId);
+			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
+			Assert.Equal(tickets, player.AssetCount(3, 5));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 3000), "no fight: " + Fsm("BB").Fsm.ActiveStateName);
 		}
 
 		// a quest broken off mid-stage: the device started again offers the resume, and the stage goes on from its saved point without stamina spent again
