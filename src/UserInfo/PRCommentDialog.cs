@@ -1,17 +1,15 @@
 using UnityEngine;
 
 // Shows a player's whole PR comment; its CloseButton closes it
-public class PRCommentDialog : MonoBehaviour
+public class PRCommentDialog : MonoBehaviourSingleton<PRCommentDialog>
 {
-	static PRCommentDialog sInstance;
-
 	public class CloseButton : MonoBehaviour
 	{
 		public void OnClick()
 		{
-			if (sInstance != null)
+			if (IsInstance())
 			{
-				sInstance.Close();
+				GetInstance().Close();
 			}
 		}
 	}
@@ -19,20 +17,8 @@ public class PRCommentDialog : MonoBehaviour
 	UILabel mComment;
 	GameObject mCloseButton;
 
-	public static PRCommentDialog GetInstance()
+	protected override void PostAwake()
 	{
-		if (sInstance == null)
-		{
-			GameObject go = new GameObject("PRCommentDialog");
-			DontDestroyOnLoad(go);
-			go.AddComponent<PRCommentDialog>();
-		}
-		return sInstance;
-	}
-
-	void Awake()
-	{
-		sInstance = this;
 		GameObject comment = new GameObject("Comment");
 		comment.transform.parent = transform;
 		mComment = comment.AddComponent<UILabel>();
@@ -41,14 +27,6 @@ public class PRCommentDialog : MonoBehaviour
 		mCloseButton.transform.parent = transform;
 		mCloseButton.AddComponent<CloseButton>();
 		mCloseButton.SetActive(false);
-	}
-
-	void OnDestroy()
-	{
-		if (sInstance == this)
-		{
-			sInstance = null;
-		}
 	}
 
 	public void ShowDialog(string comment)

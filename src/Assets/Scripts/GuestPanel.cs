@@ -1,19 +1,17 @@
 using UnityEngine;
 
 // The panel presenting the helper player of a quest after the result (name, guild, leader card); its CloseButton closes it
-public class GuestPanel : MonoBehaviour
+public class GuestPanel : MonoBehaviourSingleton<GuestPanel>
 {
 	public delegate void ClosedFunction();
-
-	static GuestPanel sInstance;
 
 	public class CloseButton : MonoBehaviour
 	{
 		public void OnClick()
 		{
-			if (sInstance != null)
+			if (IsInstance())
 			{
-				sInstance.Close();
+				GetInstance().Close();
 			}
 		}
 	}
@@ -27,20 +25,8 @@ public class GuestPanel : MonoBehaviour
 	ClosedFunction mClosed;
 	bool mShow;
 
-	public static GuestPanel GetInstance()
+	protected override void PostAwake()
 	{
-		if (sInstance == null)
-		{
-			GameObject go = new GameObject("GuestPanel");
-			DontDestroyOnLoad(go);
-			go.AddComponent<GuestPanel>();
-		}
-		return sInstance;
-	}
-
-	void Awake()
-	{
-		sInstance = this;
 		mNameLabel = makeLabel("Name");
 		mGuildLabel = makeLabel("GuildName");
 		mIdLabel = makeLabel("PublicId");
@@ -50,14 +36,6 @@ public class GuestPanel : MonoBehaviour
 		mCloseButton.transform.parent = transform;
 		mCloseButton.AddComponent<CloseButton>();
 		setVisible(false);
-	}
-
-	void OnDestroy()
-	{
-		if (sInstance == this)
-		{
-			sInstance = null;
-		}
 	}
 
 	UILabel makeLabel(string name)

@@ -1,20 +1,18 @@
 using UnityEngine;
 
 // The floating profile of another player, by public id; its CloseButton closes it
-public class AnyoneProfileFloatPanel : MonoBehaviour
+public class AnyoneProfileFloatPanel : MonoBehaviourSingleton<AnyoneProfileFloatPanel>
 {
 	public delegate void ClosedFunction();
 	public delegate void GreetingRegistFunction(bool result);
-
-	static AnyoneProfileFloatPanel sInstance;
 
 	public class CloseButton : MonoBehaviour
 	{
 		public void OnClick()
 		{
-			if (sInstance != null)
+			if (IsInstance())
 			{
-				sInstance.Close();
+				GetInstance().Close();
 			}
 		}
 	}
@@ -26,20 +24,9 @@ public class AnyoneProfileFloatPanel : MonoBehaviour
 	GreetingRegistFunction mGreetingRegist;
 	bool mShow;
 
-	public static AnyoneProfileFloatPanel GetInstance()
-	{
-		if (sInstance == null)
-		{
-			GameObject go = new GameObject("AnyoneProfileFloatPanel");
-			DontDestroyOnLoad(go);
-			go.AddComponent<AnyoneProfileFloatPanel>();
-		}
-		return sInstance;
-	}
-
 	public static bool IsShowDialog()
 	{
-		return sInstance != null && sInstance.mShow;
+		return IsInstance() && GetInstance().mShow;
 	}
 
 	public static bool IsExecDialog()
@@ -47,9 +34,8 @@ public class AnyoneProfileFloatPanel : MonoBehaviour
 		return IsShowDialog();
 	}
 
-	void Awake()
+	protected override void PostAwake()
 	{
-		sInstance = this;
 		GameObject id = new GameObject("PublicId");
 		id.transform.parent = transform;
 		mIdLabel = id.AddComponent<UILabel>();
@@ -58,14 +44,6 @@ public class AnyoneProfileFloatPanel : MonoBehaviour
 		mCloseButton.transform.parent = transform;
 		mCloseButton.AddComponent<CloseButton>();
 		mCloseButton.SetActive(false);
-	}
-
-	void OnDestroy()
-	{
-		if (sInstance == this)
-		{
-			sInstance = null;
-		}
 	}
 
 	public void SetPublicId(string publicId)

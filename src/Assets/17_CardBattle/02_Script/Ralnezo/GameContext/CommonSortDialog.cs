@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The sort dialog of the card lists: tabs (order) and sort buttons (key); Tab<i>, Sort<i> and CloseButton are its buttons
-public class CommonSortDialog : MonoBehaviour
+public class CommonSortDialog : MonoBehaviourSingleton<CommonSortDialog>
 {
 	public delegate bool SelectFunction(CommonSortDialog dialog, int index, int prevIndex);
 	public delegate void CloseFunction(CommonSortDialog dialog);
-
-	static CommonSortDialog sInstance;
 
 	public class Button : MonoBehaviour
 	{
@@ -41,20 +39,9 @@ public class CommonSortDialog : MonoBehaviour
 		get { return mIsOpen; }
 	}
 
-	public static CommonSortDialog GetInstance()
-	{
-		if (sInstance == null)
-		{
-			GameObject go = new GameObject("CommonSortDialog");
-			DontDestroyOnLoad(go);
-			go.AddComponent<CommonSortDialog>();
-		}
-		return sInstance;
-	}
-
 	public static bool IsShowDialog()
 	{
-		return sInstance != null && sInstance.mIsOpen;
+		return IsInstance() && GetInstance().mIsOpen;
 	}
 
 	public static bool IsExecDialog()
@@ -62,9 +49,8 @@ public class CommonSortDialog : MonoBehaviour
 		return IsShowDialog();
 	}
 
-	void Awake()
+	protected override void PostAwake()
 	{
-		sInstance = this;
 		GameObject title = new GameObject("Title");
 		title.transform.parent = transform;
 		mTitle = title.AddComponent<UILabel>();
@@ -73,14 +59,6 @@ public class CommonSortDialog : MonoBehaviour
 		mCloseButton.transform.parent = transform;
 		mCloseButton.AddComponent<Button>().mIndex = -1;
 		mCloseButton.SetActive(false);
-	}
-
-	void OnDestroy()
-	{
-		if (sInstance == this)
-		{
-			sInstance = null;
-		}
 	}
 
 	public void SetTitle(string title)

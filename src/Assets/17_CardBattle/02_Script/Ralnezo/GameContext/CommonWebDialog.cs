@@ -1,21 +1,19 @@
 using UnityEngine;
 
 // A dialog showing a web page of the server; its CloseButton closes the page
-public class CommonWebDialog : MonoBehaviour
+public class CommonWebDialog : MonoBehaviourSingleton<CommonWebDialog>
 {
 	public delegate void OpeningFunction(string url, Rect rect);
 	public delegate void ClosedFunction();
 	public delegate void NextCallFunction();
 
-	static CommonWebDialog sInstance;
-
 	public class CloseButton : MonoBehaviour
 	{
 		public void OnClick()
 		{
-			if (sInstance != null)
+			if (IsInstance())
 			{
-				sInstance.close(true);
+				GetInstance().close(true);
 			}
 		}
 	}
@@ -28,37 +26,17 @@ public class CommonWebDialog : MonoBehaviour
 	bool mPending;
 	bool mShow;
 
-	public static CommonWebDialog GetInstance()
-	{
-		if (sInstance == null)
-		{
-			GameObject go = new GameObject("CommonWebDialog");
-			DontDestroyOnLoad(go);
-			go.AddComponent<CommonWebDialog>();
-		}
-		return sInstance;
-	}
-
 	public static bool Exist()
 	{
-		return sInstance != null;
+		return IsInstance();
 	}
 
-	void Awake()
+	protected override void PostAwake()
 	{
-		sInstance = this;
 		mCloseButton = new GameObject("CloseButton");
 		mCloseButton.transform.parent = transform;
 		mCloseButton.AddComponent<CloseButton>();
 		mCloseButton.SetActive(false);
-	}
-
-	void OnDestroy()
-	{
-		if (sInstance == this)
-		{
-			sInstance = null;
-		}
 	}
 
 	public bool IsShow()
