@@ -68,22 +68,22 @@ namespace GameServer
 					bundles.Add(Master.Copy(row));
 				}
 			}
-			mHandlers["battle/menu/"] = BattleMenu;
+			mHandlers["battle/menu/"] = Session(BattleMenu);
 			mHandlers["battle/playerSelect/"] = r => PlayerSelect(r, "default");
 			mHandlers["battle/playerSelect/default/"] = r => PlayerSelect(r, "default");
 			mHandlers["battle/playerSelect/revenge/"] = r => PlayerSelect(r, "revenge");
 			mHandlers["battle/playerSelect/guildhelp/"] = r => PlayerSelect(r, "guildhelp");
-			mHandlers["battle/startBattle/"] = StartBattle;
-			mHandlers["battle/resumeBattle/"] = ResumeBattle;
-			mHandlers["battle/endBattle/"] = EndBattle;
-			mHandlers["battle/battleHistory/"] = BattleHistory;
-			mHandlers["battle/rankingTop/"] = RankingTopPage;
-			mHandlers["battle/rankingLatest/"] = RankingLatest;
-			mHandlers["battle/rankingHistory/"] = RankingHistory;
-			mHandlers["battle/battleGradeHistory/"] = GradeHistory;
+			mHandlers["battle/startBattle/"] = Session(StartBattle);
+			mHandlers["battle/resumeBattle/"] = Session(ResumeBattle);
+			mHandlers["battle/endBattle/"] = Session(EndBattle);
+			mHandlers["battle/battleHistory/"] = Session(BattleHistory);
+			mHandlers["battle/rankingTop/"] = Session(RankingTopPage);
+			mHandlers["battle/rankingLatest/"] = Session(RankingLatest);
+			mHandlers["battle/rankingHistory/"] = Session(RankingHistory);
+			mHandlers["battle/battleGradeHistory/"] = Session(GradeHistory);
 			mPages["battle/rewardRanking/"] = RewardRanking;
-			mHandlers["medalExchange/list/"] = MedalList;
-			mHandlers["medalExchange/exec/"] = MedalExec;
+			mHandlers["medalExchange/list/"] = Session(MedalList);
+			mHandlers["medalExchange/exec/"] = Session(MedalExec);
 		}
 
 		private Hashtable BattleTable { get { return mMaster.Table("battle"); } }
@@ -300,10 +300,6 @@ namespace GameServer
 
 		private object BattleMenu(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			RollWeek(r.User);
 			Hashtable h = new Hashtable();
 			h["battle_system_data"] = BattleSystemBlock();
@@ -398,10 +394,6 @@ namespace GameServer
 
 		private object StartBattle(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account me = r.User;
 			RollWeek(me);
 			Opponent o = FindOpponent(Text(r.Data, "vs_player_public_id"));
@@ -510,10 +502,6 @@ namespace GameServer
 		// The fight the client was in when it stopped: its stage and the opponent's squad again, nothing spent again.
 		private object ResumeBattle(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account.BattleFight fight = r.User.CurrentFight;
 			if (fight == null || fight.OpponentId != Text(r.Data, "vs_player_public_id"))
 			{
@@ -531,10 +519,6 @@ namespace GameServer
 		// The end of the fight the client sends ("win", "lose", "retired", "timeup"), with the player's new data.
 		private object EndBattle(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string result = Text(r.Data, "result");
 			if (Array.IndexOf(new[] { "win", "lose", "retired", "timeup" }, result) < 0 || r.User.CurrentFight == null
 				|| r.User.CurrentFight.OpponentId != Text(r.Data, "vs_player_public_id"))
@@ -644,10 +628,6 @@ namespace GameServer
 
 		private object BattleHistory(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			List<Opponent> all = AllOpponents();
 			ArrayList list = new ArrayList();
 			foreach (Account.BattleRecord rec in r.User.BattleHistory)
@@ -706,10 +686,6 @@ namespace GameServer
 
 		private object RankingTopPage(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			List<ArrayList> rows = RankingRows(r.User, -1);
 			int size = Math.Max(1, Master.ToInt(r.Data["sz"]));
 			int mine = MyIndex(rows);
@@ -743,10 +719,6 @@ namespace GameServer
 		// The week closed last, from the row "idx" on, keyed "w<place>".
 		private object RankingLatest(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			int week = WeekIndex(DateTime.UtcNow) - 1;
 			List<ArrayList> rows = RankingRows(r.User, week);
 			int from = Math.Max(0, Master.ToInt(r.Data["idx"]));
@@ -783,10 +755,6 @@ namespace GameServer
 
 		private object RankingHistory(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account me = r.User;
 			RollWeek(me);
 			int last = WeekIndex(DateTime.UtcNow) - 1;
@@ -819,10 +787,6 @@ namespace GameServer
 
 		private object GradeHistory(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["usr_battle_grade_history"] = GradeHistoryList(r.User);
 			return h;
@@ -905,10 +869,6 @@ namespace GameServer
 
 		private object MedalList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["list"] = MedalLists(r.User);
 			return h;
@@ -916,10 +876,6 @@ namespace GameServer
 
 		private object MedalExec(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			int id = Master.ToInt(r.Data["exid"]);
 			Hashtable row = null;

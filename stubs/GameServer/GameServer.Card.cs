@@ -12,17 +12,17 @@ namespace GameServer
 		{
 			MergeRows("cards", "card_rows");
 			MergeRows("card_skills", "card_skill_rows");
-			mHandlers["fusion/proc/"] = FusionProc;
-			mHandlers["awake/proc/"] = AwakeProc;
-			mHandlers["sell/proc/"] = SellProc;
-			mHandlers["card/protectCard/"] = ProtectCard;
+			mHandlers["fusion/proc/"] = Session(FusionProc);
+			mHandlers["awake/proc/"] = Session(AwakeProc);
+			mHandlers["sell/proc/"] = Session(SellProc);
+			mHandlers["card/protectCard/"] = Session(ProtectCard);
 			mHandlers["card/getCardText/"] = CardText;
-			mHandlers["editDeckCommit/"] = EditDeckCommit;
-			mHandlers["editDeckRefresh/"] = EditDeckRefresh;
-			mHandlers["albumList/"] = AlbumList;
-			mHandlers["albumItem/"] = AlbumItem;
-			mHandlers["albumBonus/"] = AlbumBonus;
-			mHandlers["albumBonusReceive/"] = AlbumBonusReceive;
+			mHandlers["editDeckCommit/"] = Session(EditDeckCommit);
+			mHandlers["editDeckRefresh/"] = Session(EditDeckRefresh);
+			mHandlers["albumList/"] = Session(AlbumList);
+			mHandlers["albumItem/"] = Session(AlbumItem);
+			mHandlers["albumBonus/"] = Session(AlbumBonus);
+			mHandlers["albumBonusReceive/"] = Session(AlbumBonusReceive);
 		}
 
 		// the card area's extra master rows join the shared tables
@@ -205,10 +205,6 @@ namespace GameServer
 		private object FusionProc(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			Account.Card baseCard = a.FindCard(Text(r.Data, "base"));
 			List<Account.Card> materials = new List<Account.Card>();
 			foreach (string id in Ids(r.Data["materials"]))
@@ -311,10 +307,6 @@ namespace GameServer
 		private object AwakeProc(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			Account.Card baseCard = a.FindCard(Text(r.Data, "base"));
 			Account.Card material = a.FindCard(Text(r.Data, "material"));
 			if (baseCard == null || material == null || baseCard == material || material.Protected || baseCard.MstId != material.MstId
@@ -363,10 +355,6 @@ namespace GameServer
 		private object SellProc(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			List<Account.Card> sold = new List<Account.Card>();
 			foreach (string id in Ids(r.Data["cards"]))
 			{
@@ -399,10 +387,6 @@ namespace GameServer
 		private object ProtectCard(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			Account.Card c = a.FindCard(Text(r.Data, "card_data_id"));
 			if (c == null)
 			{
@@ -435,10 +419,6 @@ namespace GameServer
 		private object EditDeckCommit(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			int index = Master.ToInt(r.Data["deck_index"]);
 			if (index < 0 || index >= a.Decks.Count)
 			{
@@ -501,10 +481,6 @@ namespace GameServer
 
 		private object EditDeckRefresh(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["deck_data"] = DeckBlock(r.User);
 			return h;
@@ -526,10 +502,6 @@ namespace GameServer
 		private object AlbumList(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			HashSet<string> met = Discovered(a);
 			List<string> ids = new List<string>();
 			foreach (DictionaryEntry e in mMaster.Table("cards"))
@@ -569,10 +541,6 @@ namespace GameServer
 		private object AlbumItem(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			string id = Text(r.Data, "card_mst_id");
 			if (id == null || mMaster.Card(id) == null || !Discovered(a).Contains(id))
 			{
@@ -606,10 +574,6 @@ namespace GameServer
 		private object AlbumBonus(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			ArrayList list = new ArrayList();
 			foreach (Hashtable b in mMaster.List("album_bonus"))
 			{
@@ -634,10 +598,6 @@ namespace GameServer
 		private object AlbumBonusReceive(Request r)
 		{
 			Account a = r.User;
-			if (a == null)
-			{
-				return Error("2");
-			}
 			int id = Master.ToInt(r.Data["album_bonus_mst_id"]);
 			foreach (Hashtable b in mMaster.List("album_bonus"))
 			{

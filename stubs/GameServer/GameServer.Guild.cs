@@ -86,28 +86,28 @@ namespace GameServer
 			mPages["guildTop/"] = GuildTopPage;
 			mPages["userBoard/agreement/"] = BoardAgreementPage;
 			mPages["userBoard/agreement/accept/"] = BoardAgreementAccept;
-			mHandlers["guildCreateSubmit/"] = GuildCreate;
-			mHandlers["guildResetting/"] = GuildResetting;
-			mHandlers["guildSearchGuild/"] = GuildSearch;
-			mHandlers["guildSearchGuildRespectAdd/"] = GuildSearchRespectAdd;
-			mHandlers["guildAnyoneProfile/"] = GuildAnyoneProfile;
-			mHandlers["guildAnyoneProfileRespectAdd/"] = GuildAnyoneRespectAdd;
-			mHandlers["guildAnyoneProfileRespectEnd/"] = GuildAnyoneRespectEnd;
-			mHandlers["guildAnyoneProfileCampa/"] = GuildAnyoneCampa;
-			mHandlers["respectGuildList/"] = RespectGuildList;
-			mHandlers["respectGuildListRemove/"] = RespectGuildListRemove;
-			mHandlers["guildMemberInvSearch/"] = GuildInvSearch;
-			mHandlers["guildMemberInvPost/"] = GuildInvPost;
-			mHandlers["guildMemberInvHistory/"] = GuildInvHistory;
-			mHandlers["guildMemberInvCancel/"] = GuildInvCancel;
-			mHandlers["guildBoard/"] = GuildBoardList;
-			mHandlers["guildBoardPost/"] = GuildBoardPost;
-			mHandlers["guildBoardDelete/"] = GuildBoardDelete;
-			mHandlers["userBoard/threadList/"] = ThreadList;
-			mHandlers["userBoard/threadDetail/"] = ThreadDetail;
-			mHandlers["userBoard/threadCreate/"] = ThreadCreate;
-			mHandlers["userBoard/messagePost/"] = MessagePost;
-			mHandlers["userBoard/messageDelete/"] = MessageDelete;
+			mHandlers["guildCreateSubmit/"] = Session(GuildCreate);
+			mHandlers["guildResetting/"] = Session(GuildResetting);
+			mHandlers["guildSearchGuild/"] = Session(GuildSearch);
+			mHandlers["guildSearchGuildRespectAdd/"] = Session(GuildSearchRespectAdd);
+			mHandlers["guildAnyoneProfile/"] = Session(GuildAnyoneProfile);
+			mHandlers["guildAnyoneProfileRespectAdd/"] = Session(GuildAnyoneRespectAdd);
+			mHandlers["guildAnyoneProfileRespectEnd/"] = Session(GuildAnyoneRespectEnd);
+			mHandlers["guildAnyoneProfileCampa/"] = Session(GuildAnyoneCampa);
+			mHandlers["respectGuildList/"] = Session(RespectGuildList);
+			mHandlers["respectGuildListRemove/"] = Session(RespectGuildListRemove);
+			mHandlers["guildMemberInvSearch/"] = Session(GuildInvSearch);
+			mHandlers["guildMemberInvPost/"] = Session(GuildInvPost);
+			mHandlers["guildMemberInvHistory/"] = Session(GuildInvHistory);
+			mHandlers["guildMemberInvCancel/"] = Session(GuildInvCancel);
+			mHandlers["guildBoard/"] = Session(GuildBoardList);
+			mHandlers["guildBoardPost/"] = Session(GuildBoardPost);
+			mHandlers["guildBoardDelete/"] = Session(GuildBoardDelete);
+			mHandlers["userBoard/threadList/"] = Session(ThreadList);
+			mHandlers["userBoard/threadDetail/"] = Session(ThreadDetail);
+			mHandlers["userBoard/threadCreate/"] = Session(ThreadCreate);
+			mHandlers["userBoard/messagePost/"] = Session(MessagePost);
+			mHandlers["userBoard/messageDelete/"] = Session(MessageDelete);
 		}
 
 		private Hashtable GuildGame { get { return mMaster.Table("guild_game"); } }
@@ -284,10 +284,6 @@ namespace GameServer
 		// err 6: no name; err 3: a name or comment that cannot be used (too long, an NG word, taken, or the player is in a guild already)
 		private object GuildCreate(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string name = (Text(r.Data, "name") ?? string.Empty).Trim();
 			string comment = Text(r.Data, "comment") ?? string.Empty;
 			if (Blank(name).Length == 0)
@@ -323,10 +319,6 @@ namespace GameServer
 		// err 1: a wrong setting; err 2: only the head may change them; err 3: an NG word; err 6: the name cannot be used
 		private object GuildResetting(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildOf(r.User.PublicId);
 			if (g == null || g.Head != r.User.PublicId)
 			{
@@ -395,10 +387,6 @@ namespace GameServer
 
 		private object GuildSearch(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return SearchAnswer(r);
 		}
 
@@ -426,10 +414,6 @@ namespace GameServer
 
 		private object GuildSearchRespectAdd(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string head = Text(r.Data, "public_id");
 			Guild g = mGuilds.Find(x => x.Head == head);
 			string err = RespectError(r.User, g);
@@ -474,19 +458,11 @@ namespace GameServer
 
 		private object GuildAnyoneProfile(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return AnyoneAnswer(r.User, Master.ToInt(r.Data["team_id"]));
 		}
 
 		private object GuildAnyoneRespectAdd(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			int id = Master.ToInt(r.Data["team_id"]);
 			string err = RespectError(r.User, GuildById(id));
 			if (err != null)
@@ -499,10 +475,6 @@ namespace GameServer
 
 		private object GuildAnyoneRespectEnd(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			int id = Master.ToInt(r.Data["team_id"]);
 			r.User.RespectedGuilds.Remove(id);
 			return AnyoneAnswer(r.User, id);
@@ -511,10 +483,6 @@ namespace GameServer
 		// gives the guild some of the player's GP; respect_status names why not (no such guild, not enough GP)
 		private object GuildAnyoneCampa(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildById(Master.ToInt(r.Data["team_id"]));
 			int gp = Master.ToInt(r.Data["campa_gp"]);
 			Hashtable h = new Hashtable();
@@ -560,19 +528,11 @@ namespace GameServer
 
 		private object RespectGuildList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return RespectListAnswer(r.User, Master.ToInt(r.Data["offset"]));
 		}
 
 		private object RespectGuildListRemove(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			r.User.RespectedGuilds.Remove(Master.ToInt(r.Data["team_id"]));
 			return RespectListAnswer(r.User, Master.ToInt(r.Data["offset"]));
 		}
@@ -606,20 +566,12 @@ namespace GameServer
 
 		private object GuildInvSearch(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return InvitationAnswer(r.User, Master.ToInt(r.Data["search_count"]));
 		}
 
 		// err 6: no message; err 3: a message that cannot be used; err 16: more than the guild has room for
 		private object GuildInvPost(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildOf(r.User.PublicId);
 			string message = Text(r.Data, "message") ?? string.Empty;
 			ArrayList ids = r.Data["invitation_public_ids"] as ArrayList ?? new ArrayList();
@@ -686,19 +638,11 @@ namespace GameServer
 
 		private object GuildInvHistory(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return HistoryAnswer(r.User);
 		}
 
 		private object GuildInvCancel(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildOf(r.User.PublicId);
 			if (g != null)
 			{
@@ -744,20 +688,12 @@ namespace GameServer
 
 		private object GuildBoardList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return BoardAnswer(r.User, Master.ToInt(r.Data["offset"]), Master.ToInt(r.Data["update_status"]));
 		}
 
 		// err 6: an empty or too long message, or no guild; err 3: an NG word
 		private object GuildBoardPost(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildOf(r.User.PublicId);
 			string message = Text(r.Data, "message") ?? string.Empty;
 			if (g == null || Blank(message).Length == 0 || message.Length > GuildInt("board_message_max"))
@@ -780,10 +716,6 @@ namespace GameServer
 		// the writer or the guild's head deletes a message
 		private object GuildBoardDelete(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Guild g = GuildOf(r.User.PublicId);
 			int id = Master.ToInt(r.Data["bbs_message_id"]);
 			if (g != null)
@@ -806,10 +738,6 @@ namespace GameServer
 		// md 1: the latest threads; md 2: the threads the player made or wrote in. sz a page, p the page
 		private object ThreadList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string me = r.User.PublicId;
 			List<Thread_> list = new List<Thread_>(mThreads);
 			if (Master.ToInt(r.Data["md"]) == 2)
@@ -838,10 +766,6 @@ namespace GameServer
 		// the thread's comments in the order written, a page at a time
 		private object ThreadDetail(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Thread_ t = mThreads.Find(x => x.Id == Master.ToInt(r.Data["tid"]));
 			if (t == null)
 			{
@@ -879,10 +803,6 @@ namespace GameServer
 
 		private object ThreadCreate(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string title = Text(r.Data, "ttl") ?? string.Empty;
 			string body = Text(r.Data, "cmt") ?? string.Empty;
 			string err = BoardTextError(r.User, title, GuildInt("thread_title_max")) ?? BoardTextError(r.User, body, GuildInt("thread_body_max"));
@@ -904,10 +824,6 @@ namespace GameServer
 
 		private object MessagePost(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Thread_ t = mThreads.Find(x => x.Id == Master.ToInt(r.Data["tid"]));
 			string text = Text(r.Data, "msg") ?? string.Empty;
 			if (t == null)
@@ -933,10 +849,6 @@ namespace GameServer
 		// only the writer deletes a comment: succeed "false" with err_msg otherwise
 		private object MessageDelete(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Thread_ t = mThreads.Find(x => x.Id == Master.ToInt(r.Data["tid"]));
 			string mid = Text(r.Data, "mid") ?? string.Empty;
 			int removed = t == null ? 0 : t.Messages.RemoveAll(m => S(m.Id) == mid && m.PublicId == r.User.PublicId);

@@ -18,12 +18,12 @@ namespace GameServer
 
 		partial void RegisterQuest()
 		{
-			mHandlers["quest/questHelper/"] = QuestHelper;
-			mHandlers["quest/questItemInfo/"] = QuestItemInfo;
-			mHandlers["quest/startQuest/"] = StartQuest;
-			mHandlers["quest/resumeQuest/"] = ResumeQuest;
-			mHandlers["quest/endQuest/"] = EndQuest;
-			mHandlers["game/continue/"] = Continue;
+			mHandlers["quest/questHelper/"] = Session(QuestHelper);
+			mHandlers["quest/questItemInfo/"] = Session(QuestItemInfo);
+			mHandlers["quest/startQuest/"] = Session(StartQuest);
+			mHandlers["quest/resumeQuest/"] = Session(ResumeQuest);
+			mHandlers["quest/endQuest/"] = Session(EndQuest);
+			mHandlers["game/continue/"] = Session(Continue);
 		}
 
 		// the player the tests look up: the account with that session
@@ -75,10 +75,6 @@ namespace GameServer
 		// The helpers offered: the other named players (their deck leader), then the server's own.
 		private object QuestHelper(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			ArrayList list = new ArrayList();
 			foreach (Account a in mAccounts.Values)
 			{
@@ -150,10 +146,6 @@ namespace GameServer
 
 		private object QuestItemInfo(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string questId = Text(r.Data, "quest_mst_id");
 			if (questId == null || mMaster.Quest(questId) == null)
 			{
@@ -192,10 +184,6 @@ namespace GameServer
 		// Starts a quest: it must be open, the level high enough and the stamina there; the stamina is spent.
 		private object StartQuest(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			string questId = Text(r.Data, "quest_mst_id");
 			Hashtable quest = questId == null ? null : mMaster.Quest(questId);
@@ -236,10 +224,6 @@ namespace GameServer
 		// The quest in play again after a break: the same enemies, no stamina spent.
 		private object ResumeQuest(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			string questId = Text(r.Data, "quest_mst_id");
 			if (a.QuestInPlay == null || a.QuestInPlay != questId)
@@ -255,10 +239,6 @@ namespace GameServer
 		// A continue costs gold skulls; it is refused when the player has too few or plays no quest.
 		private object Continue(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			int mode = Master.ToInt(r.Data["mode"]);
 			if (mode == (int)StageID.MODE.MODE_QUEST && a.QuestInPlay == null)
@@ -320,10 +300,6 @@ namespace GameServer
 		// Ends the quest in play: a clear gives exp, money, the drops and the deck's bond, and opens the next quest.
 		private object EndQuest(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			string questId = Text(r.Data, "quest_mst_id");
 			if (a.QuestInPlay == null || a.QuestInPlay != questId)

@@ -18,19 +18,19 @@ namespace GameServer
 			mPages["gacha/top/"] = GachaTop;
 			mPages["gacha/tutorial/"] = GachaTutorialPage;
 			mPages["purchase/sctl/"] = SctlPage;
-			mHandlers["gacha/proc/"] = GachaProc;
-			mHandlers["asset/useItem/"] = UseItem;
-			mHandlers["asset/useCoin/"] = UseCoin;
-			mHandlers["game/coinshop/update/"] = CoinShopUpdate;
-			mHandlers["purchase/list_android/"] = PurchaseList;
+			mHandlers["gacha/proc/"] = Session(GachaProc);
+			mHandlers["asset/useItem/"] = Session(UseItem);
+			mHandlers["asset/useCoin/"] = Session(UseCoin);
+			mHandlers["game/coinshop/update/"] = Session(CoinShopUpdate);
+			mHandlers["purchase/list_android/"] = Session(PurchaseList);
 			mHandlers["purchase/find_age_limit/"] = FindAgeLimit;
 			mHandlers["purchase/update_age_limit/"] = UpdateAgeLimit;
 			mHandlers["purchase/could_buy_payment/"] = CouldBuyPayment;
 			mHandlers["purchase/get_sctl_param/"] = SctlParam;
 			mHandlers["purchase/receive_android/"] = ReceiveAndroid;
-			mHandlers["presentboxList/"] = PresentboxList;
-			mHandlers["presentReceivedList/"] = PresentReceivedList;
-			mHandlers["presentReceive/"] = PresentReceive;
+			mHandlers["presentboxList/"] = Session(PresentboxList);
+			mHandlers["presentReceivedList/"] = Session(PresentReceivedList);
+			mHandlers["presentReceive/"] = Session(PresentReceive);
 		}
 
 		// ---- gacha ----
@@ -138,10 +138,6 @@ namespace GameServer
 		// Draws the gacha's cards by weight for its price in gold skulls or tickets; err 19 when the player cannot pay.
 		private object GachaProc(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			Hashtable gacha = Gacha(Text(r.Data, "gacha_type"));
 			if (gacha == null)
@@ -282,10 +278,6 @@ namespace GameServer
 		// Uses one item of the count group: its effect from the master; err 22 when the player has none or it does nothing now.
 		private object UseItem(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			int group = Master.ToInt(r.Data["count_group"]);
 			Hashtable mst = AssetMstByGroup(group);
@@ -310,10 +302,6 @@ namespace GameServer
 		// Spends gold skulls (or fragments) on stamina, the card box or battle tickets; err 22 when the player cannot pay.
 		private object UseCoin(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			string use = Text(r.Data, "use");
 			Hashtable rule = use == null ? null : mMaster.Table("use_coin")[use] as Hashtable;
@@ -368,10 +356,6 @@ namespace GameServer
 
 		private object CoinShopUpdate(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			AddAllUserData(h, r.User);
 			return h;
@@ -399,10 +383,6 @@ namespace GameServer
 
 		private object PurchaseList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			ArrayList list = new ArrayList();
 			foreach (Hashtable item in mMaster.List("purchase_items"))
 			{
@@ -653,10 +633,6 @@ namespace GameServer
 
 		private object PresentboxList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			GivePresents(r.User);
 			Hashtable h = new Hashtable();
 			h["list"] = PresentRows(r.User, r.User.Presents);
@@ -666,10 +642,6 @@ namespace GameServer
 
 		private object PresentReceivedList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["received_list"] = PresentRows(r.User, r.User.ReceivedPresents);
 			return h;
@@ -679,10 +651,6 @@ namespace GameServer
 		// one at its item's holding limit stays (exist_failed). err 23 when one was received already.
 		private object PresentReceive(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			List<Account.Present> chosen = new List<Account.Present>();
 			foreach (string part in (Text(r.Data, "ids") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))

@@ -16,13 +16,13 @@ namespace GameServer
 
 		partial void RegisterSocial()
 		{
-			mHandlers["userBookmarkList/"] = BookmarkList;
-			mHandlers["userIdSearch/"] = UserIdSearch;
-			mHandlers["addUserBookmark/"] = AddBookmark;
-			mHandlers["removeUserBookmark/"] = RemoveBookmark;
-			mHandlers["sendGreeting/"] = SendGreeting;
-			mHandlers["getMyProfile/"] = MyProfile;
-			mHandlers["asset/getUserAllAssetData/"] = UserAllAssetData;
+			mHandlers["userBookmarkList/"] = Session(BookmarkList);
+			mHandlers["userIdSearch/"] = Session(UserIdSearch);
+			mHandlers["addUserBookmark/"] = Session(AddBookmark);
+			mHandlers["removeUserBookmark/"] = Session(RemoveBookmark);
+			mHandlers["sendGreeting/"] = Session(SendGreeting);
+			mHandlers["getMyProfile/"] = Session(MyProfile);
+			mHandlers["asset/getUserAllAssetData/"] = Session(UserAllAssetData);
 		}
 
 		public Account PlayerByPublicId(string publicId)
@@ -78,10 +78,6 @@ namespace GameServer
 
 		private object BookmarkList(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["list"] = BookmarkRows(r.User);
 			h["max"] = S(r.User.BookmarkMax);
@@ -90,10 +86,6 @@ namespace GameServer
 
 		private object UserIdSearch(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account found = PlayerByPublicId(Text(r.Data, "search_public_id"));
 			if (found == null || found == r.User)
 			{
@@ -108,10 +100,6 @@ namespace GameServer
 
 		private object AddBookmark(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account target = PlayerByPublicId(Text(r.Data, "pid"));
 			if (target == null || target == r.User)
 			{
@@ -130,10 +118,6 @@ namespace GameServer
 
 		private object RemoveBookmark(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string pid = Text(r.Data, "pid");
 			if (!r.User.Bookmarks.Remove(pid))
 			{
@@ -146,10 +130,6 @@ namespace GameServer
 
 		private object SendGreeting(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account target = PlayerByPublicId(Text(r.Data, "pid"));
 			string message = Text(r.Data, "msg") ?? string.Empty;
 			if (target == null || target == r.User)
@@ -173,10 +153,6 @@ namespace GameServer
 		// the player's record and the greetings received, newest first
 		private object MyProfile(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			ArrayList list = new ArrayList();
 			foreach (Account.Greeting g in a.Greetings)
@@ -215,10 +191,6 @@ namespace GameServer
 		// the assets, and the gold skulls split into bought (1002) and given free (1001)
 		private object UserAllAssetData(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			int coins = r.User.AssetCount(5, 1);
 			int bought = Math.Min(coins, r.User.CoinsBought);
 			Hashtable purchase = new Hashtable();

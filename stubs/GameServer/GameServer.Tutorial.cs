@@ -9,9 +9,9 @@ namespace GameServer
 	{
 		partial void RegisterTutorial()
 		{
-			mHandlers["card/getSelectableCharacter/"] = SelectableCharacter;
-			mHandlers["card/setInitialCharacter/"] = SetInitialCharacter;
-			mHandlers["updateTutorial/"] = TutorialStep;
+			mHandlers["card/getSelectableCharacter/"] = Session(SelectableCharacter);
+			mHandlers["card/setInitialCharacter/"] = Session(SetInitialCharacter);
+			mHandlers["updateTutorial/"] = Session(TutorialStep);
 		}
 
 		// the tutorial's steps: 0 the starter choice, 1 and 2 the first stages, 3 and 4 the how-to over the menus and a quest,
@@ -21,10 +21,6 @@ namespace GameServer
 		// the client reports the step it has finished; that step (and only that one) moves the player on to the next
 		private object TutorialStep(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			if (a.TutorialEnd == 0 && a.TutorialIndex > 0 && Master.ToInt(r.Data["tutorial_index"]) == a.TutorialIndex)
 			{
@@ -44,10 +40,6 @@ namespace GameServer
 
 		private object SelectableCharacter(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			ArrayList cids = new ArrayList();
 			ArrayList titles = new ArrayList();
 			foreach (Hashtable row in mMaster.List("tutorial_characters"))
@@ -64,10 +56,6 @@ namespace GameServer
 		// gives the chosen starter, puts it at the head of the first deck and moves the tutorial on; once only
 		private object SetInitialCharacter(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Account a = r.User;
 			ArrayList rows = mMaster.List("tutorial_characters");
 			int index = Master.ToInt(r.Data["chara_index"]);

@@ -74,25 +74,25 @@ namespace GameServer
 			mHandlers["appVersion/"] = AppVersion;
 			mHandlers["master1/"] = Master1;
 			mHandlers["card/getCardMasterInfo/"] = CardMaster;
-			mHandlers["createUser/"] = CreateUser;
-			mHandlers["user_card_data/"] = UserCardData;
-			mHandlers["user_deck_data/"] = UserDeckData;
-			mHandlers["user_item_data/"] = UserItemData;
-			mHandlers["game/resumecheck/"] = ResumeCheck;
+			mHandlers["createUser/"] = Session(CreateUser);
+			mHandlers["user_card_data/"] = Session(UserCardData);
+			mHandlers["user_deck_data/"] = Session(UserDeckData);
+			mHandlers["user_item_data/"] = Session(UserItemData);
+			mHandlers["game/resumecheck/"] = Session(ResumeCheck);
 			mHandlers["game/convert/"] = Convert_;
 			mHandlers["updateAssetBundle/"] = UpdateAssetBundle;
-			mHandlers["setNameAndLocalRegion/"] = SetName;
-			mHandlers["takeOver/setting/"] = TakeOverSetting;
-			mHandlers["takeOver/submit/"] = TakeOverSubmit;
+			mHandlers["setNameAndLocalRegion/"] = Session(SetName);
+			mHandlers["takeOver/setting/"] = Session(TakeOverSetting);
+			mHandlers["takeOver/submit/"] = Session(TakeOverSubmit);
 			mHandlers["quest/getMasterInfo/"] = QuestMaster;
 			mHandlers["quest/getDataInfo/"] = QuestUserData;
-			mHandlers["quest/getInfo/"] = QuestInfo;
-			mHandlers["quest/getEventInfo/"] = QuestEventInfo;
-			mHandlers["reportOnce/"] = ReportOnce;
-			mHandlers["report/"] = Report;
-			mHandlers["reportBackground/"] = ReportBackground;
-			mHandlers["myPage/"] = MyPage;
-			mHandlers["interruptScene/end/"] = InterruptSceneEnd;
+			mHandlers["quest/getInfo/"] = Session(QuestInfo);
+			mHandlers["quest/getEventInfo/"] = Session(QuestEventInfo);
+			mHandlers["reportOnce/"] = Session(ReportOnce);
+			mHandlers["report/"] = Session(Report);
+			mHandlers["reportBackground/"] = Session(ReportBackground);
+			mHandlers["myPage/"] = Session(MyPage);
+			mHandlers["interruptScene/end/"] = Session(InterruptSceneEnd);
 			mPages["help/acceptable_policy/"] = mPageMaker.AcceptablePolicy;
 			mPages["maintenance/disp/"] = mPageMaker.MaintenancePage;
 			mPages["gameversion/Update/"] = mPageMaker.GameVersionUpdate;
@@ -267,6 +267,12 @@ namespace GameServer
 			Hashtable reply = handler(request) as Hashtable;
 			body = Encoding.UTF8.GetBytes(Encode(reply));
 			return 200;
+		}
+
+		// an endpoint for a logged-in player: a call whose session names no account gets err 2
+		private Handler Session(Handler handler)
+		{
+			return r => r.User == null ? Error("2") : handler(r);
 		}
 
 		private static Handler Find(Dictionary<string, Handler> table, string path, out string key)
@@ -711,10 +717,6 @@ namespace GameServer
 
 		private object CreateUser(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Prepare(r.User);
 			Hashtable h = new Hashtable();
 			AddAllUserData(h, r.User);
@@ -723,10 +725,6 @@ namespace GameServer
 
 		private object UserCardData(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["card_data_s"] = CardDataBlock(r.User);
 			return h;
@@ -734,10 +732,6 @@ namespace GameServer
 
 		private object UserDeckData(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["deck_data"] = DeckBlock(r.User);
 			return h;
@@ -745,10 +739,6 @@ namespace GameServer
 
 		private object UserItemData(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["asset_data"] = AssetBlock(r.User);
 			return h;
@@ -756,10 +746,6 @@ namespace GameServer
 
 		private object ResumeCheck(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			r.User.DeleteSaveData = 0;
 			Hashtable h = new Hashtable();
 			h["user_data"] = UserData(r.User);
@@ -794,10 +780,6 @@ namespace GameServer
 
 		private object SetName(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string name = Text(r.Data, "name");
 			int region = Master.ToInt(r.Data["localRegionId"]);
 			if (string.IsNullOrEmpty(name) || name.Trim().Length == 0 || name.Length > 10 || mMaster.RegionName(region) == null)
@@ -816,10 +798,6 @@ namespace GameServer
 
 		private object TakeOverSetting(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string password = Text(r.Data, "take_over_password");
 			if (string.IsNullOrEmpty(password))
 			{
@@ -839,10 +817,6 @@ namespace GameServer
 		// Moves the account named by the take-over id to the device that asks (its uuid and a new session).
 		private object TakeOverSubmit(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			string toId = Text(r.Data, "take_over_id");
 			string password = Text(r.Data, "take_over_password");
 			Account target = null;
@@ -964,10 +938,6 @@ namespace GameServer
 		// The quests in full, by category, with the player's progress on each.
 		private object QuestInfo(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			ArrayList categories = new ArrayList();
 			foreach (Hashtable category in mMaster.List("quest_categories"))
 			{
@@ -1000,10 +970,6 @@ namespace GameServer
 
 		private object QuestEventInfo(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["chapter_event"] = Master.Copy(mMaster.List("chapter_events"));
 			return h;
@@ -1105,10 +1071,6 @@ namespace GameServer
 
 		private object InterruptSceneEnd(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			// a scheduled scene or an event's story, seen to its end
 			string id = Text(r.Data, "scene_id");
 			if (!string.IsNullOrEmpty(id))
@@ -1120,10 +1082,6 @@ namespace GameServer
 
 		private object ReportOnce(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = ReportBlock(r.User);
 			h["user_data"] = UserData(r.User);
 			h["mypage_data"] = MyPageData(r.User);
@@ -1137,19 +1095,11 @@ namespace GameServer
 
 		private object Report(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			return ReportBlock(r.User);
 		}
 
 		private object ReportBackground(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = ReportBlock(r.User);
 			h["its_access"] = false;
 			h["mypage_data"] = MyPageData(r.User);
@@ -1158,10 +1108,6 @@ namespace GameServer
 
 		private object MyPage(Request r)
 		{
-			if (r.User == null)
-			{
-				return Error("2");
-			}
 			Hashtable h = new Hashtable();
 			h["mypage_data"] = MyPageData(r.User);
 			h["battle_ranking_current_top"] = RankingTop(r.User);
