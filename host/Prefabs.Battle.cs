@@ -78,8 +78,6 @@ namespace GameHost
 				MedalExchangePanelController medal = Panel<MedalExchangePanelController>("_BattleMedalExchange");
 				Finished(medal.mListArea.AddComponent<TweenPosition>(), medal.gameObject, "OnFinishAnimation");
 				MedalExchangeItemComponent item = Template<MedalExchangeItemComponent>(medal, "MedalExchangeItem");
-				UnityEngine.Object.DestroyImmediate(item.parent.gameObject);
-				item.parent = medal;
 				medal.mMedalExchangeItemPrefab = item.gameObject;
 				return Root(medal);
 			});

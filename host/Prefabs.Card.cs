@@ -337,8 +337,6 @@ namespace GameHost
 				GameObject holder = CardPart(go, "List/CellHolder" + i);
 				holder.AddComponent<BoxCollider>();
 				Album.CellHolderComponent cells = holder.AddComponent<Album.CellHolderComponent>();
-				UnityEngine.Object.DestroyImmediate(cells.parent.gameObject);
-				cells.parent = album;
 				album.cellHolders[i] = holder.transform;
 			}
 			CardPart(go, "List").AddComponent<UIScrollView>();
@@ -355,10 +353,7 @@ namespace GameHost
 			cell.transform.SetParent(go.transform, false);
 			cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
 			cell.AddComponent<TouchSE>();
-			Album.ListCellComponent cellPart = cell.AddComponent<Album.ListCellComponent>();
-			// the list's controller is the one above, not a part of its own
-			UnityEngine.Object.DestroyImmediate(cellPart.parentController.gameObject);
-			cellPart.parentController = album;
+			cell.AddComponent<Album.ListCellComponent>();
 			album.listCellPref = cell;
 			return go;
 		}

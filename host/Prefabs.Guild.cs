@@ -102,11 +102,7 @@ namespace GameHost
 			board.gameObject.AddComponent<BoxCollider>();
 			Finished(board.mSlideHolder.AddComponent<TweenPosition>(), board.gameObject, "OnFinishAnimation");
 			ThreadPanelComponent thread = Template<ThreadPanelComponent>(board, "ThreadPanel");
-			UnityEngine.Object.DestroyImmediate(thread.parent.gameObject);
-			thread.parent = board;
 			MessagePanelComponent message = Template<MessagePanelComponent>(board, "MessagePanel");
-			UnityEngine.Object.DestroyImmediate(message.parent.gameObject);
-			message.parent = board;
 			message.mLabelUserName.gameObject.AddComponent<TextLinkAnchor>();
 			board.mPanelThreadList.parent = board;
 			board.mPanelThreadList.mThreadPanelPrefab = thread.gameObject;

@@ -73,15 +73,11 @@ namespace GameHost
 			Gacha.GachaController controller = root.AddComponent<Gacha.GachaController>();
 			GameObject web = Child(root, "GachaWeb");
 			Gacha.GachaWebView view = web.AddComponent<Gacha.GachaWebView>();
-			Drop(view, "mController");
-			view.mController = controller;
 			Child(root, "Wait").SetActive(false);
 
 			GameObject result = Child(root, "GachaResult");
 			GameObject prefs = Child(result, "GachaResultPrefs");
 			Gacha.ResultController rc = prefs.AddComponent<Gacha.ResultController>();
-			Drop(rc, "mController");
-			rc.mController = controller;
 			SetField(rc, "mIconTex", new Texture2D[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) });
 			SetField(rc, "mURIcon", new Texture2D(2, 2));
 			SetField(rc, "mSRIcon", new Texture2D(2, 2));
@@ -98,8 +94,6 @@ namespace GameHost
 
 			GameObject result2 = Child(root, "GachaResult2");
 			Gacha.Result2Controller rc2 = result2.AddComponent<Gacha.Result2Controller>();
-			Drop(rc2, "mController");
-			rc2.mController = controller;
 			Part<UITexture>(result2, "GetChara/Single/Texture");
 			Child(result2, "GetChara/Single/Texture/New");
 			for (int i = 0; i < 10; i++)

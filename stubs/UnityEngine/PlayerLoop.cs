@@ -347,6 +347,18 @@ namespace UnityEngine
 						return onPath;
 					}
 				}
+				// a game script's reference to the controller above it: the scene points it there
+				if (type.Assembly != typeof(PlayerLoop).Assembly)
+				{
+					for (Transform t = owner.transform.parent; (object)t != null; t = t.parent)
+					{
+						Component above = t.GetComponent(type);
+						if ((object)above != null)
+						{
+							return above;
+						}
+					}
+				}
 			}
 			if (IsSingleton(type))
 			{
