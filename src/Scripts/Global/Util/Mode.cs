@@ -1,7 +1,5 @@
 // The game's own screen state machine: calls the owner's <STATE>_Init, <STATE>_Proc and <STATE>_Term methods by name.
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace Util
 {
@@ -33,8 +31,6 @@ namespace Util
 			}
 		}
 
-		private const BindingFlags FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		private static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
 
 		private TOwner mOwner;
 		private TState mState;
@@ -110,48 +106,7 @@ namespace Util
 			{
 				return;
 			}
-			MethodInfo method = Find(mOwner.GetType(), state.ToString() + suffix);
-			if (method == null)
-			{
-				return;
-			}
-			try
-			{
-				method.Invoke(mOwner, null);
-			}
-			catch (TargetInvocationException e)
-			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-			}
-		}
-
-		private static MethodInfo Find(Type type, string name)
-		{
-			string key = type.FullName + ":" + name;
-			MethodInfo method;
-			lock (sMethods)
-			{
-				if (sMethods.TryGetValue(key, out method))
-				{
-					return method;
-				}
-			}
-			for (Type t = type; t != null && method == null; t = t.BaseType)
-			{
-				foreach (MethodInfo m in t.GetMethods(FLAGS | BindingFlags.DeclaredOnly))
-				{
-					if (m.Name == name && m.GetParameters().Length == 0)
-					{
-						method = m;
-						break;
-					}
-				}
-			}
-			lock (sMethods)
-			{
-				sMethods[key] = method;
-			}
-			return method;
+			StateMethod.Call(mOwner, state.ToString() + suffix);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using HutongGames.PlayMaker;
 using UnityEngine;
 
@@ -32,7 +31,6 @@ namespace PlayMakerCustom
 			}
 		}
 
-		static Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
 
 		PlayMakerFSM mPlayMakerFSM;
 		string mEnteredState;
@@ -120,42 +118,15 @@ namespace PlayMakerCustom
 
 		void callState(string stateName, string suffix)
 		{
-			MethodInfo method = findMethod(GetType(), stateName + suffix);
-			if (method == null)
-			{
-				return;
-			}
 			try
 			{
-				method.Invoke(this, null);
+				Util.StateMethod.Call(this, stateName + suffix);
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				Debug.LogError(GetType().Name + "." + stateName + suffix + ": " + e.InnerException);
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Debug.LogError(GetType().Name + "." + stateName + suffix + ": " + e);
+				throw;
 			}
-		}
-
-		static MethodInfo findMethod(Type type, string name)
-		{
-			string key = type.FullName + "." + name;
-			MethodInfo method;
-			lock (sMethods)
-			{
-				if (sMethods.TryGetValue(key, out method))
-				{
-					return method;
-				}
-			}
-			for (Type t = type; t != null && method == null; t = t.BaseType)
-			{
-				method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			}
-			lock (sMethods)
-			{
-				sMethods[key] = method;
-			}
-			return method;
 		}
 	}
 }
