@@ -1,5 +1,6 @@
 // The start: the commands read from standard input, doing what a player's taps and the engine's frames would
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -40,8 +41,17 @@ namespace GameHost
 			case "touch":
 				Touch(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
 				break;
+			case "hold":
+				Hold(words.Length > 1 ? line.Trim().Substring(5).Trim() : "");
+				break;
+			case "back":
+				Back();
+				break;
 			case "web":
-				Web(words.Length > 1 ? int.Parse(words[1]) : 0);
+				Web(words.Length > 1 ? int.Parse(words[1]) : 0, words.Length > 2 ? words[2] : null);
+				break;
+			case "url":
+				LaunchUrl(words.Length > 1 ? words[1] : "");
 				break;
 			case "show":
 				mOut.Write(Show());
@@ -55,24 +65,48 @@ namespace GameHost
 			return !PlayerLoop.QuitRequested;
 		}
 
-		// the active object at a path of names from a root of the scene
+		// the active object at a path of names from a root of the scene; NAME#N is the Nth (from 0) active one of that name
 		public static GameObject Find(string path)
 		{
-			string[] names = path.Trim('/').Split('/', 2);
+			string[] names = path.Trim('/').Split('/');
+			int index;
+			string rootName = NameAndIndex(names[0], out index);
 			foreach (GameObject root in PlayerLoop.Roots)
 			{
-				if (root.name != names[0] || !root.activeInHierarchy)
+				if (root.name != rootName || !root.activeInHierarchy || index-- > 0)
 				{
 					continue;
 				}
-				if (names.Length == 1)
+				Transform t = root.transform;
+				for (int i = 1; i < names.Length && t != null; i++)
 				{
-					return root;
+					t = Child(t, names[i]);
 				}
-				Transform t = root.transform.Find(names[1]);
-				if (t != null && t.gameObject.activeInHierarchy)
+				return t != null ? t.gameObject : null;
+			}
+			return null;
+		}
+
+		static string NameAndIndex(string name, out int index)
+		{
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index))
+			{
+				return name.Substring(0, hash);
+			}
+			index = 0;
+			return name;
+		}
+
+		static Transform Child(Transform parent, string name)
+		{
+			int index;
+			name = NameAndIndex(name, out index);
+			foreach (Transform child in parent)
+			{
+				if (child.name == name && child.gameObject.activeInHierarchy && index-- == 0)
 				{
-					return t.gameObject;
+					return child;
 				}
 			}
 			return null;
@@ -94,6 +128,37 @@ namespace GameHost
 			// a player's next look comes a moment later
 			PlayerLoop.RunFrames(AFTER);
 			return true;
+		}
+
+		// a press held on the object for the time a held press takes (UIButtonMessage_PressHoldOrClick's half a second), then released
+		public bool Hold(string path)
+		{
+			GameObject go = Find(path);
+			if (go == null || !UICamera.Press(go))
+			{
+				mOut.WriteLine("no active object at " + path);
+				return false;
+			}
+			PlayerLoop.RunFrames(20);
+			UICamera.Release(go);
+			PlayerLoop.RunFrames(AFTER);
+			return true;
+		}
+
+		// the device's back key, down for a frame
+		public void Back()
+		{
+			Input.SetKey(KeyCode.Escape, true);
+			PlayerLoop.RunFrames(1);
+			Input.SetKey(KeyCode.Escape, false);
+			PlayerLoop.RunFrames(AFTER);
+		}
+
+		// the address the app is opened from, as the phone hands it to the app (read at the next boot or report)
+		public static void LaunchUrl(string url)
+		{
+			PlayerPrefs.SetString("UrlScheme", url);
+			PlayerPrefs.Save();
 		}
 
 		public bool Type(string path, string text)
@@ -120,7 +185,8 @@ namespace GameHost
 			PlayerLoop.RunFrames(1);
 		}
 
-		public bool Web(int n)
+		// follows link n, or fills form n's field with the text and sends it
+		public bool Web(int n, string text = null)
 		{
 			NativeWebView view = NativeWebView.Current;
 			if (view == null || n < 0 || n >= view.Links.Count)
@@ -128,7 +194,7 @@ namespace GameHost
 				mOut.WriteLine("no link " + n);
 				return false;
 			}
-			view.Follow(n);
+			view.Follow(n, text);
 			PlayerLoop.RunFrames(2);
 			return true;
 		}
@@ -141,7 +207,7 @@ namespace GameHost
 			{
 				if (root.activeInHierarchy && (root.hideFlags & HideFlags.HideAndDontSave) == 0)
 				{
-					Show(sb, root.transform, 0);
+					Show(sb, root.transform, 0, -1);
 				}
 			}
 			NativeWebView view = NativeWebView.Current;
@@ -156,9 +222,14 @@ namespace GameHost
 			return sb.ToString();
 		}
 
-		static void Show(StringBuilder sb, Transform t, int depth)
+		// a name repeated among its shown siblings is marked with its index, as a path picks it (NAME#N)
+		static void Show(StringBuilder sb, Transform t, int depth, int index)
 		{
 			sb.Append(' ', depth * 2).Append(t.name);
+			if (index >= 0)
+			{
+				sb.Append('#').Append(index);
+			}
 			UILabel label = t.GetComponent<UILabel>();
 			if (label != null && !string.IsNullOrEmpty(label.text))
 			{
@@ -170,12 +241,18 @@ namespace GameHost
 				sb.Append(" [").Append(sprite.spriteName).Append(']');
 			}
 			sb.AppendLine();
+			List<Transform> shown = new List<Transform>();
 			foreach (Transform child in t)
 			{
 				if (child.gameObject.activeSelf && (child.gameObject.hideFlags & HideFlags.HideInHierarchy) == 0)
 				{
-					Show(sb, child, depth + 1);
+					shown.Add(child);
 				}
+			}
+			foreach (Transform child in shown)
+			{
+				List<Transform> same = shown.FindAll(c => c.name == child.name);
+				Show(sb, child, depth + 1, same.Count > 1 ? same.IndexOf(child) : -1);
 			}
 		}
 	}

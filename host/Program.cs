@@ -9,6 +9,12 @@ namespace GameHost
 		public static int Main(string[] args)
 		{
 			Scenes.Register();
+			// --url ADDRESS: the app opened from a link
+			int url = Array.IndexOf(args, "--url");
+			if (url >= 0 && url + 1 < args.Length)
+			{
+				Commands.LaunchUrl(args[url + 1]);
+			}
 			Application.LoadLevel("Boot");
 			PlayerLoop.RunFrames(1);
 			Commands commands = new Commands(Console.Out);

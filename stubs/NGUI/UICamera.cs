@@ -15,6 +15,12 @@ public class UICamera : MonoBehaviour
 	// Nothing happens when the object is inactive or its collider or button is disabled.
 	public static bool Click(GameObject go)
 	{
+		return Press(go) && Release(go);
+	}
+
+	// The finger down on the object (a held press goes on until Release)
+	public static bool Press(GameObject go)
+	{
 		if (go == null || !go.activeInHierarchy) return false;
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled) return false;
@@ -24,6 +30,12 @@ public class UICamera : MonoBehaviour
 		if (button != null && !button.isEnabled) return false;
 
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
+	// The finger up on the object: the release and the click
+	public static bool Release(GameObject go)
+	{
 		if (go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		if (go != null) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		return true;

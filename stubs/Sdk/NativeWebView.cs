@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
 
+// A GET form is kept among the links as "form: FIELD" with its action; Follow(n, text) sends the text in its field.
 // A link "game:FUNC?ARGS" is what the page's script would call: OnCall(FUNC, ARGS), ARGS as written
 // (still URL-encoded). Other links load their page (relative ones against the page's address).
 // A load ends on a later frame with OnLoaded(url, HTTP status); status 0 means no answer.
@@ -15,6 +16,9 @@ public class NativeWebView
 	static readonly HttpClient sHttp = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
 	static readonly Regex sAnchor = new Regex("<a\\b([^>]*)>(.*?)</a\\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 	static readonly Regex sHref = new Regex("\\bhref\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+))", RegexOptions.IgnoreCase);
+	static readonly Regex sForm = new Regex("<form\\b([^>]*)>(.*?)</form\\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+	static readonly Regex sAction = new Regex("\\baction\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
+	static readonly Regex sField = new Regex("<input\\b(?![^>]*type\\s*=\\s*\"?submit)[^>]*\\bname\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
 	static readonly Regex sTag = new Regex("<[^>]*>");
 	static readonly Regex sSpace = new Regex("\\s+");
 	static NativeWebView sCurrent;
@@ -116,8 +120,8 @@ public class NativeWebView
 		}
 	}
 
-	// follows link n (0 is the first of Links)
-	public void Follow(int n)
+	// follows link n (0 is the first of Links); a form's field gets the text
+	public void Follow(int n, string text = null)
 	{
 		if (mClosed || n < 0 || n >= mLinks.Count)
 		{
@@ -125,6 +129,10 @@ public class NativeWebView
 			return;
 		}
 		string href = mLinks[n].href;
+		if (mLinks[n].text.StartsWith("form: ", StringComparison.Ordinal))
+		{
+			href += Uri.EscapeDataString(text ?? string.Empty);
+		}
 		if (href.StartsWith("game:", StringComparison.OrdinalIgnoreCase))
 		{
 			string call = href.Substring(5);
@@ -179,8 +187,22 @@ public class NativeWebView
 	void ParseLinks()
 	{
 		mLinks.Clear();
-		foreach (Match a in sAnchor.Matches(mHtml))
+		List<Match> found = new List<Match>(sAnchor.Matches(mHtml));
+		found.AddRange(sForm.Matches(mHtml));
+		found.Sort((x, y) => x.Index.CompareTo(y.Index));
+		foreach (Match a in found)
 		{
+			if (a.Value.StartsWith("<form", StringComparison.OrdinalIgnoreCase))
+			{
+				Match action = sAction.Match(a.Groups[1].Value);
+				Match field = sField.Match(a.Groups[2].Value);
+				if (action.Success && field.Success)
+				{
+					string url = WebUtility.HtmlDecode(action.Groups[1].Value);
+					mLinks.Add(("form: " + field.Groups[1].Value, url + (url.Contains("?") ? "&" : "?") + Uri.EscapeDataString(field.Groups[1].Value) + "="));
+				}
+				continue;
+			}
 			Match h = sHref.Match(a.Groups[1].Value);
 			if (!h.Success)
 			{

@@ -7,24 +7,15 @@ public class UIButtonMessage_PressHoldOrClick : MonoBehaviour
 	public string functionNamePressHold;
 	public bool isClickEnable = true;
 	public float mHoldTime = 0.5f;
+	// empty: this object
+	[HideInInspector]
+	public GameObject targetClick;
+	[HideInInspector]
+	public GameObject targetPressHold;
 
-	GameObject mTargetClick;
-	GameObject mTargetPressHold;
 	bool mPressing;
 	bool mHeld;
 	float mPressTime;
-
-	public GameObject targetClick
-	{
-		get { return mTargetClick; }
-		set { mTargetClick = value; }
-	}
-
-	public GameObject targetPressHold
-	{
-		get { return mTargetPressHold; }
-		set { mTargetPressHold = value; }
-	}
 
 	public void OnPress(bool pressed)
 	{
@@ -46,7 +37,7 @@ public class UIButtonMessage_PressHoldOrClick : MonoBehaviour
 		if (mPressTime >= mHoldTime)
 		{
 			mHeld = true;
-			send(mTargetPressHold, functionNamePressHold);
+			send(targetPressHold, functionNamePressHold);
 		}
 	}
 
@@ -59,7 +50,7 @@ public class UIButtonMessage_PressHoldOrClick : MonoBehaviour
 		}
 		if (isClickEnable)
 		{
-			send(mTargetClick, functionNameClick);
+			send(targetClick, functionNameClick);
 		}
 	}
 

@@ -3,16 +3,12 @@ using UnityEngine;
 // The game's button message: a tap sends functionName to the target (this object when none is set) and is remembered until init()
 public class UIButtonMessage_bis : MonoBehaviour
 {
+	// empty: this object
+	[HideInInspector]
+	public GameObject target;
 	public string functionName;
 
-	GameObject mTarget;
 	bool mPressed;
-
-	public GameObject target
-	{
-		get { return mTarget; }
-		set { mTarget = value; }
-	}
 
 	public void init()
 	{
@@ -31,7 +27,7 @@ public class UIButtonMessage_bis : MonoBehaviour
 		{
 			return;
 		}
-		GameObject receiver = mTarget != null ? mTarget : gameObject;
+		GameObject receiver = target != null ? target : gameObject;
 		receiver.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
