@@ -7,9 +7,31 @@ namespace Game.Tests
 	[Collection("Game")]
 	public class UiFrameworkTests
 	{
+		readonly GameFixture mFixture;
+
 		public UiFrameworkTests(GameFixture fixture)
 		{
+			mFixture = fixture;
 			fixture.NewDevice();
+		}
+
+		[Fact]
+		public void AHostPathWithAnIndexTapsTheNthOfTheRows()
+		{
+			mFixture.NewPlayer("RowHelper");
+			mFixture.BootToMain("RowPicker");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			string second = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)#1";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(second), 300));
+			string first = GameHost.Commands.Find(second.Replace("#1", "")).GetComponent<PanelButtonFriendSelectScript>().mQuestHelperPlayerData.PublicId;
+			string chosen = GameHost.Commands.Find(second).GetComponent<PanelButtonFriendSelectScript>().mQuestHelperPlayerData.PublicId;
+			Assert.NotEqual(first, chosen);
+			Assert.Contains("SelectFriendPanelPrefab(Clone)#1", GameHost.Commands.Show());
+
+			mFixture.Tap(second);
+			Assert.Equal(chosen, GameContext.instance.getQuestHelperPlayerId());
 		}
 
 		[Fact]
