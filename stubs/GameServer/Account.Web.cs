@@ -1,4 +1,4 @@
-// Stand-in for the game server: one player's bookmarks, received greetings, coin split and used serial codes.
+// Stand-in for the game server: one player's bookmarks, received greetings, coin split, used serial codes and invites.
 using System;
 using System.Collections.Generic;
 
@@ -21,5 +21,8 @@ namespace GameServer
 		// the gold skulls bought with money; the rest of the count was given free
 		public int CoinsBought;
 		public HashSet<string> UsedCodes = new HashSet<string>();
+		// the public id of the player whose invite code this player entered, and how many entered this player's code
+		public string InvitedBy;
+		public int InvitedNum;
 	}
 }

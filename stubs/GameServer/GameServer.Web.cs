@@ -19,6 +19,9 @@ namespace GameServer
 			mPages["help/topic/"] = HelpTopicPage;
 			mPages["atom/inputCodeList/"] = CodeListPage;
 			mPages["atom/inputCode/"] = CodeInputPage;
+			mPages["atom/invite/info/"] = InviteInfo;
+			mPages["atom/invite/accept/"] = InviteAccept;
+			mPages["atom/campaign/accept/"] = CampaignAccept;
 		}
 
 		// an argument the page hands the game: encrypted JSON, as the client's functions decrypt it

@@ -1,8 +1,5 @@
-// Stand-in for the Atom invite SDK: AtomInviteLib (the player's invite code, made from the player's id, answered on the next frame)
+// Stand-in for the Atom invite SDK: AtomInviteLib (the player's invite code and invited count, asked of the invite service that the game server stand-in plays)
 using System;
-using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Text;
 
 public class AtomInviteLib
 {
@@ -14,14 +11,6 @@ public class AtomInviteLib
 		public int invitedNum;
 		public int invitedNumLimit;
 	}
-
-	internal const string CampaignCode = "INV01";
-	internal const string CampaignName = "友達招待キャンペーン";
-	internal const int InvitedNumLimit = 10;
-	const string CodeLetters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
-
-	// invite code -> number of players who entered it
-	internal static readonly Dictionary<string, int> sInvitedNum = new Dictionary<string, int>();
 
 	Action mError;
 	Action<AtomInviteServerResponse> mSucceed;
@@ -38,9 +27,9 @@ public class AtomInviteLib
 
 	public void RequestServer(string sessionId)
 	{
-		SdkDispatcher.Post(() =>
+		AtomLib.Call("invite/info/?sid=" + Uri.EscapeDataString(sessionId ?? string.Empty), answer =>
 		{
-			if (string.IsNullOrEmpty(sessionId))
+			if (AtomLib.Text(answer, "status") != "RESULT_SUCCESS")
 			{
 				if (mError != null)
 				{
@@ -49,47 +38,15 @@ public class AtomInviteLib
 				return;
 			}
 			AtomInviteServerResponse r = new AtomInviteServerResponse();
-			r.campaignCode = CampaignCode;
-			r.inviteCode = CodeOf(sessionId);
-			int num;
-			sInvitedNum.TryGetValue(r.inviteCode, out num);
-			r.invitedNum = num;
-			r.invitedNumLimit = InvitedNumLimit;
-			r.inviteMessage = "{\"twitter\":\"一緒に遊ぼう！招待コードはこちら {0}\","
-				+ "\"line\":\"一緒に遊ぼう！招待コードはこちら {0}\","
-				+ "\"mail_subject\":\"ゲームへの招待\","
-				+ "\"mail\":\"一緒に遊ぼう！こちらから招待コードを入力してね {0}\"}";
+			r.campaignCode = AtomLib.Text(answer, "campaign_code");
+			r.inviteCode = AtomLib.Text(answer, "invite_code");
+			r.inviteMessage = AtomLib.Text(answer, "invite_message");
+			r.invitedNum = int.Parse(AtomLib.Text(answer, "invited_num"));
+			r.invitedNumLimit = int.Parse(AtomLib.Text(answer, "invited_num_limit"));
 			if (mSucceed != null)
 			{
 				mSucceed(r);
 			}
 		});
-	}
-
-	internal static string CodeOf(string playerId)
-	{
-		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(playerId));
-		StringBuilder sb = new StringBuilder();
-		for (int i = 0; i < 8; i++)
-		{
-			sb.Append(CodeLetters[hash[i] % CodeLetters.Length]);
-		}
-		return sb.ToString();
-	}
-
-	internal static bool IsCodeShape(string code)
-	{
-		if (code == null || code.Length != 8)
-		{
-			return false;
-		}
-		foreach (char c in code)
-		{
-			if (CodeLetters.IndexOf(c) < 0)
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 }

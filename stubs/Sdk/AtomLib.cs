@@ -1,6 +1,9 @@
-// Stand-in for the Atom deep-link / campaign SDK: reads the launch URL the app was opened with and answers its code on the next frame
+// Stand-in for the Atom deep-link / campaign SDK: reads the launch URL the app was opened with and sends its code to the invite service (played by the game server stand-in)
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
 using UnityEngine;
 
 // The launch URL is kept, as the native side does, in PlayerPrefs "UrlScheme", e.g.
@@ -39,15 +42,15 @@ public class AtomLib
 	}
 
 	const string LaunchUrlKey = "UrlScheme";
+	// the invite service, which the game server stand-in plays
+	const string ServiceUrl = "http://127.0.0.1:18080/atom/";
+
+	static readonly HttpClient sHttp = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
 
 	static AtomDelegateInterface sDelegate;
 	static string[] sValidSchemes = new string[0];
 	static string sSessionId;
 	static bool sRequesting;
-	// players (by id) who entered a friend's invite code
-	static readonly HashSet<string> sInviteAccepted = new HashSet<string>();
-	// campaign code -> the player who used it
-	static readonly Dictionary<string, string> sCampaignUsedBy = new Dictionary<string, string>();
 
 	public static void Init(AtomDelegateInterface callback)
 	{
@@ -106,18 +109,64 @@ public class AtomLib
 	public static void SendServer(AtomData data)
 	{
 		sRequesting = true;
-		string sessionId = sSessionId;
-		SdkDispatcher.Post(() =>
+		string code;
+		string path;
+		if (data == null || !data.parameters.TryGetValue("code", out code))
+		{
+			code = string.Empty;
+		}
+		if (data != null && data.host == "invite")
+		{
+			string cid;
+			data.parameters.TryGetValue("cid", out cid);
+			path = "invite/accept/?cid=" + Uri.EscapeDataString(cid ?? string.Empty) + "&";
+		}
+		else
+		{
+			path = "campaign/accept/?";
+		}
+		Call(path + "code=" + Uri.EscapeDataString(code) + "&sid=" + Uri.EscapeDataString(sSessionId ?? string.Empty), answer =>
 		{
 			AtomServerResponse r = new AtomServerResponse();
-			AtomServerResultStatus status = Resolve(data, sessionId, r);
+			AtomServerResultStatus status = AtomServerResultStatus.RESULT_NETWORK_ERROR;
+			if (answer != null)
+			{
+				Enum.TryParse(Text(answer, "status"), out status);
+				r.campaignName = Text(answer, "campaign_name");
+				r.acceptanceMessage = Text(answer, "message");
+				PlayerPrefs.DeleteKey(LaunchUrlKey);
+			}
 			sRequesting = false;
-			PlayerPrefs.DeleteKey(LaunchUrlKey);
 			if (sDelegate != null)
 			{
 				sDelegate.OnFinishSendServer(status, r);
 			}
 		});
+	}
+
+	// asks the service and hands its JSON answer (null when it could not be reached) on the frame after it came
+	internal static void Call(string path, Action<JsonElement?> done)
+	{
+		Task<string> fetch = sHttp.GetStringAsync(ServiceUrl + path);
+		SdkDispatcher.When(fetch, () =>
+		{
+			JsonElement? answer = null;
+			if (fetch.IsCompletedSuccessfully)
+			{
+				answer = JsonDocument.Parse(fetch.Result).RootElement;
+			}
+			done(answer);
+		});
+	}
+
+	internal static string Text(JsonElement? answer, string key)
+	{
+		JsonElement value;
+		if (answer == null || !answer.Value.TryGetProperty(key, out value) || value.ValueKind == JsonValueKind.Null)
+		{
+			return null;
+		}
+		return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
 	}
 
 	public static bool IsRequesting()
@@ -129,51 +178,5 @@ public class AtomLib
 	{
 		sDelegate = null;
 		sRequesting = false;
-	}
-
-	static AtomServerResultStatus Resolve(AtomData data, string playerId, AtomServerResponse r)
-	{
-		string code;
-		if (data == null || string.IsNullOrEmpty(playerId) || !data.parameters.TryGetValue("code", out code) || code.Length == 0)
-		{
-			return AtomServerResultStatus.RESULT_INVALID_PARAM;
-		}
-		if (data.host == "invite")
-		{
-			string cid;
-			data.parameters.TryGetValue("cid", out cid);
-			if (cid != AtomInviteLib.CampaignCode)
-			{
-				return AtomServerResultStatus.RESULT_NOT_EXIST_INVITE_CAMPAIGN;
-			}
-			r.campaignName = AtomInviteLib.CampaignName;
-			if (!AtomInviteLib.IsCodeShape(code))
-			{
-				return AtomServerResultStatus.RESULT_INVALID_PARAM;
-			}
-			if (code == AtomInviteLib.CodeOf(playerId))
-			{
-				return AtomServerResultStatus.RESULT_MYSELF_INVITE_CODE;
-			}
-			if (sInviteAccepted.Contains(playerId))
-			{
-				return AtomServerResultStatus.RESULT_ALREADY_ACCEPTED_INVITE_CODE;
-			}
-			sInviteAccepted.Add(playerId);
-			int num;
-			AtomInviteLib.sInvitedNum.TryGetValue(code, out num);
-			AtomInviteLib.sInvitedNum[code] = num + 1;
-			r.acceptanceMessage = "招待コード " + code + " を受け付けました。";
-			return AtomServerResultStatus.RESULT_SUCCESS;
-		}
-		r.campaignName = "キャンペーン " + code;
-		string usedBy;
-		if (sCampaignUsedBy.TryGetValue(code, out usedBy))
-		{
-			return usedBy == playerId ? AtomServerResultStatus.RESULT_ALREADY_PRESENT_RECIVED : AtomServerResultStatus.RESULT_CODE_USED;
-		}
-		sCampaignUsedBy[code] = playerId;
-		r.acceptanceMessage = "キャンペーンコード " + code + " を受け付けました。";
-		return AtomServerResultStatus.RESULT_SUCCESS;
 	}
 }

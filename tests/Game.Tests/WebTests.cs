@@ -128,34 +128,61 @@ namespace Game.Tests
 			Assert.Equal(PanelState._Stat._MyPage, Panels.getCurrentState());
 		}
 
-		[Fact]
-		public void TheInviteCodeIsSharedAndAcceptedByAFriend()
+		// the invite screen of the other tab: the player's code, once shown, and the invited count
+		string InviteCode(out string invited)
 		{
-			mFixture.BootToMain("Inviter");
+			string panel = Holder + "MenuHolder/Tab08/Invite/";
 			mFixture.Tap("BB/mMainScreen/Menu/buttonOther");
 			mFixture.Tap(Holder + "_Other/Invite");
-			string panel = Holder + "MenuHolder/Tab08/Invite/";
-			Func<string> shown = () => GameFixture.Shown(panel + "mLabelInviteCode") ? GameHost.Commands.Find(panel + "mLabelInviteCode").GetComponent<UILabel>().text : string.Empty;
-			Assert.True(GameFixture.RunUntil(() => shown().Length == 8, 300));
-			string code = shown();
-			Assert.Equal("0 / 10", GameHost.Commands.Find(panel + "mLabelInvitedNum").GetComponent<UILabel>().text);
-			mFixture.Tap(panel + "BtnCopy");
-			Assert.Equal(code, CopyClipBoardPlugin.Text);
-			string tweet = Uri.UnescapeDataString(Printed(() => mFixture.Tap(panel + "BtnTwitter")));
-			Assert.Contains("OpenURL: http://twitter.com/intent/tweet?text=", tweet);
-			Assert.Contains("cid=INV01&code=" + code, tweet);
-			string line = Uri.UnescapeDataString(Printed(() => mFixture.Tap(panel + "BtnLine")));
-			Assert.Contains("OpenURL: http://line.me/R/msg/text/?", line);
-			Assert.Contains("cid=INV01&code=" + code, line);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(panel + "mLabelInviteCode"), 300));
+			invited = GameHost.Commands.Find(panel + "mLabelInvitedNum").GetComponent<UILabel>().text;
+			return GameHost.Commands.Find(panel + "mLabelInviteCode").GetComponent<UILabel>().text;
+		}
 
-			// a friend's game started from the invite address accepts the code at the title
-			mFixture.BootToMain("Invitee");
-			PlayerPrefs.SetString("UrlScheme", "squads.atom://invite?cid=INV01&code=" + code);
+		// the device's app opened from the address: the service's answer shows after the title tap, and is closed
+		string OpenedFrom(string address)
+		{
+			mFixture.Host.Run("url " + address);
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 600));
-			Assert.Contains("招待コード " + code + " を受け付けました。", GameHost.Commands.Show());
+			string text = CommonDialog.GetInstance().contensLabel.text;
+			mFixture.Tap("CommonDialog/Button0");
+			return text;
+		}
+
+		[Fact]
+		public void AFriendOpeningTheInviteAddressIsAcceptedOnceAndBothAreRewarded()
+		{
+			GameServer.Account inviter = mFixture.BootToMain("Inviter");
+			string device = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			string invited;
+			string code = InviteCode(out invited);
+			Assert.Equal(8, code.Length);
+			Assert.Equal("0 / 10", invited);
+			mFixture.Tap(Holder + "MenuHolder/Tab08/Invite/BtnCopy");
+			Assert.Equal(code, CopyClipBoardPlugin.Text);
+			string line = Uri.UnescapeDataString(Printed(() => mFixture.Tap(Holder + "MenuHolder/Tab08/Invite/BtnLine")));
+			Assert.Contains("OpenURL: http://line.me/R/msg/text/?", line);
+			Assert.Contains("cid=INV01&code=" + code, line);
+
+			GameServer.Account friend = mFixture.BootToMain("Invitee");
+			Assert.Equal("認証に失敗しました。", OpenedFrom("squads.atom://invite?cid=INV01&code=ZZZZ2222"));
+			Assert.StartsWith("招待コード " + code + " を受け付けました。", OpenedFrom("squads.atom://invite?cid=INV01&code=" + code));
+			Assert.Equal("既に招待コードを入力済みです。", OpenedFrom("squads.atom://invite?cid=INV01&code=" + code));
+			Assert.Single(friend.Presents, p => p.Message == "Invited by Inviter");
+
+			// the inviter's app started again: the same code, one friend counted and rewarded
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", device);
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
+			Assert.Equal(code, InviteCode(out invited));
+			Assert.Equal("1 / 10", invited);
+			GameServer.Account.Present present = Assert.Single(inviter.Presents, p => p.Message == "Your friend Invitee joined");
+			Assert.Equal(3, present.Count);
 		}
 	}
 }
