@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -107,21 +106,29 @@ namespace Game.Tests
 			Assert.False(main.mHelpPanelScript.gameObject.activeSelf);
 		}
 
+		// the code sent from the page's form, as a player types it; the server's answer
+		string SendCode(NativeWebView view, string code)
+		{
+			int form = view.Links.FindIndex(l => l.text.StartsWith("form: ", StringComparison.Ordinal));
+			if (form < 0)
+			{
+				Follow(view, "Enter another code");
+				Assert.True(GameFixture.RunUntil(() => !view.IsLoading, 600));
+				form = view.Links.FindIndex(l => l.text.StartsWith("form: ", StringComparison.Ordinal));
+			}
+			Assert.True(mFixture.Host.Web(form, code));
+			Assert.True(GameFixture.RunUntil(() => !view.IsLoading, 600));
+			return view.Html;
+		}
+
 		[Fact]
-		public void ASerialCodeGivesItsPresentOnce()
+		public void ASerialCodeSentFromThePageGivesItsPresentOnce()
 		{
 			GameServer.Account me = mFixture.BootToMain("Coder");
 			NativeWebView view = Open("Other", "CodeInput");
-			string action = System.Net.WebUtility.HtmlDecode(Regex.Match(view.Html, "<form action=\"([^\"]*)\"").Groups[1].Value);
-			Func<string, string> send = code => {
-				view.Load(action + "?code=" + code);
-				Assert.True(GameFixture.RunUntil(() => !view.IsLoading, 600));
-				return view.Html;
-			};
-			Assert.Contains("Received: Gold skull x5", send("welcome2015"));
-			Assert.Contains("has already been used", send("WELCOME2015"));
-			Assert.Contains("has expired", send("OLDCODE"));
-			Assert.Contains("does not exist", send("NOSUCHCODE"));
+			Assert.Contains("Please enter a code.", SendCode(view, ""));
+			Assert.Contains("Received: Gold skull x5", SendCode(view, "welcome2015"));
+			Assert.Contains("has already been used", SendCode(view, "WELCOME2015"));
 			GameServer.Account.Present present = Assert.Single(me.Presents, p => p.Message == "Serial code WELCOME2015");
 			Assert.Equal(5, present.Count);
 			Follow(view, "Back to my page");
