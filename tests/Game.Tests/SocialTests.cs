@@ -57,9 +57,13 @@ namespace Game.Tests
 			Assert.Equal("1 / 20", Label(Search + "mBookMarkNum"));
 			mFixture.Tap("CommonDialog/Button0");
 
+			// the greeting dialog is cancelled by its close button, then written
+			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
+			mFixture.Tap("CommonDialog/CloseButton");
+			Assert.False(CommonDialog.IsShowDialog());
 			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
-			GreetingDialog.GetInstance().inputText.value = "Hello!";
+			Assert.True(mFixture.Host.Type("CommonDialog/Panel/GreetingDialogContent/inputText", "Hello!"), GameHost.Commands.Show());
 			mFixture.Tap("CommonDialog/Button0");
 			Assert.True(GameFixture.RunUntil(() => friend.Greetings.Count == 1, 300));
 			Assert.Equal("Hello!", friend.Greetings[0].Message);

@@ -332,6 +332,9 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 				buttons[i] = msg.mButtons[i];
 			}
 		}
+		// the opening call-back may turn the close button on (a dialog whose resource has none), or attach its own contents
+		mCloseButton.SetActive(custom || mCloseButtonFunc != null);
+		mContentsLabel.gameObject.SetActive(custom == false || mAttached.Count == 0);
 		if (mOpeningFunc != null)
 		{
 			mOpeningFunc(ref title, ref contents, ref buttons[0], ref buttons[1], ref buttons[2]);
@@ -339,7 +342,6 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 		mTitleLabel.text = title;
 		mContentsLabel.text = contents;
 		mTitleObj.SetActive(string.IsNullOrEmpty(title) == false);
-		mContentsLabel.gameObject.SetActive(custom == false || mAttached.Count == 0);
 		mParentPanel.gameObject.SetActive(true);
 		for (int i = 0; i < mButtons.Length; i++)
 		{
@@ -347,7 +349,6 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 			mButtons[i].SetActive(on);
 			mButtonLabels[i].text = buttons[i] != null ? buttons[i] : string.Empty;
 		}
-		mCloseButton.SetActive(custom || mCloseButtonFunc != null);
 		mShow = true;
 		Debug.Log("CommonDialog " + mID + ": " + title + " / " + contents);
 	}
