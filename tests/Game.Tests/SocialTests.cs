@@ -87,6 +87,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SearchingOnesOwnIdSaysSoWithOneButton()
+		{
+			GameServer.Account me = mFixture.BootToMain("Myself");
+			Open("Menu", "Bookmark");
+			mFixture.Tap(List + "BtnUserSearch");
+			mFixture.Host.Type(Search + "mInputLabel", me.PublicId);
+			mFixture.Tap(Search + "BtnSearch");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
+			Assert.Equal("あなたのユーザーIDです。", Label("CommonDialog/Contents"));
+			Assert.False(GameFixture.Shown("CommonDialog/Title"));
+			Assert.Equal("OK", Label("CommonDialog/Button0/Label"));
+			Assert.False(GameFixture.Shown("CommonDialog/Button1"));
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.False(CommonDialog.IsShowDialog());
+		}
+
+		[Fact]
 		public void TheProfileShowsTheRecordAndGreetingsAndUserDataTheCoinSplit()
 		{
 			GameServer.Account greeter = mFixture.BootToMain("Greeter");

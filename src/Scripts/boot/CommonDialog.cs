@@ -337,7 +337,19 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 		mContentsLabel.gameObject.SetActive(custom == false || mAttached.Count == 0);
 		if (mOpeningFunc != null)
 		{
+			string rowTitle = title;
+			string rowContents = contents;
+			string rowButtons = string.Join("|", buttons);
 			mOpeningFunc(ref title, ref contents, ref buttons[0], ref buttons[1], ref buttons[2]);
+			if (custom == false && contents != rowContents && rowContents.IndexOf('{') < 0 && title == rowTitle
+				&& string.Join("|", buttons) == rowButtons && Array.TrueForAll(mButtonFuncs, f => f == null))
+			{
+				// the caller's own message with nothing set for the row's title and buttons: those went with the row's message;
+				// the message shows alone, with one button that closes it
+				title = string.Empty;
+				buttons = new string[] { "OK", null, null };
+				count = 1;
+			}
 		}
 		mTitleLabel.text = title;
 		mContentsLabel.text = contents;
