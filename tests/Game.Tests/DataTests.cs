@@ -1,6 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -8,6 +13,13 @@ namespace Game.Tests
 	[Collection("Game")]
 	public class DataTests
 	{
+		readonly GameFixture mFixture;
+
+		public DataTests(GameFixture fixture)
+		{
+			mFixture = fixture;
+		}
+
 		// the player's data as the login answer carries it, its last stamina update the given seconds ago
 		static UserAccountData Player(double secondsAgo)
 		{
@@ -76,6 +88,76 @@ namespace Game.Tests
 			Assert.False(gate.mIsClear);
 			Assert.Equal(0, normal.mQuestAreaData[1].mIsOpen);
 			Assert.Null(list.mQuestCategoryDataList[(int)QuestDataList.Category.Special_Stage]);
+		}
+
+		// the id a call names: a number, a constant or enum member of the game, or a field or local set to numbers in the same file
+		static IEnumerable<int> Ids(string name, string file)
+		{
+			int id;
+			if (int.TryParse(name, out id))
+			{
+				return new[] { id };
+			}
+			int dot = name.LastIndexOf('.');
+			if (dot < 0)
+			{
+				return Regex.Matches(file, @"\b" + name + @"\s*=\s*(\d+)\s*;").Select(m => int.Parse(m.Groups[1].Value));
+			}
+			string owner = "." + name.Substring(0, dot);
+			foreach (Type type in typeof(CommonDialog).Assembly.GetTypes())
+			{
+				FieldInfo field = type.GetField(name.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+				if (field != null && ("." + type.FullName.Replace('+', '.')).EndsWith(owner, StringComparison.Ordinal))
+				{
+					return new[] { Convert.ToInt32(field.GetValue(null)) };
+				}
+			}
+			throw new Xunit.Sdk.XunitException("no constant " + name);
+		}
+
+		[Fact]
+		public void EveryDialogIdTheCodeNamesHasItsText()
+		{
+			Regex call = new Regex(@"(?:CommonDialog\.ShowDialog|CommonDialog>?\.GetInstance\s*\(\s*\)\s*\.\s*(?:Show|Open)|\bShowCommonDialog)\s*\(\s*(?:\(\s*int\s*\)\s*)?([\w.]+)\s*[,)]");
+			string src = Path.GetDirectoryName(Environment.GetEnvironmentVariable("GAME_RESOURCES"));
+			HashSet<int> rows = new HashSet<int>(File.ReadAllLines(Path.Combine(src, "Resources", "SystemMessage.txt"))
+				.Where(l => l.Length > 0 && char.IsDigit(l[0])).Select(l => int.Parse(l.Substring(0, l.IndexOf('\t')))));
+			List<string> missing = new List<string>();
+			int named = 0;
+			foreach (string path in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
+			{
+				string file = File.ReadAllText(path);
+				foreach (Match m in call.Matches(file))
+				{
+					foreach (int id in Ids(m.Groups[1].Value, file))
+					{
+						named++;
+						if (!rows.Contains(id) && id != CommonDialog.CUSTOM_ID)
+						{
+							missing.Add(id + " (" + m.Groups[1].Value + ", " + Path.GetFileName(path) + ")");
+						}
+					}
+				}
+			}
+			Assert.True(named > 300, named.ToString());
+			Assert.True(missing.Count == 0, string.Join("\n", missing));
+		}
+
+		[Fact]
+		public void TheTakeOverDialogsShowTheirTexts()
+		{
+			mFixture.NewDevice();
+			mFixture.Boot();
+			string screen = "Boot/takeOverRoot/TakeOver/";
+			mFixture.Tap("Boot/titleRoot/TakeOverButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(screen + "takeOverSendIdLabel")));
+			mFixture.Host.Type(screen + "takeOverSendIdLabel", "NOSUCHID");
+			mFixture.Host.Type(screen + "takeOverSendPasswordLabel", "secret12");
+			mFixture.Tap(screen + "takeOverButton");
+			Assert.Equal("This take-over ID does not exist.", mFixture.DialogText());
+			mFixture.Host.Type(screen + "passwordSettingLabel", "secret12");
+			mFixture.Host.Type(screen + "passwordRecomSettingLabel", "secret13");
+			Assert.Equal("The passwords do not match.", mFixture.DialogText());
 		}
 	}
 }

@@ -84,6 +84,15 @@ namespace Game.Tests
 			Assert.True(Host.Click(path), "not clickable: " + path);
 		}
 
+		// the text of the common dialog once it shows; its first button closes it
+		public string DialogText()
+		{
+			Assert.True(RunUntil(() => CommonDialog.IsShowDialog(), 600), "no dialog");
+			string text = CommonDialog.GetInstance().contensLabel.text;
+			Tap("CommonDialog/Button0");
+			return text;
+		}
+
 		// the Boot scene up to the title
 		public void Boot()
 		{

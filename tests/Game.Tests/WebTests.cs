@@ -146,17 +146,14 @@ namespace Game.Tests
 			return GameHost.Commands.Find(panel + "mLabelInviteCode").GetComponent<UILabel>().text;
 		}
 
-		// the device's app opened from the address: the service's answer shows after the title tap, and is closed
+		// the device's app opened from the address: the service's answer after the title tap
 		string OpenedFrom(string address)
 		{
 			mFixture.Host.Run("url " + address);
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 600));
-			string text = CommonDialog.GetInstance().contensLabel.text;
-			mFixture.Tap("CommonDialog/Button0");
-			return text;
+			return mFixture.DialogText();
 		}
 
 		[Fact]
