@@ -104,7 +104,7 @@ namespace GameServer
 				inviter.InvitedNum++;
 				inviter.AddPresent(type, group, null, count, "Your friend " + a.Name + " joined");
 			}
-			return AtomAnswer("RESULT_SUCCESS", name, "招待コード " + code + " を受け付けました。" + invite["name"] + " x" + count + " をプレゼントボックスに送りました。");
+			return AtomAnswer("RESULT_SUCCESS", name, "招待コード " + code + " を受け付けました。報酬をプレゼントボックスに送りました。");
 		}
 
 		// a campaign code of the launch address (sid, code): a serial code, its present once per player
