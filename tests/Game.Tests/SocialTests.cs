@@ -57,9 +57,13 @@ namespace Game.Tests
 			Assert.Equal("1 / 20", Label(Search + "mBookMarkNum"));
 			mFixture.Tap("CommonDialog/Button0");
 
+			// the greeting dialog is cancelled by its close button, then written
+			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
+			mFixture.Tap("CommonDialog/CloseButton");
+			Assert.False(CommonDialog.IsShowDialog());
 			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
-			GreetingDialog.GetInstance().inputText.value = "Hello!";
+			Assert.True(mFixture.Host.Type("CommonDialog/Panel/GreetingDialogContent/inputText", "Hello!"), GameHost.Commands.Show());
 			mFixture.Tap("CommonDialog/Button0");
 			Assert.True(GameFixture.RunUntil(() => friend.Greetings.Count == 1, 300));
 			Assert.Equal("Hello!", friend.Greetings[0].Message);
@@ -80,6 +84,23 @@ namespace Game.Tests
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(List + "mEmptyObj"), 300));
 			Assert.Empty(me.Bookmarks);
+		}
+
+		[Fact]
+		public void SearchingOnesOwnIdSaysSoWithOneButton()
+		{
+			GameServer.Account me = mFixture.BootToMain("Myself");
+			Open("Menu", "Bookmark");
+			mFixture.Tap(List + "BtnUserSearch");
+			mFixture.Host.Type(Search + "mInputLabel", me.PublicId);
+			mFixture.Tap(Search + "BtnSearch");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
+			Assert.Equal("あなたのユーザーIDです。", Label("CommonDialog/Contents"));
+			Assert.False(GameFixture.Shown("CommonDialog/Title"));
+			Assert.Equal("OK", Label("CommonDialog/Button0/Label"));
+			Assert.False(GameFixture.Shown("CommonDialog/Button1"));
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.False(CommonDialog.IsShowDialog());
 		}
 
 		[Fact]

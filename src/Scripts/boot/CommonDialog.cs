@@ -17,7 +17,7 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 	public enum TYPE { RETRY = 1, REQUEST_RETRY_REBOOT = 1, YES_NO = 1001 }
 	public enum Type { RETRY_REBOOT = 1 }
 	public enum DialogType { RetryConnect = 1, ReturnTitle = 2, YES_NO = 1001 }
-	public enum DIALOG_TYPE { RETRY_CANCEL = 1, COMP_1_BTN_RETRY_REBOOT = 2, COMP_1_BTN_OK = 1002, COMP_0_BTN = 1003, COMP_1_BTN_OK_YOUR_BIRTH_UPDATE_IS_COMPLATED = 1004 }
+	public enum DIALOG_TYPE { RETRY_CANCEL = 1, COMP_1_BTN_RETRY_REBOOT = 1, COMP_1_BTN_OK = 1002, COMP_0_BTN = 1003, COMP_1_BTN_OK_YOUR_BIRTH_UPDATE_IS_COMPLATED = 1004 }
 	public enum DialogID { KAKUNIN_SELL = 1010, KAKUNIN_SELL_RARE = 1011, CONTINUE = 1012, CONTINUE_CONFIRM = 1013, CONTINUE_BUY = 1014, QUIT = 1015 }
 	public enum DIALOG_ID { UNKNOWN_WORD = 1020, PROPRIETY = 1021, PARAMETER = 1022, NO_NAME_CONFIRM = 1023, GUILD_RESETTING_CONFIRM = 1024, GUILD_RESETTING_COMPLETE = 1025, GUILD_NAME_ERROR = 1026, COMMUNICATION_ERROR_EVENT = 1027 }
 	public enum ID { FUSION_CONFIRM = 1030, FUSION_INCLUDE_RARE = 1031 }
@@ -332,14 +332,28 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 				buttons[i] = msg.mButtons[i];
 			}
 		}
+		// the opening call-back may turn the close button on (a dialog whose resource has none), or attach its own contents
+		mCloseButton.SetActive(custom || mCloseButtonFunc != null);
+		mContentsLabel.gameObject.SetActive(custom == false || mAttached.Count == 0);
 		if (mOpeningFunc != null)
 		{
+			string rowTitle = title;
+			string rowContents = contents;
+			string rowButtons = string.Join("|", buttons);
 			mOpeningFunc(ref title, ref contents, ref buttons[0], ref buttons[1], ref buttons[2]);
+			if (custom == false && contents != rowContents && rowContents.IndexOf('{') < 0 && title == rowTitle
+				&& string.Join("|", buttons) == rowButtons && Array.TrueForAll(mButtonFuncs, f => f == null))
+			{
+				// the caller's own message with nothing set for the row's title and buttons: those went with the row's message;
+				// the message shows alone, with one button that closes it
+				title = string.Empty;
+				buttons = new string[] { "OK", null, null };
+				count = 1;
+			}
 		}
 		mTitleLabel.text = title;
 		mContentsLabel.text = contents;
 		mTitleObj.SetActive(string.IsNullOrEmpty(title) == false);
-		mContentsLabel.gameObject.SetActive(custom == false || mAttached.Count == 0);
 		mParentPanel.gameObject.SetActive(true);
 		for (int i = 0; i < mButtons.Length; i++)
 		{
@@ -347,7 +361,6 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 			mButtons[i].SetActive(on);
 			mButtonLabels[i].text = buttons[i] != null ? buttons[i] : string.Empty;
 		}
-		mCloseButton.SetActive(custom || mCloseButtonFunc != null);
 		mShow = true;
 		Debug.Log("CommonDialog " + mID + ": " + title + " / " + contents);
 	}
