@@ -99,8 +99,9 @@ namespace GameHost
 			Message(fsm, "S03_01", "T01_01_07", "HowToDefeat");
 		}
 
-		// HowToMngScript (Tutorial/HowToMngPrefab over the main screen): on each step the guide points at the next menu and waits for its tap,
-		// then the step is saved; the last step shows the summary pages
+		// HowToMngScript (Tutorial/HowToMngPrefab over the main screen): SceneCheck picks what the step guides (a member for the deck, the
+		// power-up, the quest, the summary); each guide points at what to tap next and waits for the screen it opens. A step's guide ends
+		// with the step saved and SceneCheck again in the same run; the quest's guide ends when the quest starts (its stage saves the step)
 		public static void HowToMng(Fsm fsm)
 		{
 			// it waits for the main screen to show (the scene's Init looks for its menu bar)
@@ -111,20 +112,41 @@ namespace GameHost
 				SceneCheck scenePowerUp P_01
 				SceneCheck sceneQuest Q_01
 				SceneCheck summary summaryDisp
+				SceneCheck end Close
 				PressGachaMenu ok WaitPressGacha
 				WaitPressGacha ok SendData
-				PressMember ok SendData
-				PressPowerUp ok SendData
-				PressQuest ok SendData
+				PressMember ok PressSelecter
+				PressSelecter ok PressSelecterM1
+				PressSelecterM1 ok waitM1
+				waitM1 ok SendData
+				PressPowerUp ok PressSelecterPowerUp
+				PressSelecterPowerUp ok PressSelecterPowerUpTgt
+				PressSelecterPowerUpTgt ok PressSelecterPowerUpBox
+				PressSelecterPowerUpBox ok PressSelecterPowerUpChara
+				PressSelecterPowerUpChara ok PressSelecterPowerUpDecide
+				PressSelecterPowerUpDecide ok PressSelecterPowerUpStart
+				PressSelecterPowerUpStart ok PressSelecterPowerUpEndWait
+				PressSelecterPowerUpEndWait ok PowerUpEndWait
+				PressQuest ok PressQuestSelecter
+				PressQuestSelecter ok AttrCircle
+				PressStageSelecter ok PressStageSelecterWait
+				PressHelperSelecter ok PressDecide
+				PressDecide ok Close
 				summaryDisp ok allClose
 				allClose ok SendData
-				SendData ok Close
+				SendData ok SceneCheck
 				Close");
 			fsm.GetState("Ready").AddAction(new When { Test = () => GameContext.instance.getMainScreenScript().gameObject.activeInHierarchy });
-			Message(fsm, "G_01", "H01_01_01", "PressGachaMenu");
-			Message(fsm, "M_01", "H01_01_02", "PressMember");
-			Message(fsm, "P_01", "H01_01_02", "PressPowerUp");
-			Message(fsm, "Q_01", "H01_01_03", "PressQuest");
+			// the tutorial over (the summary's step saved): nothing more to guide
+			fsm.GetState("SceneCheck").AddAction(new When { Test = () => GameContext.instance.mPlayerData.TutorialEnd, Event = "end" });
+			Message(fsm, "G_01", "H01_05_01", "PressGachaMenu");
+			Message(fsm, "M_01", "H01_02_01", "PressMember");
+			Message(fsm, "P_01", "H01_03_01", "PressPowerUp");
+			Message(fsm, "PowerUpEndWait", "H01_03_02", "CircleQuest");
+			Message(fsm, "CircleQuest", "H01_03_03", "SendData");
+			Message(fsm, "Q_01", "H01_04_01", "PressQuest");
+			Message(fsm, "AttrCircle", "H01_04_02", "PressStageSelecter");
+			Message(fsm, "PressStageSelecterWait", "H01_04_03", "PressHelperSelecter");
 		}
 	}
 }

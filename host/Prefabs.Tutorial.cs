@@ -115,6 +115,9 @@ namespace GameHost
 		{
 			GameObject go = WithTable(new GameObject("TutorialGame"), Fsms.TutorialGame);
 			TutorialGameScript s = go.AddComponent<TutorialGameScript>();
+			// the game screen's controller sets itself there when it makes the copy
+			Drop(s, "mGameControllerScript");
+			s.mGameControllerScript = null;
 			s.mWindowPrefab = Resources.Load("Tutorial/HowToWindowPrefab") as GameObject;
 			s.mBarPrefab = Resources.Load("Tutorial/HowToBarPrefab") as GameObject;
 			s.mBrokeLinePrefab = Resources.Load("Tutorial/BrokenLinePrefab") as GameObject;

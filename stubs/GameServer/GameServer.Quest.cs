@@ -269,11 +269,11 @@ namespace GameServer
 			foreach (Hashtable row in mMaster.List("user_lv_mst"))
 			{
 				int rowLv = Master.ToInt(row["lv"]);
-				if (rowLv == lv)
+				if (rowLv == lv - 1)
 				{
 					from = Master.ToInt(row["exp"]);
 				}
-				if (rowLv == lv + 1)
+				if (rowLv == lv)
 				{
 					to = Master.ToInt(row["exp"]);
 				}

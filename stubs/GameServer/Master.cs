@@ -137,17 +137,20 @@ namespace GameServer
 			return row;
 		}
 
+		// a level row's exp is where that level ends (the client's reading): the level is the one after the last row reached, up to the top row
 		public int LevelForExp(int exp)
 		{
 			int lv = 1;
+			int top = 1;
 			foreach (Hashtable row in List("user_lv_mst"))
 			{
+				top = Math.Max(top, ToInt(row["lv"]));
 				if (exp >= ToInt(row["exp"]))
 				{
-					lv = Math.Max(lv, ToInt(row["lv"]));
+					lv = Math.Max(lv, ToInt(row["lv"]) + 1);
 				}
 			}
-			return lv;
+			return Math.Min(lv, top);
 		}
 
 		public Hashtable AssetMst(int type, int group)

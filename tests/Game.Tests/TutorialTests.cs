@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -110,28 +111,52 @@ namespace Game.Tests
 			Assert.NotNull(GameContext.instance.getMainScreenScript().mHowToMngScript);
 		}
 
+		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+
+		// the guide's words shown: a tap on the screen goes on
+		void TapWords(HowToMngScript howTo, string words)
+		{
+			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
+			Assert.Equal("[000000]" + words, GameObject.Find("HowToWindow(Clone)/mLabel").GetComponent<UILabel>().text);
+			PlayerLoop.RunFrames(40);
+			UICamera.Click(howTo.mBlackBGHolder);
+		}
+
+		// step 3 with one member in the deck and one more card: the guide has the second member put in, saves the step,
+		// and goes on in the same run
 		[Fact]
-		public void TheHowToPointsAtTheNextMenuAndSavesTheStepWhenItIsTapped()
+		public void TheGuideHasTheDeckFilledSavesTheStepAndGoesOn()
 		{
 			GameServer.Account me = mFixture.NewPlayer("Guided");
-			// the stages are behind the player: the how-to's step
 			me.TutorialIndex = 3;
+			me.TutorialEndIndex = 2;
+			me.TutorialGachaEnd = 1;
+			me.Cards.RemoveAll(c => c.MstId == "1003");
+			string second = me.Decks[0][1];
+			me.Decks[0][1] = "0";
+			me.Decks[0][2] = "0";
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
 			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
 			HowToMngScript howTo = GameContext.instance.getMainScreenScript().mHowToMngScript;
 			PlayMakerFSM fsm = howTo.GetComponent<PlayMakerFSM>();
-			// the guide's words, then the card menu (its starter and two more cards: the power-up) is pointed at
-			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
-			PlayerLoop.RunFrames(40);
-			UICamera.Click(howTo.mBlackBGHolder);
-			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressPowerUp", 10));
-			Assert.Equal(3, me.TutorialIndex);
+			TapWords(howTo, "Your deck needs a second member. Tap Card, then Deck, then the empty place.");
+			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressMember", 10));
 			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
-			Assert.True(GameFixture.RunUntil(() => howTo == null));
-			Assert.Equal(4, me.TutorialIndex);
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			mFixture.Tap(Holder_ + "_MemberSelect/mDeckPanelOriginal/Member1/ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "waitM1", 300));
+			Assert.Equal(3, me.TutorialIndex);
+			Fusion.CharaPanelController card = null;
+			Assert.True(GameFixture.RunUntil(() => (card = UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>().FirstOrDefault(p => p.GetCardData() != null && p.GetCardData().mUniqueID == second && p.gameObject.activeInHierarchy)) != null, 300));
+			UICamera.Click(card.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject);
+			// the member in, the step is saved, and the guide goes on in the same run from its check of what to guide next
+			Assert.True(GameFixture.RunUntil(() => me.TutorialIndex == 4, 600));
+			Assert.Equal(second, me.Decks[0][1]);
 			Assert.Equal(4, GameContext.instance.mPlayerData.TutorialIndex);
+			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
+			Assert.True(howTo != null);
 		}
 
 		[Fact]
@@ -139,6 +164,7 @@ namespace Game.Tests
 		{
 			GameServer.Account me = mFixture.NewPlayer("Summary");
 			me.TutorialIndex = 6;
+			me.Exp = 40;
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
@@ -156,6 +182,13 @@ namespace Game.Tests
 			PlayerLoop.RunFrames(300);
 			Assert.Equal("MainScreen", SceneState());
 			Assert.True(GameContext.instance.getMainScreenScript().mHowToMngScript == null);
+			// the level and the exp still to go, as the server counts them: a level row's exp is where that level ends
+			int lv = mFixture.Server.Master.LevelForExp(me.Exp);
+			System.Collections.Hashtable row = mFixture.Server.Master.List("user_lv_mst").Cast<System.Collections.Hashtable>().First(r => r["lv"].ToString() == lv.ToString());
+			Assert.Equal(lv.ToString(), GameObject.Find("BB/mMainScreen/mLvLabel").GetComponent<UILabel>().text);
+			int remaining = int.Parse(row["exp"].ToString()) - me.Exp;
+			Assert.True(remaining > 0);
+			Assert.Equal("あと " + remaining, GameObject.Find("BB/mMainScreen/mLvRemainLabel").GetComponent<UILabel>().text);
 		}
 	}
 }
