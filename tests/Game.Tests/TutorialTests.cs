@@ -50,6 +50,8 @@ namespace Game.Tests
 			}));
 			PlayerLoop.RunFrames(60);
 			Assert.Equal("Hanako", sel.mCharacter[1].mLabelName.text);
+			// each starter's one attribute has its mark
+			Assert.Equal("characterselect_sasori", sel.mCharacter[2].mSpriteAttr.spriteName);
 			UICamera.Click(mng.transform.Find("ButtonR").gameObject);
 			PlayerLoop.RunFrames(2);
 			Assert.Equal("2 / 3", sel.mLabel.text);
@@ -77,10 +79,13 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialCharSelScript>());
 			int frame = 0;
 			string states = "";
+			bool ownController = false;
 			Assert.True(GameFixture.RunUntil(() => {
 				PlayMakerFSM game = GameObject.Find("BB/mGameScreen")?.GetComponent<PlayMakerFSM>();
 				TutorialGameScript tutorial = UnityEngine.Object.FindObjectOfType<TutorialGameScript>();
 				string state = tutorial == null ? "" : tutorial.GetComponent<PlayMakerFSM>().ActiveStateName;
+				// the stage's script works the scene's game screen, with no controller of its own
+				ownController |= tutorial != null && tutorial.GetComponentsInChildren<GameControllerScript>(true).Length > 0;
 				if (!states.EndsWith(" " + state))
 				{
 					states += " " + state;
@@ -105,6 +110,7 @@ namespace Game.Tests
 				return mFixture.ReportDone();
 			}, 12000), states);
 			Assert.Contains(" StateCheck S01_01 S01_02 HowToDefeat SendData01 ", states);
+			Assert.False(ownController);
 			Assert.Equal(3, me.TutorialIndex);
 			Assert.Equal(2, me.TutorialEndIndex);
 			Assert.Equal(3, GameContext.instance.mPlayerData.TutorialIndex);
