@@ -17,11 +17,27 @@ namespace GameHost
 				top.post_url = "guildTop/";
 				return Root(top);
 			});
-			PlayerLoop.RegisterPrefab("Panel/_GuildCreate", () => Root(Panel<GuildCreate>("_GuildCreate")));
-			PlayerLoop.RegisterPrefab("Panel/_GuildResetting", () => Root(Panel<GuildResetting>("_GuildResetting")));
+			PlayerLoop.RegisterPrefab("Panel/_GuildCreate", () => {
+				GuildCreate create = Panel<GuildCreate>("_GuildCreate");
+				GuildForm(create, create.nameInput, create.nameLabel, create.commentInput, create.commnetLabel);
+				Scenes.Button(create.decideButton.gameObject, null, create.gameObject, "GuildCreateButtonClick");
+				return Root(create);
+			});
+			PlayerLoop.RegisterPrefab("Panel/_GuildResetting", () => {
+				GuildResetting reset = Panel<GuildResetting>("_GuildResetting");
+				GuildForm(reset, reset.nameInput, reset.nameLabel, reset.commentInput, reset.commnetLabel);
+				Scenes.Button(reset.decideButton.gameObject, null, reset.gameObject, "GuildResettingButtonClick");
+				return Root(reset);
+			});
 			PlayerLoop.RegisterPrefab("Panel/_RespectGuildSearch", () => {
 				GuildSearch search = Panel<GuildSearch>("_RespectGuildSearch");
-				search.guildPanelOriginal = Template<GuildPanelScript>(search, "GuildPanel").gameObject;
+				search.guildPanelOriginal = GuildRow(Template<GuildPanelScript>(search, "GuildPanel"));
+				Scenes.Input(search.inputGuildNameLabel, search.gameObject, "InputGuildName").characterLimit = 12;
+				Scenes.Button(search.inputGuildActiveStateLabel.gameObject, null, search.gameObject, "InputActiveStateClick");
+				Scenes.Button(search.searchButton.gameObject, null, search.gameObject, "SerachButtonClick");
+				Scenes.Button(search.randomSerachButtton.gameObject, null, search.gameObject, "RandomSerachButtonClick");
+				Scenes.Button(search.prevButton.gameObject, null, search.gameObject, "PrevClick");
+				Scenes.Button(search.nextButton.gameObject, null, search.gameObject, "NextClick");
 				return Root(search);
 			});
 			PlayerLoop.RegisterPrefab(RESPECT_LIST, () => {
@@ -30,33 +46,67 @@ namespace GameHost
 				for (int i = 0; i < list.guild_datas.Length; i++)
 				{
 					list.guild_datas[i] = Template<GuildPanelScript>(list, "GuildPanel" + i);
+					GuildRow(list.guild_datas[i]);
 				}
 				return Root(list);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_GuildMemberInvitation", () => {
 				GuildMemberInvitation inv = Panel<GuildMemberInvitation>("_GuildMemberInvitation");
-				inv.panel_orginal = Template<GuildMemberInvitationPanel>(inv, "InvitationPanel").gameObject;
+				GuildMemberInvitationPanel row = Template<GuildMemberInvitationPanel>(inv, "InvitationPanel");
+				Scenes.Button(row.gameObject, "CheckButton", row.gameObject, "InvCheckButton");
+				Scenes.Button(row.gameObject, "ProfileButton", row.gameObject, "ProfileButton");
+				inv.panel_orginal = row.gameObject;
+				Scenes.Button(inv.historyButton.gameObject, null, inv.gameObject, "HistoryClick");
+				Scenes.Button(inv.reserachButton.gameObject, null, inv.gameObject, "ReserachClick");
+				Scenes.Button(inv.allCheckButton.gameObject, null, inv.gameObject, "AllCheckClick");
+				Scenes.Button(inv.invtationButton.gameObject, null, inv.gameObject, "InvitationClick");
 				return Root(inv);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_GuildMemberInvitationConfirm", () => {
 				GuildMemberInvitationConfirm confirm = Panel<GuildMemberInvitationConfirm>("_GuildMemberInvitationConfirm");
 				confirm.panel_original = Template<GuildMemberInvitationConfirmPanel>(confirm, "ConfirmPanel").gameObject;
+				Typed(confirm.commentInput, confirm.commentLabel, confirm.gameObject, "CommentOnChange", 40);
+				Scenes.Button(confirm.decideButton.gameObject, null, confirm.gameObject, "InvClick");
+				Scenes.Button(confirm.gameObject, "ReturnButton", confirm.gameObject, "ReturnClick");
 				return Root(confirm);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_GuildMemberInvitationHistory", () => {
 				GuildMemberInvitationHistory history = Panel<GuildMemberInvitationHistory>("_GuildMemberInvitationHistory");
-				history.historyGameObject = Template<GuildMemberInvitationHistoryPanel>(history, "HistoryPanel").gameObject;
+				GuildMemberInvitationHistoryPanel row = Template<GuildMemberInvitationHistoryPanel>(history, "HistoryPanel");
+				Scenes.Button(row.gameObject, "CancelButton", row.gameObject, "CancelClick");
+				history.historyGameObject = row.gameObject;
+				Scenes.Button(history.invitationButton.gameObject, null, history.gameObject, "InvitationClick");
+				Scenes.Button(history.prevButton.gameObject, null, history.gameObject, "PrevClick");
+				Scenes.Button(history.nextButton.gameObject, null, history.gameObject, "NextClick");
 				return Root(history);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_GuildBoard", () => {
 				GuildBoard board = Panel<GuildBoard>("_GuildBoard");
-				board.guildBoardPanelOriginal = Template<GuildBoardPanelScript>(board, "BoardPanel").gameObject;
+				GuildBoardPanelScript row = Template<GuildBoardPanelScript>(board, "BoardPanel");
+				Scenes.Button(row.buttonRoot, "DeleteButton", row.gameObject, "DeleteClick");
+				board.guildBoardPanelOriginal = row.gameObject;
+				Typed(board.GuildBoardCommentInput, board.guildBoardComment, board.gameObject, "BoardCommentInputEnter", 100);
+				Scenes.Button(board.guildBoardWriteButton.gameObject, null, board.gameObject, "BoardWriteClick");
+				Scenes.Button(board.guildBoardUpdateButton.gameObject, null, board.gameObject, "BoardUpdateClick");
+				foreach (UIImageButton prev in new[] { board.prevButton, board.prevButton2 })
+				{
+					Scenes.Button(prev.gameObject, null, board.gameObject, "PrevClick");
+				}
+				foreach (UIImageButton next in new[] { board.nextButton, board.nextButton2 })
+				{
+					Scenes.Button(next.gameObject, null, board.gameObject, "NextClick");
+				}
 				return Root(board);
 			});
 			PlayerLoop.RegisterPrefab("GuildProfile", () => {
 				GameObject go = new GameObject("GuildProfile");
 				GuildProfile profile = go.AddComponent<GuildProfile>();
 				Finished(profile.parentPanel.gameObject.AddComponent<TweenScale>(), go, "OpenAnimEnd");
+				Scenes.Button(profile.respectButton.gameObject, null, go, "RespectButtonClick");
+				Scenes.Button(profile.campaButton.gameObject, null, go, "CampaButtonClick");
+				// the plate closes on a tap of its close button or of the dark background around it
+				Scenes.Button(profile.visibleRoot, "CloseButton", go, "Backtap");
+				Scenes.Button(profile.backGround.gameObject, null, go, "Backtap");
 				return go;
 			});
 			PlayerLoop.RegisterPrefab(USER_BOARD, UserBoardPanel);
@@ -84,6 +134,34 @@ namespace GameHost
 			GameObject go = new GameObject(name);
 			go.transform.parent = owner.transform;
 			return go.AddComponent<T>();
+		}
+
+		// a guild's create and settings form: name and comment typed, the activity from a pull-down
+		static void GuildForm(MonoBehaviour form, UIInput name, UILabel nameLabel, UIInput comment, UILabel commentLabel)
+		{
+			Typed(name, nameLabel, form.gameObject, "GuildNameEnter", 12);
+			Typed(comment, commentLabel, form.gameObject, "GuildCommentEnter", 40);
+			Scenes.Button(form.gameObject, "ActiveButton", form.gameObject, "GuildActiveClick");
+		}
+
+		// an input that shows its text on the label the script reads, with its length limit
+		static void Typed(UIInput input, UILabel label, GameObject receiver, string function, int limit)
+		{
+			input.label = label;
+			input.eventReceiver = receiver;
+			input.functionName = function;
+			input.characterLimit = limit;
+		}
+
+		// a guild's row: a tap on it opens the guild's plate, its button pays respect
+		static GameObject GuildRow(GuildPanelScript row)
+		{
+			UnityEngine.Object.DestroyImmediate(row.this_mes.gameObject);
+			row.this_mes = row.gameObject.AddComponent<UIButtonMessage_bis>();
+			row.this_mes.functionName = "PanelClick";
+			row.guildFollwerNumLabel.text = "{0}人にリスペクトされています。";
+			Scenes.Button(row.respectButton.gameObject, null, row.gameObject, "RespectButtonClick");
+			return row.gameObject;
 		}
 
 		// a short tween that tells the receiver when it has played
