@@ -105,5 +105,60 @@ namespace Game.Tests
 			WebLink("Guild board");
 			Assert.Equal(PanelState._Stat._GuildBoard, GameContext.instance.getMainScreenScript().mPanelHolderScript.getCurrentState());
 		}
+
+		const string SEARCH = HOLDER + "_RespectGuildSearch/GuildSearch/";
+		const string ROW = SEARCH + "guildPanelRoot/GuildPanel(Clone)";
+
+		// 2. guilds found by a typed name and a pulled-down activity; a row's respect, and a tap on a row opens its plate
+		[Fact]
+		public void AGuildIsFoundByNameAndRespectedFromItsRow()
+		{
+			GameServer.Account me = LoggedIn();
+			GuildTop();
+			WebLink("Search guilds");
+			// a random list first
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(ROW + "#1")));
+			Type(SEARCH + "inputGuildNameLabel", "iron");
+			Tap(SEARCH + "inputGuildActiveStateLabel");
+			Tap("PullDownDialog/Item3");
+			Tap(SEARCH + "searchButton");
+			Assert.True(GameFixture.RunUntil(() => Text(SEARCH + "resultLabel") == "iron\nバリバリ"));
+			Assert.Equal("Iron Fists", Text(ROW + "/guildNameLabel"));
+			Assert.Equal("Kenji", Text(ROW + "/guildHeadNameLabel"));
+			Assert.False(GameFixture.Shown(ROW + "#1"));
+			Tap(ROW + "/respectButton");
+			Press(66, 1);
+			Press(67, 0);
+			Assert.Equal(new[] { mFixture.Server.GuildOf("900000001").Id }, me.RespectedGuilds);
+			Assert.Equal(1, GameContext.instance.mPlayerData.GuildRespectNum);
+			Tap(ROW);
+			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
+			Assert.Equal("Iron Fists", Text("GuildProfile/guildNameLabel"));
+		}
+
+		// 3. the plate of a guild from the top page: respect with the text of its state, a campaign of GP, and its close
+		[Fact]
+		public void TheGuildPlateRespectsCampaignsAndCloses()
+		{
+			GameServer.Account me = LoggedIn();
+			me.AddAsset(3, 2, 5000, mFixture.Server.Master);
+			GuildTop();
+			WebLink("Guild: Lazy Cats");
+			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
+			Assert.Equal("Pay respect", Text("GuildProfile/respectLabel"));
+			Tap("GuildProfile/respectButton");
+			Press(66, 1);
+			Press(67, 0);
+			Assert.Equal("End respect", Text("GuildProfile/respectLabel"));
+			GameServer.GameServer.Guild cats = mFixture.Server.GuildOf("900000003");
+			Assert.Contains(cats.Id, me.RespectedGuilds);
+			int gp = cats.Gp;
+			Tap("GuildProfile/campaButton");
+			Press(153, 0);
+			Press(154, 0);
+			Assert.Equal(gp + 1000, cats.Gp);
+			Tap("GuildProfile/visibleRoot/CloseButton");
+			Assert.True(GameFixture.RunUntil(() => !GuildProfile.GetInstance().IsShow() && NativeWebView.Current != null && NativeWebView.Current.Visible));
+		}
 	}
 }
