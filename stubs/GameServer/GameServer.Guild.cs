@@ -84,6 +84,7 @@ namespace GameServer
 				mGuilds.Add(g);
 			}
 			mPages["guildTop/"] = GuildTopPage;
+			mPages["guildTop/join/"] = GuildJoinPage;
 			mPages["userBoard/agreement/"] = BoardAgreementPage;
 			mPages["userBoard/agreement/accept/"] = BoardAgreementAccept;
 			mHandlers["guildCreateSubmit/"] = Session(GuildCreate);
@@ -171,12 +172,12 @@ namespace GameServer
 			return null;
 		}
 
-		// every player a guild could invite: the named accounts and the master's players
+		// every player a guild could invite: the named accounts, the newest first, and the master's players
 		private List<Person> AllPeople()
 		{
 			List<Person> all = new List<Person>();
 			List<Account> accounts = new List<Account>(mAccounts.Values);
-			accounts.Sort((x, y) => x.UserId.CompareTo(y.UserId));
+			accounts.Sort((x, y) => y.UserId.CompareTo(x.UserId));
 			foreach (Account a in accounts)
 			{
 				if (a.Created && !string.IsNullOrEmpty(a.Name))
@@ -907,6 +908,14 @@ namespace GameServer
 			if (g == null)
 			{
 				b.Append(Para("You do not belong to a guild."));
+				foreach (Guild inviting in mGuilds.FindAll(x => x.Invites.ContainsKey(r.User.PublicId)))
+				{
+					Hashtable join = new Hashtable();
+					join["sid"] = r.User.Sid;
+					join["team_id"] = S(inviting.Id);
+					b.Append(Para(inviting.Name + " invites you: " + inviting.Invites[r.User.PublicId].Message));
+					b.Append(Link("Join " + inviting.Name, r.BaseUrl + "guildTop/join/" + Uri.EscapeDataString(Encode(join))));
+				}
 				b.Append(Call("Create a guild", "createGuildTop"));
 				b.Append(Call("Search guilds", "guildSearch"));
 			}
@@ -946,6 +955,21 @@ namespace GameServer
 			b.Append(Call("Help", "jumpHelp"));
 			b.Append(Call("Close", "windowClose"));
 			return HtmlPage("Guild", b.ToString());
+		}
+
+		// an invited player joins the guild while it has room; the player's other invitations end, and the top page shows the guild
+		private object GuildJoinPage(Request r)
+		{
+			Guild g = r.User == null ? null : GuildById(Master.ToInt(r.Data["team_id"]));
+			if (g != null && g.Invites.ContainsKey(r.User.PublicId) && GuildOf(r.User.PublicId) == null && g.Members.Count < GuildInt("member_max"))
+			{
+				g.Members.Add(r.User.PublicId);
+				foreach (Guild other in mGuilds)
+				{
+					other.Invites.Remove(r.User.PublicId);
+				}
+			}
+			return GuildTopPage(r);
 		}
 
 		private string SessionPath(Request r)

@@ -160,5 +160,86 @@ namespace Game.Tests
 			Tap("GuildProfile/visibleRoot/CloseButton");
 			Assert.True(GameFixture.RunUntil(() => !GuildProfile.GetInstance().IsShow() && NativeWebView.Current != null && NativeWebView.Current.Visible));
 		}
+
+		// this device started again, through the login report into the main screen
+		void Resume(string device)
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", device);
+			mFixture.Restart();
+			mFixture.Boot();
+			Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
+		}
+
+		// the path of the shown row of a list whose label has the text
+		static string Row(string rows, string label, string text)
+		{
+			for (int i = 0; GameFixture.Shown(rows + "#" + i); i++)
+			{
+				if (Text(rows + "#" + i + "/" + label) == text)
+				{
+					return rows + "#" + i;
+				}
+			}
+			Assert.Fail("no row " + text + " in " + rows);
+			return null;
+		}
+
+		const string INVITE = HOLDER + "_GuildMemberInvitation/GuildMemberInvitation/";
+		const string CONFIRM = HOLDER + "_GuildMemberInvitationConfirm/GuildMemberInvitationConfirm/";
+		const string HISTORY = HOLDER + "_GuildMemberInvitationHistory/GuildMemberInvitationHistory/";
+
+		// 4. the head invites two players and takes one invitation back; the other, on their own device, joins from the top page
+		[Fact]
+		public void AnInvitedPlayerJoinsFromAnotherDevice()
+		{
+			GameServer.Account other = LoggedIn();
+			GameServer.Account friend = LoggedIn();
+			string friendDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Two Hands");
+			WebLink("Invite members");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(INVITE + "panel_offset/InvitationPanel(Clone)")));
+			Tap(Row(INVITE + "panel_offset/InvitationPanel(Clone)", "nameLabel", friend.Name) + "/CheckButton");
+			Tap(Row(INVITE + "panel_offset/InvitationPanel(Clone)", "nameLabel", other.Name) + "/CheckButton");
+			Tap(INVITE + "invtationButton");
+			Type(CONFIRM + "commentInput", "Join us");
+			Tap(CONFIRM + "decideButton");
+			Press(44, 1);
+			Press(45, 0);
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(head.PublicId);
+			Assert.Equal("Join us", guild.Invites[friend.PublicId].Message);
+			Tap(INVITE + "historyButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HISTORY + "history_list_root/HistoryPanel(Clone)#1")));
+			Tap(Row(HISTORY + "history_list_root/HistoryPanel(Clone)", "nameLabel", "[u]" + other.Name) + "/CancelButton");
+			Press(46, 1);
+			Assert.True(GameFixture.RunUntil(() => guild.Invites.Count == 1));
+
+			Resume(friendDevice);
+			GuildTop();
+			WebLink("Join Two Hands");
+			WebLink("Refresh");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.GuildName == "Two Hands"));
+			Assert.Equal(2, GameContext.instance.mPlayerData.GuildMemberNum);
+			Assert.Equal(new[] { head.PublicId, friend.PublicId }, guild.Members);
+			Assert.Empty(guild.Invites);
+		}
+
+		// 4. the head renames the guild from the top page's settings
+		[Fact]
+		public void TheHeadRenamesTheGuildInItsSettings()
+		{
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Old Name");
+			WebLink("Guild settings");
+			const string RESET = HOLDER + "_GuildResetting/GuildResetting/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(RESET + "nameLabel") && Text(RESET + "nameLabel") == "Old Name"));
+			Type(RESET + "nameInput", "New Name");
+			Tap(RESET + "decideButton");
+			Press(1024, 1);
+			Press(1025, 0);
+			Assert.Equal("New Name", GameContext.instance.mPlayerData.GuildName);
+			Assert.Equal("New Name", mFixture.Server.GuildOf(head.PublicId).Name);
+		}
 	}
 }
