@@ -241,5 +241,46 @@ namespace Game.Tests
 			Assert.Equal("New Name", GameContext.instance.mPlayerData.GuildName);
 			Assert.Equal("New Name", mFixture.Server.GuildOf(head.PublicId).Name);
 		}
+
+		const string BOARD = HOLDER + "_GuildBoard/GuildBoard/";
+		const string POST = BOARD + "guildBoardPanelRoot/BoardPanel(Clone)";
+
+		void Post(string text)
+		{
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find(BOARD + "guildBoardUpdateButton").GetComponent<UIImageButton>().isEnabled));
+			Type(BOARD + "GuildBoardCommentInput", text);
+			Tap(BOARD + "guildBoardWriteButton");
+		}
+
+		// 5. two members post on the guild board, each from their own device, see both posts, and one deletes their own
+		[Fact]
+		public void TwoMembersPostOnTheGuildBoard()
+		{
+			GameServer.Account friend = LoggedIn();
+			string friendDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Posters");
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(head.PublicId);
+			guild.Members.Add(friend.PublicId);
+			WebLink("Guild board");
+			Post("Raid at nine");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(POST) && Text(POST + "/commentLabel") == "Raid at nine"));
+
+			Resume(friendDevice);
+			GuildTop();
+			WebLink("Guild board");
+			Post("I will be there");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(POST + "#1")));
+			string mine = Row(POST, "commentLabel", "I will be there");
+			string theirs = Row(POST, "commentLabel", "Raid at nine");
+			Assert.Equal(head.Name, Text(theirs + "/nameLabel"));
+			Assert.False(GameFixture.Shown(theirs + "/buttonRoot/DeleteButton"));
+			Tap(mine + "/buttonRoot/DeleteButton");
+			Press(38, 1);
+			Press(39, 0);
+			Assert.True(GameFixture.RunUntil(() => !GameFixture.Shown(POST + "#1")));
+			Assert.Equal("Raid at nine", Text(POST + "/commentLabel"));
+			Assert.Equal(new[] { "Raid at nine" }, guild.Board.Select(m => m.Message));
+		}
 	}
 }
