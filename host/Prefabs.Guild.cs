@@ -173,25 +173,75 @@ namespace GameHost
 			tween.callWhenFinished = method;
 		}
 
-		// the user board: its controller with the six screens it slides between, each pointing back at it
+		// the user board: its controller with the six screens it slides between, each pointing back at it, and their buttons
 		static GameObject UserBoardPanel()
 		{
 			UserBoardController board = Panel<UserBoardController>("UserBoard");
+			board.transform.parent.gameObject.AddComponent<UserBoardFrame>();
 			board.gameObject.AddComponent<BoxCollider>();
 			Finished(board.mSlideHolder.AddComponent<TweenPosition>(), board.gameObject, "OnFinishAnimation");
 			ThreadPanelComponent thread = Template<ThreadPanelComponent>(board, "ThreadPanel");
+			Scenes.Button(thread.gameObject, null, thread.gameObject, "OnClickPanel");
 			MessagePanelComponent message = Template<MessagePanelComponent>(board, "MessagePanel");
 			message.mLabelUserName.gameObject.AddComponent<TextLinkAnchor>();
-			board.mPanelThreadList.parent = board;
-			board.mPanelThreadList.mThreadPanelPrefab = thread.gameObject;
-			board.mPanelThreadDetail.parent = board;
-			board.mPanelThreadDetail.mMessagePanelPrefab = message.gameObject;
-			board.mPanelThreadDetail.mLabelOwnerName.gameObject.AddComponent<TextLinkAnchor>();
+			Scenes.Button(message.mBtnDelete, null, message.gameObject, "OnClickDelete");
+			ThreadListController list = board.mPanelThreadList;
+			list.parent = board;
+			list.mThreadPanelPrefab = thread.gameObject;
+			Scenes.Button(list.gameObject, "BtnCreate", board.gameObject, "ShowThreadCreate");
+			Buttons(list, "mBtnLatest", "OnClickShowLatest", "mBtnHistory", "OnClickShowHistory", "mBtnPagePrev", "OnClickPagerPrev", "mBtnPageNext", "OnClickPagerNext");
+			ThreadDetailController detail = board.mPanelThreadDetail;
+			detail.parent = board;
+			detail.mMessagePanelPrefab = message.gameObject;
+			detail.mLabelOwnerName.gameObject.AddComponent<TextLinkAnchor>();
+			Buttons(detail, "BtnPost", "OnClickPost", "BtnReload", "OnClickReload", "mBtnPagePrev", "OnClickPagerPrev", "mBtnPageNext", "OnClickPagerNext");
 			board.mPanelThreadCreate.parent = board;
+			Buttons(board.mPanelThreadCreate, "mBtnGo", "OnClickGo");
 			board.mPanelThreadCreateConfirm.parent = board;
+			Buttons(board.mPanelThreadCreateConfirm, "BtnGo", "OnClickGo", "BtnModify", "OnClickModify", "BtnPolicy", "OnClickShowPolicy");
 			board.mPanelCommentPost.parent = board;
+			Buttons(board.mPanelCommentPost, "mBtnGo", "OnClickGo");
 			board.mPanelCommentPostConfirm.parent = board;
+			Buttons(board.mPanelCommentPostConfirm, "BtnGo", "OnClickGo", "BtnModify", "OnClickModify", "BtnPolicy", "OnClickShowPolicy");
 			return Root(board);
+		}
+
+		// a screen's buttons by name and method, each on the child of that name (made when the screen has none)
+		static void Buttons(MonoBehaviour screen, params string[] pairs)
+		{
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				Transform child = screen.transform.Find(pairs[i]);
+				GameObject button = child != null ? child.gameObject : Scenes.Child(screen.gameObject, pairs[i]);
+				Scenes.Button(button, null, screen.gameObject, pairs[i + 1]);
+			}
+		}
+	}
+
+	// The main screen's parts the user board looks for: the grid's closing space, and the tab bar with its back button above the panels; the bar goes with the board.
+	public class UserBoardFrame : MonoBehaviour
+	{
+		GameObject mTabs;
+
+		void Awake()
+		{
+			MainScreenScript screen = GameContext.instance.getMainScreenScript();
+			if (screen.mUIGrid_bis.transform.Find("PanelSpacePrefab") == null)
+			{
+				Scenes.Child(screen.mUIGrid_bis.gameObject, "PanelSpacePrefab");
+			}
+			mTabs = Scenes.Child(screen.mFrontTopPanel.gameObject, "TabHolder");
+			mTabs.AddComponent<UserBoardTabPanelScript>();
+			mTabs.AddComponent<TabNameSetScript>();
+			Scenes.Button(mTabs, "RevButton", mTabs, "OnClickRevButton");
+		}
+
+		void OnDestroy()
+		{
+			if (mTabs != null)
+			{
+				Destroy(mTabs);
+			}
 		}
 	}
 }

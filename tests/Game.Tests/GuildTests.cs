@@ -282,5 +282,60 @@ namespace Game.Tests
 			Assert.Equal("Raid at nine", Text(POST + "/commentLabel"));
 			Assert.Equal(new[] { "Raid at nine" }, guild.Board.Select(m => m.Message));
 		}
+
+		const string USER_BOARD = HOLDER + "MenuHolder/Tab03/UserBoardPanel/UserBoardController/";
+
+		// the user board, from the menu tab
+		void UserBoard()
+		{
+			Tap("BB/mMainScreen/Menu/buttonMenu");
+			Tap(HOLDER + "_Menu/UserBoard");
+		}
+
+		// 6. a thread made after the rules are accepted (an empty text gets the code's answer), a comment on it, both seen from another device
+		[Fact]
+		public void AUserBoardThreadAndItsCommentAreSeenFromAnotherDevice()
+		{
+			LoggedIn();
+			string readerDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account writer = LoggedIn();
+			UserBoard();
+			Tap(USER_BOARD + "mPanelThreadList/BtnCreate");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputTitle", "Best deck?");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputBody", " ");
+			Tap(USER_BOARD + "mPanelThreadCreate/mBtnGo");
+			Assert.Equal("Best deck?", Text(USER_BOARD + "mPanelThreadCreateConfirm/mLabelTitle"));
+			// the rules are read and accepted once, on their web page
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnPolicy");
+			WebLink("Accept");
+			WebLink("Close");
+			Assert.True(writer.BoardAgreed);
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_INPUT_ERR1, 0);
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnModify");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputBody", "Post yours");
+			Tap(USER_BOARD + "mPanelThreadCreate/mBtnGo");
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_THREAD_SENDOK, 0);
+			Assert.Equal("Best deck?", Text(USER_BOARD + "mPanelThreadDetail/mLabelTitle"));
+			Tap(USER_BOARD + "mPanelThreadDetail/BtnPost");
+			Type(USER_BOARD + "mPanelCommentPost/mInputMessage", "Three tigers");
+			Tap(USER_BOARD + "mPanelCommentPost/mBtnGo");
+			Tap(USER_BOARD + "mPanelCommentPostConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_COMMENT_SENDOK, 0);
+
+			Resume(readerDevice);
+			UserBoard();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(USER_BOARD + "mPanelThreadList/mListArea/ThreadPanel(Clone)")));
+			string row = Row(USER_BOARD + "mPanelThreadList/mListArea/ThreadPanel(Clone)", "mLabelTitle", "Best deck? (1)");
+			Tap(row);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(USER_BOARD + "mPanelThreadDetail/mListArea/MessagePanel(Clone)")));
+			Assert.Equal("Three tigers", Text(USER_BOARD + "mPanelThreadDetail/mListArea/MessagePanel(Clone)/mLabelMessage"));
+			Assert.Equal("Post yours", Text(USER_BOARD + "mPanelThreadDetail/mLabelDescription"));
+			// back to the menu tab
+			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
+			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HOLDER + "_Menu/UserBoard")));
+		}
 	}
 }
