@@ -336,6 +336,7 @@ namespace Game.Tests
 			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
 			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HOLDER + "_Menu/UserBoard")));
+			Assert.False(GameFixture.Shown("BB/mMainScreen/mFrontTopPanel/TabHolder"));
 		}
 	}
 }
