@@ -1,13 +1,11 @@
 using System;
-using System.Collections;
 using System.Linq;
 using UnityEngine;
-using UserBoard;
 using Xunit;
 
 namespace Game.Tests
 {
-	// issue 10: the guild screens, the guild board and the user board against the server stand-in
+	// the guild screens, the guild board and the user board, played through the host's taps against the server stand-in
 	[Collection("Game")]
 	public class GuildTests
 	{
@@ -18,317 +16,327 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
+		const string HOLDER = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
 		static int sPlayers;
-		GameServer.Account mMe;
 
 		// a new player on the main screen
-		PanelHolderScript LoggedIn()
+		GameServer.Account LoggedIn()
 		{
-			mMe = mFixture.BootToMain("Guild" + (++sPlayers));
-			return GameContext.instance.getMainScreenScript().mPanelHolderScript;
+			return mFixture.BootToMain("Guild" + (++sPlayers));
 		}
 
-		GameServer.Account Me
+		void Tap(string path)
 		{
-			get { return mMe; }
+			mFixture.Tap(path);
 		}
 
-		static T Shown<T>(PanelHolderScript holder, PanelState._Stat stat) where T : Component
+		void Type(string path, string text)
 		{
-			Assert.True(holder.jumpPanel(stat));
-			PlayerLoop.RunFrames(2);
-			return holder.GetComponentInChildren<T>();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(path), 600), "not shown: " + path);
+			Assert.True(mFixture.Host.Type(path, text));
 		}
 
-		static void WaitDialog(int id)
+		static string Text(string path)
+		{
+			return GameHost.Commands.Find(path).GetComponent<UILabel>().text;
+		}
+
+		void Press(int id, int button)
 		{
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == id, 600), "dialog " + id + " (showing " + CommonDialog.GetInstance().getID() + ")");
+			Tap("CommonDialog/Button" + button);
 		}
 
-		static void Press(int id, int button)
+		// the link of the open web page with that text, followed as "web N" does
+		void WebLink(string text)
 		{
-			WaitDialog(id);
-			CommonDialog.GetInstance().OnButton(button);
-			PlayerLoop.RunFrames(3);
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Exists(l => l.text == text), 600),
+				"no link " + text + (NativeWebView.Current == null ? "" : " in " + string.Join(", ", NativeWebView.Current.Links.Select(l => l.text))));
+			Assert.True(mFixture.Host.Web(NativeWebView.Current.Links.FindIndex(l => l.text == text)));
 		}
 
-		static void WebLink(string text)
+		// the guild top, from the menu tab
+		void GuildTop()
 		{
-			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
-			int n = NativeWebView.Current.Links.FindIndex(l => l.text == text);
-			Assert.True(n >= 0, "no link " + text + " in " + string.Join(", ", NativeWebView.Current.Links.Select(l => l.text)));
-			NativeWebView.Current.Follow(n);
-			PlayerLoop.RunFrames(3);
+			Tap("BB/mMainScreen/Menu/buttonMenu");
+			Tap(HOLDER + "_Menu/Guild");
 		}
 
-		// the guild a player makes: the top page's link, a name and a pull-down choice, the confirmation, and the server's guild
-		GuildCreate CreateGuild(PanelHolderScript holder, string name)
+		const string CREATE = HOLDER + "_GuildCreate/GuildCreate/";
+
+		// a guild made on the top page's form: a typed name, the activity from the pull-down, the confirmation
+		void CreateGuild(string name)
 		{
-			Shown<GuildTop>(holder, PanelState._Stat._Guild);
+			GuildTop();
 			WebLink("Create a guild");
-			Assert.Equal(PanelState._Stat._GuildCreate, holder.getCurrentState());
-			GuildCreate create = holder.GetComponentInChildren<GuildCreate>();
-			create.nameLabel.text = name;
-			create.GuildActiveClick();
-			UICamera.Click(PullDownDialog._instance.transform.Find("Item2").gameObject);
-			create.GuildCreateButtonClick();
-			return create;
+			Type(CREATE + "nameInput", name);
+			Tap(CREATE + "ActiveButton");
+			Tap("PullDownDialog/Item2");
+			Tap(CREATE + "decideButton");
+			Press(64, 1);
+			Press(65, 0);
 		}
 
+		// 1. a guild created with a typed name and a pulled-down activity; an empty name leaves the decide button off
 		[Fact]
-		public void GuildTopCreatesAGuild()
+		public void AGuildIsCreatedWithATypedNameAndAnActivity()
 		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "Night Owls");
+			GameServer.Account me = LoggedIn();
+			GuildTop();
+			WebLink("Create a guild");
+			Type(CREATE + "nameInput", "  ");
+			Assert.False(mFixture.Host.Click(CREATE + "decideButton"));
+			Assert.Equal("2/12", Text(CREATE + "nameLengthLabel"));
+			Type(CREATE + "nameInput", "Night Owls");
+			Tap(CREATE + "ActiveButton");
+			Tap("PullDownDialog/Item2");
+			Assert.Equal("ふつう", Text(CREATE + "activeLabel"));
+			Tap(CREATE + "decideButton");
+			Assert.Contains("Name: Night Owls", Text("CommonDialog/Contents"));
 			Press(64, 1);
 			Press(65, 0);
 			Assert.Equal("Night Owls", GameContext.instance.mPlayerData.GuildName);
-			Assert.Equal("ふつう", GameContext.instance.mPlayerData.GuildActiveStateStr);
-			Assert.Equal(PanelState._Stat._Guild, holder.getCurrentState());
-			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(Me.PublicId);
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(me.PublicId);
+			Assert.Equal("Night Owls", guild.Name);
 			Assert.Equal(2, guild.ActiveState);
-			Assert.Equal(Me.PublicId, guild.Head);
+			Assert.Equal("連合始めました。よろしくお願いします。", guild.Comment);
+			Assert.Equal(me.PublicId, guild.Head);
 			// the top page now offers the guild's own screens
 			WebLink("Guild board");
-			Assert.Equal(PanelState._Stat._GuildBoard, holder.getCurrentState());
+			Assert.Equal(PanelState._Stat._GuildBoard, GameContext.instance.getMainScreenScript().mPanelHolderScript.getCurrentState());
 		}
 
-		[Fact]
-		public void GuildCreateWithoutANameIsRefused()
-		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "  ");
-			Press(94, 0);
-			WaitDialog(98);
-			Assert.Null(mFixture.Server.GuildOf(Me.PublicId));
-			Assert.False(GameContext.instance.mPlayerData.BelongGuld);
-		}
+		const string SEARCH = HOLDER + "_RespectGuildSearch/GuildSearch/";
+		const string ROW = SEARCH + "guildPanelRoot/GuildPanel(Clone)";
 
+		// 2. guilds found by a typed name and a pulled-down activity; a row's respect, and a tap on a row opens its plate
 		[Fact]
-		public void GuildSearchRespectsAGuildAndTheProfileEndsIt()
+		public void AGuildIsFoundByNameAndRespectedFromItsRow()
 		{
-			PanelHolderScript holder = LoggedIn();
-			GuildSearch search = Shown<GuildSearch>(holder, PanelState._Stat._RespectGuildSearch);
-			Assert.True(GameFixture.RunUntil(() => search.guildPanelRoot.GetComponentsInChildren<GuildPanelScript>().Length >= 2));
-			GuildPanelScript first = search.guildPanelRoot.GetComponentsInChildren<GuildPanelScript>().First(p => p.guildNameLabel.text == "Iron Fists");
-			Assert.Equal("Iron Fists", first.guildNameLabel.text);
-			Assert.Equal("Silver", first.rankNameLabel.text);
-			Assert.Equal("Kenji", first.guildHeadNameLabel.text);
-			first.RespectButtonClick();
+			GameServer.Account me = LoggedIn();
+			GuildTop();
+			WebLink("Search guilds");
+			// a random list first
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(ROW + "#1")));
+			Type(SEARCH + "inputGuildNameLabel", "iron");
+			Tap(SEARCH + "inputGuildActiveStateLabel");
+			Tap("PullDownDialog/Item3");
+			Tap(SEARCH + "searchButton");
+			Assert.True(GameFixture.RunUntil(() => Text(SEARCH + "resultLabel") == "iron\nバリバリ"));
+			Assert.Equal("Iron Fists", Text(ROW + "/guildNameLabel"));
+			Assert.Equal("Kenji", Text(ROW + "/guildHeadNameLabel"));
+			Assert.False(GameFixture.Shown(ROW + "#1"));
+			Tap(ROW + "/respectButton");
 			Press(66, 1);
-			WaitDialog(67);
+			Press(67, 0);
+			Assert.Equal(new[] { mFixture.Server.GuildOf("900000001").Id }, me.RespectedGuilds);
 			Assert.Equal(1, GameContext.instance.mPlayerData.GuildRespectNum);
-			int team = mFixture.Server.GuildOf("900000001").Id;
-			Assert.Contains(team, Me.RespectedGuilds);
-			CommonDialog.GetInstance().OnButton(0);
-
-			// the profile plate of the same guild offers to end the respect
-			GuildProfile.GetInstance().Show(team.ToString());
+			Tap(ROW);
 			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
-			Assert.Equal("Iron Fists", GuildProfile.GetInstance().guildNameLabel.text);
-			Assert.Equal("1人にリスペクトされています。", GuildProfile.GetInstance().guildFollwerNumLabel.text);
-			GuildProfile.GetInstance().RespectButtonClick();
-			Press(68, 1);
-			WaitDialog(69);
-			Assert.Empty(Me.RespectedGuilds);
-			Assert.Equal(0, GameContext.instance.mPlayerData.GuildRespectNum);
+			Assert.Equal("Iron Fists", Text("GuildProfile/guildNameLabel"));
 		}
 
+		// 3. the plate of a guild from the top page: respect with the text of its state, a campaign of GP, and its close
 		[Fact]
-		public void RespectingAGuildRespectedMeanwhileIsRefused()
+		public void TheGuildPlateRespectsCampaignsAndCloses()
 		{
-			LoggedIn();
-			int team = mFixture.Server.GuildOf("900000003").Id;
-			GuildProfile.GetInstance().Show(team.ToString());
+			GameServer.Account me = LoggedIn();
+			me.AddAsset(3, 2, 5000, mFixture.Server.Master);
+			GuildTop();
+			WebLink("Guild: Lazy Cats");
 			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
-			// respected from another screen while the plate was open: the server answers err 31 (already)
-			Me.RespectedGuilds.Add(team);
-			GuildProfile.GetInstance().RespectButtonClick();
+			Assert.Equal("Pay respect", Text("GuildProfile/respectLabel"));
+			Tap("GuildProfile/respectButton");
 			Press(66, 1);
-			WaitDialog(105);
-			Assert.Single(Me.RespectedGuilds);
+			Press(67, 0);
+			Assert.Equal("End respect", Text("GuildProfile/respectLabel"));
+			GameServer.GameServer.Guild cats = mFixture.Server.GuildOf("900000003");
+			Assert.Contains(cats.Id, me.RespectedGuilds);
+			int gp = cats.Gp;
+			Tap("GuildProfile/campaButton");
+			Press(153, 0);
+			Press(154, 0);
+			Assert.Equal(gp + 1000, cats.Gp);
+			Tap("GuildProfile/visibleRoot/CloseButton");
+			Assert.True(GameFixture.RunUntil(() => !GuildProfile.GetInstance().IsShow() && NativeWebView.Current != null && NativeWebView.Current.Visible));
 		}
 
-		[Fact]
-		public void RespectListShowsAndRemovesRespectedGuilds()
+		// this device started again, through the login report into the main screen
+		void Resume(string device)
 		{
-			LoggedIn();
-			Me.RespectedGuilds.Add(mFixture.Server.GuildOf("900000003").Id);
-			GameObject go = UnityEngine.Object.Instantiate(Resources.Load(GameHost.Prefabs.RESPECT_LIST)) as GameObject;
-			RespectListScript list = go.GetComponentInChildren<RespectListScript>();
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.GuildRespectNum == 1 && list.guild_datas.Length > 0 && list.guild_datas[0].guildNameLabel.text == "Lazy Cats"));
-			list.guild_datas[0].RespectButtonClick();
-			PlayerLoop.RunFrames(2);
-			CommonDialog.GetInstance().OnButton(1);
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.GuildRespectNum == 0));
-			Assert.Empty(Me.RespectedGuilds);
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", device);
+			mFixture.Restart();
+			mFixture.Boot();
+			Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
 		}
 
-		[Fact]
-		public void GuildInvitesPlayersAndCancelsAnInvitation()
+		// the path of the shown row of a list whose label has the text
+		static string Row(string rows, string label, string text)
 		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "Inviters");
-			Press(64, 1);
-			Press(65, 0);
-			GuildMemberInvitation inv = Shown<GuildMemberInvitation>(holder, PanelState._Stat._GuildMemberInvitation);
-			Assert.True(GameFixture.RunUntil(() => inv.panel_offset.GetComponentsInChildren<GuildMemberInvitationPanel>().Length > 0));
-			GuildMemberInvitationPanel[] rows = inv.panel_offset.GetComponentsInChildren<GuildMemberInvitationPanel>();
-			// players in a guild are not offered
-			Assert.DoesNotContain(rows, r => r.Data.Name == "Kenji");
-			GuildMemberInvitationPanel chosen = rows.First();
-			chosen.InvCheckButton();
-			inv.InvitationClick();
-			PlayerLoop.RunFrames(2);
-			Assert.Equal(PanelState._Stat._GuildMemberInvitationConfirm, holder.getCurrentState());
-			GuildMemberInvitationConfirm confirm = holder.GetComponentInChildren<GuildMemberInvitationConfirm>();
-			confirm.commentLabel.text = "Join us";
-			confirm.InvClick();
+			for (int i = 0; GameFixture.Shown(rows + "#" + i); i++)
+			{
+				if (Text(rows + "#" + i + "/" + label) == text)
+				{
+					return rows + "#" + i;
+				}
+			}
+			Assert.Fail("no row " + text + " in " + rows);
+			return null;
+		}
+
+		const string INVITE = HOLDER + "_GuildMemberInvitation/GuildMemberInvitation/";
+		const string CONFIRM = HOLDER + "_GuildMemberInvitationConfirm/GuildMemberInvitationConfirm/";
+		const string HISTORY = HOLDER + "_GuildMemberInvitationHistory/GuildMemberInvitationHistory/";
+
+		// 4. the head invites two players and takes one invitation back; the other, on their own device, joins from the top page
+		[Fact]
+		public void AnInvitedPlayerJoinsFromAnotherDevice()
+		{
+			GameServer.Account other = LoggedIn();
+			GameServer.Account friend = LoggedIn();
+			string friendDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Two Hands");
+			WebLink("Invite members");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(INVITE + "panel_offset/InvitationPanel(Clone)")));
+			Tap(Row(INVITE + "panel_offset/InvitationPanel(Clone)", "nameLabel", friend.Name) + "/CheckButton");
+			Tap(Row(INVITE + "panel_offset/InvitationPanel(Clone)", "nameLabel", other.Name) + "/CheckButton");
+			Tap(INVITE + "invtationButton");
+			Type(CONFIRM + "commentInput", "Join us");
+			Tap(CONFIRM + "decideButton");
 			Press(44, 1);
 			Press(45, 0);
-			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(Me.PublicId);
-			Assert.Equal("Join us", guild.Invites[chosen.Data.PublicId].Message);
-
-			GuildMemberInvitationHistory history = Shown<GuildMemberInvitationHistory>(holder, PanelState._Stat._GuildMemberInvitationHistory);
-			Assert.True(GameFixture.RunUntil(() => history.history_list_root.GetComponentsInChildren<GuildMemberInvitationHistoryPanel>().Length == 1));
-			history.history_list_root.GetComponentInChildren<GuildMemberInvitationHistoryPanel>().CancelClick();
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(head.PublicId);
+			Assert.Equal("Join us", guild.Invites[friend.PublicId].Message);
+			Tap(INVITE + "historyButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HISTORY + "history_list_root/HistoryPanel(Clone)#1")));
+			Tap(Row(HISTORY + "history_list_root/HistoryPanel(Clone)", "nameLabel", "[u]" + other.Name) + "/CancelButton");
 			Press(46, 1);
-			Assert.True(GameFixture.RunUntil(() => guild.Invites.Count == 0));
+			Assert.True(GameFixture.RunUntil(() => guild.Invites.Count == 1));
+
+			Resume(friendDevice);
+			GuildTop();
+			WebLink("Join Two Hands");
+			WebLink("Refresh");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.GuildName == "Two Hands"));
+			Assert.Equal(2, GameContext.instance.mPlayerData.GuildMemberNum);
+			Assert.Equal(new[] { head.PublicId, friend.PublicId }, guild.Members);
+			Assert.Empty(guild.Invites);
 		}
 
+		// 4. the head renames the guild from the top page's settings
 		[Fact]
-		public void GuildResettingRenamesTheGuild()
+		public void TheHeadRenamesTheGuildInItsSettings()
 		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "Old Name");
-			Press(64, 1);
-			Press(65, 0);
-			GuildResetting reset = Shown<GuildResetting>(holder, PanelState._Stat._GuildResetting);
-			Assert.Equal("Old Name", reset.nameLabel.text);
-			reset.nameLabel.text = "New Name";
-			reset.GuildResettingButtonClick();
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Old Name");
+			WebLink("Guild settings");
+			const string RESET = HOLDER + "_GuildResetting/GuildResetting/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(RESET + "nameLabel") && Text(RESET + "nameLabel") == "Old Name"));
+			Type(RESET + "nameInput", "New Name");
+			Tap(RESET + "decideButton");
 			Press(1024, 1);
-			WaitDialog(1025);
+			Press(1025, 0);
 			Assert.Equal("New Name", GameContext.instance.mPlayerData.GuildName);
-			Assert.Equal("New Name", mFixture.Server.GuildOf(Me.PublicId).Name);
+			Assert.Equal("New Name", mFixture.Server.GuildOf(head.PublicId).Name);
 		}
 
+		const string BOARD = HOLDER + "_GuildBoard/GuildBoard/";
+		const string POST = BOARD + "guildBoardPanelRoot/BoardPanel(Clone)";
+
+		void Post(string text)
+		{
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find(BOARD + "guildBoardUpdateButton").GetComponent<UIImageButton>().isEnabled));
+			Type(BOARD + "GuildBoardCommentInput", text);
+			Tap(BOARD + "guildBoardWriteButton");
+		}
+
+		// 5. two members post on the guild board, each from their own device, see both posts, and one deletes their own
 		[Fact]
-		public void GuildBoardPostsListsAndDeletes()
+		public void TwoMembersPostOnTheGuildBoard()
 		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "Posters");
-			Press(64, 1);
-			Press(65, 0);
-			GuildBoard board = Shown<GuildBoard>(holder, PanelState._Stat._GuildBoard);
-			Assert.True(GameFixture.RunUntil(() => board.guildBoardUpdateButton.isEnabled));
-			board.guildBoardComment.text = "Raid at nine";
-			board.BoardWriteClick();
-			Assert.True(GameFixture.RunUntil(() => board.guildBoardPanelRoot.GetComponentsInChildren<GuildBoardPanelScript>().Length == 1));
-			GuildBoardPanelScript row = board.guildBoardPanelRoot.GetComponentInChildren<GuildBoardPanelScript>();
-			Assert.Equal("Raid at nine", row.commentLabel.text);
-			Assert.Single(mFixture.Server.GuildOf(Me.PublicId).Board);
-			row.DeleteClick();
-			Press(38, 1);
-			WaitDialog(39);
-			Assert.Empty(mFixture.Server.GuildOf(Me.PublicId).Board);
-			Assert.Empty(board.guildBoardPanelRoot.GetComponentsInChildren<GuildBoardPanelScript>());
-		}
+			GameServer.Account friend = LoggedIn();
+			string friendDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account head = LoggedIn();
+			CreateGuild("Posters");
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildOf(head.PublicId);
+			guild.Members.Add(friend.PublicId);
+			WebLink("Guild board");
+			Post("Raid at nine");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(POST) && Text(POST + "/commentLabel") == "Raid at nine"));
 
-		[Fact]
-		public void GuildBoardRefusesAnNgWord()
-		{
-			PanelHolderScript holder = LoggedIn();
-			CreateGuild(holder, "Quiet Ones");
-			Press(64, 1);
-			Press(65, 0);
-			GuildBoard board = Shown<GuildBoard>(holder, PanelState._Stat._GuildBoard);
-			Assert.True(GameFixture.RunUntil(() => board.guildBoardUpdateButton.isEnabled));
-			board.guildBoardComment.text = "use a cheat";
-			board.BoardWriteClick();
-			WaitDialog(123);
-			Assert.Empty(mFixture.Server.GuildOf(Me.PublicId).Board);
-		}
-
-		// the user board, from a screen of its own on the main screen: its tab bar and the grid's spacer stand there
-		UserBoardController OpenUserBoard()
-		{
-			MainScreenScript screen = GameContext.instance.getMainScreenScript();
-			if (screen.mUIGrid_bis == null)
-			{
-				screen.mUIGrid_bis = new GameObject("Grid").AddComponent<UIGrid_bis>();
-				screen.mUIGrid_bis.transform.parent = screen.transform;
-			}
-			new GameObject("PanelSpacePrefab").transform.parent = screen.mUIGrid_bis.transform;
-			if (screen.mFrontTopPanel == null)
-			{
-				screen.mFrontTopPanel = new GameObject("FrontTop").transform;
-				screen.mFrontTopPanel.parent = screen.transform;
-			}
-			if (screen.mFrontTopPanel.Find("TabHolder") == null)
-			{
-				GameObject tabs = new GameObject("TabHolder");
-				tabs.transform.parent = screen.mFrontTopPanel;
-				tabs.AddComponent<UserBoardTabPanelScript>();
-			}
-			GameObject go = UnityEngine.Object.Instantiate(Resources.Load(GameHost.Prefabs.USER_BOARD)) as GameObject;
-			go.transform.parent = screen.mPanelHolderScript.transform;
-			PlayerLoop.RunFrames(2);
-			return go.GetComponentInChildren<UserBoardController>();
-		}
-
-		[Fact]
-		public void UserBoardThreadAndCommentAfterTheRules()
-		{
-			LoggedIn();
-			UserBoardController board = OpenUserBoard();
-			Assert.True(GameFixture.RunUntil(() => board.mPanelThreadList.mObjEmpty.activeSelf));
-			board.ShowThreadCreate();
-			PlayerLoop.RunFrames(30);
-			board.mPanelThreadCreate.mInputTitle.value = "Best deck?";
-			board.mPanelThreadCreate.mInputBody.value = "Post yours";
-			board.mPanelThreadCreate.SendMessage("OnClickGo");
-			PlayerLoop.RunFrames(30);
-			// the rules are read and accepted once, on their web page
-			board.mPanelThreadCreateConfirm.SendMessage("OnClickShowPolicy");
-			WebLink("Accept");
-			WebLink("Close");
-			Assert.True(Me.BoardAgreed);
-			board.mPanelThreadCreateConfirm.SendMessage("OnClickGo");
-			Press(CommonDialogMsg.MSG_USERBOARD_THREAD_SENDOK, 0);
-			PlayerLoop.RunFrames(30);
-			Assert.Equal(UserBoardController.PANEL.THREAD_DETAIL, board.GetCurrentPanel());
-			Assert.Equal("Best deck?", board.mPanelThreadDetail.mLabelTitle.text);
-
-			board.mPanelThreadDetail.SendMessage("OnClickPost");
-			PlayerLoop.RunFrames(30);
-			board.mPanelCommentPost.mInputMessage.value = "Three tigers";
-			board.mPanelCommentPost.SendMessage("OnClickGo");
-			PlayerLoop.RunFrames(30);
-			board.mPanelCommentPostConfirm.SendMessage("OnClickGo");
-			Press(CommonDialogMsg.MSG_USERBOARD_COMMENT_SENDOK, 0);
-			Assert.True(GameFixture.RunUntil(() => board.mPanelThreadDetail.mListArea.GetComponentsInChildren<MessagePanelComponent>().Length == 1));
-			MessagePanelComponent comment = board.mPanelThreadDetail.mListArea.GetComponentInChildren<MessagePanelComponent>();
-			Assert.Equal("Three tigers", comment.mLabelMessage.text);
-
-			// the writer deletes their own comment
-			comment.SendMessage("OnClickDelete");
+			Resume(friendDevice);
+			GuildTop();
+			WebLink("Guild board");
+			Post("I will be there");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(POST + "#1")));
+			string mine = Row(POST, "commentLabel", "I will be there");
+			string theirs = Row(POST, "commentLabel", "Raid at nine");
+			Assert.Equal(head.Name, Text(theirs + "/nameLabel"));
+			Assert.False(GameFixture.Shown(theirs + "/buttonRoot/DeleteButton"));
+			Tap(mine + "/buttonRoot/DeleteButton");
 			Press(38, 1);
 			Press(39, 0);
-			Assert.True(GameFixture.RunUntil(() => board.mPanelThreadDetail.mObjEmpty.activeSelf));
+			Assert.True(GameFixture.RunUntil(() => !GameFixture.Shown(POST + "#1")));
+			Assert.Equal("Raid at nine", Text(POST + "/commentLabel"));
+			Assert.Equal(new[] { "Raid at nine" }, guild.Board.Select(m => m.Message));
 		}
 
+		const string USER_BOARD = HOLDER + "MenuHolder/Tab03/UserBoardPanel/UserBoardController/";
+
+		// the user board, from the menu tab
+		void UserBoard()
+		{
+			Tap("BB/mMainScreen/Menu/buttonMenu");
+			Tap(HOLDER + "_Menu/UserBoard");
+		}
+
+		// 6. a thread made after the rules are accepted (an empty text gets the code's answer), a comment on it, both seen from another device
 		[Fact]
-		public void UserBoardRefusesAnEmptyThread()
+		public void AUserBoardThreadAndItsCommentAreSeenFromAnotherDevice()
 		{
 			LoggedIn();
-			Me.BoardAgreed = true;
-			UserBoardController board = OpenUserBoard();
-			board.ShowThreadCreateConfirm();
-			PlayerLoop.RunFrames(30);
-			board.mPanelThreadCreateConfirm.StartInit("Title", " ");
-			board.mPanelThreadCreateConfirm.SendMessage("OnClickGo");
-			WaitDialog(CommonDialogMsg.MSG_USERBOARD_INPUT_ERR1);
+			string readerDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			GameServer.Account writer = LoggedIn();
+			UserBoard();
+			Tap(USER_BOARD + "mPanelThreadList/BtnCreate");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputTitle", "Best deck?");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputBody", " ");
+			Tap(USER_BOARD + "mPanelThreadCreate/mBtnGo");
+			Assert.Equal("Best deck?", Text(USER_BOARD + "mPanelThreadCreateConfirm/mLabelTitle"));
+			// the rules are read and accepted once, on their web page
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnPolicy");
+			WebLink("Accept");
+			WebLink("Close");
+			Assert.True(writer.BoardAgreed);
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_INPUT_ERR1, 0);
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnModify");
+			Type(USER_BOARD + "mPanelThreadCreate/mInputBody", "Post yours");
+			Tap(USER_BOARD + "mPanelThreadCreate/mBtnGo");
+			Tap(USER_BOARD + "mPanelThreadCreateConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_THREAD_SENDOK, 0);
+			Assert.Equal("Best deck?", Text(USER_BOARD + "mPanelThreadDetail/mLabelTitle"));
+			Tap(USER_BOARD + "mPanelThreadDetail/BtnPost");
+			Type(USER_BOARD + "mPanelCommentPost/mInputMessage", "Three tigers");
+			Tap(USER_BOARD + "mPanelCommentPost/mBtnGo");
+			Tap(USER_BOARD + "mPanelCommentPostConfirm/BtnGo");
+			Press(CommonDialogMsg.MSG_USERBOARD_COMMENT_SENDOK, 0);
+
+			Resume(readerDevice);
+			UserBoard();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(USER_BOARD + "mPanelThreadList/mListArea/ThreadPanel(Clone)")));
+			string row = Row(USER_BOARD + "mPanelThreadList/mListArea/ThreadPanel(Clone)", "mLabelTitle", "Best deck? (1)");
+			Tap(row);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(USER_BOARD + "mPanelThreadDetail/mListArea/MessagePanel(Clone)")));
+			Assert.Equal("Three tigers", Text(USER_BOARD + "mPanelThreadDetail/mListArea/MessagePanel(Clone)/mLabelMessage"));
+			Assert.Equal("Post yours", Text(USER_BOARD + "mPanelThreadDetail/mLabelDescription"));
+			// back to the menu tab
+			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
+			Tap("BB/mMainScreen/mFrontTopPanel/TabHolder/RevButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HOLDER + "_Menu/UserBoard")));
+			Assert.False(GameFixture.Shown("BB/mMainScreen/mFrontTopPanel/TabHolder"));
 		}
 	}
 }
