@@ -78,6 +78,11 @@ namespace GameHost
 				page.memberChara[i] = Scenes.Child(go, "Member" + i).AddComponent<UITexture>();
 			}
 			Number(page.mTotalPower.mNum);
+			// the present button opens the present box that the panel holder keeps
+			GameObject present = page.presentBtnCollider.gameObject;
+			Scenes.Button(present, null, present, "OnClickSelect00");
+			present.AddComponent<PanelButtonScript>();
+			present.AddComponent<HolderLink>().mPath = "SubHolder/PresentBoxHolder";
 			return go;
 		}
 

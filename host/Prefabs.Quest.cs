@@ -46,6 +46,14 @@ namespace GameHost
 				script.mAreaPrefab = Resources.Load("Quest/QuestAreaNode") as GameObject;
 				holder.mQuestPanelMakerScript[i] = script;
 			}
+			// the gacha page and the shop tab jump from their holders to the coin shop's
+			Scenes.Child(go, "GachaHolder").SetActive(false);
+			Scenes.Child(Scenes.Child(go, "Tab00"), "Shop");
+			go.transform.Find("Tab00").gameObject.SetActive(false);
+			GameObject coins = Scenes.Child(go, "CoinShopHolder");
+			coins.SetActive(false);
+			coins.AddComponent<PanelStateScript>().mStat = PanelState._Stat._CoinShop;
+			coins.AddComponent<HolderContent>().mPrefab = "Panel/_CoinShop";
 			return go;
 		}
 

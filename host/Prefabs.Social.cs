@@ -32,6 +32,7 @@ namespace GameHost
 			{ "Bookmark", "MenuHolder/Tab06" },
 			{ "Guild", "_Guild" },
 			{ "Album", "_AlbumBonus" },
+			{ "Item", "SubHolder/ItemHolder" },
 		};
 
 		static readonly string[,] OtherButtons = {
@@ -55,6 +56,8 @@ namespace GameHost
 
 		static readonly string[,] SubTabs = {
 			{ "UserSearchHolder", "Panel/Menu/UserSearch" },
+			{ "ItemHolder", ITEM_LIST },
+			{ "PresentBoxHolder", PRESENT_BOX },
 		};
 
 		// a tab of the bottom menu: its help button, and a list of panel buttons (PanelButtonScript, OnClickSelect00)

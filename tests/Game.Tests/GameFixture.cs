@@ -112,12 +112,13 @@ namespace Game.Tests
 			return Server.Accounts.FindLast(a => a.Name == name);
 		}
 
-		// a player past the tutorial, started again, through the login report into the main screen's my page
-		public GameServer.Account BootToMain(string name = "Tester")
+		// a player past the tutorial (and what else the test sets up), started again, through the login report into the main screen's my page
+		public GameServer.Account BootToMain(string name = "Tester", Action<GameServer.Account> setup = null)
 		{
 			GameServer.Account account = NewPlayer(name);
 			account.TutorialEnd = 1;
 			account.TutorialIndex = 6;
+			setup?.Invoke(account);
 			Restart();
 			Boot();
 			Tap("Boot/titleRoot/TitleButton");

@@ -96,6 +96,49 @@ namespace Game.Tests
 			Assert.Equal(name, result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text);
 		}
 
+		const string HOLDER = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+
+		static NativeWebView Page()
+		{
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
+			return NativeWebView.Current;
+		}
+
+		// the coin shop's list is in when its rows are
+		static void CoinShopShown()
+		{
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HOLDER + "CoinShopHolder/_CoinShop/CoinShop/CoinShopList(Clone)/BtnBuy"), 600));
+			Assert.Equal(PanelState._Stat._CoinShop, GameContext.instance.getMainScreenScript().getCurrentStat());
+		}
+
+		[Fact]
+		public void TheGachaPageAndTheShopTabOpenTheCoinShop()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.TutorialGachaEnd = 1;
+				a.AgeYear = "1990";
+				a.AgeMonth = "4";
+			});
+			mFixture.Tap("BB/mMainScreen/Menu/buttonGacha");
+			mFixture.Host.Web(Page().Links.FindIndex(l => l.href == "game:goCoinShop?coinshop"));
+			CoinShopShown();
+			Assert.False(GameFixture.Shown(HOLDER + "_Gacha"));
+
+			// the shop, from the item list's gold skull row, and its tab's coin purchase
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#0/mBtnNext");
+			mFixture.Tap(HOLDER + "_Shop/ShopTab/PurchaseCoin");
+			CoinShopShown();
+			// bought, the store answers unpaid: no skulls come
+			mFixture.Tap(HOLDER + "CoinShopHolder/_CoinShop/CoinShop/CoinShopList(Clone)#0/BtnBuy");
+			Press(1);
+			Press(0);
+			Assert.True(GameFixture.RunUntil(() => PurchaseManager.IsFinishedPurchaseSequence(), 300));
+			Assert.Equal(5, account.AssetCount(5, 1));
+			Assert.Equal(5, Assets(CountGroup.GOLD_SKULL));
+		}
+
 		[Fact]
 		public void GachaTakesThePriceAndRefusesADrawThePlayerCannotPay()
 		{
@@ -120,8 +163,8 @@ namespace Game.Tests
 		{
 			GameServer.Account account = Boot();
 			Shop shop = OpenCoinShop();
-			StoreBilling.SetAgeInput("1990", "4");
-			PurchaseManager.findAgeLimitUserData();
+			// the age picker's answer (the game asks only once while it runs)
+			Purchase.updateAgeLimitUserData(GameContext.instance.mSession.sId, "1990", "4");
 			Assert.True(GameFixture.RunUntil(() => shop.AgeUpdate != Purchase.AGE_LIMIT_UPDATE.NONE, 300));
 			Assert.Equal(Purchase.AGE_LIMIT_UPDATE.COMPLETED, shop.AgeUpdate);
 			Assert.Equal("1990", account.AgeYear);

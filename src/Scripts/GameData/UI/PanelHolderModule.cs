@@ -50,14 +50,19 @@ public class PanelHolderModule : MonoBehaviour
 		makeTab(state);
 	}
 
-	// shows a part of the holder's tree (or of a panel), hiding the one before
+	// shows a part of the holder's tree (or of a panel), hiding the one before; leaving a part of the tree while a panel made from its prefab shows leaves that panel
 	public void makePanel(Transform trans, Transform oldTrans)
 	{
 		if (trans == null)
 		{
 			return;
 		}
-		if (oldTrans != null && (mCurrent == null || mCurrent.mObject != oldTrans.gameObject))
+		if (oldTrans != null && mCurrent != null && mCurrent.mOwned && mCurrent.mObject != oldTrans.gameObject && !oldTrans.IsChildOf(mCurrent.mObject.transform))
+		{
+			leaveCurrent(true);
+			oldTrans.gameObject.SetActive(false);
+		}
+		else if (oldTrans != null && (mCurrent == null || mCurrent.mObject != oldTrans.gameObject))
 		{
 			mHistory.Add(partEntry(oldTrans));
 			oldTrans.gameObject.SetActive(false);
