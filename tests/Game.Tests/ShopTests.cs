@@ -125,9 +125,7 @@ namespace Game.Tests
 			Assert.False(GameFixture.Shown(HOLDER + "_Gacha"));
 
 			// the shop, from the item list's gold skull row, and its tab's coin purchase
-			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
-			mFixture.Tap(HOLDER + "_Menu/Item");
-			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#0/mBtnNext");
+			OpenShop();
 			mFixture.Tap(HOLDER + "_Shop/ShopTab/PurchaseCoin");
 			CoinShopShown();
 			// bought, the store answers unpaid: no skulls come
@@ -137,6 +135,45 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => PurchaseManager.IsFinishedPurchaseSequence(), 300));
 			Assert.Equal(5, account.AssetCount(5, 1));
 			Assert.Equal(5, Assets(CountGroup.GOLD_SKULL));
+		}
+
+		// the shop, from the gold skulls' row of the item list
+		void OpenShop()
+		{
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#0/mBtnNext");
+		}
+
+		[Fact]
+		public void TheShopsRowsExtendTheBoxRecoverStaminaAndBuyBattleTicketsWithSkulls()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.Stamina = 3;
+				a.AddAsset(3, (int)CountGroup.BATTLE_TICKET, -4, mFixture.Server.Master);
+			});
+			OpenShop();
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#0/mButton");
+			Press(1);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == 109, 300));
+			Press(0);
+			Assert.Equal(55, account.MaxGangBox);
+			Assert.Equal(55, GameContext.instance.mPlayerData.MaxGangBox);
+
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#1/mButton");
+			Press(1);
+			Press(0);
+			Assert.Equal(20, account.Stamina);
+			Assert.Equal(20, GameContext.instance.mPlayerData.Stamina);
+			Assert.Equal(3, Assets(CountGroup.GOLD_SKULL));
+
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#2/mButton");
+			Press(1);
+			Press(0);
+			Assert.Equal(4, account.AssetCount(3, (int)CountGroup.BATTLE_TICKET));
+			Assert.Equal(4, Assets(CountGroup.BATTLE_TICKET));
+			Assert.Equal(2, account.AssetCount(5, 1));
+			Assert.Equal("4/5", GameHost.Commands.Find("BB/mMainScreen/mBattleTicket").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
@@ -210,19 +247,6 @@ namespace Game.Tests
 
 			Assert.Equal(5, account.AssetCount(5, 1));
 			Assert.False(PurchaseManager.IsLastTransaction());
-		}
-
-		[Fact]
-		public void CoinsExpandTheCardBox()
-		{
-			GameServer.Account account = Boot();
-			ItemUseDialog.StartExtendGangMaxByCoin();
-			Press(1);
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == 109, 300));
-
-			Assert.Equal(55, GameContext.instance.mPlayerData.MaxGangBox);
-			Assert.Equal(4, Assets(CountGroup.GOLD_SKULL));
-			Assert.Equal(55, account.MaxGangBox);
 		}
 
 		[Fact]
