@@ -250,14 +250,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void UsingAnItemThePlayerHasNoneOfAsksToShop()
+		public void TheItemListUsesAStaminaDrinkAndAsksToShopWhenNoneIsLeft()
 		{
-			GameServer.Account account = Boot();
-			ItemUseDialog.StartStamina50CureByItem();
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.Stamina = 3;
+				// one drink
+				a.AddAsset(3, (int)CountGroup.STAMINA_CURE, 1 - a.AssetCount(3, (int)CountGroup.STAMINA_CURE), mFixture.Server.Master);
+			});
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			string drink = HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#2/";
+			mFixture.Tap(drink + "mBtnNext");
+			Assert.Equal("Stamina drink", GameHost.Commands.Find(drink + "mName").GetComponent<UILabel>().text);
+			Press(1);
+			Press(0);
+			Assert.Equal(20, account.Stamina);
+			Assert.Equal(0, account.AssetCount(3, (int)CountGroup.STAMINA_CURE));
+			Assert.Equal("0", GameHost.Commands.Find(drink + "mCount").GetComponent<UILabel>().text);
 
+			mFixture.Tap(drink + "mBtnNext");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
 			Assert.Equal(113, CommonDialog.GetInstance().getID());
-			Assert.Equal(1, account.AssetCount(3, (int)CountGroup.STAMINA_CURE));
 		}
 
 		[Fact]
