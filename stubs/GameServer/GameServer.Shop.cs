@@ -575,7 +575,7 @@ namespace GameServer
 
 		// ---- present box ----
 
-		// the first time the box is opened it holds the welcome presents
+		// a new player's box holds the welcome presents (given when the box or its count is first asked for)
 		private void GivePresents(Account a)
 		{
 			if (a.PresentsGiven)

@@ -1009,7 +1009,8 @@ namespace GameServer
 		{
 			Hashtable m = new Hashtable();
 			m["ifn"] = S(UnreadNews(a));
-			m["psn"] = "0";
+			GivePresents(a);
+			m["psn"] = S(a.Presents.Count);
 			m["tbn"] = new ArrayList();
 			m["bns"] = Master.Copy(mMaster.List("banners"));
 			return m;

@@ -273,33 +273,62 @@ namespace Game.Tests
 			Assert.Equal(113, CommonDialog.GetInstance().getID());
 		}
 
-		[Fact]
-		public void PresentBoxReceivesAPageIntoTheItems()
+		// the box's list is in and still, ready for a receive
+		static Presentbox.PresentboxController PresentBoxReady()
 		{
-			GameServer.Account account = Boot();
-			// the BB scene's main screen is not up at the title: an idle one stands in for the panel's scroll area
-			GameObject main = new GameObject("MainScreen");
-			main.SetActive(false);
-			main.AddComponent<MainScreenScript>().mUIGrid_bis = new GameObject("Grid").AddComponent<UIGrid_bis>();
-			GameContext.instance.setScreenHolder(main.transform, null, null);
-			GameObject box = UnityEngine.Object.Instantiate(Resources.Load(GameHost.Prefabs.PRESENT_BOX) as GameObject);
-			Presentbox.PresentboxController c = box.GetComponentInChildren<Presentbox.PresentboxController>();
-			Assert.True(GameFixture.RunUntil(() => c.mLabelPager.text.Length > 0 && c.mListItemHolder.gameObject.activeSelf && !c.mListItemHolder.isAnimation, 600));
+			Presentbox.PresentboxController c = null;
+			Assert.True(GameFixture.RunUntil(() => (c = UnityEngine.Object.FindObjectOfType<Presentbox.PresentboxController>()) != null
+				&& c.mLabelPager.gameObject.activeSelf && c.mListItemHolder.gameObject.activeSelf && !c.mListItemHolder.isAnimation, 600));
 			PlayerLoop.RunFrames(2);
+			return c;
+		}
+
+		static string Text(string path)
+		{
+			return GameHost.Commands.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void MyPageOpensThePresentBoxWhereOneAndThenAllPresentsAreReceived()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => a.AddAsset(3, (int)CountGroup.BATTLE_TICKET, -4, mFixture.Server.Master));
+			string page = HOLDER + "_MyPage/";
+			Assert.Equal("11", Text(page + "presentNumLabel"));
+			Assert.True(GameFixture.Shown(page + "presentNumSprite"));
+			int pieces = Assets(CountGroup.GOLD_SKULL_PIECE);
+			mFixture.Tap(page + "presentBtnCollider");
+			Presentbox.PresentboxController c = PresentBoxReady();
+			string box = HOLDER + "SubHolder/PresentBoxHolder/PresentBox/Contents/";
 			Assert.Equal("1 / 2 ページ", c.mLabelPager.text);
 
-			UICamera.Click(c.mBtnReceiveTop.transform.Find("Btn").gameObject);
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
-
-			// the battle ticket is at its holding limit and stays in the box
-			Assert.Equal((int)CommonDialog.eMode.PRESENT_RECEIVED_PART, CommonDialog.GetInstance().getID());
-			Assert.Equal(9, account.ReceivedPresents.Count);
-			Assert.Equal(3, Assets(CountGroup.STAMINA_CURE));
-			Assert.Equal(4, GameContext.instance.mCardData.Length);
+			// the newest (a skull piece) kept selected, the rest of the page not
+			for (int i = 1; i < 10; i++)
+			{
+				mFixture.Host.Click(box + "mListItemHolder/PresentItem(Clone)#" + i);
+			}
+			mFixture.Tap(box + "mBtnReceiveTop/Btn");
 			Press(0);
-			UICamera.Click(c.mBtnShowReceived.transform.Find("Btn").gameObject);
-			Assert.True(GameFixture.RunUntil(() => c.dispMode == Presentbox.PresentboxController.DispMode.RECEIVEDBOX && c.mLabelPager.gameObject.activeSelf, 300));
+			Assert.Single(account.ReceivedPresents);
+			Assert.Equal(10, account.Presents.Count);
+			Assert.Equal(pieces + 1, Assets(CountGroup.GOLD_SKULL_PIECE));
+
+			c = PresentBoxReady();
 			Assert.Equal("1 / 1 ページ", c.mLabelPager.text);
+			int cards = GameContext.instance.mCardData.Length;
+			mFixture.Tap(box + "mBtnReceiveTop/Btn");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			Assert.Equal((int)CommonDialog.eMode.PRESENT_RECEIVED_ALL, CommonDialog.GetInstance().getID());
+			Press(0);
+			Assert.Empty(account.Presents);
+			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
+			Assert.Equal(5 + 3, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(2, Assets(CountGroup.BATTLE_TICKET));
+
+			// back on my page, no presents are waiting
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMyPage");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.getMainScreenScript().getCurrentStat() == PanelState._Stat._MyPage
+				&& GameFixture.Shown(page + "presentBtnCollider"), 600));
+			Assert.False(GameFixture.Shown(page + "presentNumSprite"));
 		}
 	}
 }
