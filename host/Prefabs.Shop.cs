@@ -94,13 +94,13 @@ namespace GameHost
 
 			GameObject result2 = Child(root, "GachaResult2");
 			Gacha.Result2Controller rc2 = result2.AddComponent<Gacha.Result2Controller>();
-			Part<UITexture>(result2, "GetChara/Single/Texture");
+			// a drawn card's thumbnail shows its profile; the code hides the thumbnails of cards not drawn
+			Scenes.Button(Part<UITexture>(result2, "GetChara/Single/Texture").gameObject, null, result2, "ShowProfile0");
 			Child(result2, "GetChara/Single/Texture/New");
 			for (int i = 0; i < 10; i++)
 			{
-				Part<UITexture>(result2, "GetChara/Multi/Texture" + i);
+				Scenes.Button(Part<UITexture>(result2, "GetChara/Multi/Texture" + i).gameObject, null, result2, "ShowProfile" + i);
 				Child(result2, "GetChara/Multi/Texture" + i + "/New");
-				Button(result2, "Profile" + i, result2, "ShowProfile" + i);
 			}
 			for (int i = 0; i < 3; i++)
 			{

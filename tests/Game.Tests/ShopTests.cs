@@ -75,7 +75,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GachaDrawShowsTheDrawnCard()
+		public void GachaDrawShowsTheDrawnCardAndItsProfile()
 		{
 			GameServer.Account account = mFixture.BootToMain();
 			int gold = account.AssetCount(5, 1);
@@ -94,6 +94,18 @@ namespace Game.Tests
 			Assert.Equal(1, account.TutorialGachaEnd);
 			string name = GameServer.Master.Row(mFixture.Server.Master.List("card_keys"), (ArrayList)mFixture.Server.Master.Table("cards")[account.Cards[cards].MstId])["name"].ToString();
 			Assert.Equal(name, result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text);
+
+			// the summary: the one card drawn, its thumbnail shows its profile
+			string summary = HOLDER + "_Gacha/GachaResult2/GetChara/";
+			// Next goes on once the card's showing has run
+			Assert.True(GameFixture.RunUntil(() => {
+				mFixture.Host.Click("BB/mMainScreen/mFrontPanel/GachaResult/GachaResultPrefs/Next");
+				return GameFixture.Shown(summary + "Single/Texture");
+			}, 600));
+			mFixture.Tap(summary + "Single/Texture");
+			Assert.False(GameFixture.Shown(summary + "Multi/Texture1"));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("ProfilePrefs(Clone)"), 300));
+			Assert.Equal(name, Text("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/NameScale/Name"));
 		}
 
 		const string HOLDER = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
