@@ -75,7 +75,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GachaDrawShowsTheDrawnCard()
+		public void GachaDrawShowsTheDrawnCardAndItsProfile()
 		{
 			GameServer.Account account = mFixture.BootToMain();
 			int gold = account.AssetCount(5, 1);
@@ -94,6 +94,98 @@ namespace Game.Tests
 			Assert.Equal(1, account.TutorialGachaEnd);
 			string name = GameServer.Master.Row(mFixture.Server.Master.List("card_keys"), (ArrayList)mFixture.Server.Master.Table("cards")[account.Cards[cards].MstId])["name"].ToString();
 			Assert.Equal(name, result.transform.Find("Anim/LabelPanel/NameLabel").GetComponent<UILabel>().text);
+
+			// the summary: the one card drawn, its thumbnail shows its profile
+			string summary = HOLDER + "_Gacha/GachaResult2/GetChara/";
+			// Next goes on once the card's showing has run
+			Assert.True(GameFixture.RunUntil(() => {
+				mFixture.Host.Click("BB/mMainScreen/mFrontPanel/GachaResult/GachaResultPrefs/Next");
+				return GameFixture.Shown(summary + "Single/Texture");
+			}, 600));
+			mFixture.Tap(summary + "Single/Texture");
+			Assert.False(GameFixture.Shown(summary + "Multi/Texture1"));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("ProfilePrefs(Clone)"), 300));
+			Assert.Equal(name, Text("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/NameScale/Name"));
+		}
+
+		const string HOLDER = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
+
+		static NativeWebView Page()
+		{
+			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && !NativeWebView.Current.IsLoading && NativeWebView.Current.Links.Count > 0, 600));
+			return NativeWebView.Current;
+		}
+
+		// the coin shop's list is in when its rows are
+		static void CoinShopShown()
+		{
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(HOLDER + "CoinShopHolder/_CoinShop/CoinShop/CoinShopList(Clone)/BtnBuy"), 600));
+			Assert.Equal(PanelState._Stat._CoinShop, GameContext.instance.getMainScreenScript().getCurrentStat());
+		}
+
+		[Fact]
+		public void TheGachaPageAndTheShopTabOpenTheCoinShop()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.TutorialGachaEnd = 1;
+				a.AgeYear = "1990";
+				a.AgeMonth = "4";
+			});
+			mFixture.Tap("BB/mMainScreen/Menu/buttonGacha");
+			mFixture.Host.Web(Page().Links.FindIndex(l => l.href == "game:goCoinShop?coinshop"));
+			CoinShopShown();
+			Assert.False(GameFixture.Shown(HOLDER + "_Gacha"));
+
+			// the shop, from the item list's gold skull row, and its tab's coin purchase
+			OpenShop();
+			mFixture.Tap(HOLDER + "_Shop/ShopTab/PurchaseCoin");
+			CoinShopShown();
+			// bought, the store answers unpaid: no skulls come
+			mFixture.Tap(HOLDER + "CoinShopHolder/_CoinShop/CoinShop/CoinShopList(Clone)#0/BtnBuy");
+			Press(1);
+			Press(0);
+			Assert.True(GameFixture.RunUntil(() => PurchaseManager.IsFinishedPurchaseSequence(), 300));
+			Assert.Equal(5, account.AssetCount(5, 1));
+			Assert.Equal(5, Assets(CountGroup.GOLD_SKULL));
+		}
+
+		// the shop, from the gold skulls' row of the item list
+		void OpenShop()
+		{
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#0/mBtnNext");
+		}
+
+		[Fact]
+		public void TheShopsRowsExtendTheBoxRecoverStaminaAndBuyBattleTicketsWithSkulls()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.Stamina = 3;
+				a.AddAsset(3, (int)CountGroup.BATTLE_TICKET, -4, mFixture.Server.Master);
+			});
+			OpenShop();
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#0/mButton");
+			Press(1);
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == 109, 300));
+			Press(0);
+			Assert.Equal(55, account.MaxGangBox);
+			Assert.Equal(55, GameContext.instance.mPlayerData.MaxGangBox);
+
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#1/mButton");
+			Press(1);
+			Press(0);
+			Assert.Equal(20, account.Stamina);
+			Assert.Equal(20, GameContext.instance.mPlayerData.Stamina);
+			Assert.Equal(3, Assets(CountGroup.GOLD_SKULL));
+
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#2/mButton");
+			Press(1);
+			Press(0);
+			Assert.Equal(4, account.AssetCount(3, (int)CountGroup.BATTLE_TICKET));
+			Assert.Equal(4, Assets(CountGroup.BATTLE_TICKET));
+			Assert.Equal(2, account.AssetCount(5, 1));
+			Assert.Equal("4/5", GameHost.Commands.Find("BB/mMainScreen/mBattleTicket").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
@@ -120,8 +212,8 @@ namespace Game.Tests
 		{
 			GameServer.Account account = Boot();
 			Shop shop = OpenCoinShop();
-			StoreBilling.SetAgeInput("1990", "4");
-			PurchaseManager.findAgeLimitUserData();
+			// the age picker's answer (the game asks only once while it runs)
+			Purchase.updateAgeLimitUserData(GameContext.instance.mSession.sId, "1990", "4");
 			Assert.True(GameFixture.RunUntil(() => shop.AgeUpdate != Purchase.AGE_LIMIT_UPDATE.NONE, 300));
 			Assert.Equal(Purchase.AGE_LIMIT_UPDATE.COMPLETED, shop.AgeUpdate);
 			Assert.Equal("1990", account.AgeYear);
@@ -170,56 +262,85 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CoinsExpandTheCardBox()
+		public void TheItemListUsesAStaminaDrinkAndAsksToShopWhenNoneIsLeft()
 		{
-			GameServer.Account account = Boot();
-			ItemUseDialog.StartExtendGangMaxByCoin();
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.Stamina = 3;
+				// one drink
+				a.AddAsset(3, (int)CountGroup.STAMINA_CURE, 1 - a.AssetCount(3, (int)CountGroup.STAMINA_CURE), mFixture.Server.Master);
+			});
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			string drink = HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#2/";
+			mFixture.Tap(drink + "mBtnNext");
+			Assert.Equal("Stamina drink", GameHost.Commands.Find(drink + "mName").GetComponent<UILabel>().text);
 			Press(1);
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == 109, 300));
+			Press(0);
+			Assert.Equal(20, account.Stamina);
+			Assert.Equal(0, account.AssetCount(3, (int)CountGroup.STAMINA_CURE));
+			Assert.Equal("0", GameHost.Commands.Find(drink + "mCount").GetComponent<UILabel>().text);
 
-			Assert.Equal(55, GameContext.instance.mPlayerData.MaxGangBox);
-			Assert.Equal(4, Assets(CountGroup.GOLD_SKULL));
-			Assert.Equal(55, account.MaxGangBox);
-		}
-
-		[Fact]
-		public void UsingAnItemThePlayerHasNoneOfAsksToShop()
-		{
-			GameServer.Account account = Boot();
-			ItemUseDialog.StartStamina50CureByItem();
+			mFixture.Tap(drink + "mBtnNext");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
-
 			Assert.Equal(113, CommonDialog.GetInstance().getID());
-			Assert.Equal(1, account.AssetCount(3, (int)CountGroup.STAMINA_CURE));
+		}
+
+		// the box's list is in and still, ready for a receive
+		static Presentbox.PresentboxController PresentBoxReady()
+		{
+			Presentbox.PresentboxController c = null;
+			Assert.True(GameFixture.RunUntil(() => (c = UnityEngine.Object.FindObjectOfType<Presentbox.PresentboxController>()) != null
+				&& c.mLabelPager.gameObject.activeSelf && c.mListItemHolder.gameObject.activeSelf && !c.mListItemHolder.isAnimation, 600));
+			PlayerLoop.RunFrames(2);
+			return c;
+		}
+
+		static string Text(string path)
+		{
+			return GameHost.Commands.Find(path).GetComponent<UILabel>().text;
 		}
 
 		[Fact]
-		public void PresentBoxReceivesAPageIntoTheItems()
+		public void MyPageOpensThePresentBoxWhereOneAndThenAllPresentsAreReceived()
 		{
-			GameServer.Account account = Boot();
-			// the BB scene's main screen is not up at the title: an idle one stands in for the panel's scroll area
-			GameObject main = new GameObject("MainScreen");
-			main.SetActive(false);
-			main.AddComponent<MainScreenScript>().mUIGrid_bis = new GameObject("Grid").AddComponent<UIGrid_bis>();
-			GameContext.instance.setScreenHolder(main.transform, null, null);
-			GameObject box = UnityEngine.Object.Instantiate(Resources.Load(GameHost.Prefabs.PRESENT_BOX) as GameObject);
-			Presentbox.PresentboxController c = box.GetComponentInChildren<Presentbox.PresentboxController>();
-			Assert.True(GameFixture.RunUntil(() => c.mLabelPager.text.Length > 0 && c.mListItemHolder.gameObject.activeSelf && !c.mListItemHolder.isAnimation, 600));
-			PlayerLoop.RunFrames(2);
+			GameServer.Account account = mFixture.BootToMain(setup: a => a.AddAsset(3, (int)CountGroup.BATTLE_TICKET, -4, mFixture.Server.Master));
+			string page = HOLDER + "_MyPage/";
+			Assert.Equal("11", Text(page + "presentNumLabel"));
+			Assert.True(GameFixture.Shown(page + "presentNumSprite"));
+			int pieces = Assets(CountGroup.GOLD_SKULL_PIECE);
+			mFixture.Tap(page + "presentBtnCollider");
+			Presentbox.PresentboxController c = PresentBoxReady();
+			string box = HOLDER + "SubHolder/PresentBoxHolder/PresentBox/Contents/";
 			Assert.Equal("1 / 2 ページ", c.mLabelPager.text);
 
-			UICamera.Click(c.mBtnReceiveTop.transform.Find("Btn").gameObject);
-			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
-
-			// the battle ticket is at its holding limit and stays in the box
-			Assert.Equal((int)CommonDialog.eMode.PRESENT_RECEIVED_PART, CommonDialog.GetInstance().getID());
-			Assert.Equal(9, account.ReceivedPresents.Count);
-			Assert.Equal(3, Assets(CountGroup.STAMINA_CURE));
-			Assert.Equal(4, GameContext.instance.mCardData.Length);
+			// the newest (a skull piece) kept selected, the rest of the page not
+			for (int i = 1; i < 10; i++)
+			{
+				mFixture.Host.Click(box + "mListItemHolder/PresentItem(Clone)#" + i);
+			}
+			mFixture.Tap(box + "mBtnReceiveTop/Btn");
 			Press(0);
-			UICamera.Click(c.mBtnShowReceived.transform.Find("Btn").gameObject);
-			Assert.True(GameFixture.RunUntil(() => c.dispMode == Presentbox.PresentboxController.DispMode.RECEIVEDBOX && c.mLabelPager.gameObject.activeSelf, 300));
+			Assert.Single(account.ReceivedPresents);
+			Assert.Equal(10, account.Presents.Count);
+			Assert.Equal(pieces + 1, Assets(CountGroup.GOLD_SKULL_PIECE));
+
+			c = PresentBoxReady();
 			Assert.Equal("1 / 1 ページ", c.mLabelPager.text);
+			int cards = GameContext.instance.mCardData.Length;
+			mFixture.Tap(box + "mBtnReceiveTop/Btn");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			Assert.Equal((int)CommonDialog.eMode.PRESENT_RECEIVED_ALL, CommonDialog.GetInstance().getID());
+			Press(0);
+			Assert.Empty(account.Presents);
+			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
+			Assert.Equal(5 + 3, Assets(CountGroup.GOLD_SKULL));
+			Assert.Equal(2, Assets(CountGroup.BATTLE_TICKET));
+
+			// back on my page, no presents are waiting
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMyPage");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.getMainScreenScript().getCurrentStat() == PanelState._Stat._MyPage
+				&& GameFixture.Shown(page + "presentBtnCollider"), 600));
+			Assert.False(GameFixture.Shown(page + "presentNumSprite"));
 		}
 	}
 }
