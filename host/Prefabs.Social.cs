@@ -27,7 +27,7 @@ namespace GameHost
 			{ "EventNotice", "MenuHolder/Tab00" },
 			{ "EventOpen", "MenuHolder/Tab01" },
 			{ "EventClosed", "MenuHolder/Tab02" },
-			{ "UserBoard", "MenuHolder/Tab03" },
+			{ "UserBoard", "SubHolder/UserBoardHolder" },
 			{ "UserData", "MenuHolder/Tab04" },
 			{ "Profile", "MenuHolder/Tab05" },
 			{ "Bookmark", "MenuHolder/Tab06" },
@@ -47,7 +47,7 @@ namespace GameHost
 			{ "Tab00", "Panel/Event/EventNotice" },
 			{ "Tab01", "Panel/Event/EventOpen" },
 			{ "Tab02", "Panel/Event/EventClosed" },
-			{ "Tab03", Prefabs.USER_BOARD },
+			{ "Tab03", Prefabs.RESPECT_LIST },
 			{ "Tab04", "Panel/Menu/UserData" },
 			{ "Tab05", "Panel/Menu/UserProfile" },
 			{ "Tab06", "Panel/Menu/BookmarkUser" },
@@ -60,6 +60,7 @@ namespace GameHost
 			{ "UserSearchHolder", "Panel/Menu/UserSearch" },
 			{ "ItemHolder", ITEM_LIST },
 			{ "PresentBoxHolder", PRESENT_BOX },
+			{ "UserBoardHolder", Prefabs.USER_BOARD },
 		};
 
 		// a tab of the bottom menu: its help button, and a list of panel buttons (PanelButtonScript, OnClickSelect00)
@@ -184,6 +185,7 @@ namespace GameHost
 			SetField(c, "mGreetedPanelPrefab", Resources.Load("Prefabs/GreetedPanel") as GameObject);
 			Button(root, "BtnComment", root, "OpenCommentDialog");
 			Button(root, "BtnGreetingList", root, "GoGreetingList");
+			Button(root, "BtnRespect", root, "GoRespect");
 			return root;
 		}
 

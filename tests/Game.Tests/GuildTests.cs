@@ -283,7 +283,19 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Raid at nine" }, guild.Board.Select(m => m.Message));
 		}
 
-		const string USER_BOARD = HOLDER + "MenuHolder/Tab03/UserBoardPanel/UserBoardController/";
+		[Fact]
+		public void TheProfileLeadsToTheGuildsThePlayerRespects()
+		{
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildById(1);
+			mFixture.BootToMain("Guild" + (++sPlayers), a => a.RespectedGuilds.Add(guild.Id));
+			Tap("BB/mMainScreen/Menu/buttonMenu");
+			Tap(HOLDER + "_Menu/Profile");
+			Tap(HOLDER + "MenuHolder/Tab05/UserProfile/BtnRespect");
+			string row = HOLDER + "MenuHolder/Tab03/RespectListPanel/RespectListScript/GuildPanel0/guildNameLabel";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(row) && Text(row) == guild.Name, 600));
+		}
+
+		const string USER_BOARD = HOLDER + "SubHolder/UserBoardHolder/UserBoardPanel/UserBoardController/";
 
 		// the user board, from the menu tab
 		void UserBoard()
