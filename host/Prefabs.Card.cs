@@ -155,7 +155,12 @@ namespace GameHost
 			Fusion.FusionTopController top = topGo.AddComponent<Fusion.FusionTopController>();
 			CardSet(top, "mFusionButton", fuse);
 			top.mBaseCharaTransform = baseChara.transform;
-			CardPart(fusion, "InnerHolder01/Tab");
+			// the material choice, under the name the prefab made it with
+			GameObject materials = CardPart(fusion, "InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)");
+			materials.AddComponent<Fusion.MaterialSelectController>();
+			GameObject decide = CardButton(materials, "DecideButton");
+			decide.GetComponent<UIButtonMessage>().target = materials;
+			decide.GetComponent<UIButtonMessage>().functionName = "Decide";
 			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab");
 			CardPart<UITexture>(resultGo, "holder/MainImage");
 			resultGo.AddComponent<Fusion.FusionResultController>();

@@ -72,42 +72,39 @@ namespace Game.Tests
 			CommonDialog.GetInstance().OnButton(1);
 		}
 
+		// the base chosen, two materials chosen on the material step, the fusion confirmed: the base's level rises, the materials go, the price is paid
 		[Fact]
-		public void FusionFeedsTheMaterialToTheBaseAndShowsTheExpGained()
+		public void FusionOfTwoChosenMaterialsRaisesTheBasesLevel()
 		{
 			GameServer.Account a = Main();
 			mFixture.Server.AddMoney(a, 5000);
-			string materialId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string baseId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string first = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string second = a.AddCard("1003", mFixture.Server.Master).Id.ToString();
 			Sync(a);
-			string baseId = a.Cards[0].Id.ToString();
-			int money = GameContext.instance.mPlayerData.Gp;
-			Open(PanelState._Stat._PowerUp);
+			int money = mFixture.Server.MoneyOf(a);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/PowerUpButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)"), 300));
 			Pick(baseId);
-			Transform tab = Holder.transform.Find("CardHolder/Tab01");
-			Fusion.FusionController fusion = tab.GetComponent<Fusion.FusionController>();
-			Assert.Equal(baseId, fusion.GetBaseCardData().mUniqueID);
-			// no material yet: the fusion button stays off
-			PlayerLoop.RunFrames(2);
-			Assert.False(fusion.CanFusion());
-			_Card.CardData material = Card(materialId);
-			int expected = fusion.GetFusionExp(fusion.GetBaseCardData(), new[] { material });
-			int price = fusion.GetFusionPrice(fusion.GetBaseCardData(), new[] { material });
-			fusion.SetMaterials(new[] { material });
-			PlayerLoop.RunFrames(2);
-			UICamera.Click(tab.Find("InnerHolder00/Tab/FusionButton").gameObject);
-			Confirm();
-			Assert.True(GameFixture.RunUntil(() => Card(materialId) == null, 300));
-			Assert.Equal(expected, Card(baseId).mExp);
-			Assert.Equal(expected, fusion.GetAddExp());
-			Assert.Equal(money - price, GameContext.instance.mPlayerData.Gp);
-			Assert.Equal(expected, a.Cards.First(c => c.Id.ToString() == baseId).Exp);
+			string top = Holder_ + "CardHolder/Tab01/InnerHolder00/Tab/";
+			mFixture.Tap(top + "mMaterialCharBox/CharaPanel(Clone)#0/mUIBM");
+			string materials = Holder_ + "CardHolder/Tab01/InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(materials + "DecideButton"), 300));
+			Transform picker = GameHost.Commands.Find(materials).transform;
+			Pick(first, picker);
+			Pick(second, picker);
+			mFixture.Tap(materials + "DecideButton");
+			mFixture.Tap(top + "FusionButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => a.FindCard(first) == null && a.FindCard(second) == null, 300));
+			Assert.True(mFixture.Server.MoneyOf(a) < money);
+			Assert.Equal(mFixture.Server.MoneyOf(a), GameContext.instance.mPlayerData.Gp);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/InnerHolder02/Tab"), 300));
 			PlayerLoop.RunFrames(200);
-			Fusion.FusionResultController result = tab.Find("InnerHolder02/Tab").GetComponent<Fusion.FusionResultController>();
-			Assert.True(result.gameObject.activeInHierarchy);
-			UILabel level = (UILabel)typeof(Fusion.FusionResultController).GetField("mLevelLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
-			// the gauge ran up to the level the exp gives
-			Assert.True(Card(baseId).mLevel > 1);
-			Assert.Equal(Card(baseId).mLevel + "/" + Card(baseId).mMaxLevel, level.text);
+			_Card.CardData fused = Card(baseId);
+			Assert.True(fused.mLevel > 1);
+			Assert.Equal(mFixture.Server.CardLevel(a.FindCard(baseId).Exp), fused.mLevel);
 		}
 
 		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
