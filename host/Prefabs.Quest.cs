@@ -26,8 +26,20 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", EventResult);
 			PlayerLoop.RegisterPrefab("QuestResult/EventRewardPrefab", EventReward);
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
-			Add<NewComerScript>("QuestResult/NewComerDispPrefab");
+			PlayerLoop.RegisterPrefab("QuestResult/NewComerDispPrefab", NewComer);
 			Add<NewChallengerDispScript>("QuestResult/NewChallengerPrefab");
+		}
+
+		// a new card met in a quest's drops: a tap on it goes on
+		static GameObject NewComer()
+		{
+			GameObject go = new GameObject("NewComerDispPrefab");
+			go.AddComponent<NewComerScript>();
+			go.AddComponent<BoxCollider>();
+			UIButtonMessage tap = go.AddComponent<UIButtonMessage>();
+			tap.target = go;
+			tap.functionName = "OnClickNewComerButton";
+			return go;
 		}
 
 		// the main screen's panel holder with a quest list maker a category; the makers' chapters and quests are list nodes

@@ -116,35 +116,34 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_Card/Menu/AwakeButton"), 300));
 		}
 
+		// two copies of the card the first quest drops, the money of two quests: the base, its second copy, the awakening
 		[Fact]
 		public void AwakeningTurnsTwoCopiesIntoTheAwakenedCard()
 		{
 			GameServer.Account a = Main();
-			mFixture.Server.AddMoney(a, 5000);
+			mFixture.Server.AddMoney(a, 1000);
 			string baseId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
 			string materialId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
 			Sync(a);
-			int money = GameContext.instance.mPlayerData.Gp;
+			int money = mFixture.Server.MoneyOf(a);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
+			string tab = Holder_ + "CardHolder/Tab02/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "CharaSelector(Clone)"), 300));
 			Pick(baseId);
-			Awaking.AwakeController top = null;
-			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null, 300));
-			Assert.Equal(baseId, top.GetBase().mUniqueID);
-			UICamera.Click(top.mMaterialSelectButton);
-			PlayerLoop.RunFrames(3);
-			Pick(materialId, Holder.transform.Find("CardHolder/Tab02/InnerHolder01/Tab"));
-			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null && top.GetMaterial() != null, 300));
+			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/mMaterialSelectButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder01/Tab/CharaSelector(Clone)"), 300));
+			Pick(materialId, GameHost.Commands.Find(tab + "InnerHolder01/Tab").transform);
+			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/Button");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue"), 300));
 			PlayerLoop.RunFrames(2);
-			UICamera.Click(top.transform.Find("Button").gameObject);
-			Assert.True(GameFixture.RunUntil(() => Card(baseId) == null && Card(materialId) == null, 300));
 			_Card.CardData awaked = GameContext.instance.mCardData.Single(c => c.mCardID == 1012);
+			Assert.Null(Card(baseId));
+			Assert.Null(Card(materialId));
+			Assert.Equal(money - 1000, mFixture.Server.MoneyOf(a));
 			Assert.Equal(money - 1000, GameContext.instance.mPlayerData.Gp);
 			Assert.Equal(awaked.mUniqueID, a.Cards.Single(c => c.MstId == "1012").Id.ToString());
-			Awaking.ResultController result = null;
-			Assert.True(GameFixture.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Awaking.ResultController>()) != null, 300));
-			PlayerLoop.RunFrames(2);
-			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, result.transform.Find("Box/NewValue").GetComponent<UILabel>().text);
+			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, GameHost.Commands.Find(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
