@@ -275,7 +275,9 @@ namespace GameHost
 			GameObject go = CardTab(null);
 			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
 			GameObject sell = CardPart(go, "Sell");
-			CardButton(sell, "FixedParts/FButton");
+			GameObject sellButton = CardButton(sell, "FixedParts/FButton");
+			sellButton.GetComponent<UIButtonMessage>().target = sell;
+			sellButton.GetComponent<UIButtonMessage>().functionName = "ShowDialog";
 			sell.AddComponent<Sell.SellController>();
 			return go;
 		}

@@ -171,25 +171,27 @@ namespace Game.Tests
 			Assert.Equal(1, Card(id).mProtected);
 		}
 
+		// two cards marked on the sale screen, the sale confirmed: the cards go, their prices are paid
 		[Fact]
 		public void SellRemovesTheCardsAndPaysTheirPrice()
 		{
 			GameServer.Account a = Main();
-			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
+			GameServer.Account.Card first = a.AddCard("1004", mFixture.Server.Master);
+			GameServer.Account.Card second = a.AddCard("1001", mFixture.Server.Master);
 			Sync(a);
-			string id = spare.Id.ToString();
-			int price = Card(id).mPrice;
+			int price = mFixture.Server.SellPrice(first) + mFixture.Server.SellPrice(second);
 			int money = mFixture.Server.MoneyOf(a);
-			Open(PanelState._Stat._SellMember);
-			Pick(id);
-			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
-			Assert.Single(((Fusion.CharaSelector)typeof(Sell.SellController).GetField("mCharaSelector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sell)).GetSelected());
-			sell.ShowDialog();
-			Confirm();
-			Assert.True(GameFixture.RunUntil(() => Card(id) == null, 300));
-			Assert.Equal(money + price, GameContext.instance.mPlayerData.Gp);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/SellButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_SellMember/Sell/CharaSelector(Clone)"), 300));
+			Pick(first.Id.ToString());
+			Pick(second.Id.ToString());
+			mFixture.Tap(Holder_ + "_SellMember/Sell/FixedParts/FButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => Card(first.Id.ToString()) == null && Card(second.Id.ToString()) == null, 300));
 			Assert.Equal(money + price, mFixture.Server.MoneyOf(a));
-			Assert.Null(a.FindCard(id));
+			Assert.Equal(money + price, GameContext.instance.mPlayerData.Gp);
+			Assert.Null(a.FindCard(first.Id.ToString()));
 		}
 
 		[Fact]
