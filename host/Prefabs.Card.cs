@@ -102,8 +102,13 @@ namespace GameHost
 			CardSet(selector, "mScrollView", scroll.transform);
 			CardSet(selector, "mCharPage", pages);
 			CardSet(selector, "mCharBox", boxes);
-			CardSet(selector, "mNextButton", CardButton(go, "NextButton"));
-			CardSet(selector, "mPrevButton", CardButton(go, "PrevButton"));
+			foreach (string page in new[] { "Next", "Prev" })
+			{
+				GameObject button = CardButton(go, page + "Button");
+				button.GetComponent<UIButtonMessage>().target = go;
+				button.GetComponent<UIButtonMessage>().functionName = page;
+				CardSet(selector, "m" + page + "Button", button);
+			}
 			return go;
 		}
 

@@ -146,6 +146,33 @@ namespace Game.Tests
 			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, GameHost.Commands.Find(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue").GetComponent<UILabel>().text);
 		}
 
+		// a box of two pages: the next page, then the cards sorted by rarity from the tab's sort button
+		[Fact]
+		public void BoxPagesAndSortsByRarity()
+		{
+			GameServer.Account a = Main();
+			for (int i = 0; i < 15; i++)
+			{
+				a.AddCard((1001 + i % 5).ToString(), mFixture.Server.Master);
+			}
+			Sync(a);
+			CardMenu();
+			string box = Holder_ + "_Card/Box/CharaSelector(Clone)/";
+			UILabel page = GameHost.Commands.Find(box + "mPageLabel").GetComponent<UILabel>();
+			Assert.Equal("1/2", page.text);
+			mFixture.Tap(Holder_ + "_Card/holder/SortButton");
+			mFixture.Tap("CommonSortDialog/Sort2");
+			mFixture.Tap("CommonSortDialog/CloseButton");
+			Assert.Equal("レア", GameHost.Commands.Find(Holder_ + "_Card/holder/SortButton/SortLabel").GetComponent<UILabel>().text);
+			Func<int, int[]> rarities = n => GameHost.Commands.Find(box + "ScrollView/CharPage" + n + "/CharBox").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.Select(p => (int)p.GetCardData().mRarity).ToArray();
+			Assert.Equal(15, rarities(0).Length);
+			Assert.True(rarities(0).Min() >= rarities(1).Max());
+			Assert.True(rarities(0).Max() > rarities(1).Max());
+			mFixture.Tap(box + "NextButton");
+			Assert.True(GameFixture.RunUntil(() => page.text == "2/2", 60));
+		}
+
 		[Fact]
 		public void BoxOpensTheProfileWithItsTextAndLocksTheCard()
 		{

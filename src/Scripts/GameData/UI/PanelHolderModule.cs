@@ -129,13 +129,19 @@ public class PanelHolderModule : MonoBehaviour
 		return Resources.Load("Panel/" + stat.ToString()) as GameObject;
 	}
 
+	// the panel wakes as the current tab, under the holder (its scripts look for the tab's parts in Awake)
 	Entry makeEntry(PanelState._Stat stat, GameObject prefab)
 	{
+		bool active = prefab.activeSelf;
+		prefab.SetActive(false);
 		GameObject obj = Instantiate(prefab) as GameObject;
+		prefab.SetActive(active);
 		obj.name = stat.ToString();
 		obj.transform.parent = transform;
 		obj.transform.localPosition = Vector3.zero;
 		obj.transform.localScale = Vector3.one;
+		mCurrentTab = obj;
+		obj.SetActive(active);
 		Entry e = new Entry();
 		e.mStat = stat;
 		e.mObject = obj;
