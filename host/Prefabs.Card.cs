@@ -127,9 +127,15 @@ namespace GameHost
 				CardPart<UISprite>(top, "BaseBoard/RarityPlate/Star" + i);
 			}
 			CardPart<UITexture>(top, "MainImage").gameObject.AddComponent<TweenAlpha>();
-			CardPart<UILabel>(top, "ChangeButton/Label");
-			CardPart<UISprite>(top, "ChangeButton/Background");
-			CardPart<UILabel>(top, "FaceButton/Label");
+			// the face change (the code turns it on when a caller gives it something to do)
+			GameObject face = CardPart(top, "FaceButton");
+			face.AddComponent<BoxCollider>();
+			face.AddComponent<UIButton>();
+			CardPart<UISprite>(face, "Background");
+			CardPart<UILabel>(face, "Label");
+			UIButtonMessage_bis faceMessage = face.AddComponent<UIButtonMessage_bis>();
+			faceMessage.target = go;
+			faceMessage.functionName = "ChangeFace";
 			CardPart<UILabel>(top, "NameScale/Name");
 			foreach (string label in new[] { "Num", "Attack", "Defense", "HP", "Cost", "Friendship", "FriendshipLabel", "Exp/Lv", "Exp/Next" })
 			{
@@ -137,10 +143,19 @@ namespace GameHost
 			}
 			CardPart<Fusion.GaugeController>(top, "StatusTopRoot/Exp/Exp");
 			CardPart(top, "StatusTopRoot/Exp/Exp/Bar");
+			// the lock, the switch between status and introduction, and the close button
+			string[,] buttons = { { "LockButton", "ToggleLock" }, { "ChangeButton", "ToggleMode" }, { "CloseButton", "EndProfile" } };
+			for (int i = 0; i < buttons.GetLength(0); i++)
+			{
+				UIButtonMessage message = CardButton(top, buttons[i, 0]).GetComponent<UIButtonMessage>();
+				message.target = go;
+				message.functionName = buttons[i, 1];
+			}
 			ProfileController profile = go.AddComponent<ProfileController>();
-			GameObject lockButton = CardButton(top, "LockButton");
-			lockButton.GetComponent<UIButtonMessage>().target = go;
-			lockButton.GetComponent<UIButtonMessage>().functionName = "ToggleLock";
+			CardSet(profile, "mCharaButton", top.transform.Find("ChangeButton").gameObject);
+			CardSet(profile, "mFaceButton", face);
+			// the board the background is drawn on
+			CardSet(profile, "mChart", CardPart<MeshFilter>(top, "Chart").gameObject);
 			return go;
 		}
 

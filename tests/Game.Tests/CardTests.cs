@@ -173,29 +173,34 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => page.text == "2/2", 60));
 		}
 
+		// a press held on a card of the box opens its profile: its text, the lock with its message, the close button
 		[Fact]
-		public void BoxOpensTheProfileWithItsTextAndLocksTheCard()
+		public void BoxOpensTheProfileWithItsTextLocksTheCardAndCloses()
 		{
 			GameServer.Account a = Main();
 			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
 			Sync(a);
 			string id = spare.Id.ToString();
 			CardMenu();
-			// a press held on the card in the box opens its profile
-			GameObject button = GameObject.Find(Holder_ + "_Card/Box").GetComponentsInChildren<Fusion.CharaPanelController>()
-				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == id)
-				.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject;
-			button.SendMessage("OnPress", true);
-			Assert.True(GameFixture.RunUntil(() => ProfileController.GetInstance() != null, 120));
-			button.SendMessage("OnPress", false);
+			int index = GameObject.Find(Holder_ + "_Card/Box/CharaSelector(Clone)/ScrollView/CharPage0/CharBox").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.ToList().FindIndex(p => p.GetCardData().mUniqueID == id);
+			Assert.True(mFixture.Host.Hold(Holder_ + "_Card/Box/CharaSelector(Clone)/ScrollView/CharPage0/CharBox/CharaPanel(Clone)#" + index + "/mUIBM"));
+			string top = "ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(top + "CloseButton"), 120));
 			ProfileController profile = ProfileController.GetInstance();
 			UILabel title = (UILabel)typeof(ProfileController).GetField("mTitle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(profile);
-			Assert.True(GameFixture.RunUntil(() => title.text.Length > 0, 300));
 			Assert.Equal(mFixture.Server.Master.Card("1004")["title"].ToString(), title.text);
-			UICamera.Click(profile.transform.Find("Camera/ProfilePageTop/ProfileTopRoot/LockButton").gameObject);
+			// the whole of the profile's waking ran: the board it draws on has its mesh
+			Assert.NotNull(GameHost.Commands.Find(top + "Chart").GetComponent<MeshFilter>().sharedMesh);
+			mFixture.Tap(top + "LockButton");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow(), 300));
+			Assert.Equal("Kenta is locked: it can't be sold or used up in a fusion.", GameHost.Commands.Find("CommonDialog/Contents").GetComponent<UILabel>().text);
 			Assert.True(spare.Protected);
 			Assert.Equal(1, Card(id).mProtected);
+			mFixture.Tap("CommonDialog/Button0");
+			mFixture.Tap(top + "CloseButton");
+			Assert.Null(ProfileController.GetInstance());
+			Assert.False(GameFixture.Shown("ProfilePrefs(Clone)"));
 		}
 
 		// two cards marked on the sale screen, the sale confirmed: the cards go, their prices are paid
