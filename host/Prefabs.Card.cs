@@ -350,7 +350,15 @@ namespace GameHost
 			header.AddComponent<PanelAddStatScript>();
 			CardPart(header, "holder/buttonRev").AddComponent<UIButtonMessage_bis>();
 			go.AddComponent<TabHeader>().mHeader = header;
-			CardPart(go, "Select").AddComponent<DeckEdit.DeckMemberSelectController>();
+			GameObject select = CardPart(go, "Select");
+			DeckEdit.DeckMemberSelectController members = select.AddComponent<DeckEdit.DeckMemberSelectController>();
+			// the remove button (はずす), first in the picker when the place holds a card
+			GameObject remove = members.mRemoveButtonObject;
+			remove.AddComponent<BoxCollider>();
+			UIButtonMessage message = remove.AddComponent<UIButtonMessage>();
+			message.target = select;
+			message.functionName = "OnClickRemove";
+			CardPart<UILabel>(remove, "Label").text = "はずす";
 			return go;
 		}
 

@@ -68,8 +68,19 @@ namespace GameServer
 				return Error("5");
 			}
 			Account.Card card = a.AddCard(((Hashtable)rows[index])["card_mst_id"].ToString(), mMaster);
+			// the starter leads; a starting card of the same character leaves the deck, so that none stands in it twice
 			string[] deck = a.Decks[0];
-			for (int i = 4; i > 0; i--)
+			string character = mMaster.Card(card.MstId)["character_id"].ToString();
+			int last = 4;
+			for (int i = 0; i < 5; i++)
+			{
+				Account.Card member = a.FindCard(deck[i]);
+				if (member != null && mMaster.Card(member.MstId)["character_id"].ToString() == character)
+				{
+					last = i;
+				}
+			}
+			for (int i = last; i > 0; i--)
 			{
 				deck[i] = deck[i - 1];
 			}

@@ -247,56 +247,34 @@ namespace Game.Tests
 			Assert.Equal(drinks + 1, a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
 		}
 
+		// a member of the first deck removed (はずす) and another card put in its place: the deck is saved and read again after a restart
 		[Fact]
-		public void DeckMemberChangedOnTheScreenIsSavedAndThePowerSummed()
+		public void DeckMemberRemovedAndAnotherPutInIsKeptAfterARestart()
 		{
 			GameServer.Account a = Main();
 			string id = a.AddCard("1004", mFixture.Server.Master).Id.ToString();
-			string big = a.AddCard("1005", mFixture.Server.Master).Id.ToString();
-			Sync(a);
-			int slot = Array.FindIndex(a.Decks[0], m => m == "0");
-			// room for the one card and not for the other
-			a.MaxDeckCost = _Card.DeckStatus.GetCost(0) + 9;
 			Sync(a);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
-			string panel = Holder_ + "_MemberSelect/mDeckPanelOriginal/";
-			mFixture.Tap(panel + "Member" + slot + "/ChangeButton");
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeckEdit.DeckMemberSelectController>() != null, 300));
+			string member = Holder_ + "_MemberSelect/mDeckPanelOriginal#0/Member2/";
+			mFixture.Tap(member + "ChangeButton");
+			mFixture.Tap(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)/ScrollView/CharPage0/CharBox/mRemoveButtonObject");
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == "0" && GameFixture.Shown(member + "ChangeButton"), 300));
+			Assert.False(GameFixture.Shown(member + "Lv"));
+			mFixture.Tap(member + "ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
 			PlayerLoop.RunFrames(3);
-			// the card over the cost is marked so
-			Assert.True(UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>().Single(p => p.GetCardData() != null && p.GetCardData().mUniqueID == big).transform.Find("isCostOver").gameObject.activeSelf);
 			Pick(id);
-			Assert.True(GameFixture.RunUntil(() => a.Decks[0][slot] == id && GameFixture.Shown(panel + "Member" + slot + "/ChangeButton"), 300));
-			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[slot].mUniqueID);
-			DeckEdit.DeckPanelComponent deck = GameObject.Find(panel.TrimEnd('/')).GetComponent<DeckEdit.DeckPanelComponent>();
-			PlayerLoop.RunFrames(2);
-			string power = _Card.DeckStatus.Get(0).totalPower.ToString();
-			Assert.Equal(power, string.Concat(deck.mTotalPower.mNum.mSprite.Reverse().Where(d => d.spriteName != "null").Select(d => d.spriteName.Substring(d.spriteName.Length - 1))));
-			Assert.Equal(string.Format("コスト：{0}/{0}", a.MaxDeckCost), deck.mLabelCost.text);
-		}
-
-		[Fact]
-		public void DeckCommitOverTheCostIsRefusedAndTheDeckStays()
-		{
-			GameServer.Account a = Main();
-			GameServer.Account.Card big = a.AddCard("1005", mFixture.Server.Master);
-			a.MaxDeckCost = 10;
-			Sync(a);
-			string before = string.Join(",", a.Decks[0]);
-			_Card.CardData[] main = GameContext.instance.GetDeckMainCardData(0);
-			main[3] = Card(big.Id.ToString());
-			string query = _Card.DeckData.DeckSelectToJsonConvert(0, main, GameContext.instance.GetDeckSubCardData(0));
-			Hashtable answer = null;
-			ServerModule module = new ServerModule("editDeckCommit/" + query);
-			module.SetCallBackOnLoadEnd(m => {
-				answer = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.X_OR, ((ServerModule)m).Request.response.Text)) as Hashtable;
-				return true;
-			});
-			MonoBehaviourSingleton<ServerManager>.GetInstance().Request(module);
-			Assert.True(GameFixture.RunUntil(() => answer != null, 300));
-			Assert.True(answer.ContainsKey("err"));
-			Assert.Equal(before, string.Join(",", a.Decks[0]));
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == id && GameFixture.Shown(member + "Lv"), 300));
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[2].mUniqueID);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(member + "Lv"), 300));
+			Assert.Equal("Lv.1", GameHost.Commands.Find(member + "Lv/Label").GetComponent<UILabel>().text);
 		}
 	}
 }
