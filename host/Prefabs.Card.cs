@@ -141,6 +141,7 @@ namespace GameHost
 			{
 				CardPart<UILabel>(top, "StatusTopRoot/" + label);
 			}
+			CardPart<TweenAlpha>(top, "StatusTopRoot");
 			CardPart<Fusion.GaugeController>(top, "StatusTopRoot/Exp/Exp");
 			CardPart(top, "StatusTopRoot/Exp/Exp/Bar");
 			// the lock, the switch between status and introduction, and the close button
@@ -386,7 +387,10 @@ namespace GameHost
 			GameObject cell = new GameObject("AlbumCell");
 			cell.SetActive(false);
 			cell.transform.SetParent(go.transform, false);
-			cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
+			cell.AddComponent<BoxCollider>();
+			UIButtonMessage_PressHoldOrClick tap = cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
+			tap.targetClick = cell;
+			tap.functionNameClick = "OnClickProfile";
 			cell.AddComponent<TouchSE>();
 			cell.AddComponent<Album.ListCellComponent>();
 			album.listCellPref = cell;

@@ -24,23 +24,6 @@ namespace Game.Tests
 			return mFixture.BootToMain("Card" + (++sPlayers));
 		}
 
-		static PanelHolderScript Holder
-		{
-			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
-		}
-
-		// the card tab from the menu bar, then one of its screens
-		static void Open(PanelState._Stat stat)
-		{
-			PanelButtonState tab = new PanelButtonState();
-			tab.mStat = PanelState._Stat._Card;
-			// (the holder's own makeTab: MainScreenScript's lights the menu buttons, which the BB scene does not hand it yet)
-			Holder.makeTab(tab);
-			PlayerLoop.RunFrames(3);
-			Holder.jumpPanel(stat);
-			PlayerLoop.RunFrames(3);
-		}
-
 		// the server changes the player's money or cards; the client reads them as after any answer that carries them
 		void Sync(GameServer.Account a)
 		{
@@ -63,13 +46,6 @@ namespace Game.Tests
 				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == uniqueId && p.gameObject.activeInHierarchy);
 			UICamera.Click(panel.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject);
 			PlayerLoop.RunFrames(2);
-		}
-
-		static void Confirm()
-		{
-			PlayerLoop.RunFrames(2);
-			Assert.True(CommonDialog.GetInstance().IsShow());
-			CommonDialog.GetInstance().OnButton(1);
 		}
 
 		// the base chosen, two materials chosen on the material step, the fusion confirmed: the base's level rises, the materials go, the price is paid
@@ -226,25 +202,25 @@ namespace Game.Tests
 			Assert.Null(a.FindCard(first.Id.ToString()));
 		}
 
+		// the album from the menu: the cards met counted, a met card's cell opens its detail, which closes
 		[Fact]
-		public void AlbumCountsTheCardsMetAndTheBonusIsReceivedOnce()
+		public void AlbumCountsTheCardsMetAndOpensACardsDetail()
 		{
 			GameServer.Account a = Main();
-			Holder.jumpPanel(PanelState._Stat._AlbumBonus);
-			Album.AlbumController album = UnityEngine.Object.FindObjectOfType<Album.AlbumController>();
-			Assert.True(GameFixture.RunUntil(() => album.gamgNumLabel.text.Length > 0, 300));
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(Holder_ + "_Menu/Album");
+			string album = Holder_ + "_AlbumBonus/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(album + "List/CellHolder0/AlbumCell(Clone)#0/image"), 300));
 			int all = mFixture.Server.Master.Table("cards").Count;
-			Assert.Equal(a.Cards.Select(c => c.MstId).Distinct().Count() + " / " + all, album.gamgNumLabel.text);
-			// three cards found: the first bonus is ready, and only once
-			GameObject go = new GameObject("AlbumBonus");
-			Album.AlbumBonusController bonus = go.AddComponent<Album.AlbumBonusController>();
-			int drinks = a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
-			PlayerLoop.RunFrames(30);
-			bonus.StartReceiveBonus(1);
-			Assert.True(GameFixture.RunUntil(() => a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE) == drinks + 1, 300));
-			bonus.StartReceiveBonus(1);
-			PlayerLoop.RunFrames(30);
-			Assert.Equal(drinks + 1, a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
+			Assert.Equal(a.Cards.Select(c => c.MstId).Distinct().Count() + " / " + all, GameHost.Commands.Find(album + "gamgNumLabel").GetComponent<UILabel>().text);
+			mFixture.Tap(album + "List/CellHolder0/AlbumCell(Clone)#0");
+			string top = "ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(top + "StatusTopRoot/Attack"), 300));
+			Hashtable first = mFixture.Server.Master.Card("1001");
+			Assert.Equal(first["name"].ToString(), GameHost.Commands.Find(top + "NameScale/Name").GetComponent<UILabel>().text);
+			Assert.Equal(first["offence"].ToString(), GameHost.Commands.Find(top + "StatusTopRoot/Attack").GetComponent<UILabel>().text);
+			mFixture.Tap(top + "CloseButton");
+			Assert.Null(ProfileController.GetInstance());
 		}
 
 		// a member of the first deck removed (はずす) and another card put in its place: the deck is saved and read again after a restart
