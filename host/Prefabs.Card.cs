@@ -353,13 +353,14 @@ namespace GameHost
 			go.AddComponent<TabHeader>().mHeader = header;
 			GameObject select = CardPart(go, "Select");
 			DeckEdit.DeckMemberSelectController members = select.AddComponent<DeckEdit.DeckMemberSelectController>();
-			// the remove button (はずす), first in the picker when the place holds a card
+			// the remove button (はずす), shown first in the picker when the place holds a card
 			GameObject remove = members.mRemoveButtonObject;
 			remove.AddComponent<BoxCollider>();
 			UIButtonMessage message = remove.AddComponent<UIButtonMessage>();
 			message.target = select;
 			message.functionName = "OnClickRemove";
 			CardPart<UILabel>(remove, "Label").text = "はずす";
+			remove.SetActive(false);
 			return go;
 		}
 
