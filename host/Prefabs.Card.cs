@@ -102,8 +102,13 @@ namespace GameHost
 			CardSet(selector, "mScrollView", scroll.transform);
 			CardSet(selector, "mCharPage", pages);
 			CardSet(selector, "mCharBox", boxes);
-			CardSet(selector, "mNextButton", CardButton(go, "NextButton"));
-			CardSet(selector, "mPrevButton", CardButton(go, "PrevButton"));
+			foreach (string page in new[] { "Next", "Prev" })
+			{
+				GameObject button = CardButton(go, page + "Button");
+				button.GetComponent<UIButtonMessage>().target = go;
+				button.GetComponent<UIButtonMessage>().functionName = page;
+				CardSet(selector, "m" + page + "Button", button);
+			}
 			return go;
 		}
 
@@ -122,20 +127,36 @@ namespace GameHost
 				CardPart<UISprite>(top, "BaseBoard/RarityPlate/Star" + i);
 			}
 			CardPart<UITexture>(top, "MainImage").gameObject.AddComponent<TweenAlpha>();
-			CardPart<UILabel>(top, "ChangeButton/Label");
-			CardPart<UISprite>(top, "ChangeButton/Background");
-			CardPart<UILabel>(top, "FaceButton/Label");
+			// the face change (the code turns it on when a caller gives it something to do)
+			GameObject face = CardPart(top, "FaceButton");
+			face.AddComponent<BoxCollider>();
+			face.AddComponent<UIButton>();
+			CardPart<UISprite>(face, "Background");
+			CardPart<UILabel>(face, "Label");
+			UIButtonMessage_bis faceMessage = face.AddComponent<UIButtonMessage_bis>();
+			faceMessage.target = go;
+			faceMessage.functionName = "ChangeFace";
 			CardPart<UILabel>(top, "NameScale/Name");
 			foreach (string label in new[] { "Num", "Attack", "Defense", "HP", "Cost", "Friendship", "FriendshipLabel", "Exp/Lv", "Exp/Next" })
 			{
 				CardPart<UILabel>(top, "StatusTopRoot/" + label);
 			}
+			CardPart<TweenAlpha>(top, "StatusTopRoot");
 			CardPart<Fusion.GaugeController>(top, "StatusTopRoot/Exp/Exp");
 			CardPart(top, "StatusTopRoot/Exp/Exp/Bar");
+			// the lock, the switch between status and introduction, and the close button
+			string[,] buttons = { { "LockButton", "ToggleLock" }, { "ChangeButton", "ToggleMode" }, { "CloseButton", "EndProfile" } };
+			for (int i = 0; i < buttons.GetLength(0); i++)
+			{
+				UIButtonMessage message = CardButton(top, buttons[i, 0]).GetComponent<UIButtonMessage>();
+				message.target = go;
+				message.functionName = buttons[i, 1];
+			}
 			ProfileController profile = go.AddComponent<ProfileController>();
-			GameObject lockButton = CardButton(top, "LockButton");
-			lockButton.GetComponent<UIButtonMessage>().target = go;
-			lockButton.GetComponent<UIButtonMessage>().functionName = "ToggleLock";
+			CardSet(profile, "mCharaButton", top.transform.Find("ChangeButton").gameObject);
+			CardSet(profile, "mFaceButton", face);
+			// the board the background is drawn on
+			CardSet(profile, "mChart", CardPart<MeshFilter>(top, "Chart").gameObject);
 			return go;
 		}
 
@@ -155,7 +176,12 @@ namespace GameHost
 			Fusion.FusionTopController top = topGo.AddComponent<Fusion.FusionTopController>();
 			CardSet(top, "mFusionButton", fuse);
 			top.mBaseCharaTransform = baseChara.transform;
-			CardPart(fusion, "InnerHolder01/Tab");
+			// the material choice, under the name the prefab made it with
+			GameObject materials = CardPart(fusion, "InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)");
+			materials.AddComponent<Fusion.MaterialSelectController>();
+			GameObject decide = CardButton(materials, "DecideButton");
+			decide.GetComponent<UIButtonMessage>().target = materials;
+			decide.GetComponent<UIButtonMessage>().functionName = "Decide";
 			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab");
 			CardPart<UITexture>(resultGo, "holder/MainImage");
 			resultGo.AddComponent<Fusion.FusionResultController>();
@@ -270,7 +296,9 @@ namespace GameHost
 			GameObject go = CardTab(null);
 			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
 			GameObject sell = CardPart(go, "Sell");
-			CardButton(sell, "FixedParts/FButton");
+			GameObject sellButton = CardButton(sell, "FixedParts/FButton");
+			sellButton.GetComponent<UIButtonMessage>().target = sell;
+			sellButton.GetComponent<UIButtonMessage>().functionName = "ShowDialog";
 			sell.AddComponent<Sell.SellController>();
 			return go;
 		}
@@ -323,7 +351,16 @@ namespace GameHost
 			header.AddComponent<PanelAddStatScript>();
 			CardPart(header, "holder/buttonRev").AddComponent<UIButtonMessage_bis>();
 			go.AddComponent<TabHeader>().mHeader = header;
-			CardPart(go, "Select").AddComponent<DeckEdit.DeckMemberSelectController>();
+			GameObject select = CardPart(go, "Select");
+			DeckEdit.DeckMemberSelectController members = select.AddComponent<DeckEdit.DeckMemberSelectController>();
+			// the remove button (はずす), shown first in the picker when the place holds a card
+			GameObject remove = members.mRemoveButtonObject;
+			remove.AddComponent<BoxCollider>();
+			UIButtonMessage message = remove.AddComponent<UIButtonMessage>();
+			message.target = select;
+			message.functionName = "OnClickRemove";
+			CardPart<UILabel>(remove, "Label").text = "はずす";
+			remove.SetActive(false);
 			return go;
 		}
 
@@ -351,7 +388,10 @@ namespace GameHost
 			GameObject cell = new GameObject("AlbumCell");
 			cell.SetActive(false);
 			cell.transform.SetParent(go.transform, false);
-			cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
+			cell.AddComponent<BoxCollider>();
+			UIButtonMessage_PressHoldOrClick tap = cell.AddComponent<UIButtonMessage_PressHoldOrClick>();
+			tap.targetClick = cell;
+			tap.functionNameClick = "OnClickProfile";
 			cell.AddComponent<TouchSE>();
 			cell.AddComponent<Album.ListCellComponent>();
 			album.listCellPref = cell;

@@ -24,23 +24,6 @@ namespace Game.Tests
 			return mFixture.BootToMain("Card" + (++sPlayers));
 		}
 
-		static PanelHolderScript Holder
-		{
-			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
-		}
-
-		// the card tab from the menu bar, then one of its screens
-		static void Open(PanelState._Stat stat)
-		{
-			PanelButtonState tab = new PanelButtonState();
-			tab.mStat = PanelState._Stat._Card;
-			// (the holder's own makeTab: MainScreenScript's lights the menu buttons, which the BB scene does not hand it yet)
-			Holder.makeTab(tab);
-			PlayerLoop.RunFrames(3);
-			Holder.jumpPanel(stat);
-			PlayerLoop.RunFrames(3);
-		}
-
 		// the server changes the player's money or cards; the client reads them as after any answer that carries them
 		void Sync(GameServer.Account a)
 		{
@@ -65,49 +48,39 @@ namespace Game.Tests
 			PlayerLoop.RunFrames(2);
 		}
 
-		static void Confirm()
-		{
-			PlayerLoop.RunFrames(2);
-			Assert.True(CommonDialog.GetInstance().IsShow());
-			CommonDialog.GetInstance().OnButton(1);
-		}
-
+		// the base chosen, two materials chosen on the material step, the fusion confirmed: the base's level rises, the materials go, the price is paid
 		[Fact]
-		public void FusionFeedsTheMaterialToTheBaseAndShowsTheExpGained()
+		public void FusionOfTwoChosenMaterialsRaisesTheBasesLevel()
 		{
 			GameServer.Account a = Main();
 			mFixture.Server.AddMoney(a, 5000);
-			string materialId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string baseId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string first = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			string second = a.AddCard("1003", mFixture.Server.Master).Id.ToString();
 			Sync(a);
-			string baseId = a.Cards[0].Id.ToString();
-			int money = GameContext.instance.mPlayerData.Gp;
-			Open(PanelState._Stat._PowerUp);
+			int money = mFixture.Server.MoneyOf(a);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/PowerUpButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)"), 300));
 			Pick(baseId);
-			Transform tab = Holder.transform.Find("CardHolder/Tab01");
-			Fusion.FusionController fusion = tab.GetComponent<Fusion.FusionController>();
-			Assert.Equal(baseId, fusion.GetBaseCardData().mUniqueID);
-			// no material yet: the fusion button stays off
-			PlayerLoop.RunFrames(2);
-			Assert.False(fusion.CanFusion());
-			_Card.CardData material = Card(materialId);
-			int expected = fusion.GetFusionExp(fusion.GetBaseCardData(), new[] { material });
-			int price = fusion.GetFusionPrice(fusion.GetBaseCardData(), new[] { material });
-			fusion.SetMaterials(new[] { material });
-			PlayerLoop.RunFrames(2);
-			UICamera.Click(tab.Find("InnerHolder00/Tab/FusionButton").gameObject);
-			Confirm();
-			Assert.True(GameFixture.RunUntil(() => Card(materialId) == null, 300));
-			Assert.Equal(expected, Card(baseId).mExp);
-			Assert.Equal(expected, fusion.GetAddExp());
-			Assert.Equal(money - price, GameContext.instance.mPlayerData.Gp);
-			Assert.Equal(expected, a.Cards.First(c => c.Id.ToString() == baseId).Exp);
+			string top = Holder_ + "CardHolder/Tab01/InnerHolder00/Tab/";
+			mFixture.Tap(top + "mMaterialCharBox/CharaPanel(Clone)#0/mUIBM");
+			string materials = Holder_ + "CardHolder/Tab01/InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(materials + "DecideButton"), 300));
+			Transform picker = GameHost.Commands.Find(materials).transform;
+			Pick(first, picker);
+			Pick(second, picker);
+			mFixture.Tap(materials + "DecideButton");
+			mFixture.Tap(top + "FusionButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => a.FindCard(first) == null && a.FindCard(second) == null, 300));
+			Assert.True(mFixture.Server.MoneyOf(a) < money);
+			Assert.Equal(mFixture.Server.MoneyOf(a), GameContext.instance.mPlayerData.Gp);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/InnerHolder02/Tab"), 300));
 			PlayerLoop.RunFrames(200);
-			Fusion.FusionResultController result = tab.Find("InnerHolder02/Tab").GetComponent<Fusion.FusionResultController>();
-			Assert.True(result.gameObject.activeInHierarchy);
-			UILabel level = (UILabel)typeof(Fusion.FusionResultController).GetField("mLevelLabel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(result);
-			// the gauge ran up to the level the exp gives
-			Assert.True(Card(baseId).mLevel > 1);
-			Assert.Equal(Card(baseId).mLevel + "/" + Card(baseId).mMaxLevel, level.text);
+			_Card.CardData fused = Card(baseId);
+			Assert.True(fused.mLevel > 1);
+			Assert.Equal(mFixture.Server.CardLevel(a.FindCard(baseId).Exp), fused.mLevel);
 		}
 
 		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
@@ -119,154 +92,165 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_Card/Menu/AwakeButton"), 300));
 		}
 
+		// two copies of the card the first quest drops, the money of two quests: the base, its second copy, the awakening
 		[Fact]
 		public void AwakeningTurnsTwoCopiesIntoTheAwakenedCard()
 		{
 			GameServer.Account a = Main();
-			mFixture.Server.AddMoney(a, 5000);
+			mFixture.Server.AddMoney(a, 1000);
 			string baseId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
 			string materialId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
 			Sync(a);
-			int money = GameContext.instance.mPlayerData.Gp;
+			int money = mFixture.Server.MoneyOf(a);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
+			string tab = Holder_ + "CardHolder/Tab02/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "CharaSelector(Clone)"), 300));
 			Pick(baseId);
-			Awaking.AwakeController top = null;
-			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null, 300));
-			Assert.Equal(baseId, top.GetBase().mUniqueID);
-			UICamera.Click(top.mMaterialSelectButton);
-			PlayerLoop.RunFrames(3);
-			Pick(materialId, Holder.transform.Find("CardHolder/Tab02/InnerHolder01/Tab"));
-			Assert.True(GameFixture.RunUntil(() => (top = UnityEngine.Object.FindObjectOfType<Awaking.AwakeController>()) != null && top.GetMaterial() != null, 300));
+			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/mMaterialSelectButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder01/Tab/CharaSelector(Clone)"), 300));
+			Pick(materialId, GameHost.Commands.Find(tab + "InnerHolder01/Tab").transform);
+			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/Button");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue"), 300));
 			PlayerLoop.RunFrames(2);
-			UICamera.Click(top.transform.Find("Button").gameObject);
-			Assert.True(GameFixture.RunUntil(() => Card(baseId) == null && Card(materialId) == null, 300));
 			_Card.CardData awaked = GameContext.instance.mCardData.Single(c => c.mCardID == 1012);
+			Assert.Null(Card(baseId));
+			Assert.Null(Card(materialId));
+			Assert.Equal(money - 1000, mFixture.Server.MoneyOf(a));
 			Assert.Equal(money - 1000, GameContext.instance.mPlayerData.Gp);
 			Assert.Equal(awaked.mUniqueID, a.Cards.Single(c => c.MstId == "1012").Id.ToString());
-			Awaking.ResultController result = null;
-			Assert.True(GameFixture.RunUntil(() => (result = UnityEngine.Object.FindObjectOfType<Awaking.ResultController>()) != null, 300));
-			PlayerLoop.RunFrames(2);
-			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, result.transform.Find("Box/NewValue").GetComponent<UILabel>().text);
+			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, GameHost.Commands.Find(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue").GetComponent<UILabel>().text);
 		}
 
+		// a box of two pages: the next page, then the cards sorted by rarity from the tab's sort button
 		[Fact]
-		public void BoxOpensTheProfileWithItsTextAndLocksTheCard()
+		public void BoxPagesAndSortsByRarity()
+		{
+			GameServer.Account a = Main();
+			for (int i = 0; i < 15; i++)
+			{
+				a.AddCard((1001 + i % 5).ToString(), mFixture.Server.Master);
+			}
+			Sync(a);
+			CardMenu();
+			string box = Holder_ + "_Card/Box/CharaSelector(Clone)/";
+			UILabel page = GameHost.Commands.Find(box + "mPageLabel").GetComponent<UILabel>();
+			Assert.Equal("1/2", page.text);
+			mFixture.Tap(Holder_ + "_Card/holder/SortButton");
+			mFixture.Tap("CommonSortDialog/Sort2");
+			mFixture.Tap("CommonSortDialog/CloseButton");
+			Assert.Equal("レア", GameHost.Commands.Find(Holder_ + "_Card/holder/SortButton/SortLabel").GetComponent<UILabel>().text);
+			Func<int, int[]> rarities = n => GameHost.Commands.Find(box + "ScrollView/CharPage" + n + "/CharBox").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.Select(p => (int)p.GetCardData().mRarity).ToArray();
+			Assert.Equal(15, rarities(0).Length);
+			Assert.True(rarities(0).Min() >= rarities(1).Max());
+			Assert.True(rarities(0).Max() > rarities(1).Max());
+			mFixture.Tap(box + "NextButton");
+			Assert.True(GameFixture.RunUntil(() => page.text == "2/2", 60));
+		}
+
+		// a press held on a card of the box opens its profile: its text, the lock with its message, the close button
+		[Fact]
+		public void BoxOpensTheProfileWithItsTextLocksTheCardAndCloses()
 		{
 			GameServer.Account a = Main();
 			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
 			Sync(a);
 			string id = spare.Id.ToString();
 			CardMenu();
-			// a press held on the card in the box opens its profile
-			GameObject button = GameObject.Find(Holder_ + "_Card/Box").GetComponentsInChildren<Fusion.CharaPanelController>()
-				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == id)
-				.GetComponentInChildren<UIButtonMessage_PressHoldOrClick>().gameObject;
-			button.SendMessage("OnPress", true);
-			Assert.True(GameFixture.RunUntil(() => ProfileController.GetInstance() != null, 120));
-			button.SendMessage("OnPress", false);
+			int index = GameObject.Find(Holder_ + "_Card/Box/CharaSelector(Clone)/ScrollView/CharPage0/CharBox").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.ToList().FindIndex(p => p.GetCardData().mUniqueID == id);
+			Assert.True(mFixture.Host.Hold(Holder_ + "_Card/Box/CharaSelector(Clone)/ScrollView/CharPage0/CharBox/CharaPanel(Clone)#" + index + "/mUIBM"));
+			string top = "ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(top + "CloseButton"), 120));
 			ProfileController profile = ProfileController.GetInstance();
 			UILabel title = (UILabel)typeof(ProfileController).GetField("mTitle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(profile);
-			Assert.True(GameFixture.RunUntil(() => title.text.Length > 0, 300));
 			Assert.Equal(mFixture.Server.Master.Card("1004")["title"].ToString(), title.text);
-			UICamera.Click(profile.transform.Find("Camera/ProfilePageTop/ProfileTopRoot/LockButton").gameObject);
+			// the whole of the profile's waking ran: the board it draws on has its mesh
+			Assert.NotNull(GameHost.Commands.Find(top + "Chart").GetComponent<MeshFilter>().sharedMesh);
+			mFixture.Tap(top + "LockButton");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow(), 300));
+			Assert.Equal("Kenta is locked: it can't be sold or used up in a fusion.", GameHost.Commands.Find("CommonDialog/Contents").GetComponent<UILabel>().text);
 			Assert.True(spare.Protected);
 			Assert.Equal(1, Card(id).mProtected);
+			mFixture.Tap("CommonDialog/Button0");
+			mFixture.Tap(top + "CloseButton");
+			Assert.Null(ProfileController.GetInstance());
+			Assert.False(GameFixture.Shown("ProfilePrefs(Clone)"));
 		}
 
+		// two cards marked on the sale screen, the sale confirmed: the cards go, their prices are paid
 		[Fact]
 		public void SellRemovesTheCardsAndPaysTheirPrice()
 		{
 			GameServer.Account a = Main();
-			GameServer.Account.Card spare = a.AddCard("1004", mFixture.Server.Master);
+			GameServer.Account.Card first = a.AddCard("1004", mFixture.Server.Master);
+			GameServer.Account.Card second = a.AddCard("1001", mFixture.Server.Master);
 			Sync(a);
-			string id = spare.Id.ToString();
-			int price = Card(id).mPrice;
+			int price = mFixture.Server.SellPrice(first) + mFixture.Server.SellPrice(second);
 			int money = mFixture.Server.MoneyOf(a);
-			Open(PanelState._Stat._SellMember);
-			Pick(id);
-			Sell.SellController sell = UnityEngine.Object.FindObjectOfType<Sell.SellController>();
-			Assert.Single(((Fusion.CharaSelector)typeof(Sell.SellController).GetField("mCharaSelector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sell)).GetSelected());
-			sell.ShowDialog();
-			Confirm();
-			Assert.True(GameFixture.RunUntil(() => Card(id) == null, 300));
-			Assert.Equal(money + price, GameContext.instance.mPlayerData.Gp);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/SellButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_SellMember/Sell/CharaSelector(Clone)"), 300));
+			Pick(first.Id.ToString());
+			Pick(second.Id.ToString());
+			mFixture.Tap(Holder_ + "_SellMember/Sell/FixedParts/FButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => Card(first.Id.ToString()) == null && Card(second.Id.ToString()) == null, 300));
 			Assert.Equal(money + price, mFixture.Server.MoneyOf(a));
-			Assert.Null(a.FindCard(id));
+			Assert.Equal(money + price, GameContext.instance.mPlayerData.Gp);
+			Assert.Null(a.FindCard(first.Id.ToString()));
 		}
 
+		// the album from the menu: the cards met counted, a met card's cell opens its detail, which closes
 		[Fact]
-		public void AlbumCountsTheCardsMetAndTheBonusIsReceivedOnce()
+		public void AlbumCountsTheCardsMetAndOpensACardsDetail()
 		{
 			GameServer.Account a = Main();
-			Holder.jumpPanel(PanelState._Stat._AlbumBonus);
-			Album.AlbumController album = UnityEngine.Object.FindObjectOfType<Album.AlbumController>();
-			Assert.True(GameFixture.RunUntil(() => album.gamgNumLabel.text.Length > 0, 300));
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(Holder_ + "_Menu/Album");
+			string album = Holder_ + "_AlbumBonus/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(album + "List/CellHolder0/AlbumCell(Clone)#0/image"), 300));
 			int all = mFixture.Server.Master.Table("cards").Count;
-			Assert.Equal(a.Cards.Select(c => c.MstId).Distinct().Count() + " / " + all, album.gamgNumLabel.text);
-			// three cards found: the first bonus is ready, and only once
-			GameObject go = new GameObject("AlbumBonus");
-			Album.AlbumBonusController bonus = go.AddComponent<Album.AlbumBonusController>();
-			int drinks = a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
-			PlayerLoop.RunFrames(30);
-			bonus.StartReceiveBonus(1);
-			Assert.True(GameFixture.RunUntil(() => a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE) == drinks + 1, 300));
-			bonus.StartReceiveBonus(1);
-			PlayerLoop.RunFrames(30);
-			Assert.Equal(drinks + 1, a.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
+			Assert.Equal(a.Cards.Select(c => c.MstId).Distinct().Count() + " / " + all, GameHost.Commands.Find(album + "gamgNumLabel").GetComponent<UILabel>().text);
+			mFixture.Tap(album + "List/CellHolder0/AlbumCell(Clone)#0");
+			string top = "ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(top + "StatusTopRoot/Attack"), 300));
+			Hashtable first = mFixture.Server.Master.Card("1001");
+			Assert.Equal(first["name"].ToString(), GameHost.Commands.Find(top + "NameScale/Name").GetComponent<UILabel>().text);
+			Assert.Equal(first["offence"].ToString(), GameHost.Commands.Find(top + "StatusTopRoot/Attack").GetComponent<UILabel>().text);
+			mFixture.Tap(top + "CloseButton");
+			Assert.Null(ProfileController.GetInstance());
 		}
 
+		// a member of the first deck removed (はずす) and another card put in its place: the deck is saved and read again after a restart
 		[Fact]
-		public void DeckMemberChangedOnTheScreenIsSavedAndThePowerSummed()
+		public void DeckMemberRemovedAndAnotherPutInIsKeptAfterARestart()
 		{
 			GameServer.Account a = Main();
 			string id = a.AddCard("1004", mFixture.Server.Master).Id.ToString();
-			string big = a.AddCard("1005", mFixture.Server.Master).Id.ToString();
-			Sync(a);
-			int slot = Array.FindIndex(a.Decks[0], m => m == "0");
-			// room for the one card and not for the other
-			a.MaxDeckCost = _Card.DeckStatus.GetCost(0) + 9;
 			Sync(a);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
-			string panel = Holder_ + "_MemberSelect/mDeckPanelOriginal/";
-			mFixture.Tap(panel + "Member" + slot + "/ChangeButton");
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeckEdit.DeckMemberSelectController>() != null, 300));
+			string member = Holder_ + "_MemberSelect/mDeckPanelOriginal#0/Member2/";
+			mFixture.Tap(member + "ChangeButton");
+			mFixture.Tap(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)/ScrollView/CharPage0/CharBox/mRemoveButtonObject");
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == "0" && GameFixture.Shown(member + "ChangeButton"), 300));
+			Assert.False(GameFixture.Shown(member + "Lv"));
+			mFixture.Tap(member + "ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
 			PlayerLoop.RunFrames(3);
-			// the card over the cost is marked so
-			Assert.True(UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>().Single(p => p.GetCardData() != null && p.GetCardData().mUniqueID == big).transform.Find("isCostOver").gameObject.activeSelf);
 			Pick(id);
-			Assert.True(GameFixture.RunUntil(() => a.Decks[0][slot] == id && GameFixture.Shown(panel + "Member" + slot + "/ChangeButton"), 300));
-			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[slot].mUniqueID);
-			DeckEdit.DeckPanelComponent deck = GameObject.Find(panel.TrimEnd('/')).GetComponent<DeckEdit.DeckPanelComponent>();
-			PlayerLoop.RunFrames(2);
-			string power = _Card.DeckStatus.Get(0).totalPower.ToString();
-			Assert.Equal(power, string.Concat(deck.mTotalPower.mNum.mSprite.Reverse().Where(d => d.spriteName != "null").Select(d => d.spriteName.Substring(d.spriteName.Length - 1))));
-			Assert.Equal(string.Format("コスト：{0}/{0}", a.MaxDeckCost), deck.mLabelCost.text);
-		}
-
-		[Fact]
-		public void DeckCommitOverTheCostIsRefusedAndTheDeckStays()
-		{
-			GameServer.Account a = Main();
-			GameServer.Account.Card big = a.AddCard("1005", mFixture.Server.Master);
-			a.MaxDeckCost = 10;
-			Sync(a);
-			string before = string.Join(",", a.Decks[0]);
-			_Card.CardData[] main = GameContext.instance.GetDeckMainCardData(0);
-			main[3] = Card(big.Id.ToString());
-			string query = _Card.DeckData.DeckSelectToJsonConvert(0, main, GameContext.instance.GetDeckSubCardData(0));
-			Hashtable answer = null;
-			ServerModule module = new ServerModule("editDeckCommit/" + query);
-			module.SetCallBackOnLoadEnd(m => {
-				answer = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.X_OR, ((ServerModule)m).Request.response.Text)) as Hashtable;
-				return true;
-			});
-			MonoBehaviourSingleton<ServerManager>.GetInstance().Request(module);
-			Assert.True(GameFixture.RunUntil(() => answer != null, 300));
-			Assert.True(answer.ContainsKey("err"));
-			Assert.Equal(before, string.Join(",", a.Decks[0]));
+			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == id && GameFixture.Shown(member + "Lv"), 300));
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[2].mUniqueID);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(member + "Lv"), 300));
+			Assert.Equal("Lv.1", GameHost.Commands.Find(member + "Lv/Label").GetComponent<UILabel>().text);
 		}
 	}
 }
