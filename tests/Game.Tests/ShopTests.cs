@@ -106,6 +106,7 @@ namespace Game.Tests
 			Assert.False(GameFixture.Shown(summary + "Multi/Texture1"));
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("ProfilePrefs(Clone)"), 300));
 			Assert.Equal(name, Text("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/NameScale/Name"));
+			mFixture.Tap("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/CloseButton");
 		}
 
 		const string HOLDER = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
