@@ -47,6 +47,24 @@ namespace GameHost
 			}
 		}
 
+		// a state's action that removes the prefabs the FSM's states made under its object (what a DestroyObject action of the scene does)
+		public class RemovePrefabs : FsmStateAction
+		{
+			public string[] Names;
+
+			public override void OnEnter()
+			{
+				foreach (string name in Names)
+				{
+					UnityEngine.Transform made = Owner.transform.Find(name + "(Clone)");
+					if (made != null)
+					{
+						UnityEngine.Object.Destroy(made.gameObject);
+					}
+				}
+			}
+		}
+
 		// a state that plays its animation for a while, then sends "ok" (what a Wait action of the scene does)
 		public class Wait : FsmStateAction
 		{
@@ -159,8 +177,8 @@ namespace GameHost
 				Warning ok EnemyAttackAnimation
 				EnemyAttackAnimation ok Damage
 				Damage ok LifeCheck
-				LifeCheck TRUE TurnAdd
-				LifeCheck FALSE GameMode_Dead
+				LifeCheck TRUE GameMode_Dead
+				LifeCheck FALSE TurnAdd
 				TurnAdd ok MakeTarget
 				EnemyFall ok BeatOut
 				EnemyFall BOSS AddScore
@@ -224,6 +242,8 @@ namespace GameHost
 			fsm.GetState("Result").AddAction(new MakeResult());
 			// an event stage's points after the quest result: the Bakusou result, or the VS event's
 			fsm.GetState("EventResult").AddAction(new MakeEventResult());
+			// the screen closed: its results go with it, so the next stage starts without them
+			fsm.GetState("close").AddAction(new RemovePrefabs { Names = new[] { "QuestResultPrefab", "VSResultPrefab", "EventResultPrefab", "BattleEventResultPrefab" } });
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
 			foreach (string state in new[] { "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
 			{

@@ -134,6 +134,34 @@ namespace Game.Tests
 			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
 		}
 
+		// quest 101 played to its result and closed, then 102 from the quest list in the same run: the second stage takes shots and ends too
+		[Fact]
+		public void ASecondQuestInTheSameRunIsPlayedToItsResult()
+		{
+			GameServer.Account player = mFixture.BootToMain("Twice");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0001", "101");
+			CloseResult();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0002", "102");
+			Assert.Contains("102", player.ClearedQuests);
+			Assert.Null(player.QuestInPlay);
+		}
+
+		// the result's button tapped until the main screen is back
+		void CloseResult()
+		{
+			Assert.True(GameFixture.RunUntil(() => {
+				if (GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"))
+				{
+					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+				}
+				return Fsm("BB").Fsm.ActiveStateName == "MainScreen";
+			}, 3000), "not back");
+		}
+
 		// the event page's jump to the event quests, the Bakusou stage played; its points counted up as the metres run, the reward reached popped up, the next one's distance
 		[Fact]
 		public void AnEventQuestIsPlayedAndItsDistanceAndRewardsShown()
