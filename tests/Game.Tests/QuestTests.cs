@@ -150,6 +150,19 @@ namespace Game.Tests
 			Assert.Null(player.QuestInPlay);
 		}
 
+		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
+		[Fact]
+		public void AQuestAfterTheCardTabStartsAndEnds()
+		{
+			GameServer.Account player = mFixture.BootToMain("Carder");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
+			PlayerLoop.RunFrames(60);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0001", "101");
+			Assert.Contains("101", player.ClearedQuests);
+		}
+
 		// the result's button tapped until the main screen is back
 		void CloseResult()
 		{

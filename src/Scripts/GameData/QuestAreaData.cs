@@ -23,7 +23,7 @@ public class QuestAreaData
 	public string mBossName = string.Empty;
 	public string[] mBossMessage = new string[0];
 	public string[] mNaviMessage = new string[0];
-	public string mOpDemoName = string.Empty;
+	public string mOpDemoName;
 	public string mEffectiveFromStr = string.Empty;
 	public string mEffectiveToStr = string.Empty;
 	public string BackGround = string.Empty;
