@@ -19,7 +19,7 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_QuestFriendSelect", QuestDeckSelect);
 			PlayerLoop.RegisterPrefab("Panel/SelectFriendPanelPrefab", HelperRow);
 			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
-			Add<StaminaRecoverPanelControllScript>("Panel/StaminaRecoverPanel");
+			PlayerLoop.RegisterPrefab("Panel/StaminaRecoverPanel", StaminaRecover);
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
 			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
@@ -128,6 +128,19 @@ namespace GameHost
 			decide.AddComponent<QuestDecideScript>();
 			Tap(decide, "OnClickButton");
 			return Digits(Root(select));
+		}
+
+		// the panel of too little stamina: the stamina and the next point's time, the drink, the gold skulls and close
+		static GameObject StaminaRecover()
+		{
+			GameObject go = new GameObject("StaminaRecoverPanel");
+			StaminaRecoverPanelControllScript panel = go.AddComponent<StaminaRecoverPanelControllScript>();
+			panel.mLabelStamina.text = "Not enough stamina: {0}/{1}";
+			panel.mLabelNextTime.text = "Next point in {0}";
+			Scenes.Button(go, "ItemButton", go, "OnClickItem");
+			Scenes.Button(go, "CoinButton", go, "OnClickCoin");
+			Scenes.Button(go, "CloseButton", go, "OnClickClose");
+			return go;
 		}
 
 		// the tips shown while the quest starts: a tap goes on

@@ -114,6 +114,8 @@ namespace GameHost
 			scene.mFSM = fsm;
 			MainScreenScript main = scene.mMainScreen.gameObject.AddComponent<MainScreenScript>();
 			main.mMainBackGroundCtrlScript.mMypageBgStr = "MypageBgPrefab";
+			// the list's panel: what a quest's stamina panel opens under
+			main.gameObject.AddComponent<UIPanel>();
 			Child(main.gameObject, "holderTop");
 			// the bottom menu: a button a tab
 			GameObject menu = Child(main.gameObject, "Menu");

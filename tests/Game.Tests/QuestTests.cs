@@ -272,16 +272,44 @@ namespace Game.Tests
 			Assert.Equal("101", player.QuestInPlay);
 		}
 
-		[Fact]
-		public void TooLittleStaminaIsRefusedAndNothingIsSpent()
+		// the same device logs in again into the main screen (what the server was given shows)
+		void Relogin()
 		{
-			GameServer.Account player = Boot();
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
+		}
+
+		// a quest costing more than the stamina left: the panel shows the stamina, the drink recovers it, and a tap on the quest then starts it
+		[Fact]
+		public void TooLittleStaminaOffersTheDrinkAndTheQuestThenStarts()
+		{
+			GameServer.Account player = mFixture.BootToMain("Tired");
 			player.Stamina = 2;
 			player.StaminaDate = DateTime.UtcNow;
-			Assert.Equal("after_NetWorkErr", StartQuest(101));
-			Assert.Equal(2, player.Stamina);
-			Assert.Null(player.QuestInPlay);
-			Assert.Null(GameContext.instance.mQuestEnemyParam);
+			player.AddAsset(3, (int)Item.CountGroup.STAMINA_CURE, 1, mFixture.Server.Master);
+			int drinks = player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			string panel = "BB/mMainScreen/StaminaRecoverPanel(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(panel), 60), "no panel");
+			PlayerLoop.RunFrames(2);
+			Assert.Equal("Not enough stamina: 2/" + player.StaminaMax, GameHost.Commands.Find(panel + "/mLabelStamina").GetComponent<UILabel>().text);
+			mFixture.Tap(panel + "/ItemButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => !GameFixture.Shown(panel), 600), "panel stays");
+			Assert.Equal(drinks - 1, player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
+			Assert.Equal(player.StaminaMax, player.Stamina);
+			mFixture.Tap("CommonDialog/Button0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == "101", 600), "not started");
+			Assert.Equal(player.StaminaMax - 3, player.Stamina);
 		}
 
 		[Fact]
