@@ -18,7 +18,7 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_QuestAreaSelect", HelperSelect);
 			PlayerLoop.RegisterPrefab("Panel/_QuestFriendSelect", QuestDeckSelect);
 			PlayerLoop.RegisterPrefab("Panel/SelectFriendPanelPrefab", HelperRow);
-			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
+			PlayerLoop.RegisterPrefab("Panel/QuestQualifyDialogPanel", QuestQualify);
 			PlayerLoop.RegisterPrefab("Panel/StaminaRecoverPanel", StaminaRecover);
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
@@ -128,6 +128,21 @@ namespace GameHost
 			decide.AddComponent<QuestDecideScript>();
 			Tap(decide, "OnClickButton");
 			return Digits(Root(select));
+		}
+
+		// the quest details in dialog 152: a picture slot for each enemy's drop, the boss's last
+		static GameObject QuestQualify()
+		{
+			GameObject go = new GameObject("QuestQualifyDialogPanel");
+			QuestQualifyDialogControl control = go.AddComponent<QuestQualifyDialogControl>();
+			control.images = new UITexture[4];
+			for (int i = 0; i < control.images.Length; i++)
+			{
+				GameObject slot = Scenes.Child(go, "Image" + i);
+				slot.AddComponent<UISprite>();
+				control.images[i] = slot.AddComponent<UITexture>();
+			}
+			return go;
 		}
 
 		// the panel of too little stamina: the stamina and the next point's time, the drink, the gold skulls and close

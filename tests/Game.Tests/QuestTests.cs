@@ -163,6 +163,22 @@ namespace Game.Tests
 			Assert.Contains("101", player.ClearedQuests);
 		}
 
+		// a quest's details button: dialog 152 with the quest's drops, the boss's card in the boss's slot
+		[Fact]
+		public void AQuestsDetailsShowItsDrops()
+		{
+			mFixture.BootToMain("Curious");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001/mDetailButtonObj");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == 152, 600), "no details");
+			QuestQualifyDialogControl details = UnityEngine.Object.FindObjectOfType<QuestQualifyDialogControl>();
+			Assert.Equal(1002, GameContext.instance.mQuestDropData[0].AssetID);
+			Assert.True(details.images[details.images.Length - 1].gameObject.activeSelf);
+			Assert.False(details.boss_nonLabel.gameObject.activeSelf);
+			mFixture.Tap("CommonDialog/Button0");
+		}
+
 		// the result's button tapped until the main screen is back
 		void CloseResult()
 		{
