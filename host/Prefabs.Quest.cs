@@ -124,6 +124,9 @@ namespace GameHost
 			QuestDeckSelectControl select = Panel<QuestDeckSelectControl>("_QuestFriendSelect");
 			QuestDeckControl deck = select.deckControlOriginal;
 			deck.gangObject = new DeckMemberComponent[0];
+			// each squad's arrows turn the select to the squad beside it
+			Scenes.Button(deck.mButttonL.gameObject, null, select.gameObject, "OnClickLeft");
+			Scenes.Button(deck.mButttonR.gameObject, null, select.gameObject, "OnClickRight");
 			GameObject decide = Scenes.Child(select.gameObject, "DecideButton");
 			decide.AddComponent<QuestDecideScript>();
 			Tap(decide, "OnClickButton");

@@ -202,6 +202,11 @@ namespace GameServer
 			}
 			a.QuestInPlay = questId;
 			a.QuestDeck = Master.ToInt(r.Data["deck_num"]);
+			// the squad played is the player's current one from now on
+			if (a.QuestDeck >= 0 && a.QuestDeck < a.Decks.Count)
+			{
+				a.CurrentDeck = a.QuestDeck;
+			}
 			a.QuestStarted = DateTime.UtcNow;
 			a.QuestContinues = 0;
 			a.QuestsPlayed++;

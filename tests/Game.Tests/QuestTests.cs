@@ -179,6 +179,25 @@ namespace Game.Tests
 			mFixture.Tap("CommonDialog/Button0");
 		}
 
+		// the deck select's right arrow on the first squad: the second squad is the one the quest is started with
+		[Fact]
+		public void TheSecondSquadIsChosenForAQuest()
+		{
+			GameServer.Account player = mFixture.BootToMain("Squad");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
+			mFixture.Tap(select + "/memberSelectRoot/deckControlOriginal(Clone)#0/mButttonR");
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap(select + "/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == "101", 600), "not started");
+			Assert.Equal(1, player.QuestDeck);
+			Assert.Equal(1, GameContext.instance.mPlayerData.CurrentDeck);
+		}
+
 		// the result's button tapped until the main screen is back
 		void CloseResult()
 		{
