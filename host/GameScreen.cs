@@ -118,6 +118,10 @@ namespace GameHost
 			GameObject shot = Scenes.Button(game.gameObject, "ShotButton", player.gameObject, "OnClickButton");
 			shot.AddComponent<BoxCollider>().size = new Vector3(640f, 1136f, 1f);
 			shot.AddComponent<TouchArea>();
+			// the fever gauge: a finger put down on it when it is full starts the fever's swipe, else it shoots
+			Scenes.Button(player.mGaugeObject.mGaugeObject, null, player.gameObject, "OnClickFeverButton").GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
+			// the pause button in the screen's corner
+			Scenes.Button(game.gameObject, "PauseButton", game.mPauseScript.gameObject, "OnClickPause");
 
 			// the numbers copy their first digit; the background walks and stops by its two clips; the bottom's fire is a particle
 			foreach (ComboNumDispScript number in game.GetComponentsInChildren<ComboNumDispScript>(true))

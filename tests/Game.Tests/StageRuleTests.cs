@@ -32,6 +32,18 @@ namespace Game.Tests
 			return game;
 		}
 
+		// the pause button while the stage takes shots: the pause dialog opens and the stage stands still
+		[Fact]
+		public void ThePauseButtonOpensThePauseDialog()
+		{
+			Stage("Pauser");
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.getGameControllerScript().isShootOk, 300));
+			mFixture.Tap("BB/mGameScreen/PauseButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.Exists() && CommonDialog.GetInstance().IsShow(), 60), "no dialog");
+			Assert.Equal(134, CommonDialog.GetInstance().getID());
+			Assert.Equal(0f, Time.timeScale);
+		}
+
 		// a deck of one attacker of the given attack and attribute, no skills or bonuses
 		static MemberData OneAttacker(int atk, CardParam.ATTR attr)
 		{
@@ -111,7 +123,7 @@ namespace Game.Tests
 			// the finger goes down on the full gauge and moves 100 points: fever starts and the stage plays its fever
 			Input.SetMouse(new Vector3(320f, 300f, 0f), true);
 			PlayerLoop.RunFrames(1);
-			game.mPlayerScript.SendMessage("OnClickFeverButton");
+			Assert.True(UICamera.Press(GameHost.Commands.Find("BB/mGameScreen/mPlayerScript/mGaugeObject")));
 			PlayerLoop.RunFrames(1);
 			Input.SetMouse(new Vector3(320f, 400f, 0f), true);
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "FeverStartEffect", 30), "no fever: " + game.Fsm.ActiveStateName);
