@@ -25,7 +25,7 @@ namespace GameHost
 				holder.mReboneTargetEffectPrefab = Resources.Load("Game/Effect") as GameObject;
 				return holder.gameObject;
 			});
-			PlayerLoop.RegisterPrefab("Game/HormingCoin", () => Filled(() => new GameObject("HormingCoin").AddComponent<HormingCointScript>().gameObject));
+			PlayerLoop.RegisterPrefab("Game/HormingCoin", () => Filled(HormingCoin));
 			PlayerLoop.RegisterPrefab("Game/LifeGauge", () => Filled(() => new GameObject("LifeGauge").AddComponent<EnemyStatusDispScript>().gameObject));
 			PlayerLoop.RegisterPrefab("Game/Ball", Ball);
 			PlayerLoop.RegisterPrefab("Game/BallManager", () => new GameObject("BallManager"));
@@ -227,6 +227,17 @@ namespace GameHost
 			}
 		}
 
+		// a coin flying to its counter, turning through its pictures: the gold coin's, the score coin's, the fever's
+		static GameObject HormingCoin()
+		{
+			HormingCointScript coin = new GameObject("HormingCoin").AddComponent<HormingCointScript>();
+			coin.patCoin = new[] { "coin_gold_01", "coin_gold_02", "coin_gold_03" };
+			coin.patScore = new[] { "coin_score_01", "coin_score_02", "coin_score_03" };
+			coin.patFever = new[] { "coin_fever_01", "coin_fever_02", "coin_fever_03" };
+			coin.mAnimPatChangeScript.txt = coin.patFever;
+			return coin.gameObject;
+		}
+
 		// the places of a row of n enemies across the screen
 		static PointList Row(int n, float y)
 		{
@@ -300,7 +311,11 @@ namespace GameHost
 				coin.radius = 16f;
 				coin.isTrigger = true;
 				resume = go.AddComponent<TargetResumeScript>();
-				go.AddComponent<TargetCoinScript>();
+				// each coin gives its own: the gold coin money, the score coin points, the fever coin the gauge
+				TargetCoinScript gives = go.AddComponent<TargetCoinScript>();
+				gives.mAddCoin = name == "coinGld" ? 10 : 0;
+				gives.mAddScore = name == "coinSc" ? 1000 : 0;
+				gives.mAddFever = name == "coinFev" ? 0.5f : 0f;
 				break;
 			case "boxGld":
 			case "boxSc":

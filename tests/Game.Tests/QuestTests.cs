@@ -123,9 +123,11 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
 			Assert.True(GameContext.instance.mPlayerStat._score > 0);
 			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
-			// the quest's own money and what the stage's coins gave
+			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
+			int coins = GameContext.instance.mPlayerStat._coin;
+			Assert.True(coins > 0);
 			int zeni = GameContext.instance.mQuestEndData.GetZeni;
-			Assert.True(zeni > 100);
+			Assert.Equal(100 + coins + 10, zeni);
 			Assert.Equal(money + zeni, player.AssetCount(3, 2));
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
