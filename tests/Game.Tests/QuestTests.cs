@@ -10,74 +10,10 @@ namespace Game.Tests
 	public class QuestTests
 	{
 		readonly GameFixture mFixture;
-		static Transform sMain;
 
 		public QuestTests(GameFixture fixture)
 		{
 			mFixture = fixture;
-		}
-
-		// a new device booted until it is logged in, and the server's record of its player
-		GameServer.Account Boot()
-		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			// logged in, and the player's data (made on the first start) is on the device
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0));
-			// the quest lists loaded as the BB scene's MasterDataLoad state loads them
-			sMain = new GameObject("MainScreen").AddComponent<MainScreenScript>().transform;
-			GameContext.instance.setScreenHolder(sMain, null, null);
-			QuestDataList quests = GameContext.instance.mQuestDataList;
-			quests.init();
-			Assert.True(GameFixture.RunUntil(() => { quests.update(); return quests.isLoadEnd(); }));
-			// what scene BB's sequence does on its start: the context's parts and the player's deck
-			GameContext.instance.init();
-			GameContext.instance.loadResources();
-			GameContext.instance.SetUserDeck(false);
-			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-		}
-
-		// an FSM standing in one state, each event it may send leading to a state named after it
-		static PlayMakerFSM InState(string name, string state, params string[] events)
-		{
-			GameObject go = new GameObject(name);
-			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-			fsm.Fsm.AddState(state);
-			foreach (string e in events)
-			{
-				fsm.Fsm.AddState("after_" + e);
-				fsm.Fsm.AddTransition(state, e, "after_" + e);
-			}
-			return fsm;
-		}
-
-		// the quest started as SceneControllerScript starts it; the FSM state it went to
-		static string StartQuest(int questId)
-		{
-			Play(questId);
-			PlayMakerFSM fsm = InState("Sequence", "NetworkAccessGameScreen", "ok", "NetWorkErr");
-			// the FSM starts in its state and the sequence runs that state's Enter
-			fsm.gameObject.AddComponent<SceneControllerScript>();
-			PlayerLoop.RunFrames(1);
-			GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600);
-			return fsm.Fsm.ActiveStateName;
-		}
-
-		// the game screen in one of its states, as GameContext finds it
-		static GameControllerScript GameScreen(string state, params string[] events)
-		{
-			PlayMakerFSM fsm = InState("GameScreen", state, events);
-			GameControllerScript game = fsm.gameObject.AddComponent<GameControllerScript>();
-			GameContext.instance.setScreenHolder(sMain, fsm.transform, null);
-			PlayerLoop.RunFrames(1);
-			return game;
-		}
-
-		static void Play(int questId)
-		{
-			GameContext.instance.mQuestCategory = QuestDataList.Category.Normal_Stage;
-			GameContext.instance.setQuestMastId(questId);
-			GameContext.instance.setGameMode(StageID.MODE.MODE_QUEST);
 		}
 
 		static PlayMakerFSM Fsm(string path)
@@ -349,21 +285,56 @@ namespace Game.Tests
 			Assert.Equal(player.StaminaMax - 3, player.Stamina);
 		}
 
-		[Fact]
-		public void AContinueSpendsAGoldSkullAndIsRefusedWithoutOne()
+		// a shot at the start of each of the player's turns, until the dialog asked for shows
+		bool ShootEachTurnUntilDialog(PlayMakerFSM game, int dialog)
 		{
-			GameServer.Account player = Boot();
-			Assert.Equal("after_ok", StartQuest(101));
+			bool shot = false;
+			return GameFixture.RunUntil(() => {
+				bool turn = game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk;
+				if (turn && !shot)
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				shot = turn;
+				return CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == dialog;
+			}, 6000);
+		}
+
+		// the rooftop boss outlasts a player who hits once a turn: its attacks take the player's life, the continue spends a gold skull
+		// and the stage goes on; beaten again, the player gives up and the quest ends uncleared
+		[Fact]
+		public void AStageIsLostContinuedWithAGoldSkullAndThenRetired()
+		{
+			GameServer.Account player = mFixture.BootToMain("Loser");
+			player.ClearedQuests.Add("101");
+			player.ClearedQuests.Add("102");
+			player.Exp = 30;
+			// the commercial shown to level 2 seen already
+			player.ScenesSeen.Add("1");
 			int skulls = player.AssetCount(5, 1);
-			GameControllerScript game = GameScreen("ContinueAccess", "TRUE", "FALSE");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
-			Assert.Equal("after_TRUE", game.Fsm.ActiveStateName);
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0003");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			Assert.True(ShootEachTurnUntilDialog(game, (int)CommonDialog.DialogID.CONTINUE), "not lost: " + game.Fsm.ActiveStateName);
+			Assert.True(GameContext.instance.mPlayerStat.isDead);
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == (int)CommonDialog.DialogID.CONTINUE_CONFIRM, 60), "no confirm");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "not continued: " + game.Fsm.ActiveStateName);
 			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
 			Assert.Equal(skulls - 1, GameContext.instance.GetAssetCount(Item.CountGroup.GOLD_SKULL));
-			player.AddAsset(5, 1, -player.AssetCount(5, 1), mFixture.Server.Master);
-			game = GameScreen("ContinueAccess", "TRUE", "FALSE");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
-			Assert.Equal("after_FALSE", game.Fsm.ActiveStateName);
+			Assert.False(GameContext.instance.mPlayerStat.isDead);
+			Assert.True(ShootEachTurnUntilDialog(game, (int)CommonDialog.DialogID.CONTINUE), "not lost again: " + game.Fsm.ActiveStateName);
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == null, 600), "not retired: " + game.Fsm.ActiveStateName);
+			Assert.DoesNotContain("103", player.ClearedQuests);
+			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
 		}
 	}
 }
