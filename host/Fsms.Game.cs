@@ -47,6 +47,23 @@ namespace GameHost
 			}
 		}
 
+		// the exp, bond and rank-up result of a quest played past the tutorial, in place of the results before it
+		// (the tutorial's stage and the VS battle go on without it here)
+		public class MakeResultDisp : MakePrefab
+		{
+			public override void OnEnter()
+			{
+				if (GameContext.instance.getGameMode() == StageID.MODE.MODE_VS_BATTLE || !GameContext.instance.mPlayerData.TutorialEnd)
+				{
+					Fsm.Event("ok");
+					return;
+				}
+				RemovePrefabs.Remove(Owner.transform, "QuestResultPrefab", "EventResultPrefab", "BattleEventResultPrefab");
+				Path = "QuestResult/ResultDispPrefab";
+				base.OnEnter();
+			}
+		}
+
 		// a state's action that removes the prefabs the FSM's states made under its object (what a DestroyObject action of the scene does)
 		public class RemovePrefabs : FsmStateAction
 		{
@@ -54,9 +71,14 @@ namespace GameHost
 
 			public override void OnEnter()
 			{
-				foreach (string name in Names)
+				Remove(Owner.transform, Names);
+			}
+
+			public static void Remove(UnityEngine.Transform owner, params string[] names)
+			{
+				foreach (string name in names)
 				{
-					UnityEngine.Transform made = Owner.transform.Find(name + "(Clone)");
+					UnityEngine.Transform made = owner.Find(name + "(Clone)");
 					if (made != null)
 					{
 						UnityEngine.Object.Destroy(made.gameObject);
@@ -230,10 +252,12 @@ namespace GameHost
 				ClearNetworkAccess SUCCESS Result
 				ClearNetworkAccess FAILED FailedRetryDisp
 				FailedRetryDisp Yes ClearNetworkAccess
-				Result ok CloseCheck
+				Result ok ResultDisp
 				Result event EventResult
-				EventResult ok CloseCheck
+				EventResult ok ResultDisp
 				Result TRUE CloseCheck
+				ResultDisp ok CloseCheck
+				ResultDisp TRUE CloseCheck
 				CloseCheck ok close
 				CloseCheck Tutorial TutorialEndWait
 				TutorialEndWait ok TutorialClose
@@ -242,8 +266,10 @@ namespace GameHost
 			fsm.GetState("Result").AddAction(new MakeResult());
 			// an event stage's points after the quest result: the Bakusou result, or the VS event's
 			fsm.GetState("EventResult").AddAction(new MakeEventResult());
+			// the exp, bond and rank-up result in place of the results before it
+			fsm.GetState("ResultDisp").AddAction(new MakeResultDisp());
 			// the screen closed: its results go with it, so the next stage starts without them
-			fsm.GetState("close").AddAction(new RemovePrefabs { Names = new[] { "QuestResultPrefab", "VSResultPrefab", "EventResultPrefab", "BattleEventResultPrefab" } });
+			fsm.GetState("close").AddAction(new RemovePrefabs { Names = new[] { "QuestResultPrefab", "VSResultPrefab", "EventResultPrefab", "BattleEventResultPrefab", "ResultDispPrefab" } });
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
 			foreach (string state in new[] { "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
 			{
@@ -310,6 +336,8 @@ namespace GameHost
 				IsGuestDataDisp TRUE GuestDataDisp
 				IsGuestDataDisp FALSE Exit
 				GuestDataDisp ok Exit");
+			// the new challenger's cut-in plays for a while
+			fsm.GetState("EncountDisp").AddAction(new Wait { Seconds = 2f });
 		}
 
 		// EventResultScript and BattleEventResultScript: the points counted up, the distance to each reward, each reached one got, then the OK button

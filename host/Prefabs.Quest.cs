@@ -22,7 +22,7 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/StaminaRecoverPanel", StaminaRecover);
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
-			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
+			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", ResultDisp);
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", EventResult);
 			PlayerLoop.RegisterPrefab("QuestResult/EventRewardPrefab", EventReward);
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
@@ -176,6 +176,51 @@ namespace GameHost
 			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
 			return Arrays(result, 3);
+		}
+
+		// the exp result: the bond of the squad's five members, the quest's and the bond's exp and their total, the rank and its gauge,
+		// the rank-up cut-in; the next button, and the rank-up's skip
+		static GameObject ResultDisp()
+		{
+			GameObject go = WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp);
+			Transform[] icons = new Transform[5];
+			Transform[] nothing = new Transform[5];
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject chara = Part(go, "DachiDo/Charas/Chara" + i);
+				Part(chara, "Info/Value").AddComponent<UILabel>();
+				Part(chara, "Up").AddComponent<UILabel>();
+				Part(chara, "max");
+				Part(chara, "Thumbnail").AddComponent<UITexture>();
+				icons[i] = Part(chara, "UpIcon").transform;
+				icons[i].gameObject.AddComponent<UISprite>();
+				nothing[i] = Part(chara, "Nothing").transform;
+			}
+			foreach (string label in new[] { "DachiDo/Info/clear/clearExpValue", "DachiDo/Info/dachido/dachiExpValue", "DachiDo/Info/total/text/totalValue", "DachiDo/Info/rank/exp/Next", "LevelUp/RunkUpText", "LevelUp/StaminaUpText", "LevelUp/SubdeckUp" })
+			{
+				Part(go, label).AddComponent<UILabel>();
+			}
+			ResultDispScript disp = go.GetComponent<ResultDispScript>();
+			typeof(ResultDispScript).GetField("mUpIcons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(disp, icons);
+			typeof(ResultDispScript).GetField("mDachiNothing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(disp, nothing);
+			Scenes.Button(go.transform.Find("mButtonTrns").gameObject, null, go, "GoNext");
+			// the rank-up's skip shows with its cut-in
+			Transform rankup = go.transform.Find("mRankupRoot");
+			Scenes.Button(go.transform.Find("mRankupSkipButton").gameObject, null, go, "endRankup").transform.parent = rankup;
+			rankup.gameObject.SetActive(false);
+			return go;
+		}
+
+		// the object at a path below the root, made with the parts on the way
+		static GameObject Part(GameObject root, string path)
+		{
+			GameObject go = root;
+			foreach (string name in path.Split('/'))
+			{
+				Transform t = go.transform.Find(name);
+				go = t != null ? t.gameObject : Scenes.Child(go, name);
+			}
+			return go;
 		}
 
 		// the event quest's result: clear points, achievement and box bonuses, the multiple and the distance run, each counted up; the next reward's distance; the OK button

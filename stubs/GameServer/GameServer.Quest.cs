@@ -266,28 +266,26 @@ namespace GameServer
 		}
 
 		// The exp at which the level of exp starts and the next one starts.
-		private ArrayList ExpSpan(int exp)
+		// The rank thresholds from the rank of exp up to the one after the rank of upTo (the result's gauge runs over each rank passed).
+		private ArrayList ExpSpan(int exp, int upTo)
 		{
 			int lv = mMaster.LevelForExp(exp);
-			int from = 0;
-			int to = -1;
+			int last = mMaster.LevelForExp(upTo) + 1;
+			ArrayList span = new ArrayList();
 			foreach (Hashtable row in mMaster.List("user_lv_mst"))
 			{
 				int rowLv = Master.ToInt(row["lv"]);
-				if (rowLv == lv)
+				if (rowLv >= lv && rowLv <= last)
 				{
-					from = Master.ToInt(row["exp"]);
-				}
-				if (rowLv == lv + 1)
-				{
-					to = Master.ToInt(row["exp"]);
+					span.Add(S(Master.ToInt(row["exp"])));
 				}
 			}
-			if (to < 0)
+			if (span.Count < last - lv + 1)
 			{
-				to = Math.Max(from, exp);
+				// past the last rank: the gauge stops just beyond what was reached
+				span.Add(S(upTo + 1));
 			}
-			return new ArrayList { S(from), S(to) };
+			return span;
 		}
 
 		private int StaminaMaxFor(int lv, int fallback)
@@ -360,6 +358,7 @@ namespace GameServer
 			// the bond the deck's members gain
 			int rateDachi = QuestInt("dachi_exp_rate");
 			string[] deck = a.Decks.Count > 0 ? a.Decks[Math.Min(Math.Max(a.QuestDeck, 0), a.Decks.Count - 1)] : new string[0];
+			int bond = 0;
 			for (int i = 0; i < 5; i++)
 			{
 				Account.Card card = i < deck.Length ? a.FindCard(deck[i]) : null;
@@ -373,6 +372,7 @@ namespace GameServer
 					card.Kizuna += gain;
 					mabu = gain > 0 && card.Kizuna == max;
 				}
+				bond += gain;
 				d["exp"] = S(gain);
 				d["current_kizuna_point"] = S(card == null ? 0 : card.Kizuna);
 				d["max_kizuna_point"] = S(max);
@@ -382,6 +382,9 @@ namespace GameServer
 				d["bonus_count"] = "0";
 				dachi.Add(d);
 			}
+			// the rank grows by the quest's exp and the bond its members gained
+			a.Exp += bond;
+			gainedExp += bond;
 			int lv = mMaster.LevelForExp(a.Exp);
 			if (lv > prevLv)
 			{
@@ -404,13 +407,14 @@ namespace GameServer
 				a.Stamina = Math.Max(a.CurrentStamina(mMaster.GameInt("stamina_recovery_time")), a.StaminaMax);
 				a.StaminaDate = DateTime.UtcNow;
 			}
-			ArrayList span = ExpSpan(prevExp);
+			ArrayList span = ExpSpan(prevExp, a.Exp);
 			h["exp"] = S(gainedExp);
 			h["zeni"] = S(a.AssetCount(QuestInt("money_asset_type_id"), QuestInt("money_count_group")));
 			h["get_zeni"] = S(gainedZeni);
 			h["guild_bounus_zeni"] = "0";
 			h["prev_exp"] = S(prevExp);
-			h["to_next"] = S(Math.Max(0, Master.ToInt(ExpSpan(a.Exp)[1]) - a.Exp));
+			ArrayList next = ExpSpan(a.Exp, a.Exp);
+			h["to_next"] = S(Math.Max(0, Master.ToInt(next[next.Count - 1]) - a.Exp));
 			h["exp_list"] = span;
 			h["encount_battle"] = false;
 			h["dachi_info"] = dachi;

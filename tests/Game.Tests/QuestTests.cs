@@ -44,21 +44,25 @@ namespace Game.Tests
 			}, 6000), "no result: " + game.Fsm.ActiveStateName);
 		}
 
-		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, back to the main screen
+		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, the exp gained and the rank up, back to the main screen
 		[Fact]
 		public void AQuestIsChosenPlayedClearedAndShownFromTheMainScreen()
 		{
 			GameServer.Account player = mFixture.BootToMain("Quester");
-			int stamina = player.Stamina;
+			// ten short of rank 2; its commercial seen already
+			player.Exp = 20;
+			player.ScenesSeen.Add("1");
 			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
 			PlayStage(player, "A0001", "101");
-			Assert.Equal(stamina - 3, player.Stamina);
+			// the stamina spent, then filled by the rank up
+			Assert.Equal(player.StaminaMax, player.Stamina);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
 			Assert.True(GameContext.instance.mPlayerStat._score > 0);
-			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
+			// the quest's 20 and ten a member for the bond
+			Assert.Equal(50, GameContext.instance.mQuestEndData.Exp);
 			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
 			int coins = GameContext.instance.mPlayerStat._coin;
 			Assert.True(coins > 0);
@@ -68,8 +72,18 @@ namespace Game.Tests
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
 			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			// the exp result counts up the quest's 20 and the bond's 30, then the rank up to 2 is cut in
+			string exp = "BB/mGameScreen/ResultDispPrefab(Clone)";
+			ExpResultShown();
+			Assert.Equal("+20", GameHost.Commands.Find(exp + "/DachiDo/Info/clear/clearExpValue").GetComponent<UILabel>().text);
+			Assert.Equal("+30", GameHost.Commands.Find(exp + "/DachiDo/Info/dachido/dachiExpValue").GetComponent<UILabel>().text);
+			mFixture.Tap(exp + "/mButtonTrns");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(exp + "/mRankupRoot"), 600), "no rank up");
+			Assert.Equal("2", GameHost.Commands.Find(exp + "/mRankupRankLabel").GetComponent<UILabel>().text);
+			mFixture.Tap(exp + "/mRankupRoot/mRankupSkipButton");
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
-			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
+			Assert.Equal(70, GameContext.instance.mPlayerData.Exp);
+			Assert.Equal(2, GameContext.instance.mPlayerData.Lv);
 		}
 
 		// quest 101 played to its result and closed, then 102 from the quest list in the same run: the second stage takes shots and ends too
@@ -77,6 +91,8 @@ namespace Game.Tests
 		public void ASecondQuestInTheSameRunIsPlayedToItsResult()
 		{
 			GameServer.Account player = mFixture.BootToMain("Twice");
+			// the commercial of the rank reached seen already
+			player.ScenesSeen.Add("1");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			PlayStage(player, "A0001", "101");
@@ -136,16 +152,37 @@ namespace Game.Tests
 			Assert.Equal(1, GameContext.instance.mPlayerData.CurrentDeck);
 		}
 
-		// the result's button tapped until the main screen is back
+		// the result's button, the exp result's and the rank up's skip tapped until the main screen is back
 		void CloseResult()
 		{
 			Assert.True(GameFixture.RunUntil(() => {
-				if (GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"))
+				foreach (string button in new[] { "QuestResultPrefab(Clone)/mButtonObj", "ResultDispPrefab(Clone)/mButtonTrns", "ResultDispPrefab(Clone)/mRankupRoot/mRankupSkipButton" })
 				{
-					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+					if (GameFixture.Shown("BB/mGameScreen/" + button))
+					{
+						mFixture.Host.Click("BB/mGameScreen/" + button);
+					}
 				}
 				return Fsm("BB").Fsm.ActiveStateName == "MainScreen";
 			}, 3000), "not back");
+		}
+
+		// the exp result counted up, its button slid in
+		void ExpResultShown()
+		{
+			string exp = "BB/mGameScreen/ResultDispPrefab(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(exp) && Fsm(exp).Fsm.ActiveStateName == "scene00" && GameHost.Commands.Find(exp + "/mButtonTrns").transform.localPosition.x == 0f, 1200), "no exp result");
+		}
+
+		// the exp result's button, and the rank up's skip when the rank went up
+		void PassExpResult()
+		{
+			ExpResultShown();
+			mFixture.Tap("BB/mGameScreen/ResultDispPrefab(Clone)/mButtonTrns");
+			if (GameContext.instance.mQuestEndData.rankUpData != null)
+			{
+				mFixture.Tap("BB/mGameScreen/ResultDispPrefab(Clone)/mRankupRoot/mRankupSkipButton");
+			}
 		}
 
 		// the event page's jump to the event quests, the Bakusou stage played; its points counted up as the metres run, the reward reached popped up, the next one's distance
@@ -181,6 +218,7 @@ namespace Game.Tests
 			Assert.Equal(((500 - run.total) / 1000f).ToString("f3") + "km to go", GameHost.Commands.Find(result + "/mLabelDistance").GetComponent<UILabel>().text);
 			// OK closes the stage; the report plays the gacha commercial the server schedules from level 2 on, Skip ends it and the main screen comes back
 			mFixture.Tap(result + "/mButtonObj");
+			PassExpResult();
 			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>() != null, 3000), "no story");
 			UICamera.Click(UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>().transform.Find("SkipButton").gameObject);
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back: " + Fsm("BB").Fsm.ActiveStateName);
@@ -214,6 +252,7 @@ namespace Game.Tests
 			string result = "BB/mGameScreen/EventResultPrefab(Clone)";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result) && Fsm(result).Fsm.ActiveStateName == "ButtonWait", 3000), "no event result");
 			mFixture.Tap(result + "/mButtonObj");
+			PassExpResult();
 			Assert.True(GameFixture.RunUntil(() => player.CurrentFight != null, 3000), "no encounter: " + Fsm("BB").Fsm.ActiveStateName);
 			Assert.Equal(rival, player.CurrentFight.OpponentId);
 			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
