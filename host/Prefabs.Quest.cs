@@ -114,7 +114,8 @@ namespace GameHost
 			GameObject go = new GameObject("SelectFriendPanelPrefab");
 			go.AddComponent<BoxCollider>().size = new Vector3(600f, 120f, 1f);
 			go.AddComponent<UIButtonMessage_PressHoldOrClick>();
-			go.AddComponent<PanelButtonFriendSelectScript>();
+			// the money the helper gives, as the row's format says it
+			go.AddComponent<PanelButtonFriendSelectScript>().mLabelCoin.text = "+{0} money";
 			return go;
 		}
 
@@ -174,6 +175,9 @@ namespace GameHost
 		static GameObject QuestResult()
 		{
 			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
+			// the quest's stars for balls and score, as their format says them
+			result.mLabelUseBall.text = "{0} balls or fewer";
+			result.mLabelGetScore.text = "{0} points or more";
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
 			return Arrays(result, 3);
 		}
@@ -232,6 +236,8 @@ namespace GameHost
 			{
 				num.mLabel.text = "{0}km";
 			}
+			// the fourth is the multiplier
+			result.mEVResultNumDisp[3].mLabel.text = "×{0}";
 			result.mLabelGetItemName.text = "Next: {0}";
 			result.mLabelGetItemNum.text = "x{0}";
 			result.mLabelDistance.text = "{0}km to go";

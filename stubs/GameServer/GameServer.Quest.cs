@@ -202,8 +202,8 @@ namespace GameServer
 			}
 			a.QuestInPlay = questId;
 			a.QuestDeck = Master.ToInt(r.Data["deck_num"]);
-			// the squad played is the player's current one from now on
-			if (a.QuestDeck >= 0 && a.QuestDeck < a.Decks.Count)
+			// the squad played, when it has a leader, is the player's current one from now on
+			if (a.QuestDeck >= 0 && a.QuestDeck < a.Decks.Count && a.Decks[a.QuestDeck][0] != "0")
 			{
 				a.CurrentDeck = a.QuestDeck;
 			}
@@ -487,7 +487,8 @@ namespace GameServer
 			result["clear_point"] = S(clearPoint);
 			result["achievement_bonus"] = S(achievement);
 			result["treasure_bonus"] = S(treasure);
-			result["multiple"] = S(multiple);
+			// the multiplier in thousandths, as the result shows it to three places
+			result["multiple"] = S(multiple * 1000);
 			// the points are the metres run: this run's, and all the runs' so far
 			result["distance_covered"] = S(total);
 			result["total"] = S(a.EventPoint);

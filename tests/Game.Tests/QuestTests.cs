@@ -61,6 +61,8 @@ namespace Game.Tests
 			Assert.Equal(player.StaminaMax, player.Stamina);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
 			Assert.True(GameContext.instance.mPlayerStat._score > 0);
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB/mGameScreen/QuestResultPrefab(Clone)").Fsm.ActiveStateName == "ButtonWait", 3000), "no stars");
+			Assert.Equal("3 balls or fewer", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelUseBall").GetComponent<UILabel>().text);
 			// the quest's 20 and ten a member for the bond
 			Assert.Equal(50, GameContext.instance.mQuestEndData.Exp);
 			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
@@ -138,9 +140,13 @@ namespace Game.Tests
 		public void TheSecondSquadIsChosenForAQuest()
 		{
 			GameServer.Account player = mFixture.BootToMain("Squad");
+			// the second squad led by the first one's second member
+			player.Decks[1][0] = player.Decks[0][1];
+			Relogin();
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			Assert.Equal("+10 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
 			mFixture.Tap(select + "/memberSelectRoot/deckControlOriginal(Clone)#0/mButttonR");
@@ -210,6 +216,7 @@ namespace Game.Tests
 			Assert.Equal(opened * 50, run.treasureBonus);
 			Assert.Equal((100 + 20 + run.treasureBonus) * 2, run.distanceCovered);
 			Assert.Equal(player.EventPoint, run.total);
+			Assert.Equal("×2.000", GameHost.Commands.Find(result + "/mEVResultNumDisp3/mLabel").GetComponent<UILabel>().text);
 			Assert.Equal((run.distanceCovered / 1000f).ToString("f3") + "km", GameHost.Commands.Find(result + "/mEVResultNumDisp4/mLabel").GetComponent<UILabel>().text);
 			// 200 m reached: the drink given; the skull at 500 m is next
 			Assert.Equal("Stamina drink×1", reached);
