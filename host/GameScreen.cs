@@ -295,6 +295,8 @@ namespace GameHost
 		static GameObject MakeTarget(string name)
 		{
 			GameObject go = new GameObject(name);
+			// the part that is hit: a box's lid and body lie below the target, which the box hides when it has been opened
+			GameObject body = name.StartsWith("box", StringComparison.Ordinal) ? Scenes.Child(go, "Box") : go;
 			// only the coins, boxes and hearts keep their hit points (a digit each) for the resume
 			TargetResumeScript resume = null;
 			switch (name)
@@ -321,10 +323,13 @@ namespace GameHost
 			case "boxSc":
 			case "boxFev":
 			case "boxEv":
-				go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 40f);
-				resume = go.AddComponent<TargetResumeScript>();
-				TargetTBoxScript box = go.AddComponent<TargetTBoxScript>();
+				body.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 40f);
+				resume = body.AddComponent<TargetResumeScript>();
+				TargetTBoxScript box = body.AddComponent<TargetTBoxScript>();
 				box.mHitPoint = box.mHitPointBase = 1f;
+				// an opened box's coins fly to their counter
+				UnityEngine.Object.DestroyImmediate(box.mEffectObj);
+				box.mEffectObj = Resources.Load("Game/HormingCoin") as GameObject;
 				break;
 			case "life":
 				go.AddComponent<SphereCollider>().radius = 16f;
@@ -351,7 +356,7 @@ namespace GameHost
 				pin.mSpriteName = new[] { name, name + "_1", name + "_2" };
 				break;
 			}
-			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			foreach (MonoBehaviour mb in body.GetComponents<MonoBehaviour>())
 			{
 				FieldInfo f = mb.GetType().GetField("mTargetResumeScript");
 				if (f != null)
@@ -364,7 +369,7 @@ namespace GameHost
 				resume.mHitPoint = 1f;
 			}
 			// the engine's made-up stand-in for the reference would count as a target of its own
-			Transform madeUp = go.transform.Find("mTargetResumeScript");
+			Transform madeUp = body.transform.Find("mTargetResumeScript");
 			if (madeUp != null)
 			{
 				UnityEngine.Object.DestroyImmediate(madeUp.gameObject);

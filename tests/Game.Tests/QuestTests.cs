@@ -212,6 +212,7 @@ namespace Game.Tests
 			}, 3000), "no event result");
 			// what the stage sent of its boxes, and what the server made of it
 			int opened = GameContext.instance.mBakusouEventTresureBoxParam.mParam.Count(b => b.isOpen);
+			Assert.True(opened > 0);
 			QuestEndData.BakusouResult run = GameContext.instance.mQuestEndData.bakusouResult;
 			Assert.Equal(opened * 50, run.treasureBonus);
 			Assert.Equal((100 + 20 + run.treasureBonus) * 2, run.distanceCovered);
