@@ -25,7 +25,7 @@ namespace GameHost
 				holder.mReboneTargetEffectPrefab = Resources.Load("Game/Effect") as GameObject;
 				return holder.gameObject;
 			});
-			PlayerLoop.RegisterPrefab("Game/HormingCoin", () => Filled(() => new GameObject("HormingCoin").AddComponent<HormingCointScript>().gameObject));
+			PlayerLoop.RegisterPrefab("Game/HormingCoin", () => Filled(HormingCoin));
 			PlayerLoop.RegisterPrefab("Game/LifeGauge", () => Filled(() => new GameObject("LifeGauge").AddComponent<EnemyStatusDispScript>().gameObject));
 			PlayerLoop.RegisterPrefab("Game/Ball", Ball);
 			PlayerLoop.RegisterPrefab("Game/BallManager", () => new GameObject("BallManager"));
@@ -118,6 +118,10 @@ namespace GameHost
 			GameObject shot = Scenes.Button(game.gameObject, "ShotButton", player.gameObject, "OnClickButton");
 			shot.AddComponent<BoxCollider>().size = new Vector3(640f, 1136f, 1f);
 			shot.AddComponent<TouchArea>();
+			// the fever gauge: a finger put down on it when it is full starts the fever's swipe, else it shoots
+			Scenes.Button(player.mGaugeObject.mGaugeObject, null, player.gameObject, "OnClickFeverButton").GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
+			// the pause button in the screen's corner
+			Scenes.Button(game.gameObject, "PauseButton", game.mPauseScript.gameObject, "OnClickPause");
 
 			// the numbers copy their first digit; the background walks and stops by its two clips; the bottom's fire is a particle
 			foreach (ComboNumDispScript number in game.GetComponentsInChildren<ComboNumDispScript>(true))
@@ -223,6 +227,17 @@ namespace GameHost
 			}
 		}
 
+		// a coin flying to its counter, turning through its pictures: the gold coin's, the score coin's, the fever's
+		static GameObject HormingCoin()
+		{
+			HormingCointScript coin = new GameObject("HormingCoin").AddComponent<HormingCointScript>();
+			coin.patCoin = new[] { "coin_gold_01", "coin_gold_02", "coin_gold_03" };
+			coin.patScore = new[] { "coin_score_01", "coin_score_02", "coin_score_03" };
+			coin.patFever = new[] { "coin_fever_01", "coin_fever_02", "coin_fever_03" };
+			coin.mAnimPatChangeScript.txt = coin.patFever;
+			return coin.gameObject;
+		}
+
 		// the places of a row of n enemies across the screen
 		static PointList Row(int n, float y)
 		{
@@ -280,6 +295,8 @@ namespace GameHost
 		static GameObject MakeTarget(string name)
 		{
 			GameObject go = new GameObject(name);
+			// the part that is hit: a box's lid and body lie below the target, which the box hides when it has been opened
+			GameObject body = name.StartsWith("box", StringComparison.Ordinal) ? Scenes.Child(go, "Box") : go;
 			// only the coins, boxes and hearts keep their hit points (a digit each) for the resume
 			TargetResumeScript resume = null;
 			switch (name)
@@ -296,16 +313,23 @@ namespace GameHost
 				coin.radius = 16f;
 				coin.isTrigger = true;
 				resume = go.AddComponent<TargetResumeScript>();
-				go.AddComponent<TargetCoinScript>();
+				// each coin gives its own: the gold coin money, the score coin points, the fever coin the gauge
+				TargetCoinScript gives = go.AddComponent<TargetCoinScript>();
+				gives.mAddCoin = name == "coinGld" ? 10 : 0;
+				gives.mAddScore = name == "coinSc" ? 1000 : 0;
+				gives.mAddFever = name == "coinFev" ? 0.5f : 0f;
 				break;
 			case "boxGld":
 			case "boxSc":
 			case "boxFev":
 			case "boxEv":
-				go.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 40f);
-				resume = go.AddComponent<TargetResumeScript>();
-				TargetTBoxScript box = go.AddComponent<TargetTBoxScript>();
+				body.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 40f);
+				resume = body.AddComponent<TargetResumeScript>();
+				TargetTBoxScript box = body.AddComponent<TargetTBoxScript>();
 				box.mHitPoint = box.mHitPointBase = 1f;
+				// an opened box's coins fly to their counter
+				UnityEngine.Object.DestroyImmediate(box.mEffectObj);
+				box.mEffectObj = Resources.Load("Game/HormingCoin") as GameObject;
 				break;
 			case "life":
 				go.AddComponent<SphereCollider>().radius = 16f;
@@ -332,7 +356,7 @@ namespace GameHost
 				pin.mSpriteName = new[] { name, name + "_1", name + "_2" };
 				break;
 			}
-			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			foreach (MonoBehaviour mb in body.GetComponents<MonoBehaviour>())
 			{
 				FieldInfo f = mb.GetType().GetField("mTargetResumeScript");
 				if (f != null)
@@ -345,7 +369,7 @@ namespace GameHost
 				resume.mHitPoint = 1f;
 			}
 			// the engine's made-up stand-in for the reference would count as a target of its own
-			Transform madeUp = go.transform.Find("mTargetResumeScript");
+			Transform madeUp = body.transform.Find("mTargetResumeScript");
 			if (madeUp != null)
 			{
 				UnityEngine.Object.DestroyImmediate(madeUp.gameObject);

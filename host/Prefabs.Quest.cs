@@ -18,11 +18,11 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_QuestAreaSelect", HelperSelect);
 			PlayerLoop.RegisterPrefab("Panel/_QuestFriendSelect", QuestDeckSelect);
 			PlayerLoop.RegisterPrefab("Panel/SelectFriendPanelPrefab", HelperRow);
-			Add<QuestQualifyDialogControl>("Panel/QuestQualifyDialogPanel");
-			Add<StaminaRecoverPanelControllScript>("Panel/StaminaRecoverPanel");
+			PlayerLoop.RegisterPrefab("Panel/QuestQualifyDialogPanel", QuestQualify);
+			PlayerLoop.RegisterPrefab("Panel/StaminaRecoverPanel", StaminaRecover);
 			PlayerLoop.RegisterPrefab("TipsBGPrefab", Tips);
 			PlayerLoop.RegisterPrefab("QuestResult/QuestResultPrefab", QuestResult);
-			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", () => WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp));
+			PlayerLoop.RegisterPrefab("QuestResult/ResultDispPrefab", ResultDisp);
 			PlayerLoop.RegisterPrefab("QuestResult/EventResultPrefab", EventResult);
 			PlayerLoop.RegisterPrefab("QuestResult/EventRewardPrefab", EventReward);
 			PlayerLoop.RegisterPrefab("QuestResult/BattleEventResultPrefab", () => WithFsm<BattleEventResultScript>("BattleEventResultPrefab", Fsms.BattleEventResult));
@@ -134,7 +134,8 @@ namespace GameHost
 			GameObject go = new GameObject("SelectFriendPanelPrefab");
 			go.AddComponent<BoxCollider>().size = new Vector3(600f, 120f, 1f);
 			go.AddComponent<UIButtonMessage_PressHoldOrClick>();
-			go.AddComponent<PanelButtonFriendSelectScript>();
+			// the money the helper gives, as the row's format says it
+			go.AddComponent<PanelButtonFriendSelectScript>().mLabelCoin.text = "+{0} money";
 			return go;
 		}
 
@@ -144,10 +145,41 @@ namespace GameHost
 			QuestDeckSelectControl select = Panel<QuestDeckSelectControl>("_QuestFriendSelect");
 			QuestDeckControl deck = select.deckControlOriginal;
 			deck.gangObject = new DeckMemberComponent[0];
+			// each squad's arrows turn the select to the squad beside it
+			Scenes.Button(deck.mButttonL.gameObject, null, select.gameObject, "OnClickLeft");
+			Scenes.Button(deck.mButttonR.gameObject, null, select.gameObject, "OnClickRight");
 			GameObject decide = Scenes.Child(select.gameObject, "DecideButton");
 			decide.AddComponent<QuestDecideScript>();
 			Tap(decide, "OnClickButton");
 			return Digits(Root(select));
+		}
+
+		// the quest details in dialog 152: a picture slot for each enemy's drop, the boss's last
+		static GameObject QuestQualify()
+		{
+			GameObject go = new GameObject("QuestQualifyDialogPanel");
+			QuestQualifyDialogControl control = go.AddComponent<QuestQualifyDialogControl>();
+			control.images = new UITexture[4];
+			for (int i = 0; i < control.images.Length; i++)
+			{
+				GameObject slot = Scenes.Child(go, "Image" + i);
+				slot.AddComponent<UISprite>();
+				control.images[i] = slot.AddComponent<UITexture>();
+			}
+			return go;
+		}
+
+		// the panel of too little stamina: the stamina and the next point's time, the drink, the gold skulls and close
+		static GameObject StaminaRecover()
+		{
+			GameObject go = new GameObject("StaminaRecoverPanel");
+			StaminaRecoverPanelControllScript panel = go.AddComponent<StaminaRecoverPanelControllScript>();
+			panel.mLabelStamina.text = "Not enough stamina: {0}/{1}";
+			panel.mLabelNextTime.text = "Next point in {0}";
+			Scenes.Button(go, "ItemButton", go, "OnClickItem");
+			Scenes.Button(go, "CoinButton", go, "OnClickCoin");
+			Scenes.Button(go, "CloseButton", go, "OnClickClose");
+			return go;
 		}
 
 		// the tips shown while the quest starts: a tap goes on
@@ -163,8 +195,56 @@ namespace GameHost
 		static GameObject QuestResult()
 		{
 			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
+			// the quest's stars for balls and score, as their format says them
+			result.mLabelUseBall.text = "{0} balls or fewer";
+			result.mLabelGetScore.text = "{0} points or more";
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
 			return Arrays(result, 3);
+		}
+
+		// the exp result: the bond of the squad's five members, the quest's and the bond's exp and their total, the rank and its gauge,
+		// the rank-up cut-in; the next button, and the rank-up's skip
+		static GameObject ResultDisp()
+		{
+			GameObject go = WithFsm<ResultDispScript>("ResultDispPrefab", Fsms.ResultDisp);
+			Transform[] icons = new Transform[5];
+			Transform[] nothing = new Transform[5];
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject chara = Part(go, "DachiDo/Charas/Chara" + i);
+				Part(chara, "Info/Value").AddComponent<UILabel>();
+				Part(chara, "Up").AddComponent<UILabel>();
+				Part(chara, "max");
+				Part(chara, "Thumbnail").AddComponent<UITexture>();
+				icons[i] = Part(chara, "UpIcon").transform;
+				icons[i].gameObject.AddComponent<UISprite>();
+				nothing[i] = Part(chara, "Nothing").transform;
+			}
+			foreach (string label in new[] { "DachiDo/Info/clear/clearExpValue", "DachiDo/Info/dachido/dachiExpValue", "DachiDo/Info/total/text/totalValue", "DachiDo/Info/rank/exp/Next", "LevelUp/RunkUpText", "LevelUp/StaminaUpText", "LevelUp/SubdeckUp" })
+			{
+				Part(go, label).AddComponent<UILabel>();
+			}
+			ResultDispScript disp = go.GetComponent<ResultDispScript>();
+			typeof(ResultDispScript).GetField("mUpIcons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(disp, icons);
+			typeof(ResultDispScript).GetField("mDachiNothing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(disp, nothing);
+			Scenes.Button(go.transform.Find("mButtonTrns").gameObject, null, go, "GoNext");
+			// the rank-up's skip shows with its cut-in
+			Transform rankup = go.transform.Find("mRankupRoot");
+			Scenes.Button(go.transform.Find("mRankupSkipButton").gameObject, null, go, "endRankup").transform.parent = rankup;
+			rankup.gameObject.SetActive(false);
+			return go;
+		}
+
+		// the object at a path below the root, made with the parts on the way
+		static GameObject Part(GameObject root, string path)
+		{
+			GameObject go = root;
+			foreach (string name in path.Split('/'))
+			{
+				Transform t = go.transform.Find(name);
+				go = t != null ? t.gameObject : Scenes.Child(go, name);
+			}
+			return go;
 		}
 
 		// the event quest's result: clear points, achievement and box bonuses, the multiple and the distance run, each counted up; the next reward's distance; the OK button
@@ -176,6 +256,8 @@ namespace GameHost
 			{
 				num.mLabel.text = "{0}km";
 			}
+			// the fourth is the multiplier
+			result.mEVResultNumDisp[3].mLabel.text = "×{0}";
 			result.mLabelGetItemName.text = "Next: {0}";
 			result.mLabelGetItemNum.text = "x{0}";
 			result.mLabelDistance.text = "{0}km to go";

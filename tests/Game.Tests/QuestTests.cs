@@ -10,74 +10,10 @@ namespace Game.Tests
 	public class QuestTests
 	{
 		readonly GameFixture mFixture;
-		static Transform sMain;
 
 		public QuestTests(GameFixture fixture)
 		{
 			mFixture = fixture;
-		}
-
-		// a new device booted until it is logged in, and the server's record of its player
-		GameServer.Account Boot()
-		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			// logged in, and the player's data (made on the first start) is on the device
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance != null && GameContext.instance.IsStartStat && GameContext.instance.mPlayerData.MaxStamina > 0));
-			// the quest lists loaded as the BB scene's MasterDataLoad state loads them
-			sMain = new GameObject("MainScreen").AddComponent<MainScreenScript>().transform;
-			GameContext.instance.setScreenHolder(sMain, null, null);
-			QuestDataList quests = GameContext.instance.mQuestDataList;
-			quests.init();
-			Assert.True(GameFixture.RunUntil(() => { quests.update(); return quests.isLoadEnd(); }));
-			// what scene BB's sequence does on its start: the context's parts and the player's deck
-			GameContext.instance.init();
-			GameContext.instance.loadResources();
-			GameContext.instance.SetUserDeck(false);
-			return mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-		}
-
-		// an FSM standing in one state, each event it may send leading to a state named after it
-		static PlayMakerFSM InState(string name, string state, params string[] events)
-		{
-			GameObject go = new GameObject(name);
-			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-			fsm.Fsm.AddState(state);
-			foreach (string e in events)
-			{
-				fsm.Fsm.AddState("after_" + e);
-				fsm.Fsm.AddTransition(state, e, "after_" + e);
-			}
-			return fsm;
-		}
-
-		// the quest started as SceneControllerScript starts it; the FSM state it went to
-		static string StartQuest(int questId)
-		{
-			Play(questId);
-			PlayMakerFSM fsm = InState("Sequence", "NetworkAccessGameScreen", "ok", "NetWorkErr");
-			// the FSM starts in its state and the sequence runs that state's Enter
-			fsm.gameObject.AddComponent<SceneControllerScript>();
-			PlayerLoop.RunFrames(1);
-			GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != "NetworkAccessGameScreen", 600);
-			return fsm.Fsm.ActiveStateName;
-		}
-
-		// the game screen in one of its states, as GameContext finds it
-		static GameControllerScript GameScreen(string state, params string[] events)
-		{
-			PlayMakerFSM fsm = InState("GameScreen", state, events);
-			GameControllerScript game = fsm.gameObject.AddComponent<GameControllerScript>();
-			GameContext.instance.setScreenHolder(sMain, fsm.transform, null);
-			PlayerLoop.RunFrames(1);
-			return game;
-		}
-
-		static void Play(int questId)
-		{
-			GameContext.instance.mQuestCategory = QuestDataList.Category.Normal_Stage;
-			GameContext.instance.setQuestMastId(questId);
-			GameContext.instance.setGameMode(StageID.MODE.MODE_QUEST);
 		}
 
 		static PlayMakerFSM Fsm(string path)
@@ -108,30 +44,151 @@ namespace Game.Tests
 			}, 6000), "no result: " + game.Fsm.ActiveStateName);
 		}
 
-		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, back to the main screen
+		// the quest tab, a chapter, a quest, a helper, the deck's start; the stage shot through to the boss; the result, the exp gained and the rank up, back to the main screen
 		[Fact]
 		public void AQuestIsChosenPlayedClearedAndShownFromTheMainScreen()
 		{
 			GameServer.Account player = mFixture.BootToMain("Quester");
-			int stamina = player.Stamina;
+			// ten short of rank 2; its commercial seen already
+			player.Exp = 20;
+			player.ScenesSeen.Add("1");
 			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
 			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
 			PlayStage(player, "A0001", "101");
-			Assert.Equal(stamina - 3, player.Stamina);
+			// the stamina spent, then filled by the rank up
+			Assert.Equal(player.StaminaMax, player.Stamina);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
 			Assert.True(GameContext.instance.mPlayerStat._score > 0);
-			Assert.Equal(20, GameContext.instance.mQuestEndData.Exp);
-			// the quest's own money and what the stage's coins gave
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB/mGameScreen/QuestResultPrefab(Clone)").Fsm.ActiveStateName == "ButtonWait", 3000), "no stars");
+			Assert.Equal("3 balls or fewer", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelUseBall").GetComponent<UILabel>().text);
+			// the quest's 20 and ten a member for the bond
+			Assert.Equal(50, GameContext.instance.mQuestEndData.Exp);
+			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
+			int coins = GameContext.instance.mPlayerStat._coin;
+			Assert.True(coins > 0);
 			int zeni = GameContext.instance.mQuestEndData.GetZeni;
-			Assert.True(zeni > 100);
+			Assert.Equal(500 + coins + 10, zeni);
 			Assert.Equal(money + zeni, player.AssetCount(3, 2));
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
 			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			// the exp result counts up the quest's 20 and the bond's 30, then the rank up to 2 is cut in
+			string exp = "BB/mGameScreen/ResultDispPrefab(Clone)";
+			ExpResultShown();
+			Assert.Equal("+20", GameHost.Commands.Find(exp + "/DachiDo/Info/clear/clearExpValue").GetComponent<UILabel>().text);
+			Assert.Equal("+30", GameHost.Commands.Find(exp + "/DachiDo/Info/dachido/dachiExpValue").GetComponent<UILabel>().text);
+			mFixture.Tap(exp + "/mButtonTrns");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(exp + "/mRankupRoot"), 600), "no rank up");
+			Assert.Equal("2", GameHost.Commands.Find(exp + "/mRankupRankLabel").GetComponent<UILabel>().text);
+			mFixture.Tap(exp + "/mRankupRoot/mRankupSkipButton");
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
-			Assert.Equal(20, GameContext.instance.mPlayerData.Exp);
+			Assert.Equal(70, GameContext.instance.mPlayerData.Exp);
+			Assert.Equal(2, GameContext.instance.mPlayerData.Lv);
+		}
+
+		// quest 101 played to its result and closed, then 102 from the quest list in the same run: the second stage takes shots and ends too
+		[Fact]
+		public void ASecondQuestInTheSameRunIsPlayedToItsResult()
+		{
+			GameServer.Account player = mFixture.BootToMain("Twice");
+			// the commercial of the rank reached seen already
+			player.ScenesSeen.Add("1");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0001", "101");
+			CloseResult();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0002", "102");
+			Assert.Contains("102", player.ClearedQuests);
+			Assert.Null(player.QuestInPlay);
+		}
+
+		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
+		[Fact]
+		public void AQuestAfterTheCardTabStartsAndEnds()
+		{
+			GameServer.Account player = mFixture.BootToMain("Carder");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
+			PlayerLoop.RunFrames(60);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			PlayStage(player, "A0001", "101");
+			Assert.Contains("101", player.ClearedQuests);
+		}
+
+		// a quest's details button: dialog 152 with the quest's drops, the boss's card in the boss's slot
+		[Fact]
+		public void AQuestsDetailsShowItsDrops()
+		{
+			mFixture.BootToMain("Curious");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001/mDetailButtonObj");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == 152, 600), "no details");
+			QuestQualifyDialogControl details = UnityEngine.Object.FindObjectOfType<QuestQualifyDialogControl>();
+			Assert.Equal(1002, GameContext.instance.mQuestDropData[0].AssetID);
+			Assert.True(details.images[details.images.Length - 1].gameObject.activeSelf);
+			Assert.False(details.boss_nonLabel.gameObject.activeSelf);
+			mFixture.Tap("CommonDialog/Button0");
+		}
+
+		// the deck select's right arrow on the first squad: the second squad is the one the quest is started with
+		[Fact]
+		public void TheSecondSquadIsChosenForAQuest()
+		{
+			GameServer.Account player = mFixture.BootToMain("Squad");
+			// the second squad led by the first one's second member
+			player.Decks[1][0] = player.Decks[0][1];
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			Assert.Equal("+10 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
+			mFixture.Tap(select + "/memberSelectRoot/deckControlOriginal(Clone)#0/mButttonR");
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap(select + "/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == "101", 600), "not started");
+			Assert.Equal(1, player.QuestDeck);
+			Assert.Equal(1, GameContext.instance.mPlayerData.CurrentDeck);
+		}
+
+		// the result's button, the exp result's and the rank up's skip tapped until the main screen is back
+		void CloseResult()
+		{
+			Assert.True(GameFixture.RunUntil(() => {
+				foreach (string button in new[] { "QuestResultPrefab(Clone)/mButtonObj", "ResultDispPrefab(Clone)/mButtonTrns", "ResultDispPrefab(Clone)/mRankupRoot/mRankupSkipButton" })
+				{
+					if (GameFixture.Shown("BB/mGameScreen/" + button))
+					{
+						mFixture.Host.Click("BB/mGameScreen/" + button);
+					}
+				}
+				return Fsm("BB").Fsm.ActiveStateName == "MainScreen";
+			}, 3000), "not back");
+		}
+
+		// the exp result counted up, its button slid in
+		void ExpResultShown()
+		{
+			string exp = "BB/mGameScreen/ResultDispPrefab(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(exp) && Fsm(exp).Fsm.ActiveStateName == "scene00" && GameHost.Commands.Find(exp + "/mButtonTrns").transform.localPosition.x == 0f, 1200), "no exp result");
+		}
+
+		// the exp result's button, and the rank up's skip when the rank went up
+		void PassExpResult()
+		{
+			ExpResultShown();
+			mFixture.Tap("BB/mGameScreen/ResultDispPrefab(Clone)/mButtonTrns");
+			if (GameContext.instance.mQuestEndData.rankUpData != null)
+			{
+				mFixture.Tap("BB/mGameScreen/ResultDispPrefab(Clone)/mRankupRoot/mRankupSkipButton");
+			}
 		}
 
 		// the event page's jump to the event quests, the Bakusou stage played; its points counted up as the metres run, the reward reached popped up, the next one's distance
@@ -155,10 +212,12 @@ namespace Game.Tests
 			}, 3000), "no event result");
 			// what the stage sent of its boxes, and what the server made of it
 			int opened = GameContext.instance.mBakusouEventTresureBoxParam.mParam.Count(b => b.isOpen);
+			Assert.True(opened > 0);
 			QuestEndData.BakusouResult run = GameContext.instance.mQuestEndData.bakusouResult;
 			Assert.Equal(opened * 50, run.treasureBonus);
 			Assert.Equal((100 + 20 + run.treasureBonus) * 2, run.distanceCovered);
 			Assert.Equal(player.EventPoint, run.total);
+			Assert.Equal("×2.000", GameHost.Commands.Find(result + "/mEVResultNumDisp3/mLabel").GetComponent<UILabel>().text);
 			Assert.Equal((run.distanceCovered / 1000f).ToString("f3") + "km", GameHost.Commands.Find(result + "/mEVResultNumDisp4/mLabel").GetComponent<UILabel>().text);
 			// 200 m reached: the drink given; the skull at 500 m is next
 			Assert.Equal("Stamina drink×1", reached);
@@ -167,6 +226,7 @@ namespace Game.Tests
 			Assert.Equal(((500 - run.total) / 1000f).ToString("f3") + "km to go", GameHost.Commands.Find(result + "/mLabelDistance").GetComponent<UILabel>().text);
 			// OK closes the stage; the report plays the gacha commercial the server schedules from level 2 on, Skip ends it and the main screen comes back
 			mFixture.Tap(result + "/mButtonObj");
+			PassExpResult();
 			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>() != null, 3000), "no story");
 			UICamera.Click(UnityEngine.Object.FindObjectOfType<InterruptedSceneControl>().transform.Find("SkipButton").gameObject);
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back: " + Fsm("BB").Fsm.ActiveStateName);
@@ -200,6 +260,7 @@ namespace Game.Tests
 			string result = "BB/mGameScreen/EventResultPrefab(Clone)";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result) && Fsm(result).Fsm.ActiveStateName == "ButtonWait", 3000), "no event result");
 			mFixture.Tap(result + "/mButtonObj");
+			PassExpResult();
 			Assert.True(GameFixture.RunUntil(() => player.CurrentFight != null, 3000), "no encounter: " + Fsm("BB").Fsm.ActiveStateName);
 			Assert.Equal(rival, player.CurrentFight.OpponentId);
 			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
@@ -231,33 +292,96 @@ namespace Game.Tests
 			Assert.Equal("101", player.QuestInPlay);
 		}
 
-		[Fact]
-		public void TooLittleStaminaIsRefusedAndNothingIsSpent()
+		// the same device logs in again into the main screen (what the server was given shows)
+		void Relogin()
 		{
-			GameServer.Account player = Boot();
-			player.Stamina = 2;
-			player.StaminaDate = DateTime.UtcNow;
-			Assert.Equal("after_NetWorkErr", StartQuest(101));
-			Assert.Equal(2, player.Stamina);
-			Assert.Null(player.QuestInPlay);
-			Assert.Null(GameContext.instance.mQuestEnemyParam);
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
 		}
 
+		// a quest costing more than the stamina left: the panel shows the stamina, the drink recovers it, and a tap on the quest then starts it
 		[Fact]
-		public void AContinueSpendsAGoldSkullAndIsRefusedWithoutOne()
+		public void TooLittleStaminaOffersTheDrinkAndTheQuestThenStarts()
 		{
-			GameServer.Account player = Boot();
-			Assert.Equal("after_ok", StartQuest(101));
+			GameServer.Account player = mFixture.BootToMain("Tired");
+			player.Stamina = 2;
+			player.StaminaDate = DateTime.UtcNow;
+			player.AddAsset(3, (int)Item.CountGroup.STAMINA_CURE, 1, mFixture.Server.Master);
+			int drinks = player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			string panel = "BB/mMainScreen/StaminaRecoverPanel(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(panel), 60), "no panel");
+			PlayerLoop.RunFrames(2);
+			Assert.Equal("Not enough stamina: 2/" + player.StaminaMax, GameHost.Commands.Find(panel + "/mLabelStamina").GetComponent<UILabel>().text);
+			mFixture.Tap(panel + "/ItemButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => !GameFixture.Shown(panel), 600), "panel stays");
+			Assert.Equal(drinks - 1, player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
+			Assert.Equal(player.StaminaMax, player.Stamina);
+			mFixture.Tap("CommonDialog/Button0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == "101", 600), "not started");
+			Assert.Equal(player.StaminaMax - 3, player.Stamina);
+		}
+
+		// a shot at the start of each of the player's turns, until the dialog asked for shows
+		bool ShootEachTurnUntilDialog(PlayMakerFSM game, int dialog)
+		{
+			bool shot = false;
+			return GameFixture.RunUntil(() => {
+				bool turn = game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk;
+				if (turn && !shot)
+				{
+					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+				}
+				shot = turn;
+				return CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == dialog;
+			}, 6000);
+		}
+
+		// the rooftop boss outlasts a player who hits once a turn: its attacks take the player's life, the continue spends a gold skull
+		// and the stage goes on; beaten again, the player gives up and the quest ends uncleared
+		[Fact]
+		public void AStageIsLostContinuedWithAGoldSkullAndThenRetired()
+		{
+			GameServer.Account player = mFixture.BootToMain("Loser");
+			player.ClearedQuests.Add("101");
+			player.ClearedQuests.Add("102");
+			player.Exp = 30;
+			// the commercial shown to level 2 seen already
+			player.ScenesSeen.Add("1");
 			int skulls = player.AssetCount(5, 1);
-			GameControllerScript game = GameScreen("ContinueAccess", "TRUE", "FALSE");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
-			Assert.Equal("after_TRUE", game.Fsm.ActiveStateName);
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0003");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			Assert.True(ShootEachTurnUntilDialog(game, (int)CommonDialog.DialogID.CONTINUE), "not lost: " + game.Fsm.ActiveStateName);
+			Assert.True(GameContext.instance.mPlayerStat.isDead);
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == (int)CommonDialog.DialogID.CONTINUE_CONFIRM, 60), "no confirm");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "not continued: " + game.Fsm.ActiveStateName);
 			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
 			Assert.Equal(skulls - 1, GameContext.instance.GetAssetCount(Item.CountGroup.GOLD_SKULL));
-			player.AddAsset(5, 1, -player.AssetCount(5, 1), mFixture.Server.Master);
-			game = GameScreen("ContinueAccess", "TRUE", "FALSE");
-			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName != "ContinueAccess", 600));
-			Assert.Equal("after_FALSE", game.Fsm.ActiveStateName);
+			Assert.False(GameContext.instance.mPlayerStat.isDead);
+			Assert.True(ShootEachTurnUntilDialog(game, (int)CommonDialog.DialogID.CONTINUE), "not lost again: " + game.Fsm.ActiveStateName);
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == null, 600), "not retired: " + game.Fsm.ActiveStateName);
+			Assert.DoesNotContain("103", player.ClearedQuests);
+			Assert.Equal(skulls - 1, player.AssetCount(5, 1));
 		}
 	}
 }
