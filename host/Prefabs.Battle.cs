@@ -14,6 +14,8 @@ namespace GameHost
 				menu.rankingMenuTop.AddComponent<BoxCollider>();
 				menu.battle_top_banner_dl.gameObject.SetActive(false);
 				Scenes.Button(menu.gameObject, "PlayerSelectButton", menu.gameObject, "PlayerSelectButtonClick");
+				Scenes.Button(menu.gameObject, "TicketButton", menu.gameObject, "BattleTicketMenuButtonClick");
+				Scenes.Button(menu.gameObject, "HistoryButton", menu.gameObject, "BattleHistoryMenuButtonClick");
 				Scenes.Button(menu.gameObject, "RankingButton", menu.gameObject, "BattleRankingMenuButtonClick");
 				Scenes.Button(menu.gameObject, "MedalExchangeButton", menu.gameObject, "BattleMedalExchangeMenuButtonClick");
 				return Root(menu);

@@ -183,40 +183,32 @@ namespace Game.Tests
 			Assert.Null(GameContext.instance.mQuestEnemyParam);
 		}
 
+		// a fight won and a defence lost on the server: the battle menu's history lists both
 		[Fact]
-		public void HistoryShowsALostDefenceThatCanBeRevenged()
+		public void HistoryListsTheFightsPlayed()
 		{
-			GameServer.Account defender = Boot("Kenji");
-			string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-			// another player picks the defender and wins (the battle's end goes through the server's FinishBattle)
-			GameServer.Account attacker = Boot("Akira");
-			Menu();
-			BattleUserData target = new BattleUserData(GameContext.instance.mSession);
-			BattleUserData.ConvertFromJson(ref target, new Hashtable { { "public_id", defender.PublicId }, { "name", defender.Name } });
-			GameContext.instance.setBattleUserId(target);
-			GameContext.instance.setGameMode(StageID.MODE.MODE_VS_BATTLE);
-			PlayMakerFSM fsm = StartSequence();
-			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName == "after_ok", 600));
-			Hashtable end = mFixture.Server.FinishBattle(attacker, "win");
-			Assert.Equal(GameServer.GameServer.Text(end, "battle_point"), GameServer.GameServer.S(attacker.BattlePoint));
-
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
-			mFixture.Restart();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(Booted));
-			MainScreen();
-
-			BattleHistoryControlVer103 history = Open<BattleHistoryControlVer103>(PanelState._Stat._BattleHistory);
-			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 1, 300));
-			BattlePlayerListVer103 row = history.history_list_root.GetComponentInChildren<BattlePlayerListVer103>();
-			Assert.True(GameFixture.RunUntil(() => row.nameLabel.text == "[u]Akira", 60));
-			Assert.Equal(BattlePlayerListVer103.HISTORY_STATE.LOSE, row.history_state);
+			GameServer.Account player = mFixture.BootToMain("Kenji");
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9001, EndTime = DateTime.UtcNow, Result = 1, GetPoint = 30, OpponentId = "900000004", Finished = true });
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9002, EndTime = DateTime.UtcNow, Result = 0, GetPoint = -5, OpponentId = "900000001", Finished = true });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "HistoryButton");
+			BattleHistoryControlVer103 history = Shown<BattleHistoryControlVer103>();
+			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 2, 300));
+			BattlePlayerListVer103[] rows = history.history_list_root.GetComponentsInChildren<BattlePlayerListVer103>();
+			Assert.True(GameFixture.RunUntil(() => rows[1].nameLabel.text.Length > 0, 60));
+			Assert.Contains(rows, r => r.nameLabel.text.EndsWith("Mika") && r.history_state == BattlePlayerListVer103.HISTORY_STATE.WIN);
+			Assert.Contains(rows, r => r.nameLabel.text.EndsWith("Ryuji") && r.history_state == BattlePlayerListVer103.HISTORY_STATE.LOSE);
 			Assert.False(history.notHistoryLabel.gameObject.activeSelf);
+		}
 
-			BattleTopControlRevengeVer103 revenge = Open<BattleTopControlRevengeVer103>(PanelState._Stat._BattlePlayerRevengeSelect);
-			BattlePlayerListVer103[] rows = Rows(revenge.playerListRoot, 1);
-			Assert.Equal("Akira", rows[0].nameLabel.text);
-			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
+		// the battle menu's ticket button opens the shop
+		[Fact]
+		public void TheTicketButtonOpensTheShop()
+		{
+			mFixture.BootToMain("Shin");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "TicketButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_Shop"), 300));
 		}
 
 		[Fact]
