@@ -60,6 +60,12 @@ namespace GameHost
 				BattleRankingTopControl ranking = Panel<BattleRankingTopControl>("_BattleRanking");
 				ranking.gameObject.AddComponent<BoxCollider>();
 				ranking.mRankingUserListPrefab = Template<BattleRankingUserListComponent>(ranking, "RankingRow").gameObject;
+				Scenes.Button(ranking.mBtnShowTop.gameObject, null, ranking.gameObject, "OnClickShowTop");
+				Scenes.Button(ranking.mBtnShowAroundMe.gameObject, null, ranking.gameObject, "OnClickShowArroundMe");
+				Scenes.Button(ranking.mBtnPagePrev.gameObject, null, ranking.gameObject, "OnClickPagerPrev");
+				Scenes.Button(ranking.mBtnPageNext.gameObject, null, ranking.gameObject, "OnClickPagerNext");
+				Scenes.Button(ranking.gameObject, "HistoryButton", ranking.gameObject, "OnClickRankingHistory");
+				Scenes.Button(ranking.gameObject, "RewardButton", ranking.gameObject, "OnClickRankingReward");
 				return Root(ranking);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattleRankingLatest", () => {

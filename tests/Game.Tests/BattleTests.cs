@@ -226,6 +226,28 @@ namespace Game.Tests
 			Assert.True(GameContext.instance.mBattleRankingCurrentTopData[0].mIsMe);
 		}
 
+		// a player low in the week's ranking: the top page leaves them out, "around me" turns to their page
+		[Fact]
+		public void AroundMeShowsThePlayersPageOfTheRanking()
+		{
+			GameServer.Account player = mFixture.BootToMain("Aki");
+			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
+			player.BattleWeekPt = 5;
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "RankingButton");
+			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
+			Assert.True(GameFixture.RunUntil(() => RankingNames(ranking).Length > 0, 300));
+			Assert.DoesNotContain("Aki", RankingNames(ranking));
+			Assert.True(UICamera.Click(ranking.mBtnShowAroundMe.gameObject));
+			Assert.True(GameFixture.RunUntil(() => Array.IndexOf(RankingNames(ranking), "Aki") >= 0, 300));
+			Assert.Equal(ranking.mLabelOrder.text, ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>()[Array.IndexOf(RankingNames(ranking), "Aki")].mLabelOrder.text);
+		}
+
+		static string[] RankingNames(BattleRankingTopControl ranking)
+		{
+			return Array.ConvertAll(ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text);
+		}
+
 		// the medal exchange, reached from the battle tab, laid out for a player the server has given six silver medals
 		MedalExchangeItemComponent MedalItem(GameServer.Account player, string name)
 		{
