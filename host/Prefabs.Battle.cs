@@ -60,10 +60,10 @@ namespace GameHost
 				BattleRankingTopControl ranking = Panel<BattleRankingTopControl>("_BattleRanking");
 				ranking.gameObject.AddComponent<BoxCollider>();
 				ranking.mRankingUserListPrefab = Template<BattleRankingUserListComponent>(ranking, "RankingRow").gameObject;
-				Scenes.Button(ranking.mBtnShowTop.gameObject, null, ranking.gameObject, "OnClickShowTop");
-				Scenes.Button(ranking.mBtnShowAroundMe.gameObject, null, ranking.gameObject, "OnClickShowArroundMe");
-				Scenes.Button(ranking.mBtnPagePrev.gameObject, null, ranking.gameObject, "OnClickPagerPrev");
-				Scenes.Button(ranking.mBtnPageNext.gameObject, null, ranking.gameObject, "OnClickPagerNext");
+				Toggle(ranking.mBtnShowTop, ranking.gameObject, "OnClickShowTop");
+				Toggle(ranking.mBtnShowAroundMe, ranking.gameObject, "OnClickShowArroundMe");
+				Toggle(ranking.mBtnPagePrev, ranking.gameObject, "OnClickPagerPrev");
+				Toggle(ranking.mBtnPageNext, ranking.gameObject, "OnClickPagerNext");
 				Scenes.Button(ranking.gameObject, "HistoryButton", ranking.gameObject, "OnClickRankingHistory");
 				Scenes.Button(ranking.gameObject, "RewardButton", ranking.gameObject, "OnClickRankingReward");
 				return Root(ranking);
@@ -86,6 +86,12 @@ namespace GameHost
 				MedalExchangePanelController medal = Panel<MedalExchangePanelController>("_BattleMedalExchange");
 				Finished(medal.mListArea.AddComponent<TweenPosition>(), medal.gameObject, "OnFinishAnimation");
 				MedalExchangeItemComponent item = Template<MedalExchangeItemComponent>(medal, "MedalExchangeItem");
+				Toggle(item.mBtnItemExchange, item.gameObject, "OnClickExchangeItemExec");
+				Toggle(item.mBtnCardExchange, item.gameObject, "OnClickExchangeCardExec");
+				Toggle(item.mBtnCardDetail, item.gameObject, "OnClickDetailCard");
+				Toggle(medal.mBtnShowGroup1, medal.gameObject, "OnClickShowGroup1");
+				Toggle(medal.mBtnShowGroup2, medal.gameObject, "OnClickShowGroup2");
+				Toggle(medal.mBtnShowGroup3, medal.gameObject, "OnClickShowGroup3");
 				medal.mMedalExchangeItemPrefab = item.gameObject;
 				return Root(medal);
 			});
@@ -170,6 +176,14 @@ namespace GameHost
 		{
 			button.AddComponent<BoxCollider>();
 			button.AddComponent<UIButtonMessage_bis>().functionName = function;
+		}
+
+		// a button that lights up when it may be tapped (ButtonToggleComponent switches its message on and off)
+		static void Toggle(ButtonToggleComponent button, GameObject target, string function)
+		{
+			UIButtonMessage_bis message = button.gameObject.AddComponent<UIButtonMessage_bis>();
+			message.target = target;
+			message.functionName = function;
 		}
 
 		// a button whose lit and unlit faces are children of the object that takes the tap

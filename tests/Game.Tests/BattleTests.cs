@@ -248,20 +248,25 @@ namespace Game.Tests
 			return Array.ConvertAll(ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text);
 		}
 
-		// the medal exchange, reached from the battle tab, laid out for a player the server has given six silver medals
-		MedalExchangeItemComponent MedalItem(GameServer.Account player, string name)
+		// the medal exchange, reached from the battle tab, for a player with the three silver medals a won fight gives; the items' tab tapped
+		MedalExchangeItemComponent MedalItem(string name)
 		{
-			player.AddAsset(3, 8, 6, mFixture.Server.Master);
-			GameContext.instance.UpdateAssetDataFromJson(new Hashtable { { "asset_data", mFixture.Server.AssetBlock(player) } });
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "MedalExchangeButton");
 			MedalExchangePanelController medal = Shown<MedalExchangePanelController>();
-			// the list slid in
-			Assert.True(GameFixture.RunUntil(() => medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0
-				&& !medal.mListArea.GetComponent<TweenPosition>().enabled, 300));
+			Assert.True(GameFixture.RunUntil(() => ListedIn(medal), 300));
+			Assert.Equal("3枚", medal.mLabelMedalNum1.text);
+			// the list waits for a tap once it has slid in
 			PlayerLoop.RunFrames(2);
-			Assert.Equal("6枚", medal.mLabelMedalNum1.text);
+			Assert.True(UICamera.Click(medal.mBtnShowGroup3.gameObject));
+			Assert.True(GameFixture.RunUntil(() => Array.Exists(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name) && ListedIn(medal), 300));
 			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
+		}
+
+		// the list slid in
+		static bool ListedIn(MedalExchangePanelController medal)
+		{
+			return medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0 && !medal.mListArea.GetComponent<TweenPosition>().enabled;
 		}
 
 		const string MENU = "BB/mMainScreen/PanelHolderPrefab(Clone)/_Battle/BattleTopMenuControlVer103/";
@@ -269,29 +274,37 @@ namespace Game.Tests
 		[Fact]
 		public void MedalExchangeSpendsTheMedals()
 		{
-			GameServer.Account player = mFixture.BootToMain("Yumi");
-			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 5003);
-			Press(drink, "OnClickExchangeItemExec");
+			// what a won fight leaves: a ticket spent, three silver medals
+			GameServer.Account player = mFixture.BootToMain("Yumi", p => {
+				p.AddAsset(3, 5, -1, mFixture.Server.Master);
+				p.AddAsset(3, 8, 3, mFixture.Server.Master);
+			});
+			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
+			int tickets = player.AssetCount(3, 5);
+			Assert.True(UICamera.Click(ticket.mBtnItemExchange.gameObject));
+			// the question opens
+			PlayerLoop.RunFrames(30);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
 			Assert.Equal(1, player.AssetCount(3, 8));
-			Assert.Equal(drinks + 1, player.AssetCount(3, 5003));
+			Assert.Equal(tickets + 1, player.AssetCount(3, 5));
 			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
 		}
 
 		[Fact]
 		public void TooFewMedalsAreRefused()
 		{
-			GameServer.Account player = mFixture.BootToMain("Mari");
-			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 5003);
+			GameServer.Account player = mFixture.BootToMain("Mari", p => p.AddAsset(3, 8, 3, mFixture.Server.Master));
+			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
+			int tickets = player.AssetCount(3, 5);
 			// the medals spent elsewhere after the list was laid out: the server refuses, the code shows its own answer
-			player.AddAsset(3, 8, -6, mFixture.Server.Master);
-			Press(drink, "OnClickExchangeItemExec");
+			player.AddAsset(3, 8, -3, mFixture.Server.Master);
+			Assert.True(UICamera.Click(ticket.mBtnItemExchange.gameObject));
+			// the question opens
+			PlayerLoop.RunFrames(30);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 203, 300));
-			Assert.Equal(drinks, player.AssetCount(3, 5003));
+			Assert.Equal(tickets, player.AssetCount(3, 5));
 			Assert.Equal(0, player.AssetCount(3, 8));
 		}
 	}

@@ -113,11 +113,12 @@ namespace Game.Tests
 		}
 
 		// a player past the tutorial, started again, through the login report into the main screen's my page
-		public GameServer.Account BootToMain(string name = "Tester")
+		public GameServer.Account BootToMain(string name = "Tester", Action<GameServer.Account> setUp = null)
 		{
 			GameServer.Account account = NewPlayer(name);
 			account.TutorialEnd = 1;
 			account.TutorialIndex = 6;
+			setUp?.Invoke(account);
 			Restart();
 			Boot();
 			Tap("Boot/titleRoot/TitleButton");
