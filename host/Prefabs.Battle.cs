@@ -25,16 +25,16 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerSelect", () => {
 				BattleTopControlNormalVer103 top = Panel<BattleTopControlNormalVer103>("_BattlePlayerSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattleStageSelect);
-				Button(top, "RevengeButton", out top.revengeButtonOn, out top.revengeButtonOff);
-				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
+				Button(top, "RevengeButton", "OnClickRevenge", out top.revengeButtonOn, out top.revengeButtonOff);
+				Button(top, "GuildHelpButton", "OnClickGuildHelp", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
 				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerRevengeSelect", () => {
 				BattleTopControlRevengeVer103 top = Panel<BattleTopControlRevengeVer103>("_BattlePlayerRevengeSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattlePlayerRevengeStageSelect);
 				GameObject off;
-				Button(top, "NormalButton", out top.normalButtonOn, out off);
-				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
+				Button(top, "NormalButton", "OnClickNormal", out top.normalButtonOn, out off);
+				Button(top, "GuildHelpButton", "OnClickGuildHelp", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
 				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerGuildHelpSelect", () => {
@@ -186,12 +186,15 @@ namespace GameHost
 			message.functionName = function;
 		}
 
-		// a button whose lit and unlit faces are children of the object that takes the tap
-		static void Button(Component owner, string name, out GameObject on, out GameObject off)
+		// a button whose lit and unlit faces are children of the object that takes the tap; the tap sends the function to the owner
+		static void Button(Component owner, string name, string function, out GameObject on, out GameObject off)
 		{
 			GameObject button = new GameObject(name);
 			button.transform.parent = owner.transform;
-			button.AddComponent<UIButtonMessage_bis>();
+			button.AddComponent<BoxCollider>();
+			UIButtonMessage_bis message = button.AddComponent<UIButtonMessage_bis>();
+			message.target = owner.gameObject;
+			message.functionName = function;
 			button.AddComponent<UIButtonOffset>();
 			on = new GameObject("On");
 			on.transform.parent = button.transform;

@@ -16,56 +16,6 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		// a new device booted until it is logged in, with the main screen's panel holder the battle panels open in
-		GameServer.Account Boot(string name)
-		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(Booted));
-			GameServer.Account player = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-			player.Name = name;
-			MainScreen();
-			return player;
-		}
-
-		// logged in, with the player's cards, decks, items and the grade table loaded
-		static bool Booted()
-		{
-			GameContext c = GameContext.instance;
-			return c != null && c.IsStartStat && c.mItemAssetData != null && c.mItemAssetData.Length > 0 && c.mDeckData != null && c.mBattleGradeMaster != null
-				&& AssetBundleManager.Ready() && MonoBehaviourSingleton<AssetBundleDownLoader>.GetInstance().End;
-		}
-
-		// what scene BB gives the battle screens: the main screen's panel holder and the battle maths
-		static void MainScreen()
-		{
-			GameObject main = new GameObject("MainScreen");
-			main.SetActive(false);
-			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
-			GameContext.instance.mMainScreen = main.transform;
-			GameObject calc = UnityEngine.Object.Instantiate(Resources.Load("BattleCalc")) as GameObject;
-			GameContext.instance.mBattleCalc = calc.GetComponent<_Card.BattleCalc>();
-		}
-
-		static PanelHolderScript Holder
-		{
-			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
-		}
-
-		static T Open<T>(PanelState._Stat stat) where T : Component
-		{
-			Holder.jumpPanel(stat);
-			return Shown<T>();
-		}
-
-		// the battle tab's top menu, once the server's battle settings are in
-		static BattleTopMenuControlVer103 Menu()
-		{
-			BattleTopMenuControlVer103 menu = Open<BattleTopMenuControlVer103>(PanelState._Stat._Battle);
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
-			return menu;
-		}
-
 		static T Shown<T>() where T : Component
 		{
 			T found = null;
@@ -78,45 +28,12 @@ namespace Game.Tests
 			Assert.True(UICamera.Click(panel.transform.Find(button).gameObject));
 		}
 
-		// what the panel's button sends it (a prefab's button loses its target when copied: see the report)
-		static void Press(Component panel, string function)
-		{
-			panel.gameObject.SendMessage(function);
-		}
-
 		// the opponent rows of a player list once the server's answer is laid out
 		static BattlePlayerListVer103[] Rows(GameObject root, int count)
 		{
 			Assert.True(GameFixture.RunUntil(() => root.transform.childCount == count
 				&& Array.TrueForAll(root.GetComponentsInChildren<BattlePlayerListVer103>(), r => r.nameLabel.text.Length > 0), 300));
 			return root.GetComponentsInChildren<BattlePlayerListVer103>();
-		}
-
-		// the sequence object of scene BB in its game-start state: entering it sends the start to the server
-		static PlayMakerFSM StartSequence()
-		{
-			GameObject go = new GameObject("Sequence");
-			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-			fsm.Fsm.AddState("NetworkAccessGameScreen");
-			foreach (string e in new[] { "ok", "NetWorkErr" })
-			{
-				fsm.Fsm.AddState("after_" + e);
-				fsm.Fsm.AddTransition("NetworkAccessGameScreen", e, "after_" + e);
-			}
-			go.AddComponent<SceneControllerScript>();
-			return fsm;
-		}
-
-		// picks the opponent row and starts the VS battle from the deck confirm panel
-		static PlayMakerFSM Fight(BattlePlayerListVer103 row)
-		{
-			Assert.True(UICamera.Click(row.gameObject));
-			BattleDeckSelectControl confirm = Shown<BattleDeckSelectControl>();
-			Tap(confirm, "DecideButton");
-			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.mPlayerStat.mStageID.mode);
-			PlayMakerFSM fsm = StartSequence();
-			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != null && fsm.Fsm.ActiveStateName.StartsWith("after_"), 600));
-			return fsm;
 		}
 
 		// the battle tab, an opponent, the deck's start (a ticket spent); the VS stage shot through; its end on the server, the result, back to the main screen
@@ -171,23 +88,44 @@ namespace Game.Tests
 		[Fact]
 		public void NoTicketLeftIsRefused()
 		{
-			GameServer.Account player = Boot("Jiro");
-			Menu();
-			BattleTopControlNormalVer103 top = Open<BattleTopControlNormalVer103>(PanelState._Stat._BattlePlayerSelect);
-			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
+			GameServer.Account player = mFixture.BootToMain("Jiro");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			Assert.True(UICamera.Click(rows[0].gameObject));
+			BattleDeckSelectControl confirm = Shown<BattleDeckSelectControl>();
 			// the tickets spent on another device: this one still shows five, the server refuses the start
 			player.AddAsset(3, 5, -5, mFixture.Server.Master);
-			PlayMakerFSM fsm = Fight(rows[0]);
-			Assert.Equal("after_NetWorkErr", fsm.Fsm.ActiveStateName);
+			Tap(confirm, "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			// the start refused: the scene's own network error
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 158, 600));
+			Assert.Equal("GameAccessErr", GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
 			Assert.Equal(0, player.AssetCount(3, 5));
-			Assert.Null(GameContext.instance.mQuestEnemyParam);
+			Assert.Null(player.CurrentFight);
+		}
+
+		// a defence lost: the opponent list's revenge button lists the one who won it, for a fight of its own
+		[Fact]
+		public void TheRevengeButtonListsTheDefenceLost()
+		{
+			GameServer.Account player = mFixture.BootToMain("Kenji");
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9003, EndTime = DateTime.UtcNow, Result = 0, OpponentId = "900000002", Finished = true });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/RevengeButton");
+			BattleTopControlRevengeVer103 revenge = Shown<BattleTopControlRevengeVer103>();
+			BattlePlayerListVer103[] rows = Rows(revenge.playerListRoot, 1);
+			Assert.Equal("Saki", rows[0].nameLabel.text);
+			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
 		}
 
 		// a fight won and a defence lost on the server: the battle menu's history lists both
 		[Fact]
 		public void HistoryListsTheFightsPlayed()
 		{
-			GameServer.Account player = mFixture.BootToMain("Kenji");
+			GameServer.Account player = mFixture.BootToMain("Kenta");
 			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9001, EndTime = DateTime.UtcNow, Result = 1, GetPoint = 30, OpponentId = "900000004", Finished = true });
 			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9002, EndTime = DateTime.UtcNow, Result = 0, GetPoint = -5, OpponentId = "900000001", Finished = true });
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
