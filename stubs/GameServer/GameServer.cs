@@ -556,7 +556,7 @@ namespace GameServer
 			u["battle_grade_name"] = mMaster.GradeName(a.BattleGrade);
 			u["battle_win_num"] = S(a.BattleWin);
 			u["battle_entry_count"] = S(a.BattleEntry);
-			u["battle_resume"] = "0";
+			u["battle_resume"] = a.CurrentFight != null ? "1" : "0";
 			u["quest_resume"] = a.QuestInPlay != null ? "1" : "0";
 			u["team_id"] = "0";
 			u["bookmark_num"] = S(a.Bookmarks.Count);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using MedalExchange;
 using UnityEngine;
 using Xunit;
@@ -119,6 +118,36 @@ namespace Game.Tests
 			BattlePlayerListVer103[] rows = Rows(revenge.playerListRoot, 1);
 			Assert.Equal("Saki", rows[0].nameLabel.text);
 			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
+		}
+
+		// a fight broken off: the device started again offers the resume, and the fight goes on against the same squad without a ticket spent again
+		[Fact]
+		public void AFightBrokenOffIsResumedAfterARestart()
+		{
+			GameServer.Account player = mFixture.BootToMain("Toru");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/playerListRoot/PlayerRow(Clone)#1");
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => Fighting(), 600), "no fight");
+			string opponent = player.CurrentFight.OpponentId;
+			int tickets = player.AssetCount(3, 5);
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => Fighting(), 3000), "not resumed");
+			Assert.True(GameContext.instance.mIsResume);
+			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
+			Assert.Equal(opponent, player.CurrentFight.OpponentId);
+			Assert.Equal(tickets, player.AssetCount(3, 5));
+		}
+
+		static bool Fighting()
+		{
+			return GameFixture.Shown("BB/mGameScreen") && GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "VsEnemy";
 		}
 
 		// a fight won and a defence lost on the server: the battle menu's history lists both

@@ -732,7 +732,7 @@ public class BattleOpponentData
 		if (rjson.ContainsKey("battle_opponent_data"))
 		{
 			Hashtable battle_opponent = rjson["battle_opponent_data"] as Hashtable;
-			if (battle_opponent.ContainsKey("vs_player"))
+			if (battle_opponent.ContainsKey("vs_player") && data.mPlayerData != null)
 			{
 				Hashtable player_info = battle_opponent["vs_player"] as Hashtable;
 				BattleUserData.ConvertFromJson(ref data.mPlayerData, player_info);
