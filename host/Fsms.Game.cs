@@ -92,6 +92,23 @@ namespace GameHost
 			}
 		}
 
+		// the fallen front card blown away (the enemies' BossDefeat, as the scene's call action makes it), until it has left its place for the next card
+		public class FallenOut : FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				Owner.GetComponent<GameControllerScript>().getEnemyControllerScript().BossDefeat();
+			}
+
+			public override void OnUpdate()
+			{
+				if (Owner.GetComponent<GameControllerScript>().getEnemyControllerScript().isDeadWait())
+				{
+					Fsm.Event("ok");
+				}
+			}
+		}
+
 		// GameControllerScript on mGameScreen: opening, walk to the enemy, the shooting loop (VsEnemy), fever, boss and last shot,
 		// then the clear or the game over, the end on the server (ClearNetworkAccess) and the result prefab, which sends "ok"/"event"/"TRUE" back
 		static partial void GameController(Fsm fsm)
@@ -172,7 +189,9 @@ namespace GameHost
 				EnemyAllDead Yes AllDeadMode
 				AllDeadMode MODE_QUEST BossCheck
 				AllDeadMode MODE_VSBATTLE StageClearCheck
-				EnemyAllDead No MakeTarget
+				EnemyAllDead No FallenOut
+				FallenOut ok PositionChange
+				PositionChange ok MakeTarget
 				BossCheck TRUE BossLastAttack
 				BossCheck FALSE DeadWait
 				BossCheck LastBattleTrough StageClearCheck
@@ -232,6 +251,8 @@ namespace GameHost
 			// a VS squad beaten is the win: no boss's last shot
 			fsm.GetState("AllDeadMode").AddAction(new ModeBranch());
 			fsm.GetState("EnemyFall").AddAction(new EnemyFallWait { Seconds = 0.5f });
+			// a squad's next card comes forward once the fallen one is out
+			fsm.GetState("FallenOut").AddAction(new FallenOut());
 		}
 
 		// QuestResultScript (the quest/VS result prefab): the result, money and the items won one by one, new cards shown, then exit

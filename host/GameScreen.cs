@@ -30,6 +30,7 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Game/Ball", Ball);
 			PlayerLoop.RegisterPrefab("Game/BallManager", () => new GameObject("BallManager"));
 			PlayerLoop.RegisterPrefab("Game/Effect", () => new GameObject("Effect"));
+			PlayerLoop.RegisterPrefab("Game/CutIn", () => Filled(() => new GameObject("CutIn").AddComponent<CutInScript>().gameObject));
 			PlayerLoop.RegisterPrefab("Demo/OpeningDemoPrefab", () => new GameObject("OpeningDemo").AddComponent<OpeningDemoController>().gameObject);
 
 			// the scene's opening demo state plays the quest's demo, which sends "ok" when it ends
@@ -87,7 +88,11 @@ namespace GameHost
 			launcher.mBallObject = Resources.Load("Game/Ball") as GameObject;
 			launcher.mFireBallObject = launcher.mBallObject;
 			launcher.mRainbowBallObject = launcher.mBallObject;
+			// the muzzle sits on the swinging gun, turned to the field (the gun swings from 120 to 240 degrees): a ball leaves where the gun points
+			launcher.mGunPoint.transform.parent = launcher.mGunPodObject.transform;
+			launcher.mGunPoint.transform.localEulerAngles = new Vector3(0f, 0f, 180f);
 			game.mBallManagerPrefab = Resources.Load("Game/BallManager") as GameObject;
+			game.mSkillManagerScript.mCutInSmallScript.mCutInOBject = Resources.Load("Game/CutIn") as GameObject;
 			game.mDamageMarkObject = Resources.Load("Game/Effect") as GameObject;
 			game.mExplosionObj = game.mDamageMarkObject;
 			game.mFireObj = game.mDamageMarkObject;

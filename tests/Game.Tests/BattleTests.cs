@@ -35,21 +35,21 @@ namespace Game.Tests
 			return root.GetComponentsInChildren<BattlePlayerListVer103>();
 		}
 
-		// the battle tab, an opponent, the deck's start (a ticket spent); the VS stage shot through; its end on the server, the result, back to the main screen
+		// the battle tab, the second opponent (a squad of three), the deck's start (a ticket spent); the squad shot down card by card; the win on the server, the result, back to the main screen
 		[Fact]
 		public void AVsBattleIsPlayedToItsResult()
 		{
 			GameServer.Account player = mFixture.BootToMain("Ken");
-			// ten points: the server's own Mika (ten points, one card) is offered first
-			player.BattlePoint = 10;
+			// 230 points: the server's own Saki (150) and Goro (320, three cards) are offered first
+			player.BattlePoint = 230;
 			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
 			Assert.Equal("5", Shown<BattleTopMenuControlVer103>().battleTiketNumLabel.text);
 			mFixture.Tap(MENU + "PlayerSelectButton");
 			BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
-			Assert.Equal("Mika", rows[0].nameLabel.text);
-			Assert.True(UICamera.Click(rows[0].gameObject));
+			Assert.Equal("Goro", rows[1].nameLabel.text);
+			Assert.True(UICamera.Click(rows[1].gameObject));
 			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
@@ -57,29 +57,30 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage: " + game.Fsm.ActiveStateName);
 			Assert.Equal(4, player.AssetCount(3, 5));
 			Assert.Equal(4, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_TICKET));
-			// a shot every 20 frames while the stage takes shots, until the result
+			// a touch every 20 frames while the stage takes shots (the gun swings: each goes its own way), until the result
 			int frame = 0;
 			Assert.True(GameFixture.RunUntil(() => {
 				string state = game.Fsm.ActiveStateName;
-				if (state == "VsEnemy" && ++frame % 20 == 0)
+				if (++frame % 20 == 0 && state == "VsEnemy")
 				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+					mFixture.Host.Touch(320, 300);
 				}
 				return state == "Result";
-			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+			}, 9000), "no result: " + game.Fsm.ActiveStateName);
 			// won: the server's record of the fight, and the result shown from its answer
 			GameServer.Account.BattleRecord fight = player.BattleHistory[player.BattleHistory.Count - 1];
 			Assert.Equal(1, fight.Result);
-			Assert.Equal("900000004", fight.OpponentId);
+			Assert.Equal("900000003", fight.OpponentId);
 			int points = GameContext.instance.mBattleEndData.AddBattlePoint;
-			Assert.Equal(30, points);
-			Assert.Equal(10 + points, player.BattlePoint);
+			Assert.Equal(50, points);
+			Assert.Equal(230 + points, player.BattlePoint);
+			Assert.Equal(3, player.AssetCount(3, 8));
 			Assert.Equal(money + 200, player.AssetCount(3, 2));
 			string result = "BB/mGameScreen/QuestResultPrefab(Clone)/";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result + "mButtonObj")
 				&& GameHost.Commands.Find(result + "mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait", 3000), "no result screen");
-			Assert.Equal("VS Mika", GameHost.Commands.Find(result + "mLabelVS0").GetComponent<UILabel>().text);
-			Assert.Equal("30 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
+			Assert.Equal("VS Goro", GameHost.Commands.Find(result + "mLabelVS0").GetComponent<UILabel>().text);
+			Assert.Equal("50 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
 			mFixture.Tap(result + "mButtonObj");
 			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
 		}

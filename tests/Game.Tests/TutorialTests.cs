@@ -95,7 +95,7 @@ namespace Game.Tests
 				}
 				else if (game != null && (game.ActiveStateName == "VsEnemy" || game.ActiveStateName == "BossLastAttack"))
 				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+					mFixture.Host.Touch(320, 300);
 				}
 				if (GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"))
 				{
