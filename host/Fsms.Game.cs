@@ -47,6 +47,22 @@ namespace GameHost
 			}
 		}
 
+		// the result prefabs of the last game taken away as a game starts (the scene's destroy action): left under the screen, they would start again in the new game's mode
+		public class ClearResults : FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				for (int i = Owner.transform.childCount - 1; i >= 0; i--)
+				{
+					UnityEngine.GameObject child = Owner.transform.GetChild(i).gameObject;
+					if (child.name.EndsWith("ResultPrefab(Clone)"))
+					{
+						UnityEngine.Object.DestroyImmediate(child);
+					}
+				}
+			}
+		}
+
 		// a state that plays its animation for a while, then sends "ok" (what a Wait action of the scene does)
 		public class Wait : FsmStateAction
 		{
@@ -239,6 +255,7 @@ namespace GameHost
 				CloseCheck Tutorial TutorialEndWait
 				TutorialEndWait ok TutorialClose
 				TutorialClose ok close");
+			fsm.GetState("InitStat").AddAction(new ClearResults());
 			// the result prefab is made when the stage has ended on the server
 			fsm.GetState("Result").AddAction(new MakeResult());
 			// an event stage's points after the quest result: the Bakusou result, or the VS event's

@@ -85,6 +85,47 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
 		}
 
+		// the tutorial's second stage played, then a VS battle before the tutorial's end: the battle's result is the only one, from the server's end
+		[Fact]
+		public void AVsBattleBeforeTheTutorialsEndShowsItsOwnResult()
+		{
+			GameServer.Account player = mFixture.NewPlayer("Nao");
+			player.TutorialIndex = 2;
+			player.BattlePoint = 10;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			int frame = 0;
+			Assert.True(GameFixture.RunUntil(() => {
+				TutorialGameScript tutorial = UnityEngine.Object.FindObjectOfType<TutorialGameScript>();
+				if (++frame % 20 == 0 && tutorial != null)
+				{
+					mFixture.Host.Click("BB/mGameScreen/TutorialGame(Clone)/mBGCollisionObj");
+					mFixture.Host.Touch(320, 300);
+					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+				}
+				return mFixture.ReportDone();
+			}, 12000), "no main screen");
+			Assert.False(GameContext.instance.mPlayerData.TutorialEnd);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Assert.True(UICamera.Click(Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3)[0].gameObject));
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>();
+			Assert.True(GameFixture.RunUntil(() => {
+				if (++frame % 20 == 0 && game.Fsm.ActiveStateName == "VsEnemy")
+				{
+					mFixture.Host.Touch(320, 300);
+				}
+				return game.Fsm.ActiveStateName == "Result" && GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait";
+			}, 9000), "no result: " + game.Fsm.ActiveStateName);
+			Assert.Single(GameHost.Commands.Find("BB/mGameScreen").GetComponentsInChildren<QuestResultScript>());
+			Assert.NotNull(GameContext.instance.mBattleEndData);
+			Assert.Equal("VS Mika", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelVS0").GetComponent<UILabel>().text);
+		}
+
 		[Fact]
 		public void NoTicketLeftIsRefused()
 		{
