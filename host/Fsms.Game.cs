@@ -64,6 +64,9 @@ namespace GameHost
 			}
 		}
 
+		// the results a game's states make under the game screen
+		static readonly string[] RESULTS = { "QuestResultPrefab", "VSResultPrefab", "EventResultPrefab", "BattleEventResultPrefab", "ResultDispPrefab" };
+
 		// a state's action that removes the prefabs the FSM's states made under its object (what a DestroyObject action of the scene does)
 		public class RemovePrefabs : FsmStateAction
 		{
@@ -129,6 +132,23 @@ namespace GameHost
 					return;
 				}
 				base.OnUpdate();
+			}
+		}
+
+		// the fallen front card blown away (the enemies' BossDefeat, as the scene's call action makes it), until it has left its place for the next card
+		public class FallenOut : FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				Owner.GetComponent<GameControllerScript>().getEnemyControllerScript().BossDefeat();
+			}
+
+			public override void OnUpdate()
+			{
+				if (Owner.GetComponent<GameControllerScript>().getEnemyControllerScript().isDeadWait())
+				{
+					Fsm.Event("ok");
+				}
 			}
 		}
 
@@ -212,7 +232,9 @@ namespace GameHost
 				EnemyAllDead Yes AllDeadMode
 				AllDeadMode MODE_QUEST BossCheck
 				AllDeadMode MODE_VSBATTLE StageClearCheck
-				EnemyAllDead No MakeTarget
+				EnemyAllDead No FallenOut
+				FallenOut ok PositionChange
+				PositionChange ok MakeTarget
 				BossCheck TRUE BossLastAttack
 				BossCheck FALSE DeadWait
 				BossCheck LastBattleTrough StageClearCheck
@@ -262,6 +284,8 @@ namespace GameHost
 				CloseCheck Tutorial TutorialEndWait
 				TutorialEndWait ok TutorialClose
 				TutorialClose ok close");
+			// a new game starts without the last game's results, which would start again in its mode
+			fsm.GetState("InitStat").AddAction(new RemovePrefabs { Names = RESULTS });
 			// the result prefab is made when the stage has ended on the server
 			fsm.GetState("Result").AddAction(new MakeResult());
 			// an event stage's points after the quest result: the Bakusou result, or the VS event's
@@ -269,7 +293,7 @@ namespace GameHost
 			// the exp, bond and rank-up result in place of the results before it
 			fsm.GetState("ResultDisp").AddAction(new MakeResultDisp());
 			// the screen closed: its results go with it, so the next stage starts without them
-			fsm.GetState("close").AddAction(new RemovePrefabs { Names = new[] { "QuestResultPrefab", "VSResultPrefab", "EventResultPrefab", "BattleEventResultPrefab", "ResultDispPrefab" } });
+			fsm.GetState("close").AddAction(new RemovePrefabs { Names = RESULTS });
 			// the animations the scene times: the enemy falling, the boss entering, the enemy's attack and the damage taken, a drop, the warning, the titles
 			foreach (string state in new[] { "BossEncount", "EnemyAttackAnimation", "Damage", "ItemDrop", "Warning", "Title", "VSTitle", "BossFailed", "BossFailedNext" })
 			{
@@ -278,6 +302,8 @@ namespace GameHost
 			// a VS squad beaten is the win: no boss's last shot
 			fsm.GetState("AllDeadMode").AddAction(new ModeBranch());
 			fsm.GetState("EnemyFall").AddAction(new EnemyFallWait { Seconds = 0.5f });
+			// a squad's next card comes forward once the fallen one is out
+			fsm.GetState("FallenOut").AddAction(new FallenOut());
 		}
 
 		// QuestResultScript (the quest/VS result prefab): the result, money and the items won one by one, new cards shown, then exit

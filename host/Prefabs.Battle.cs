@@ -14,6 +14,8 @@ namespace GameHost
 				menu.rankingMenuTop.AddComponent<BoxCollider>();
 				menu.battle_top_banner_dl.gameObject.SetActive(false);
 				Scenes.Button(menu.gameObject, "PlayerSelectButton", menu.gameObject, "PlayerSelectButtonClick");
+				Scenes.Button(menu.gameObject, "TicketButton", menu.gameObject, "BattleTicketMenuButtonClick");
+				Scenes.Button(menu.gameObject, "HistoryButton", menu.gameObject, "BattleHistoryMenuButtonClick");
 				Scenes.Button(menu.gameObject, "RankingButton", menu.gameObject, "BattleRankingMenuButtonClick");
 				Scenes.Button(menu.gameObject, "MedalExchangeButton", menu.gameObject, "BattleMedalExchangeMenuButtonClick");
 				return Root(menu);
@@ -23,16 +25,16 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerSelect", () => {
 				BattleTopControlNormalVer103 top = Panel<BattleTopControlNormalVer103>("_BattlePlayerSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattleStageSelect);
-				Button(top, "RevengeButton", out top.revengeButtonOn, out top.revengeButtonOff);
-				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
+				Button(top, "RevengeButton", "OnClickRevenge", out top.revengeButtonOn, out top.revengeButtonOff);
+				Button(top, "GuildHelpButton", "OnClickGuildHelp", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
 				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerRevengeSelect", () => {
 				BattleTopControlRevengeVer103 top = Panel<BattleTopControlRevengeVer103>("_BattlePlayerRevengeSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattlePlayerRevengeStageSelect);
 				GameObject off;
-				Button(top, "NormalButton", out top.normalButtonOn, out off);
-				Button(top, "GuildHelpButton", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
+				Button(top, "NormalButton", "OnClickNormal", out top.normalButtonOn, out off);
+				Button(top, "GuildHelpButton", "OnClickGuildHelp", out top.guildHelpButtonOn, out top.guildHelpButtonOff);
 				return Digits(Faces(top));
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerGuildHelpSelect", () => {
@@ -58,6 +60,12 @@ namespace GameHost
 				BattleRankingTopControl ranking = Panel<BattleRankingTopControl>("_BattleRanking");
 				ranking.gameObject.AddComponent<BoxCollider>();
 				ranking.mRankingUserListPrefab = Template<BattleRankingUserListComponent>(ranking, "RankingRow").gameObject;
+				Toggle(ranking.mBtnShowTop, ranking.gameObject, "OnClickShowTop");
+				Toggle(ranking.mBtnShowAroundMe, ranking.gameObject, "OnClickShowArroundMe");
+				Toggle(ranking.mBtnPagePrev, ranking.gameObject, "OnClickPagerPrev");
+				Toggle(ranking.mBtnPageNext, ranking.gameObject, "OnClickPagerNext");
+				Scenes.Button(ranking.gameObject, "HistoryButton", ranking.gameObject, "OnClickRankingHistory");
+				Scenes.Button(ranking.gameObject, "RewardButton", ranking.gameObject, "OnClickRankingReward");
 				return Root(ranking);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattleRankingLatest", () => {
@@ -78,6 +86,12 @@ namespace GameHost
 				MedalExchangePanelController medal = Panel<MedalExchangePanelController>("_BattleMedalExchange");
 				Finished(medal.mListArea.AddComponent<TweenPosition>(), medal.gameObject, "OnFinishAnimation");
 				MedalExchangeItemComponent item = Template<MedalExchangeItemComponent>(medal, "MedalExchangeItem");
+				Toggle(item.mBtnItemExchange, item.gameObject, "OnClickExchangeItemExec");
+				Toggle(item.mBtnCardExchange, item.gameObject, "OnClickExchangeCardExec");
+				Toggle(item.mBtnCardDetail, item.gameObject, "OnClickDetailCard");
+				Toggle(medal.mBtnShowGroup1, medal.gameObject, "OnClickShowGroup1");
+				Toggle(medal.mBtnShowGroup2, medal.gameObject, "OnClickShowGroup2");
+				Toggle(medal.mBtnShowGroup3, medal.gameObject, "OnClickShowGroup3");
 				medal.mMedalExchangeItemPrefab = item.gameObject;
 				return Root(medal);
 			});
@@ -164,12 +178,23 @@ namespace GameHost
 			button.AddComponent<UIButtonMessage_bis>().functionName = function;
 		}
 
-		// a button whose lit and unlit faces are children of the object that takes the tap
-		static void Button(Component owner, string name, out GameObject on, out GameObject off)
+		// a button that lights up when it may be tapped (ButtonToggleComponent switches its message on and off)
+		static void Toggle(ButtonToggleComponent button, GameObject target, string function)
+		{
+			UIButtonMessage_bis message = button.gameObject.AddComponent<UIButtonMessage_bis>();
+			message.target = target;
+			message.functionName = function;
+		}
+
+		// a button whose lit and unlit faces are children of the object that takes the tap; the tap sends the function to the owner
+		static void Button(Component owner, string name, string function, out GameObject on, out GameObject off)
 		{
 			GameObject button = new GameObject(name);
 			button.transform.parent = owner.transform;
-			button.AddComponent<UIButtonMessage_bis>();
+			button.AddComponent<BoxCollider>();
+			UIButtonMessage_bis message = button.AddComponent<UIButtonMessage_bis>();
+			message.target = owner.gameObject;
+			message.functionName = function;
 			button.AddComponent<UIButtonOffset>();
 			on = new GameObject("On");
 			on.transform.parent = button.transform;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using MedalExchange;
 using UnityEngine;
 using Xunit;
@@ -16,56 +15,6 @@ namespace Game.Tests
 			mFixture = fixture;
 		}
 
-		// a new device booted until it is logged in, with the main screen's panel holder the battle panels open in
-		GameServer.Account Boot(string name)
-		{
-			mFixture.NewDevice();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(Booted));
-			GameServer.Account player = mFixture.Server.AccountBySid(GameContext.instance.mPlayerData.sId);
-			player.Name = name;
-			MainScreen();
-			return player;
-		}
-
-		// logged in, with the player's cards, decks, items and the grade table loaded
-		static bool Booted()
-		{
-			GameContext c = GameContext.instance;
-			return c != null && c.IsStartStat && c.mItemAssetData != null && c.mItemAssetData.Length > 0 && c.mDeckData != null && c.mBattleGradeMaster != null
-				&& AssetBundleManager.Ready() && MonoBehaviourSingleton<AssetBundleDownLoader>.GetInstance().End;
-		}
-
-		// what scene BB gives the battle screens: the main screen's panel holder and the battle maths
-		static void MainScreen()
-		{
-			GameObject main = new GameObject("MainScreen");
-			main.SetActive(false);
-			main.AddComponent<MainScreenScript>().mPanelHolderScript = new GameObject("PanelHolder").AddComponent<PanelHolderScript>();
-			GameContext.instance.mMainScreen = main.transform;
-			GameObject calc = UnityEngine.Object.Instantiate(Resources.Load("BattleCalc")) as GameObject;
-			GameContext.instance.mBattleCalc = calc.GetComponent<_Card.BattleCalc>();
-		}
-
-		static PanelHolderScript Holder
-		{
-			get { return GameContext.instance.getMainScreenScript().mPanelHolderScript; }
-		}
-
-		static T Open<T>(PanelState._Stat stat) where T : Component
-		{
-			Holder.jumpPanel(stat);
-			return Shown<T>();
-		}
-
-		// the battle tab's top menu, once the server's battle settings are in
-		static BattleTopMenuControlVer103 Menu()
-		{
-			BattleTopMenuControlVer103 menu = Open<BattleTopMenuControlVer103>(PanelState._Stat._Battle);
-			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
-			return menu;
-		}
-
 		static T Shown<T>() where T : Component
 		{
 			T found = null;
@@ -78,12 +27,6 @@ namespace Game.Tests
 			Assert.True(UICamera.Click(panel.transform.Find(button).gameObject));
 		}
 
-		// what the panel's button sends it (a prefab's button loses its target when copied: see the report)
-		static void Press(Component panel, string function)
-		{
-			panel.gameObject.SendMessage(function);
-		}
-
 		// the opponent rows of a player list once the server's answer is laid out
 		static BattlePlayerListVer103[] Rows(GameObject root, int count)
 		{
@@ -92,48 +35,21 @@ namespace Game.Tests
 			return root.GetComponentsInChildren<BattlePlayerListVer103>();
 		}
 
-		// the sequence object of scene BB in its game-start state: entering it sends the start to the server
-		static PlayMakerFSM StartSequence()
-		{
-			GameObject go = new GameObject("Sequence");
-			PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
-			fsm.Fsm.AddState("NetworkAccessGameScreen");
-			foreach (string e in new[] { "ok", "NetWorkErr" })
-			{
-				fsm.Fsm.AddState("after_" + e);
-				fsm.Fsm.AddTransition("NetworkAccessGameScreen", e, "after_" + e);
-			}
-			go.AddComponent<SceneControllerScript>();
-			return fsm;
-		}
-
-		// picks the opponent row and starts the VS battle from the deck confirm panel
-		static PlayMakerFSM Fight(BattlePlayerListVer103 row)
-		{
-			Assert.True(UICamera.Click(row.gameObject));
-			BattleDeckSelectControl confirm = Shown<BattleDeckSelectControl>();
-			Tap(confirm, "DecideButton");
-			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.mPlayerStat.mStageID.mode);
-			PlayMakerFSM fsm = StartSequence();
-			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName != null && fsm.Fsm.ActiveStateName.StartsWith("after_"), 600));
-			return fsm;
-		}
-
-		// the battle tab, an opponent, the deck's start (a ticket spent); the VS stage shot through; its end on the server, the result, back to the main screen
+		// the battle tab, the second opponent (a squad of three), the deck's start (a ticket spent); the squad shot down card by card; the win on the server, the result, back to the main screen
 		[Fact]
 		public void AVsBattleIsPlayedToItsResult()
 		{
 			GameServer.Account player = mFixture.BootToMain("Ken");
-			// ten points: the server's own Mika (ten points, one card) is offered first
-			player.BattlePoint = 10;
+			// 230 points: the server's own Saki (150) and Goro (320, three cards) are offered first
+			player.BattlePoint = 230;
 			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
 			Assert.Equal("5", Shown<BattleTopMenuControlVer103>().battleTiketNumLabel.text);
 			mFixture.Tap(MENU + "PlayerSelectButton");
 			BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
-			Assert.Equal("Mika", rows[0].nameLabel.text);
-			Assert.True(UICamera.Click(rows[0].gameObject));
+			Assert.Equal("Goro", rows[1].nameLabel.text);
+			Assert.True(UICamera.Click(rows[1].gameObject));
 			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
@@ -141,82 +57,167 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage: " + game.Fsm.ActiveStateName);
 			Assert.Equal(4, player.AssetCount(3, 5));
 			Assert.Equal(4, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_TICKET));
-			// a shot every 20 frames while the stage takes shots, until the result
+			// a touch every 20 frames while the stage takes shots (the gun swings: each goes its own way), until the result
 			int frame = 0;
 			Assert.True(GameFixture.RunUntil(() => {
 				string state = game.Fsm.ActiveStateName;
-				if (state == "VsEnemy" && ++frame % 20 == 0)
+				if (++frame % 20 == 0 && state == "VsEnemy")
 				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+					mFixture.Host.Touch(320, 300);
 				}
 				return state == "Result";
-			}, 6000), "no result: " + game.Fsm.ActiveStateName);
+			}, 9000), "no result: " + game.Fsm.ActiveStateName);
 			// won: the server's record of the fight, and the result shown from its answer
 			GameServer.Account.BattleRecord fight = player.BattleHistory[player.BattleHistory.Count - 1];
 			Assert.Equal(1, fight.Result);
-			Assert.Equal("900000004", fight.OpponentId);
+			Assert.Equal("900000003", fight.OpponentId);
 			int points = GameContext.instance.mBattleEndData.AddBattlePoint;
-			Assert.Equal(30, points);
-			Assert.Equal(10 + points, player.BattlePoint);
+			Assert.Equal(50, points);
+			Assert.Equal(230 + points, player.BattlePoint);
+			Assert.Equal(3, player.AssetCount(3, 8));
 			Assert.Equal(money + 200, player.AssetCount(3, 2));
 			string result = "BB/mGameScreen/QuestResultPrefab(Clone)/";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result + "mButtonObj")
 				&& GameHost.Commands.Find(result + "mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait", 3000), "no result screen");
-			Assert.Equal("VS Mika", GameHost.Commands.Find(result + "mLabelVS0").GetComponent<UILabel>().text);
-			Assert.Equal("30 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
+			Assert.Equal("VS Goro", GameHost.Commands.Find(result + "mLabelVS0").GetComponent<UILabel>().text);
+			Assert.Equal("50 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
 			mFixture.Tap(result + "mButtonObj");
 			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+		}
+
+		// the tutorial's second stage played, then a VS battle before the tutorial's end: the battle's result is the only one, from the server's end
+		[Fact]
+		public void AVsBattleBeforeTheTutorialsEndShowsItsOwnResult()
+		{
+			GameServer.Account player = mFixture.NewPlayer("Nao");
+			player.TutorialIndex = 2;
+			player.BattlePoint = 10;
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			int frame = 0;
+			Assert.True(GameFixture.RunUntil(() => {
+				TutorialGameScript tutorial = UnityEngine.Object.FindObjectOfType<TutorialGameScript>();
+				if (++frame % 20 == 0 && tutorial != null)
+				{
+					mFixture.Host.Click("BB/mGameScreen/TutorialGame(Clone)/mBGCollisionObj");
+					mFixture.Host.Touch(320, 300);
+					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+				}
+				return mFixture.ReportDone();
+			}, 12000), "no main screen");
+			Assert.False(GameContext.instance.mPlayerData.TutorialEnd);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Assert.True(UICamera.Click(Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3)[0].gameObject));
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>();
+			Assert.True(GameFixture.RunUntil(() => {
+				if (++frame % 20 == 0 && game.Fsm.ActiveStateName == "VsEnemy")
+				{
+					mFixture.Host.Touch(320, 300);
+				}
+				return game.Fsm.ActiveStateName == "Result" && GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait";
+			}, 9000), "no result: " + game.Fsm.ActiveStateName);
+			Assert.Single(GameHost.Commands.Find("BB/mGameScreen").GetComponentsInChildren<QuestResultScript>());
+			Assert.NotNull(GameContext.instance.mBattleEndData);
+			Assert.Equal("VS Mika", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelVS0").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
 		public void NoTicketLeftIsRefused()
 		{
-			GameServer.Account player = Boot("Jiro");
-			Menu();
-			BattleTopControlNormalVer103 top = Open<BattleTopControlNormalVer103>(PanelState._Stat._BattlePlayerSelect);
-			BattlePlayerListVer103[] rows = Rows(top.playerListRoot, 3);
+			GameServer.Account player = mFixture.BootToMain("Jiro");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			Assert.True(UICamera.Click(rows[0].gameObject));
+			BattleDeckSelectControl confirm = Shown<BattleDeckSelectControl>();
 			// the tickets spent on another device: this one still shows five, the server refuses the start
 			player.AddAsset(3, 5, -5, mFixture.Server.Master);
-			PlayMakerFSM fsm = Fight(rows[0]);
-			Assert.Equal("after_NetWorkErr", fsm.Fsm.ActiveStateName);
+			Tap(confirm, "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			// the start refused: the scene's own network error
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 158, 600));
+			Assert.Equal("GameAccessErr", GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName);
 			Assert.Equal(0, player.AssetCount(3, 5));
-			Assert.Null(GameContext.instance.mQuestEnemyParam);
+			Assert.Null(player.CurrentFight);
 		}
 
+		// a defence lost: the opponent list's revenge button lists the one who won it, for a fight of its own
 		[Fact]
-		public void HistoryShowsALostDefenceThatCanBeRevenged()
+		public void TheRevengeButtonListsTheDefenceLost()
 		{
-			GameServer.Account defender = Boot("Kenji");
-			string defenderDevice = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-			// another player picks the defender and wins (the battle's end goes through the server's FinishBattle)
-			GameServer.Account attacker = Boot("Akira");
-			Menu();
-			BattleUserData target = new BattleUserData(GameContext.instance.mSession);
-			BattleUserData.ConvertFromJson(ref target, new Hashtable { { "public_id", defender.PublicId }, { "name", defender.Name } });
-			GameContext.instance.setBattleUserId(target);
-			GameContext.instance.setGameMode(StageID.MODE.MODE_VS_BATTLE);
-			PlayMakerFSM fsm = StartSequence();
-			Assert.True(GameFixture.RunUntil(() => fsm.Fsm.ActiveStateName == "after_ok", 600));
-			Hashtable end = mFixture.Server.FinishBattle(attacker, "win");
-			Assert.Equal(GameServer.GameServer.Text(end, "battle_point"), GameServer.GameServer.S(attacker.BattlePoint));
-
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", defenderDevice);
-			mFixture.Restart();
-			Application.LoadLevel("Boot");
-			Assert.True(GameFixture.RunUntil(Booted));
-			MainScreen();
-
-			BattleHistoryControlVer103 history = Open<BattleHistoryControlVer103>(PanelState._Stat._BattleHistory);
-			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 1, 300));
-			BattlePlayerListVer103 row = history.history_list_root.GetComponentInChildren<BattlePlayerListVer103>();
-			Assert.True(GameFixture.RunUntil(() => row.nameLabel.text == "[u]Akira", 60));
-			Assert.Equal(BattlePlayerListVer103.HISTORY_STATE.LOSE, row.history_state);
-			Assert.False(history.notHistoryLabel.gameObject.activeSelf);
-
-			BattleTopControlRevengeVer103 revenge = Open<BattleTopControlRevengeVer103>(PanelState._Stat._BattlePlayerRevengeSelect);
+			GameServer.Account player = mFixture.BootToMain("Kenji");
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9003, EndTime = DateTime.UtcNow, Result = 0, OpponentId = "900000002", Finished = true });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/RevengeButton");
+			BattleTopControlRevengeVer103 revenge = Shown<BattleTopControlRevengeVer103>();
 			BattlePlayerListVer103[] rows = Rows(revenge.playerListRoot, 1);
-			Assert.Equal("Akira", rows[0].nameLabel.text);
+			Assert.Equal("Saki", rows[0].nameLabel.text);
 			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
+		}
+
+		// a fight broken off: the device started again offers the resume, and the fight goes on against the same squad without a ticket spent again
+		[Fact]
+		public void AFightBrokenOffIsResumedAfterARestart()
+		{
+			GameServer.Account player = mFixture.BootToMain("Toru");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/playerListRoot/PlayerRow(Clone)#1");
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => Fighting(), 600), "no fight");
+			string opponent = player.CurrentFight.OpponentId;
+			int tickets = player.AssetCount(3, 5);
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => Fighting(), 3000), "not resumed");
+			Assert.True(GameContext.instance.mIsResume);
+			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
+			Assert.Equal(opponent, player.CurrentFight.OpponentId);
+			Assert.Equal(tickets, player.AssetCount(3, 5));
+		}
+
+		static bool Fighting()
+		{
+			return GameFixture.Shown("BB/mGameScreen") && GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "VsEnemy";
+		}
+
+		// a fight won and a defence lost on the server: the battle menu's history lists both
+		[Fact]
+		public void HistoryListsTheFightsPlayed()
+		{
+			GameServer.Account player = mFixture.BootToMain("Kenta");
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9001, EndTime = DateTime.UtcNow, Result = 1, GetPoint = 30, OpponentId = "900000004", Finished = true });
+			player.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9002, EndTime = DateTime.UtcNow, Result = 0, GetPoint = -5, OpponentId = "900000001", Finished = true });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "HistoryButton");
+			BattleHistoryControlVer103 history = Shown<BattleHistoryControlVer103>();
+			Assert.True(GameFixture.RunUntil(() => history.history_list_root.transform.childCount == 2, 300));
+			BattlePlayerListVer103[] rows = history.history_list_root.GetComponentsInChildren<BattlePlayerListVer103>();
+			Assert.True(GameFixture.RunUntil(() => rows[1].nameLabel.text.Length > 0, 60));
+			Assert.Contains(rows, r => r.nameLabel.text.EndsWith("Mika") && r.history_state == BattlePlayerListVer103.HISTORY_STATE.WIN);
+			Assert.Contains(rows, r => r.nameLabel.text.EndsWith("Ryuji") && r.history_state == BattlePlayerListVer103.HISTORY_STATE.LOSE);
+			Assert.False(history.notHistoryLabel.gameObject.activeSelf);
+		}
+
+		// the battle menu's ticket button opens the shop
+		[Fact]
+		public void TheTicketButtonOpensTheShop()
+		{
+			mFixture.BootToMain("Shin");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "TicketButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_Shop"), 300));
 		}
 
 		[Fact]
@@ -234,20 +235,47 @@ namespace Game.Tests
 			Assert.True(GameContext.instance.mBattleRankingCurrentTopData[0].mIsMe);
 		}
 
-		// the medal exchange, reached from the battle tab, laid out for a player the server has given six silver medals
-		MedalExchangeItemComponent MedalItem(GameServer.Account player, string name)
+		// a player low in the week's ranking: the top page leaves them out, "around me" turns to their page
+		[Fact]
+		public void AroundMeShowsThePlayersPageOfTheRanking()
 		{
-			player.AddAsset(3, 8, 6, mFixture.Server.Master);
-			GameContext.instance.UpdateAssetDataFromJson(new Hashtable { { "asset_data", mFixture.Server.AssetBlock(player) } });
+			GameServer.Account player = mFixture.BootToMain("Aki");
+			player.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow);
+			player.BattleWeekPt = 5;
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "RankingButton");
+			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
+			Assert.True(GameFixture.RunUntil(() => RankingNames(ranking).Length > 0, 300));
+			Assert.DoesNotContain("Aki", RankingNames(ranking));
+			Assert.True(UICamera.Click(ranking.mBtnShowAroundMe.gameObject));
+			Assert.True(GameFixture.RunUntil(() => Array.IndexOf(RankingNames(ranking), "Aki") >= 0, 300));
+			Assert.Equal(ranking.mLabelOrder.text, ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>()[Array.IndexOf(RankingNames(ranking), "Aki")].mLabelOrder.text);
+		}
+
+		static string[] RankingNames(BattleRankingTopControl ranking)
+		{
+			return Array.ConvertAll(ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text);
+		}
+
+		// the medal exchange, reached from the battle tab, for a player with the three silver medals a won fight gives; the items' tab tapped
+		MedalExchangeItemComponent MedalItem(string name)
+		{
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "MedalExchangeButton");
 			MedalExchangePanelController medal = Shown<MedalExchangePanelController>();
-			// the list slid in
-			Assert.True(GameFixture.RunUntil(() => medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0
-				&& !medal.mListArea.GetComponent<TweenPosition>().enabled, 300));
+			Assert.True(GameFixture.RunUntil(() => ListedIn(medal), 300));
+			Assert.Equal("3枚", medal.mLabelMedalNum1.text);
+			// the list waits for a tap once it has slid in
 			PlayerLoop.RunFrames(2);
-			Assert.Equal("6枚", medal.mLabelMedalNum1.text);
+			Assert.True(UICamera.Click(medal.mBtnShowGroup3.gameObject));
+			Assert.True(GameFixture.RunUntil(() => Array.Exists(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name) && ListedIn(medal), 300));
 			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
+		}
+
+		// the list slid in
+		static bool ListedIn(MedalExchangePanelController medal)
+		{
+			return medal.mListArea.activeSelf && medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>().Length > 0 && !medal.mListArea.GetComponent<TweenPosition>().enabled;
 		}
 
 		const string MENU = "BB/mMainScreen/PanelHolderPrefab(Clone)/_Battle/BattleTopMenuControlVer103/";
@@ -255,29 +283,37 @@ namespace Game.Tests
 		[Fact]
 		public void MedalExchangeSpendsTheMedals()
 		{
-			GameServer.Account player = mFixture.BootToMain("Yumi");
-			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 5003);
-			Press(drink, "OnClickExchangeItemExec");
+			// what a won fight leaves: a ticket spent, three silver medals
+			GameServer.Account player = mFixture.BootToMain("Yumi", p => {
+				p.AddAsset(3, 5, -1, mFixture.Server.Master);
+				p.AddAsset(3, 8, 3, mFixture.Server.Master);
+			});
+			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
+			int tickets = player.AssetCount(3, 5);
+			Assert.True(UICamera.Click(ticket.mBtnItemExchange.gameObject));
+			// the question opens
+			PlayerLoop.RunFrames(30);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
 			Assert.Equal(1, player.AssetCount(3, 8));
-			Assert.Equal(drinks + 1, player.AssetCount(3, 5003));
+			Assert.Equal(tickets + 1, player.AssetCount(3, 5));
 			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
 		}
 
 		[Fact]
 		public void TooFewMedalsAreRefused()
 		{
-			GameServer.Account player = mFixture.BootToMain("Mari");
-			MedalExchangeItemComponent drink = MedalItem(player, "Stamina drink");
-			int drinks = player.AssetCount(3, 5003);
+			GameServer.Account player = mFixture.BootToMain("Mari", p => p.AddAsset(3, 8, 3, mFixture.Server.Master));
+			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
+			int tickets = player.AssetCount(3, 5);
 			// the medals spent elsewhere after the list was laid out: the server refuses, the code shows its own answer
-			player.AddAsset(3, 8, -6, mFixture.Server.Master);
-			Press(drink, "OnClickExchangeItemExec");
+			player.AddAsset(3, 8, -3, mFixture.Server.Master);
+			Assert.True(UICamera.Click(ticket.mBtnItemExchange.gameObject));
+			// the question opens
+			PlayerLoop.RunFrames(30);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 203, 300));
-			Assert.Equal(drinks, player.AssetCount(3, 5003));
+			Assert.Equal(tickets, player.AssetCount(3, 5));
 			Assert.Equal(0, player.AssetCount(3, 8));
 		}
 	}

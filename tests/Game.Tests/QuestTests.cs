@@ -32,13 +32,15 @@ namespace Game.Tests
 			PlayMakerFSM game = Fsm("BB/mGameScreen");
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
 			Assert.Equal(questId, player.QuestInPlay);
-			// a shot every 20 frames while the stage takes shots, until the stage has ended
+			// a shot while the stage takes shots, timed as a player aims it: the swinging gun pointing up the middle, until the stage has ended
 			int frame = 0;
 			Assert.True(GameFixture.RunUntil(() => {
 				string state = game.Fsm.ActiveStateName;
-				if ((state == "VsEnemy" || state == "BossLastAttack") && ++frame % 20 == 0)
+				float gun = GameContext.instance.getGameControllerScript().mPlayerScript.mLauncherScript.mGunPodObject.transform.eulerAngles.z;
+				if ((state == "VsEnemy" || state == "BossLastAttack") && ++frame > 20 && Mathf.Abs(gun - 180f) < 10f)
 				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+					mFixture.Host.Touch(320, 300);
+					frame = 0;
 				}
 				return state == "Result";
 			}, 6000), "no result: " + game.Fsm.ActiveStateName);
@@ -340,7 +342,7 @@ namespace Game.Tests
 				bool turn = game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk;
 				if (turn && !shot)
 				{
-					mFixture.Host.Click("BB/mGameScreen/ShotButton");
+					mFixture.Host.Touch(320, 300);
 				}
 				shot = turn;
 				return CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == dialog;
