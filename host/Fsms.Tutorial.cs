@@ -65,6 +65,7 @@ namespace GameHost
 				GameContext.instance.setQuestMastId(101);
 				GameContext.instance.setStageID("Q0001");
 				GameContext.instance.setAreaID("A0001");
+				GameContext.instance.setStepID("00");
 				GameContext.instance.setGameMode(StageID.MODE.MODE_QUEST);
 				GameContext.instance.mOpeningPrefab = string.Empty;
 				GameContext.instance.SetUserDeck(false);

@@ -168,9 +168,10 @@ namespace GameHost
 			fusion.AddComponent<Fusion.FusionController>();
 			fusion.AddComponent<Fusion.BaseSelectController>();
 			GameObject topGo = CardPart(fusion, "InnerHolder00/Tab");
-			GameObject fuse = CardButton(topGo, "FusionButton");
+			// the top's contents, and the result's, under the names their prefabs made them with (the guide looks for them)
+			GameObject fuse = CardButton(topGo, "FusionTopPrefab(Clone)/FusionButton");
 			fuse.GetComponent<UIButtonMessage>().functionName = "Fusion";
-			GameObject baseChara = CardPart(topGo, "BaseChara");
+			GameObject baseChara = CardPart(topGo, "FusionTopPrefab(Clone)/BaseChara");
 			CardPart(baseChara, "Unselected");
 			CardPart<UITexture>(baseChara, "Selected/Image");
 			Fusion.FusionTopController top = topGo.AddComponent<Fusion.FusionTopController>();
@@ -182,8 +183,9 @@ namespace GameHost
 			GameObject decide = CardButton(materials, "DecideButton");
 			decide.GetComponent<UIButtonMessage>().target = materials;
 			decide.GetComponent<UIButtonMessage>().functionName = "Decide";
-			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab");
+			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab/FusionResultPrefab(Clone)");
 			CardPart<UITexture>(resultGo, "holder/MainImage");
+			CardPart(resultGo, "FusionResultTopRoot");
 			resultGo.AddComponent<Fusion.FusionResultController>();
 			GameObject awake = CardPart(go, "Tab02");
 			awake.AddComponent<Awaking.AwakingController>();

@@ -10,11 +10,11 @@ namespace GameHost
 		static partial void RegisterQuest()
 		{
 			PlayerLoop.RegisterPrefab("Panel/PanelHolderPrefab", PanelHolder);
-			PlayerLoop.RegisterPrefab("Quest/QuestStageNode", () => ListNode("QuestStageNode", PanelState._Stat._QuestStageSelect, "QuestStagePanel"));
-			PlayerLoop.RegisterPrefab("Quest/QuestAreaNode", () => ListNode("QuestAreaNode", PanelState._Stat._QuestAreaSelect, "QuestAreaPanel"));
+			PlayerLoop.RegisterPrefab("Quest/QuestStageNode", () => ListNode("QuestStageNode", PanelState._Stat._QuestStageSelect, "SelectQuestStagePrefab"));
+			PlayerLoop.RegisterPrefab("Quest/QuestAreaNode", () => ListNode("QuestAreaNode", PanelState._Stat._QuestAreaSelect, "SelectQuestAreaPrefab"));
 			PlayerLoop.RegisterPrefab("Panel/PanelTabPrefab", () => new GameObject("PanelTab").AddComponent<PanelAddStatScript>().gameObject);
-			PlayerLoop.RegisterPrefab("Panel/QuestStagePanel", StageButton);
-			PlayerLoop.RegisterPrefab("Panel/QuestAreaPanel", AreaButton);
+			PlayerLoop.RegisterPrefab("Panel/SelectQuestStagePrefab", StageButton);
+			PlayerLoop.RegisterPrefab("Panel/SelectQuestAreaPrefab", AreaButton);
 			PlayerLoop.RegisterPrefab("Panel/_QuestAreaSelect", HelperSelect);
 			PlayerLoop.RegisterPrefab("Panel/_QuestFriendSelect", QuestDeckSelect);
 			PlayerLoop.RegisterPrefab("Panel/SelectFriendPanelPrefab", HelperRow);
@@ -82,7 +82,7 @@ namespace GameHost
 		// a chapter's button: its name, new and cleared marks, boss and background pictures
 		static GameObject StageButton()
 		{
-			GameObject go = new GameObject("QuestStagePanel");
+			GameObject go = new GameObject("SelectQuestStagePrefab");
 			PanelButtonScript button = go.AddComponent<PanelButtonScript>();
 			button.mPanelButtonState = new PanelButtonState();
 			button.mBadgeStat = Badge(button);
@@ -95,7 +95,7 @@ namespace GameHost
 		// a quest's button: name, stamina, boss attribute, clear marks; a tap goes to the helper select
 		static GameObject AreaButton()
 		{
-			GameObject go = new GameObject("QuestAreaPanel");
+			GameObject go = new GameObject("SelectQuestAreaPrefab");
 			PanelButtonScript button = go.AddComponent<PanelButtonScript>();
 			button.mPanelButtonState = new PanelButtonState();
 			button.mBadgeStat = Badge(button);

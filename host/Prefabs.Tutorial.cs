@@ -136,7 +136,8 @@ namespace GameHost
 			HowToMngScript s = go.AddComponent<HowToMngScript>();
 			s.mWindowPrefab = Resources.Load("Tutorial/HowToWindowPrefab") as GameObject;
 			s.mCirclePrefab = Resources.Load("Tutorial/HowToCirclePrefab") as GameObject;
-			Scenes.Button(s.mBlackBGHolder, null, go, "OnClickBGButton");
+			// the screen-wide button is the holder's: the guide hides the dark background at times and still waits for a tap
+			Scenes.Button(s.mHolderObj, null, go, "OnClickBGButton");
 			return go;
 		}
 

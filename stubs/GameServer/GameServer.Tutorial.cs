@@ -68,22 +68,21 @@ namespace GameServer
 				return Error("5");
 			}
 			Account.Card card = a.AddCard(((Hashtable)rows[index])["card_mst_id"].ToString(), mMaster);
-			// the starter leads; a starting card of the same character leaves the deck, so that none stands in it twice
+			// the tutorial's first deck: the starter leads, the first starting card of another character beside it (the guide's steps
+			// start from a deck of two; the other cards are what the power-up uses)
 			string[] deck = a.Decks[0];
 			string character = mMaster.Card(card.MstId)["character_id"].ToString();
-			int last = 4;
-			for (int i = 0; i < 5; i++)
+			string second = "0";
+			for (int i = 0; i < deck.Length; i++)
 			{
 				Account.Card member = a.FindCard(deck[i]);
-				if (member != null && mMaster.Card(member.MstId)["character_id"].ToString() == character)
+				if (second == "0" && member != null && mMaster.Card(member.MstId)["character_id"].ToString() != character)
 				{
-					last = i;
+					second = deck[i];
 				}
+				deck[i] = "0";
 			}
-			for (int i = last; i > 0; i--)
-			{
-				deck[i] = deck[i - 1];
-			}
+			deck[1] = second;
 			deck[0] = card.Id.ToString(CultureInfo.InvariantCulture);
 			a.CurrentDeck = 0;
 			a.TutorialIndex = 1;

@@ -40,7 +40,7 @@ namespace Game.Tests
 		}
 
 		// taps the picker's panel of the card (in the picker under the root, if given)
-		static void Pick(string uniqueId, Transform root = null)
+		internal static void Pick(string uniqueId, Transform root = null)
 		{
 			Fusion.CharaPanelController panel = (root != null ? root.GetComponentsInChildren<Fusion.CharaPanelController>() : UnityEngine.Object.FindObjectsOfType<Fusion.CharaPanelController>())
 				.First(p => p.GetCardData() != null && p.GetCardData().mUniqueID == uniqueId && p.gameObject.activeInHierarchy);
@@ -71,12 +71,12 @@ namespace Game.Tests
 			Pick(first, picker);
 			Pick(second, picker);
 			mFixture.Tap(materials + "DecideButton");
-			mFixture.Tap(top + "FusionButton");
+			mFixture.Tap(top + "FusionTopPrefab(Clone)/FusionButton");
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => a.FindCard(first) == null && a.FindCard(second) == null, 300));
 			Assert.True(mFixture.Server.MoneyOf(a) < money);
 			Assert.Equal(mFixture.Server.MoneyOf(a), GameContext.instance.mPlayerData.Gp);
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/InnerHolder02/Tab"), 300));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/InnerHolder02/Tab/FusionResultPrefab(Clone)"), 300));
 			PlayerLoop.RunFrames(200);
 			_Card.CardData fused = Card(baseId);
 			Assert.True(fused.mLevel > 1);

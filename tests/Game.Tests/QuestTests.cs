@@ -54,9 +54,9 @@ namespace Game.Tests
 			player.ScenesSeen.Add("1");
 			int money = player.AssetCount(3, 2);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/A0001/mLabelStamina").GetComponent<UILabel>().text);
-			PlayStage(player, "A0001", "101");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0/mLabelStamina").GetComponent<UILabel>().text);
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
 			// the stamina spent, then filled by the rank up
 			Assert.Equal(player.StaminaMax, player.Stamina);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"), 3000), "no result");
@@ -96,12 +96,12 @@ namespace Game.Tests
 			// the commercial of the rank reached seen already
 			player.ScenesSeen.Add("1");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			PlayStage(player, "A0001", "101");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
 			CloseResult();
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			PlayStage(player, "A0002", "102");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#1", "102");
 			Assert.Contains("102", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
 		}
@@ -114,8 +114,8 @@ namespace Game.Tests
 			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
 			PlayerLoop.RunFrames(60);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			PlayStage(player, "A0001", "101");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
 			Assert.Contains("101", player.ClearedQuests);
 		}
 
@@ -125,8 +125,8 @@ namespace Game.Tests
 		{
 			mFixture.BootToMain("Curious");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001/mDetailButtonObj");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0/mDetailButtonObj");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == 152, 600), "no details");
 			QuestQualifyDialogControl details = UnityEngine.Object.FindObjectOfType<QuestQualifyDialogControl>();
 			Assert.Equal(1002, GameContext.instance.mQuestDropData[0].AssetID);
@@ -144,8 +144,8 @@ namespace Game.Tests
 			player.Decks[1][0] = player.Decks[0][1];
 			Relogin();
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			Assert.Equal("+10 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
@@ -240,9 +240,9 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => NativeWebView.Current != null && NativeWebView.Current.Links.Exists(l => l.text == "Go to the event quest"), 600));
 			NativeWebView.Current.Follow(NativeWebView.Current.Links.FindIndex(l => l.text == "Go to the event quest"));
 			PlayerLoop.RunFrames(30);
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0002");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
 			Assert.Equal(QuestDataList.Category.Special_Stage, GameContext.instance.mQuestCategory);
-			PlayStage(player, "A0004", "201");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "201");
 		}
 
 		// the Bakusou run that passes the challenger mark (1000 points): a rival named by the quest's end, the scene goes from the result straight into the VS fight with them, no ticket spent
@@ -274,8 +274,8 @@ namespace Game.Tests
 		{
 			GameServer.Account player = mFixture.BootToMain("Breaker");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
@@ -312,8 +312,8 @@ namespace Game.Tests
 			int drinks = player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE);
 			Relogin();
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			string panel = "BB/mMainScreen/StaminaRecoverPanel(Clone)";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(panel), 60), "no panel");
 			PlayerLoop.RunFrames(2);
@@ -324,7 +324,7 @@ namespace Game.Tests
 			Assert.Equal(drinks - 1, player.AssetCount(3, (int)Item.CountGroup.STAMINA_CURE));
 			Assert.Equal(player.StaminaMax, player.Stamina);
 			mFixture.Tap("CommonDialog/Button0");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
@@ -361,8 +361,8 @@ namespace Game.Tests
 			int skulls = player.AssetCount(5, 1);
 			Relogin();
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0003");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#2");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");

@@ -21,8 +21,8 @@ namespace Game.Tests
 		{
 			mFixture.BootToMain(name);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
 			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");

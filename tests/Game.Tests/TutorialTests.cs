@@ -77,15 +77,29 @@ namespace Game.Tests
 			mFixture.Tap("Boot/titleRoot/TitleButton");
 			Assert.True(GameFixture.RunUntil(() => StageStarted(me)));
 			Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialCharSelScript>());
+			bool ownController;
+			string states = PlayStages(mFixture.ReportDone, out ownController);
+			Assert.Contains(" StateCheck S01_01 S01_02 HowToDefeat SendData01 ", states);
+			Assert.False(ownController);
+			Assert.Equal(3, me.TutorialIndex);
+			Assert.Equal(2, me.TutorialEndIndex);
+			Assert.Equal(3, GameContext.instance.mPlayerData.TutorialIndex);
+			Assert.NotNull(GameContext.instance.getMainScreenScript().mHowToMngScript);
+		}
+
+		// the tutorial's stages as a player plays them until done: the guide's words tapped, a shot while the stage takes them, the
+		// results closed; the states the stage's script went through
+		string PlayStages(Func<bool> done, out bool ownController)
+		{
 			int frame = 0;
 			string states = "";
-			bool ownController = false;
+			bool own = false;
 			Assert.True(GameFixture.RunUntil(() => {
 				PlayMakerFSM game = GameObject.Find("BB/mGameScreen")?.GetComponent<PlayMakerFSM>();
 				TutorialGameScript tutorial = UnityEngine.Object.FindObjectOfType<TutorialGameScript>();
 				string state = tutorial == null ? "" : tutorial.GetComponent<PlayMakerFSM>().ActiveStateName;
 				// the stage's script works the scene's game screen, with no controller of its own
-				ownController |= tutorial != null && tutorial.GetComponentsInChildren<GameControllerScript>(true).Length > 0;
+				own |= tutorial != null && tutorial.GetComponentsInChildren<GameControllerScript>(true).Length > 0;
 				if (!states.EndsWith(" " + state))
 				{
 					states += " " + state;
@@ -103,29 +117,40 @@ namespace Game.Tests
 				{
 					mFixture.Host.Click("BB/mGameScreen/ShotButton");
 				}
-				if (GameFixture.Shown("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj"))
+				foreach (string button in new[] { "BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj", "GameContext/mDefaultScreen/TipsBGPrefab(Clone)",
+					"BB/mGameScreen/ResultDispPrefab(Clone)/mButtonTrns" })
 				{
-					mFixture.Host.Click("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+					if (GameFixture.Shown(button))
+					{
+						mFixture.Host.Click(button);
+					}
 				}
-				return mFixture.ReportDone();
+				return done();
 			}, 12000), states);
-			Assert.Contains(" StateCheck S01_01 S01_02 HowToDefeat SendData01 ", states);
-			Assert.False(ownController);
-			Assert.Equal(3, me.TutorialIndex);
-			Assert.Equal(2, me.TutorialEndIndex);
-			Assert.Equal(3, GameContext.instance.mPlayerData.TutorialIndex);
-			Assert.NotNull(GameContext.instance.getMainScreenScript().mHowToMngScript);
+			ownController = own;
+			return states;
 		}
 
 		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
 
+		// the same device started again, through the login report into the main screen with the guide over it
+		HowToMngScript GuideAfterRestart()
+		{
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			return GameContext.instance.getMainScreenScript().mHowToMngScript;
+		}
+
 		// the guide's words shown: a tap on the screen goes on
 		void TapWords(HowToMngScript howTo, string words)
 		{
-			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
-			Assert.Equal("[000000]" + words, GameObject.Find("HowToWindow(Clone)/mLabel").GetComponent<UILabel>().text);
+			UILabel label = null;
+			GameFixture.RunUntil(() => (label = GameObject.Find("HowToWindow(Clone)/mLabel")?.GetComponent<UILabel>()) != null && label.text == "[000000]" + words, 600);
+			Assert.Equal("[000000]" + words, label?.text);
 			PlayerLoop.RunFrames(40);
-			UICamera.Click(howTo.mBlackBGHolder);
+			UICamera.Click(howTo.mHolderObj);
 		}
 
 		// step 3 with one member in the deck and one more card: the guide has the second member put in, saves the step,
@@ -141,11 +166,7 @@ namespace Game.Tests
 			string second = me.Decks[0][1];
 			me.Decks[0][1] = "0";
 			me.Decks[0][2] = "0";
-			mFixture.Restart();
-			mFixture.Boot();
-			mFixture.Tap("Boot/titleRoot/TitleButton");
-			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
-			HowToMngScript howTo = GameContext.instance.getMainScreenScript().mHowToMngScript;
+			HowToMngScript howTo = GuideAfterRestart();
 			PlayMakerFSM fsm = howTo.GetComponent<PlayMakerFSM>();
 			TapWords(howTo, "Your deck needs a second member. Tap Card, then Deck, then the empty place.");
 			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressMember", 10));
@@ -160,9 +181,78 @@ namespace Game.Tests
 			// the member in, the step is saved, and the guide goes on in the same run from its check of what to guide next
 			Assert.True(GameFixture.RunUntil(() => me.TutorialIndex == 4, 600));
 			Assert.Equal(second, me.Decks[0][1]);
-			Assert.Equal(4, GameContext.instance.mPlayerData.TutorialIndex);
+			// the server's answer reaches the game a few frames after the server has saved the step
+			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mPlayerData.TutorialIndex == 4, 60));
 			Assert.True(GameFixture.RunUntil(() => GameObject.Find("HowToWindow(Clone)") != null));
 			Assert.True(howTo != null);
+		}
+
+		// steps 3 to 6 in one run, from a deck of two and the stages' drops: the power-up (the base, every other card as material,
+		// the fusion), the quest (the tutorial's chapter and quest, a helper, played with the guide's words), the last stage, the summary
+		[Fact]
+		public void ANewPlayerGoesThroughStepsThreeToSixInOneRun()
+		{
+			GameServer.Account me = mFixture.NewPlayer("Learner");
+			me.TutorialIndex = 3;
+			me.TutorialEndIndex = 2;
+			me.Decks[0][2] = "0";
+			// the two stages' drops and pay
+			me.AddCard("1002", mFixture.Server.Master);
+			me.AddCard("1002", mFixture.Server.Master);
+			mFixture.Server.AddMoney(me, 1000);
+			HowToMngScript howTo = GuideAfterRestart();
+			PlayMakerFSM fsm = howTo.GetComponent<PlayMakerFSM>();
+			TapWords(howTo, "Cards you do not use can make your partner stronger. Tap Card, then Power Up.");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonCard");
+			mFixture.Tap(Holder_ + "_Card/Menu/PowerUpButton");
+			Assert.True(GameFixture.RunUntil(() => fsm.ActiveStateName == "PressSelecterPowerUpTgt", 300));
+			CardTests.Pick(me.Decks[0][0], GameHost.Commands.Find(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)").transform);
+			string top = Holder_ + "CardHolder/Tab01/InnerHolder00/Tab/";
+			mFixture.Tap(top + "mMaterialCharBox/CharaPanel(Clone)#0/mUIBM");
+			string materials = Holder_ + "CardHolder/Tab01/InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(materials + "DecideButton"), 300));
+			foreach (GameServer.Account.Card card in me.Cards.Where(c => !me.InDeck(c.Id.ToString())).ToList())
+			{
+				CardTests.Pick(card.Id.ToString(), GameHost.Commands.Find(materials).transform);
+			}
+			mFixture.Tap(materials + "DecideButton");
+			mFixture.Tap(top + "FusionTopPrefab(Clone)/FusionButton");
+			mFixture.Tap("CommonDialog/Button1");
+			TapWords(howTo, "Your partner got stronger! The more you fuse, the higher the level.");
+			Assert.Equal(2, me.Cards.Count);
+			TapWords(howTo, "Next, a quest. It waits under Quest.");
+			// the power-up's step saved, the guide goes on to the quest
+			TapWords(howTo, "Let us go on a quest. Tap Quest.");
+			Assert.Equal(4, me.TutorialIndex);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			TapWords(howTo, "Enemies have attributes too. The mark shows which of them your leader beats.");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
+			TapWords(howTo, "Pick a helper: the leader of their deck fights with you.");
+			mFixture.Tap(Holder_ + "_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap(Holder_ + "_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => me.QuestInPlay == "9002", 600));
+			// the quest and the last stage, then the summary over the main screen
+			TutorialSummaryScript summary = null;
+			bool ownController;
+			string states = PlayStages(() => ReportDoneOrSummary(ref summary), out ownController);
+			Assert.Contains(" S02_01 HowToDefeat SendData01 ", states);
+			Assert.Contains(" S03_01 HowToDefeat SendData01 ", states);
+			for (int i = 0; i < 3; i++)
+			{
+				UICamera.Click(summary.transform.Find("Next").gameObject);
+			}
+			Assert.True(GameFixture.RunUntil(() => me.TutorialEnd == 1));
+			Assert.True(GameFixture.RunUntil(() => howTo == null));
+			Assert.Equal("MainScreen", SceneState());
+		}
+
+		bool ReportDoneOrSummary(ref TutorialSummaryScript summary)
+		{
+			mFixture.ReportDone();
+			summary = UnityEngine.Object.FindObjectOfType<TutorialSummaryScript>();
+			return summary != null;
 		}
 
 		[Fact]

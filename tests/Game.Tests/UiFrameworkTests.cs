@@ -21,8 +21,8 @@ namespace Game.Tests
 			mFixture.NewPlayer("RowHelper");
 			mFixture.BootToMain("RowPicker");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/Q0001");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/A0001");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
 			string second = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)#1";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(second), 300));
 			string first = GameHost.Commands.Find(second.Replace("#1", "")).GetComponent<PanelButtonFriendSelectScript>().mQuestHelperPlayerData.PublicId;

@@ -71,7 +71,6 @@ public class PanelHolderScript : PanelHolderModule
 			}
 			if (mList.addPanels(child, index, null))
 			{
-				mList.getPanelObj(mList.getTotalPanelObj() - 1).name = child.name;
 				index++;
 			}
 		}
