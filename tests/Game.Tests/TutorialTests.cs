@@ -61,6 +61,9 @@ namespace Game.Tests
 			GameServer.Account.Card card = me.Cards[me.Cards.Count - 1];
 			Assert.Equal("1002", card.MstId);
 			Assert.Equal(card.Id.ToString(), me.Decks[0][0]);
+			// the first deck is the starter and one other: the guide's steps start from a deck of two
+			Assert.NotEqual("0", me.Decks[0][1]);
+			Assert.Equal("0", me.Decks[0][2]);
 			Assert.Equal(1, GameContext.instance.mPlayerData.TutorialIndex);
 			Assert.Contains(GameContext.instance.mCardData, c => c.mCardID == 1002);
 		}
