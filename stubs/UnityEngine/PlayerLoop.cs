@@ -723,9 +723,13 @@ namespace UnityEngine
 		// for tests: destroys everything and clears the loop's state (registered scenes and prefabs stay)
 		public static void Reset()
 		{
-			foreach (GameObject root in Roots)
+			// what an OnDestroy makes on the way (a manager asked for again) goes as well
+			for (int pass = 0; pass < 3 && Roots.Length > 0; pass++)
 			{
-				DestroyNow(root);
+				foreach (GameObject root in Roots)
+				{
+					DestroyNow(root);
+				}
 			}
 			foreach (GameObject prefab in sPrefabs.Values)
 			{
