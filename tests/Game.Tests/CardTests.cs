@@ -195,6 +195,7 @@ namespace Game.Tests
 			Pick(first.Id.ToString());
 			Pick(second.Id.ToString());
 			mFixture.Tap(Holder_ + "_SellMember/Sell/FixedParts/FButton");
+			Assert.Contains(price + " zeni", GameHost.Commands.Find("CommonDialog/Contents").GetComponent<UILabel>().text);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => Card(first.Id.ToString()) == null && Card(second.Id.ToString()) == null, 300));
 			Assert.Equal(money + price, mFixture.Server.MoneyOf(a));
