@@ -162,6 +162,31 @@ namespace Game.Tests
 			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
 		}
 
+		// a guild mate's defence lost: the guild help list offers its opponent to the player of the same guild
+		[Fact]
+		public void TheGuildHelpButtonListsTheFightsAGuildMateLost()
+		{
+			GameServer.Account mate = mFixture.NewPlayer("Ryo");
+			mate.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9004, EndTime = DateTime.UtcNow, Result = 0, OpponentId = "900000002", Finished = true });
+			GameServer.GameServer.Guild guild = mFixture.Server.GuildById(1);
+			guild.Members.Add(mate.PublicId);
+			GameServer.Account player = mFixture.BootToMain("Jun", a => guild.Members.Add(a.PublicId));
+			try
+			{
+				mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+				mFixture.Tap(MENU + "PlayerSelectButton");
+				Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
+				mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/GuildHelpButton");
+				BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlGuildHelpVer103>().playerListRoot, 1);
+				Assert.Equal("Saki", rows[0].nameLabel.text);
+			}
+			finally
+			{
+				guild.Members.Remove(mate.PublicId);
+				guild.Members.Remove(player.PublicId);
+			}
+		}
+
 		// a fight broken off: the device started again offers the resume, and the fight goes on against the same squad without a ticket spent again
 		[Fact]
 		public void AFightBrokenOffIsResumedAfterARestart()
