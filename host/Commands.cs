@@ -1,6 +1,7 @@
 // The start: the commands read from standard input, doing what a player's taps and the engine's frames would
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -69,44 +70,27 @@ namespace GameHost
 		public static GameObject Find(string path)
 		{
 			string[] names = path.Trim('/').Split('/');
-			int index;
-			string rootName = NameAndIndex(names[0], out index);
-			foreach (GameObject root in PlayerLoop.Roots)
+			Transform t = Pick(PlayerLoop.Roots.Select(root => root.transform), names[0]);
+			for (int i = 1; i < names.Length && t != null; i++)
 			{
-				if (root.name != rootName || !root.activeInHierarchy || index-- > 0)
-				{
-					continue;
-				}
-				Transform t = root.transform;
-				for (int i = 1; i < names.Length && t != null; i++)
-				{
-					t = Child(t, names[i]);
-				}
-				return t != null ? t.gameObject : null;
+				t = Pick(t.Cast<Transform>(), names[i]);
 			}
-			return null;
+			return t != null ? t.gameObject : null;
 		}
 
-		static string NameAndIndex(string name, out int index)
+		static Transform Pick(IEnumerable<Transform> candidates, string name)
 		{
+			int index = 0;
 			int hash = name.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(name.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index))
 			{
-				return name.Substring(0, hash);
+				name = name.Substring(0, hash);
 			}
-			index = 0;
-			return name;
-		}
-
-		static Transform Child(Transform parent, string name)
-		{
-			int index;
-			name = NameAndIndex(name, out index);
-			foreach (Transform child in parent)
+			foreach (Transform t in candidates)
 			{
-				if (child.name == name && child.gameObject.activeInHierarchy && index-- == 0)
+				if (t.name == name && t.gameObject.activeInHierarchy && index-- == 0)
 				{
-					return child;
+					return t;
 				}
 			}
 			return null;

@@ -181,7 +181,13 @@ namespace GameHost
 		// a button that lights up when it may be tapped (ButtonToggleComponent switches its message on and off)
 		static void Toggle(ButtonToggleComponent button, GameObject target, string function)
 		{
-			UIButtonMessage_bis message = button.gameObject.AddComponent<UIButtonMessage_bis>();
+			Message(button.gameObject, target, function);
+		}
+
+		// the game's button message on the button: a tap sends the function to the target
+		static void Message(GameObject button, GameObject target, string function)
+		{
+			UIButtonMessage_bis message = button.AddComponent<UIButtonMessage_bis>();
 			message.target = target;
 			message.functionName = function;
 		}
@@ -192,9 +198,7 @@ namespace GameHost
 			GameObject button = new GameObject(name);
 			button.transform.parent = owner.transform;
 			button.AddComponent<BoxCollider>();
-			UIButtonMessage_bis message = button.AddComponent<UIButtonMessage_bis>();
-			message.target = owner.gameObject;
-			message.functionName = function;
+			Message(button, owner.gameObject, function);
 			button.AddComponent<UIButtonOffset>();
 			on = new GameObject("On");
 			on.transform.parent = button.transform;

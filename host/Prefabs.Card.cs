@@ -56,12 +56,14 @@ namespace GameHost
 			f.SetValue(owner, value);
 		}
 
-		// a button of the pickers: its message, its background sprite and its label
-		static GameObject CardButton(GameObject root, string path)
+		// a button of the pickers: its message (to the target's function, where given), its background sprite and its label
+		static GameObject CardButton(GameObject root, string path, GameObject target = null, string function = null)
 		{
 			GameObject b = CardPart(root, path);
 			b.AddComponent<BoxCollider>();
-			b.AddComponent<UIButtonMessage>();
+			UIButtonMessage message = b.AddComponent<UIButtonMessage>();
+			message.target = target;
+			message.functionName = function;
 			CardPart<UISprite>(b, "Background/Sprite");
 			CardPart<UILabel>(b, "Label");
 			return b;
@@ -104,10 +106,7 @@ namespace GameHost
 			CardSet(selector, "mCharBox", boxes);
 			foreach (string page in new[] { "Next", "Prev" })
 			{
-				GameObject button = CardButton(go, page + "Button");
-				button.GetComponent<UIButtonMessage>().target = go;
-				button.GetComponent<UIButtonMessage>().functionName = page;
-				CardSet(selector, "m" + page + "Button", button);
+				CardSet(selector, "m" + page + "Button", CardButton(go, page + "Button", go, page));
 			}
 			return go;
 		}
@@ -148,9 +147,7 @@ namespace GameHost
 			string[,] buttons = { { "LockButton", "ToggleLock" }, { "ChangeButton", "ToggleMode" }, { "CloseButton", "EndProfile" } };
 			for (int i = 0; i < buttons.GetLength(0); i++)
 			{
-				UIButtonMessage message = CardButton(top, buttons[i, 0]).GetComponent<UIButtonMessage>();
-				message.target = go;
-				message.functionName = buttons[i, 1];
+				CardButton(top, buttons[i, 0], go, buttons[i, 1]);
 			}
 			ProfileController profile = go.AddComponent<ProfileController>();
 			CardSet(profile, "mCharaButton", top.transform.Find("ChangeButton").gameObject);
@@ -169,8 +166,7 @@ namespace GameHost
 			fusion.AddComponent<Fusion.BaseSelectController>();
 			GameObject topGo = CardPart(fusion, "InnerHolder00/Tab");
 			// the top's contents, and the result's, under the names their prefabs made them with (the guide looks for them)
-			GameObject fuse = CardButton(topGo, "FusionTopPrefab(Clone)/FusionButton");
-			fuse.GetComponent<UIButtonMessage>().functionName = "Fusion";
+			GameObject fuse = CardButton(topGo, "FusionTopPrefab(Clone)/FusionButton", null, "Fusion");
 			GameObject baseChara = CardPart(topGo, "FusionTopPrefab(Clone)/BaseChara");
 			CardPart(baseChara, "Unselected");
 			CardPart<UITexture>(baseChara, "Selected/Image");
@@ -180,9 +176,7 @@ namespace GameHost
 			// the material choice, under the name the prefab made it with
 			GameObject materials = CardPart(fusion, "InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)");
 			materials.AddComponent<Fusion.MaterialSelectController>();
-			GameObject decide = CardButton(materials, "DecideButton");
-			decide.GetComponent<UIButtonMessage>().target = materials;
-			decide.GetComponent<UIButtonMessage>().functionName = "Decide";
+			CardButton(materials, "DecideButton", materials, "Decide");
 			GameObject resultGo = CardPart(fusion, "InnerHolder02/Tab/FusionResultPrefab(Clone)");
 			CardPart<UITexture>(resultGo, "holder/MainImage");
 			CardPart(resultGo, "FusionResultTopRoot");
@@ -217,16 +211,12 @@ namespace GameHost
 		{
 			GameObject go = new GameObject("AwakeTop");
 			CardPart<UITexture>(go, "MainImage");
-			GameObject button = CardButton(go, "Button");
+			CardButton(go, "Button", go, "DoAwake");
 			CardPart(go, "Waiting");
 			CardPart<UILabel>(go, "Base/Value");
 			Awaking.AwakeController top = go.AddComponent<Awaking.AwakeController>();
-			button.GetComponent<UIButtonMessage>().target = go;
-			button.GetComponent<UIButtonMessage>().functionName = "DoAwake";
 			top.mMaterialSelectButton.AddComponent<BoxCollider>();
-			UIButtonMessage select = top.mMaterialSelectButton.AddComponent<UIButtonMessage>();
-			select.target = go;
-			select.functionName = "GoToMaterialSelect";
+			Scenes.Button(top.mMaterialSelectButton, null, go, "GoToMaterialSelect");
 			return go;
 		}
 
@@ -298,9 +288,7 @@ namespace GameHost
 			GameObject go = CardTab(null);
 			UnityEngine.Object.DestroyImmediate(go.transform.Find("Box").gameObject);
 			GameObject sell = CardPart(go, "Sell");
-			GameObject sellButton = CardButton(sell, "FixedParts/FButton");
-			sellButton.GetComponent<UIButtonMessage>().target = sell;
-			sellButton.GetComponent<UIButtonMessage>().functionName = "ShowDialog";
+			CardButton(sell, "FixedParts/FButton", sell, "ShowDialog");
 			sell.AddComponent<Sell.SellController>();
 			return go;
 		}
@@ -326,9 +314,7 @@ namespace GameHost
 			{
 				panel.mMemberCard[i] = CardPart<UITexture>(panel.gameObject, "Member" + i + "/Card");
 				panel.mMemberLv[i] = CardPart<UILabel>(panel.gameObject, "Member" + i + "/Lv/Label");
-				GameObject change = CardButton(panel.gameObject, "Member" + i + "/ChangeButton");
-				change.GetComponent<UIButtonMessage>().target = panel.gameObject;
-				change.GetComponent<UIButtonMessage>().functionName = "OnClickMemberChange_" + i;
+				CardButton(panel.gameObject, "Member" + i + "/ChangeButton", panel.gameObject, "OnClickMemberChange_" + i);
 			}
 			// the total power: its title and a sprite a digit (deeper than the scene's parts are made up)
 			TotalPowerComponent power = panel.mTotalPower;
@@ -358,9 +344,7 @@ namespace GameHost
 			// the remove button (はずす), shown first in the picker when the place holds a card
 			GameObject remove = members.mRemoveButtonObject;
 			remove.AddComponent<BoxCollider>();
-			UIButtonMessage message = remove.AddComponent<UIButtonMessage>();
-			message.target = select;
-			message.functionName = "OnClickRemove";
+			Scenes.Button(remove, null, select, "OnClickRemove");
 			CardPart<UILabel>(remove, "Label").text = "はずす";
 			remove.SetActive(false);
 			return go;

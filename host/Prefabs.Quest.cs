@@ -36,10 +36,7 @@ namespace GameHost
 			GameObject go = new GameObject("NewComerDispPrefab");
 			go.AddComponent<NewComerScript>();
 			go.AddComponent<BoxCollider>();
-			UIButtonMessage tap = go.AddComponent<UIButtonMessage>();
-			tap.target = go;
-			tap.functionName = "OnClickNewComerButton";
-			return go;
+			return Scenes.Button(go, null, go, "OnClickNewComerButton");
 		}
 
 		// the main screen's panel holder with a quest list maker a category; the makers' chapters and quests are list nodes
