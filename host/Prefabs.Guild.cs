@@ -184,6 +184,7 @@ namespace GameHost
 			Scenes.Button(thread.gameObject, null, thread.gameObject, "OnClickPanel");
 			MessagePanelComponent message = Template<MessagePanelComponent>(board, "MessagePanel");
 			message.mLabelUserName.gameObject.AddComponent<TextLinkAnchor>();
+			Scenes.Button(message.mLabelUserName.gameObject, null, message.gameObject, "OnClickShowProfile");
 			Scenes.Button(message.mBtnDelete, null, message.gameObject, "OnClickDelete");
 			ThreadListController list = board.mPanelThreadList;
 			list.parent = board;
@@ -194,6 +195,7 @@ namespace GameHost
 			detail.parent = board;
 			detail.mMessagePanelPrefab = message.gameObject;
 			detail.mLabelOwnerName.gameObject.AddComponent<TextLinkAnchor>();
+			Scenes.Button(detail.mLabelOwnerName.gameObject, null, detail.gameObject, "OnClickShowOwnerProfile");
 			Buttons(detail, "BtnPost", "OnClickPost", "BtnReload", "OnClickReload", "mBtnPagePrev", "OnClickPagerPrev", "mBtnPageNext", "OnClickPagerNext");
 			board.mPanelThreadCreate.parent = board;
 			Buttons(board.mPanelThreadCreate, "mBtnGo", "OnClickGo");

@@ -15,6 +15,7 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/Menu/BookmarkUser", BookmarkUserPanel);
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserSearch", UserSearchPanel);
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserProfile", UserProfilePanel);
+			PlayerLoop.RegisterPrefab("Panel/Menu/GreetingList", GreetingListPanel);
 			PlayerLoop.RegisterPrefab("Panel/Menu/UserData", UserDataPanel);
 			PlayerLoop.RegisterPrefab("Panel/_Menu", () => TabPanel("_Menu", MenuButtons));
 			PlayerLoop.RegisterPrefab("Panel/_Other", () => TabPanel("_Other", OtherButtons));
@@ -61,6 +62,7 @@ namespace GameHost
 			{ "ItemHolder", ITEM_LIST },
 			{ "PresentBoxHolder", PRESENT_BOX },
 			{ "UserBoardHolder", Prefabs.USER_BOARD },
+			{ "GreeHolder", "Panel/Menu/GreetingList" },
 		};
 
 		// a tab of the bottom menu: its help button, and a list of panel buttons (PanelButtonScript, OnClickSelect00)
@@ -173,8 +175,10 @@ namespace GameHost
 			// the found player's row, with its buttons
 			GameObject row = BookmarkedUserPanel();
 			row.transform.parent = c.mUserRoot.transform;
-			Button(c.mAddBtn, "Btn", row, "OnClickBtnAdd");
-			Button(c.mRemoveBtn, "Btn", row, "OnClickBtnRemove");
+			UnityEngine.Object.DestroyImmediate(c.mAddBtn);
+			UnityEngine.Object.DestroyImmediate(c.mRemoveBtn);
+			c.mAddBtn = row.transform.Find("BtnAdd").gameObject;
+			c.mRemoveBtn = row.transform.Find("BtnRemove").gameObject;
 			return root;
 		}
 
@@ -186,6 +190,15 @@ namespace GameHost
 			Button(root, "BtnComment", root, "OpenCommentDialog");
 			Button(root, "BtnGreetingList", root, "GoGreetingList");
 			Button(root, "BtnRespect", root, "GoRespect");
+			return root;
+		}
+
+		static GameObject GreetingListPanel()
+		{
+			GameObject root = new GameObject("GreetingList");
+			Greeting.GreetingListPanelController c = root.AddComponent<Greeting.GreetingListPanelController>();
+			c.mGreetedPanelPrefab = Resources.Load("Prefabs/GreetedPanel") as GameObject;
+			Button(root, "BtnBack", root, "OnClickBack");
 			return root;
 		}
 

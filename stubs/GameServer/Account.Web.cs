@@ -17,6 +17,8 @@ namespace GameServer
 		public List<string> Bookmarks = new List<string>();
 		// greetings received, newest first
 		public List<Greeting> Greetings = new List<Greeting>();
+		// the profile's comment, shown to other players
+		public string Comment = string.Empty;
 		public DateTime LastLogin = DateTime.UtcNow;
 		// the gold skulls bought with money; the rest of the count was given free
 		public int CoinsBought;

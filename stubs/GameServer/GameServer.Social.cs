@@ -92,6 +92,7 @@ namespace GameServer
 				return Error(ERR_USER_NOT_FOUND);
 			}
 			Hashtable h = UserRow(found);
+			h["comment"] = found.Comment;
 			h["bkstatus"] = r.User.Bookmarks.Contains(found.PublicId) ? "true" : "false";
 			h["bknum"] = S(r.User.Bookmarks.Count);
 			h["bknummax"] = S(r.User.BookmarkMax);

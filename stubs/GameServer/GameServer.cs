@@ -532,7 +532,7 @@ namespace GameServer
 			u["sid"] = a.Sid;
 			u["public_id"] = a.PublicId;
 			u["name"] = a.Name;
-			u["comment"] = string.Empty;
+			u["comment"] = a.Comment;
 			u["lv"] = S(mMaster.LevelForExp(a.Exp));
 			u["exp"] = S(a.Exp);
 			u["gp"] = S(a.AssetCount(3, 2));

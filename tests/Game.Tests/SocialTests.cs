@@ -10,6 +10,7 @@ namespace Game.Tests
 		const string Holder = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
 		const string List = Holder + "MenuHolder/Tab06/BookmarkUser/Contents/";
 		const string Search = Holder + "SubHolder/UserSearchHolder/UserSearch/";
+		const string Profile = "AnyoneProfileFloatPanel/";
 
 		readonly GameFixture mFixture;
 
@@ -50,9 +51,9 @@ namespace Game.Tests
 			Assert.True(GameFixture.Shown(Search + "mWarnRoot"));
 			SearchFor(friend.PublicId);
 			Assert.Equal("Friend", Label(Search + "mUserRoot/BookmarkedUserPanel/mName"));
-			mFixture.Tap(Search + "mAddBtn/Btn");
+			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnAdd");
 			mFixture.Tap("CommonDialog/Button1");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Search + "mRemoveBtn"), 300));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Search + "mUserRoot/BookmarkedUserPanel/BtnRemove"), 300));
 			Assert.Equal(new[] { friend.PublicId }, me.Bookmarks.ToArray());
 			Assert.Equal("1 / 20", Label(Search + "mBookMarkNum"));
 			mFixture.Tap("CommonDialog/Button0");
@@ -84,6 +85,66 @@ namespace Game.Tests
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(List + "mEmptyObj"), 300));
 			Assert.Empty(me.Bookmarks);
+		}
+
+		// another player's profile from the battle history: their name, level, leader and comment; a greeting written from it, then closed
+		[Fact]
+		public void AnotherPlayersProfileShowsThemAndTakesAGreeting()
+		{
+			GameServer.Account rival = mFixture.BootToMain("Rival");
+			rival.Comment = "Come at me";
+			GameServer.Account me = mFixture.BootToMain("Viewer", a => a.BattleHistory.Add(new GameServer.Account.BattleRecord { Id = 9101, EndTime = DateTime.UtcNow, Result = 1, OpponentId = rival.PublicId, Finished = true }));
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(Holder + "_Battle/BattleTopMenuControlVer103/HistoryButton");
+			mFixture.Tap(Holder + "_BattleHistory/BattleHistoryControlVer103/history_list_root/HistoryRow(Clone)/root/PlayerRow(Clone)");
+			Assert.True(GameFixture.RunUntil(() => Label(Profile + "Name") == "Rival", 300));
+			Assert.Equal("俺ランク: 1", Label(Profile + "Level"));
+			Assert.Equal("Come at me", Label(Profile + "Comment"));
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find(Profile + "Leader").GetComponent<UITexture>().mainTexture != null, 100));
+
+			mFixture.Tap(Profile + "GreetingButton");
+			Assert.True(mFixture.Host.Type("CommonDialog/Panel/GreetingDialogContent/inputText", "Nice fight"));
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => rival.Greetings.Count == 1, 300));
+			Assert.Equal(me.PublicId, rival.Greetings[0].FromPublicId);
+			mFixture.Tap("CommonDialog/Button0");
+			mFixture.Tap(Profile + "CloseButton");
+			Assert.False(GameFixture.Shown(Profile + "Name"));
+		}
+
+		// the profile's greeting list: every greeting received, newest first; its back button returns to the profile
+		[Fact]
+		public void TheGreetingListShowsEveryGreetingReceived()
+		{
+			GameServer.Account greeter = mFixture.BootToMain("Waver");
+			mFixture.BootToMain("Greeted", a => {
+				a.Greetings.Insert(0, new GameServer.Account.Greeting { FromPublicId = greeter.PublicId, Message = "Hi", Date = DateTime.UtcNow });
+				a.Greetings.Insert(0, new GameServer.Account.Greeting { FromPublicId = greeter.PublicId, Message = "Again", Date = DateTime.UtcNow });
+			});
+			Open("Menu", "Profile");
+			mFixture.Tap(Holder + "MenuHolder/Tab05/UserProfile/BtnGreetingList");
+			string list = Holder + "SubHolder/GreeHolder/GreetingList/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(list + "mListHolder/GreetedPanel(Clone)#1"), 300), GameHost.Commands.Show());
+			Assert.Equal("Again", Label(list + "mListHolder/GreetedPanel(Clone)#0/mMessage"));
+			Assert.Equal("Hi", Label(list + "mListHolder/GreetedPanel(Clone)#1/mMessage"));
+			Assert.Equal("Waver", Label(list + "mListHolder/GreetedPanel(Clone)#1/mName"));
+			mFixture.Tap(list + "BtnBack");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder + "MenuHolder/Tab05/UserProfile") && !GameFixture.Shown(list), 100), GameHost.Commands.Show());
+		}
+
+		// the Add button is the found player's; a search that then finds nobody leaves no Add or Remove button
+		[Fact]
+		public void ASearchThatFindsNobodyLeavesNoBookmarkButtons()
+		{
+			GameServer.Account found = mFixture.BootToMain("Findme");
+			mFixture.BootToMain("Looker");
+			Open("Menu", "Bookmark");
+			mFixture.Tap(List + "BtnUserSearch");
+			SearchFor(found.PublicId);
+			Assert.True(GameFixture.Shown(Search + "mUserRoot/BookmarkedUserPanel/BtnAdd"));
+			SearchFor("100000000");
+			Assert.True(GameFixture.Shown(Search + "mWarnRoot"));
+			Assert.DoesNotContain(GameHost.Commands.Find(Search).GetComponentsInChildren<UIButtonMessage>(), b => b.functionName == "OnClickBtnAdd" || b.functionName == "OnClickBtnRemove");
 		}
 
 		[Fact]
