@@ -120,6 +120,15 @@ namespace GameHost
 			}
 		}
 
+		// a resumed stage goes to the enemies' resume ("ResumeCheck"), a new one on ("ok")
+		public class ResumeBranch : FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				Fsm.Event(GameContext.instance.mIsResume ? "ResumeCheck" : "ok");
+			}
+		}
+
 		// the enemy's fall: a boss stays down for the last attack, the others are beaten out
 		public class EnemyFallWait : Wait
 		{
@@ -175,9 +184,9 @@ namespace GameHost
 				BGMStart ok Start
 				Start ok StatusRefrection
 				Start ResumeCheck ResumePoint
-				ResumePoint ok StatusRefrection
+				ResumePoint ok Walk
 				ResumePoint FALSE ResumePointAlert
-				ResumePointAlert ok StatusRefrection
+				ResumePointAlert ok Walk
 				EnemyResumePoint ok ResumePointDamageCheck
 				EnemyResumePoint IsBoss ResumePointDamageCheck
 				ResumePointDamageCheck Yes ResumePointDamageCheckWait
@@ -191,7 +200,9 @@ namespace GameHost
 				Encount ok GameMode_Start02
 				GameMode_Start02 MODE_QUEST BossCheckBefore
 				GameMode_Start02 MODE_VSBATTLE VsStart
-				VsStart ok MakeTarget
+				VsStart ok VsResumeCheck
+				VsResumeCheck ok MakeTarget
+				VsResumeCheck ResumeCheck EnemyResumePoint
 				BossCheckBefore TRUE BossEncount
 				BossCheckBefore FALSE MakeTarget
 				BossCheckBefore ResumeCheck EnemyResumePoint
@@ -205,7 +216,7 @@ namespace GameHost
 				VsEnemy ok EnemyFall
 				VsEnemy FEVER_START FeverStartEffect
 				VsEnemy ALLTARGET_DESTROY FullComboReady
-				VsEnemy VSTIME_OUT AttackPowerDisp01
+				VsEnemy VSTIME_OUT GameMode_Clear
 				VsEnemy TURN_CHANGE AttackPowerDisp01
 				VsEnemy RETIRE Retire
 				FeverStartEffect ok WaitFeverStartEffect
@@ -301,6 +312,8 @@ namespace GameHost
 			}
 			// a VS squad beaten is the win: no boss's last shot
 			fsm.GetState("AllDeadMode").AddAction(new ModeBranch());
+			// a resumed fight's squad as it was saved: the fallen cards stay down
+			fsm.GetState("VsResumeCheck").AddAction(new ResumeBranch());
 			fsm.GetState("EnemyFall").AddAction(new EnemyFallWait { Seconds = 0.5f });
 			// a squad's next card comes forward once the fallen one is out
 			fsm.GetState("FallenOut").AddAction(new FallenOut());

@@ -21,6 +21,11 @@ namespace GameHost
 				return Root(menu);
 			});
 			PlayerLoop.RegisterPrefab("QuestResult/VSResultPrefab", VsResult);
+			PlayerLoop.RegisterPrefab("QuestResult/VSResultGradeUpPrefab", () => {
+				GameObject gradeUp = new GameObject("VSResultGradeUpPrefab");
+				gradeUp.AddComponent<QuestResultLevelUpScript>();
+				return Scenes.Button(gradeUp, null, gradeUp, "OnClickButton");
+			});
 			PlayerLoop.RegisterPrefab("BattleRankingAnnounceContent", () => new GameObject("BattleRankingAnnounceContent").AddComponent<BattleRankingAnnounceDialog>().gameObject);
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerSelect", () => {
 				BattleTopControlNormalVer103 top = Panel<BattleTopControlNormalVer103>("_BattlePlayerSelect");
@@ -40,6 +45,9 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_BattlePlayerGuildHelpSelect", () => {
 				BattleTopControlGuildHelpVer103 top = Panel<BattleTopControlGuildHelpVer103>("_BattlePlayerGuildHelpSelect");
 				top.playerListOrigin = PlayerRow(top, PanelState._Stat._BattlePlayerGuildHelpStageSelect);
+				GameObject off;
+				Button(top, "NormalButton", "OnClickNormal", out top.normalButtonOn, out off);
+				Button(top, "RevengeButton", "OnClickRevenge", out top.revengeButtonOn, out top.revengeButtonOff);
 				return Digits(Faces(top));
 			});
 			foreach (PanelState._Stat stat in new[] { PanelState._Stat._BattleStageSelect, PanelState._Stat._BattlePlayerRevengeStageSelect,
@@ -78,7 +86,13 @@ namespace GameHost
 				BattleRankingHistoryControl history = Panel<BattleRankingHistoryControl>("_BattleRankingHistory");
 				history.gameObject.AddComponent<BoxCollider>();
 				history.mRankingHistoryListPrefab = Template<BattleRankingHistoryListComponent>(history, "RankingHistoryRow").gameObject;
-				history.mGradeHistoryListPrefab = Template<BattleGradeHistoryListComponent>(history, "GradeHistoryRow").gameObject;
+				BattleGradeHistoryListComponent grade = Template<BattleGradeHistoryListComponent>(history, "GradeHistoryRow");
+				grade.mLabelDateTime.text = "{0}";
+				grade.mLabelGrade.text = "{0}";
+				history.mGradeHistoryListPrefab = grade.gameObject;
+				Toggle(history.mBtnShowRanking, history.gameObject, "OnClickShowRanking");
+				Toggle(history.mBtnShowGrade, history.gameObject, "OnClickShowGrade");
+				Toggle(history.mBtnGoLatest, history.gameObject, "OnClickRankingLatest");
 				return Root(history);
 			});
 			PlayerLoop.RegisterPrefab("Panel/_BattleRankingReward", () => Root(Panel<BattleRankingRewardControl>("_BattleRankingReward")));
@@ -97,15 +111,19 @@ namespace GameHost
 			});
 		}
 
-		// the quest result prefab in VS mode: the opponent, the points and their odds, the two squads' power, each label a format
+		// the quest result prefab in VS mode: the opponent, the points and their odds, the two squads' power, each label a format;
+		// the rescue and revenge odds stand on their marks, shown only for those fights
 		static GameObject VsResult()
 		{
 			QuestResultScript result = WithFsm<QuestResultScript>("QuestResultPrefab", Fsms.QuestResult).GetComponent<QuestResultScript>();
-			string[] texts = { "VS {0}", "{0} pt", "Grade {0}", "x{0}", "Rescue x{0}", "Revenge x{0}", "+{0} pt", "{0} pt", "Next: {0} pt", "Next: {0} wins", "{0}", "{0}" };
+			string[] texts = { "VS {0}", "{0} pt", "Grade {0}", "x{0}", "Rescue x{0}", "Revenge x{0}", "{0} pt", "{0} pt", "Next: {0} pt", "Next: {0} wins", "{0}", "{0}" };
+			result.mLavelVSresque.text = "Rescue";
+			result.mLavelVSrevenge.text = "Revenge";
 			result.mLabelVS = new UILabel[texts.Length];
 			for (int i = 0; i < texts.Length; i++)
 			{
-				result.mLabelVS[i] = Scenes.Child(result.gameObject, "mLabelVS" + i).AddComponent<UILabel>();
+				GameObject parent = i == 4 ? result.mLavelVSresque.gameObject : i == 5 ? result.mLavelVSrevenge.gameObject : result.gameObject;
+				result.mLabelVS[i] = Scenes.Child(parent, "mLabelVS" + i).AddComponent<UILabel>();
 				result.mLabelVS[i].text = texts[i];
 			}
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");

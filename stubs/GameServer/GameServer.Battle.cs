@@ -472,6 +472,8 @@ namespace GameServer
 				e["texture_0"] = card["image"];
 				e["texture_1"] = card["image2"];
 				e["score"] = S(100 * (i + 1));
+				// the seconds the squad's gauge runs after a hit before it hits back
+				e["count"] = "5";
 				enemies.Add(e);
 			}
 			fight.Stage = stage;
@@ -494,7 +496,13 @@ namespace GameServer
 			Hashtable deckData = new Hashtable();
 			for (int i = 0; i < 6; i++)
 			{
-				deckData["main_card_id" + S(i)] = i < o.Deck.Count ? mMaster.Card(o.Deck[i]) : new Hashtable { { "card_mst_id", "0" } };
+				Hashtable card = i < o.Deck.Count ? mMaster.Card(o.Deck[i]) : new Hashtable { { "card_mst_id", "0" } };
+				// an owned card: the result counts its power
+				if (i < o.Deck.Count)
+				{
+					card["card_data_id"] = S(i + 1);
+				}
+				deckData["main_card_id" + S(i)] = card;
 			}
 			return deckData;
 		}
@@ -588,6 +596,7 @@ namespace GameServer
 					me.AddAsset(Master.ToInt(row[0]), Master.ToInt(row[1]), Master.ToInt(row[2]), mMaster);
 				}
 			}
+			int grade = me.BattleGrade;
 			GradeUp(me);
 			// the money the opponent's row promised for a win or a loss
 			int money = win ? fight.WinMoney : fight.LoseMoney;
@@ -597,12 +606,12 @@ namespace GameServer
 			h["battle_base_point"] = S(win ? BattleInt("win_point") : 0);
 			h["battle_point"] = S(Math.Abs(add));
 			h["add_battle_point"] = S(add);
-			h["diff_grade"] = "0";
+			h["diff_grade"] = S(me.BattleGrade - grade);
 			h["diff_grade_odds"] = "1";
-			h["revenge_odds"] = fight.RevengeId > 0 ? BattleTable["revenge_odds"] : "1";
-			h["guild_help_odds"] = fight.GuildHelpId.Length > 0 ? BattleTable["guild_help_odds"] : "1";
+			h["revenge_odds"] = fight.RevengeId > 0 ? BattleTable["revenge_odds"] : "0";
+			h["guild_help_odds"] = fight.GuildHelpId.Length > 0 ? BattleTable["guild_help_odds"] : "0";
 			h["battle_num"] = S(me.BattleEntry);
-			h["battle_num_odds"] = "1";
+			h["battle_num_odds"] = fight.RevengeId > 0 ? BattleTable["revenge_odds"] : fight.GuildHelpId.Length > 0 ? BattleTable["guild_help_odds"] : "1";
 			h["next_battle_point"] = S(fight.WinPoint);
 			h["next_battle_win_count"] = "1";
 			return h;

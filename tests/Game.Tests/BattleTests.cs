@@ -57,16 +57,7 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage: " + game.Fsm.ActiveStateName);
 			Assert.Equal(4, player.AssetCount(3, 5));
 			Assert.Equal(4, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_TICKET));
-			// a touch every 20 frames while the stage takes shots (the gun swings: each goes its own way), until the result
-			int frame = 0;
-			Assert.True(GameFixture.RunUntil(() => {
-				string state = game.Fsm.ActiveStateName;
-				if (++frame % 20 == 0 && state == "VsEnemy")
-				{
-					mFixture.Host.Touch(320, 300);
-				}
-				return state == "Result";
-			}, 9000), "no result: " + game.Fsm.ActiveStateName);
+			Assert.True(Shoot(game, () => game.Fsm.ActiveStateName == "Result", 9000), "no result: " + game.Fsm.ActiveStateName);
 			// won: the server's record of the fight, and the result shown from its answer
 			GameServer.Account.BattleRecord fight = player.BattleHistory[player.BattleHistory.Count - 1];
 			Assert.Equal(1, fight.Result);
@@ -83,6 +74,90 @@ namespace Game.Tests
 			Assert.Equal("50 pt", GameHost.Commands.Find(result + "mLabelVS7").GetComponent<UILabel>().text);
 			mFixture.Tap(result + "mButtonObj");
 			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+		}
+
+		// a touch every 20 frames (or as often as asked) while the stage takes shots (the gun swings: each goes its own way), until the condition holds
+		bool Shoot(PlayMakerFSM game, Func<bool> until, int frames, int every = 20)
+		{
+			int frame = 0;
+			return GameFixture.RunUntil(() => {
+				if (++frame % every == 0 && game.Fsm.ActiveStateName == "VsEnemy")
+				{
+					mFixture.Host.Touch(320, 300);
+				}
+				return until();
+			}, frames);
+		}
+
+		// the battle tab, the opponent of the row, the deck's start: the game screen's FSM once the stage takes shots
+		PlayMakerFSM StartFight(int row)
+		{
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "PlayerSelectButton");
+			Assert.True(UICamera.Click(Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3)[row].gameObject));
+			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => Fighting(), 600), "no fight");
+			return GameHost.Commands.Find("BB/mGameScreen").GetComponent<PlayMakerFSM>();
+		}
+
+		const string RESULT = "BB/mGameScreen/QuestResultPrefab(Clone)/";
+
+		// the battle points of the players these fights make: far from the server's own players that other fights pick by their points
+		const int FAR = 2300;
+
+		// the result's label once the result waits for its button
+		static string ResultLabel(string path)
+		{
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(RESULT + "mButtonObj")
+				&& GameHost.Commands.Find(RESULT + "mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait", 3000), "no result screen");
+			return GameHost.Commands.Find(RESULT + path).GetComponent<UILabel>().text;
+		}
+
+		// the fifth win takes a Rookie past 100 points up a grade: the grade up shows its grade, a tap on it goes on to the result's button and back
+		[Fact]
+		public void AWinThatRaisesTheGradeGoesOnFromItsResult()
+		{
+			GameServer.Account player = mFixture.BootToMain("Gen", a => {
+				a.BattlePoint = FAR;
+				a.BattleWin = 4;
+			});
+			PlayMakerFSM game = StartFight(1);
+			string gradeUp = "BB/mGameScreen/mEffectHolder/VSResultGradeUpPrefab(Clone)";
+			Assert.True(Shoot(game, () => GameFixture.Shown(gradeUp), 9000), "no grade up: " + game.Fsm.ActiveStateName);
+			Assert.Equal(2, player.BattleGrade);
+			Assert.Equal("Brawler", GameHost.Commands.Find(gradeUp).GetComponent<QuestResultLevelUpScript>().mLabelRank.text);
+			mFixture.Tap(gradeUp);
+			Assert.Equal("Grade ＋1", ResultLabel("mLabelVS2"));
+			mFixture.Tap(RESULT + "mButtonObj");
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find("BB").GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+		}
+
+		// no shot at all: at 0:00 the fight ends as a time-up, lost on the server, its points taken off on the result
+		[Fact]
+		public void AFightLeftToRunOutOfTimeEndsAsATimeUp()
+		{
+			GameServer.Account player = mFixture.BootToMain("Koji", a => a.BattlePoint = FAR);
+			PlayMakerFSM game = StartFight(1);
+			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "Result", 19000), "no end: " + game.Fsm.ActiveStateName);
+			Assert.Equal(StageID.ClearState._BATTLE_TIME_OVER, GameContext.instance.mClearState);
+			Assert.Equal(2, player.BattleHistory[player.BattleHistory.Count - 1].Result);
+			Assert.True(player.BattlePoint < FAR);
+			Assert.Equal(player.BattlePoint - FAR + " pt", ResultLabel("mLabelVS6"));
+		}
+
+		// a normal fight won: no revenge or rescue mark, the grade unchanged, the points won, the player's and the opponent's power as the list showed it
+		[Fact]
+		public void TheResultShowsTheFightsOwnMarksPointsAndPowers()
+		{
+			GameServer.Account player = mFixture.BootToMain("Taka", a => a.BattlePoint = FAR);
+			Assert.True(Shoot(StartFight(1), () => GameFixture.Shown(RESULT + "mButtonObj"), 9000), "no result");
+			Assert.Equal(player.BattlePoint - FAR + " pt", ResultLabel("mLabelVS6"));
+			Assert.Equal("Grade ±0", ResultLabel("mLabelVS2"));
+			Assert.False(GameFixture.Shown(RESULT + "mLavelVSrevenge"));
+			Assert.False(GameFixture.Shown(RESULT + "mLavelVSresque"));
+			Assert.Equal(GameContext.instance.mBattleOpponentData.PlayerData.TotalPower.ToString(), ResultLabel("mLabelVS11"));
+			Assert.NotEqual("0", ResultLabel("mLabelVS10"));
 		}
 
 		// the tutorial's second stage played, then a VS battle before the tutorial's end: the battle's result is the only one, from the server's end
@@ -162,7 +237,7 @@ namespace Game.Tests
 			Assert.Equal(PanelState._Stat._BattlePlayerRevengeStageSelect, rows[0].jump_button.mJumpStat);
 		}
 
-		// a guild mate's defence lost: the guild help list offers its opponent to the player of the same guild
+		// a guild mate's defence lost: the guild help list offers its opponent to the player of the same guild, and leads back to the normal list
 		[Fact]
 		public void TheGuildHelpButtonListsTheFightsAGuildMateLost()
 		{
@@ -179,6 +254,10 @@ namespace Game.Tests
 				mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/GuildHelpButton");
 				BattlePlayerListVer103[] rows = Rows(Shown<BattleTopControlGuildHelpVer103>().playerListRoot, 1);
 				Assert.Equal("Saki", rows[0].nameLabel.text);
+				// its normal button leads back to the normal list
+				mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerGuildHelpSelect/BattleTopControlGuildHelpVer103/NormalButton");
+				Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103")
+					&& !GameFixture.Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerGuildHelpSelect"), 300));
 			}
 			finally
 			{
@@ -187,29 +266,37 @@ namespace Game.Tests
 			}
 		}
 
-		// a fight broken off: the device started again offers the resume, and the fight goes on against the same squad without a ticket spent again
+		// a fight broken off once the first of Goro's three cards is down and a hit taken: the device started again offers the resume,
+		// and the fight goes on against the same squad with that card still down and the life it had, without a ticket spent again
 		[Fact]
 		public void AFightBrokenOffIsResumedAfterARestart()
 		{
-			GameServer.Account player = mFixture.BootToMain("Toru");
-			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
-			mFixture.Tap(MENU + "PlayerSelectButton");
-			Rows(Shown<BattleTopControlNormalVer103>().playerListRoot, 3);
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattlePlayerSelect/BattleTopControlNormalVer103/playerListRoot/PlayerRow(Clone)#1");
-			Tap(Shown<BattleDeckSelectControl>(), "DecideButton");
-			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
-			Assert.True(GameFixture.RunUntil(() => Fighting(), 600), "no fight");
-			string opponent = player.CurrentFight.OpponentId;
+			GameServer.Account player = mFixture.BootToMain("Toru", a => a.BattlePoint = 330);
+			PlayMakerFSM game = StartFight(0);
+			PlayerStat stat = GameContext.instance.mPlayerStat;
+			Assert.True(Shoot(game, () => Enemies().isEnemyDead(0) && Fighting(), 9000), "no card down: " + game.Fsm.ActiveStateName);
+			// a shot now and then, slower than the squad's gauge: the squad hits back
+			Assert.True(Shoot(game, () => stat.Life < stat.BaseLife && Fighting(), 9000, 200), "no hit: " + game.Fsm.ActiveStateName);
+			float life = stat.Life;
+			float baseLife = stat.BaseLife;
+			int front = Enemies().mFrontEnemyID;
 			int tickets = player.AssetCount(3, 5);
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => Fighting(), 3000), "not resumed");
-			Assert.True(GameContext.instance.mIsResume);
 			Assert.Equal(StageID.MODE.MODE_VS_BATTLE, GameContext.instance.getGameMode());
-			Assert.Equal(opponent, player.CurrentFight.OpponentId);
+			Assert.Equal("900000003", player.CurrentFight.OpponentId);
+			Assert.True(Enemies().isEnemyDead(0));
+			Assert.Equal(front, Enemies().mFrontEnemyID);
+			Assert.Equal(life + "/" + baseLife, GameContext.instance.mPlayerStat.Life + "/" + GameContext.instance.mPlayerStat.BaseLife);
 			Assert.Equal(tickets, player.AssetCount(3, 5));
+		}
+
+		static EnemyControllerScript Enemies()
+		{
+			return GameContext.instance.getGameControllerScript().getEnemyControllerScript();
 		}
 
 		static bool Fighting()
@@ -277,6 +364,25 @@ namespace Game.Tests
 			Assert.Equal(ranking.mLabelOrder.text, ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>()[Array.IndexOf(RankingNames(ranking), "Aki")].mLabelOrder.text);
 		}
 
+		// the ranking's history: its grade button lists the grades reached, its ranking button the weeks, its latest button opens last week's ranking
+		[Fact]
+		public void TheRankingHistorysButtonsSwitchItsLists()
+		{
+			mFixture.BootToMain("Yuki", a => a.GradeHistory.Add(new System.Collections.Generic.KeyValuePair<DateTime, int>(DateTime.UtcNow, 2)));
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "RankingButton");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattleRanking/BattleRankingTopControl/HistoryButton");
+			BattleRankingHistoryControl history = Shown<BattleRankingHistoryControl>();
+			Assert.True(GameFixture.RunUntil(() => history.mListHolderRanking.activeSelf, 300));
+			Assert.True(UICamera.Click(history.mBtnShowGrade.gameObject));
+			Assert.True(history.mListHolderGrade.activeSelf && !history.mListHolderRanking.activeSelf);
+			Assert.Equal("Brawler", history.mListHolderGrade.GetComponentInChildren<BattleGradeHistoryListComponent>().mLabelGrade.text);
+			Assert.True(UICamera.Click(history.mBtnShowRanking.gameObject));
+			Assert.True(history.mListHolderRanking.activeSelf);
+			Assert.True(UICamera.Click(history.mBtnGoLatest.gameObject));
+			Assert.NotNull(Shown<BattleRankingLatestControl>());
+		}
+
 		static string[] RankingNames(BattleRankingTopControl ranking)
 		{
 			return Array.ConvertAll(ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text);
@@ -316,8 +422,9 @@ namespace Game.Tests
 			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
 			int tickets = player.AssetCount(3, 5);
 			Assert.True(UICamera.Click(ticket.mBtnItemExchange.gameObject));
-			// the question opens
+			// the question opens: the item and the medals before and after
 			PlayerLoop.RunFrames(30);
+			Assert.Equal("Exchange medals for Battle ticket?\nMedals: 3 -> 1", CommonDialog.GetInstance().contensLabel.text);
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().getID() == 26, 300));
 			Assert.Equal(1, player.AssetCount(3, 8));

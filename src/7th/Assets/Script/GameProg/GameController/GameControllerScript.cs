@@ -1019,6 +1019,7 @@ public class GameControllerScript : ActionBase {
 		if ( isTimeOut )
 		{
 			this.isShootOk = false;
+			GameContext.instance.mClearState = StageID.ClearState._BATTLE_TIME_OVER;
 			Fsm.Event( "VSTIME_OUT" );
 		}
 		else if ( this.mSequencePause )
