@@ -404,8 +404,8 @@ namespace GameHost
 		}
 	}
 
-	// Opens a step of the card holder that the main screen's panel holder keeps (made once, as the scene held it):
-	// at once on a screen of its own, or on a tap of the panel button it sits on.
+	// Opens a step of the card holder that the main screen's panel holder keeps, made anew each visit as the scene makes these screens
+	// (their code reads the player's cards when they wake and start): at once on a screen of its own, or on a tap of the panel button it sits on.
 	public class CardHolderOpener : MonoBehaviour
 	{
 		public string mTab;
@@ -413,14 +413,15 @@ namespace GameHost
 		void Start()
 		{
 			PanelHolderScript holder = GameContext.instance.getMainScreenScript().mPanelHolderScript;
-			Transform cards = holder.transform.Find("CardHolder");
-			if (cards == null)
+			Transform old = holder.transform.Find("CardHolder");
+			if (old != null)
 			{
-				GameObject made = Instantiate(Resources.Load("Panel/CardHolder") as GameObject) as GameObject;
-				made.name = "CardHolder";
-				made.transform.parent = holder.transform;
-				cards = made.transform;
+				DestroyImmediate(old.gameObject);
 			}
+			GameObject made = Instantiate(Resources.Load("Panel/CardHolder") as GameObject) as GameObject;
+			made.name = "CardHolder";
+			made.transform.parent = holder.transform;
+			Transform cards = made.transform;
 			PanelButtonScript button = GetComponent<PanelButtonScript>();
 			if (button != null)
 			{

@@ -59,28 +59,98 @@ namespace Game.Tests
 			string second = a.AddCard("1003", mFixture.Server.Master).Id.ToString();
 			Sync(a);
 			int money = mFixture.Server.MoneyOf(a);
-			CardMenu();
-			mFixture.Tap(Holder_ + "_Card/Menu/PowerUpButton");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)"), 300));
-			Pick(baseId);
-			string top = Holder_ + "CardHolder/Tab01/InnerHolder00/Tab/";
-			mFixture.Tap(top + "mMaterialCharBox/CharaPanel(Clone)#0/mUIBM");
-			string materials = Holder_ + "CardHolder/Tab01/InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)/";
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(materials + "DecideButton"), 300));
-			Transform picker = GameHost.Commands.Find(materials).transform;
-			Pick(first, picker);
-			Pick(second, picker);
-			mFixture.Tap(materials + "DecideButton");
-			mFixture.Tap(top + "FusionTopPrefab(Clone)/FusionButton");
+			PowerUp(baseId, first, second);
+			mFixture.Tap(Top_ + "FusionTopPrefab(Clone)/FusionButton");
 			mFixture.Tap("CommonDialog/Button1");
 			Assert.True(GameFixture.RunUntil(() => a.FindCard(first) == null && a.FindCard(second) == null, 300));
 			Assert.True(mFixture.Server.MoneyOf(a) < money);
 			Assert.Equal(mFixture.Server.MoneyOf(a), GameContext.instance.mPlayerData.Gp);
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/InnerHolder02/Tab/FusionResultPrefab(Clone)"), 300));
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Result_), 300));
 			PlayerLoop.RunFrames(200);
 			_Card.CardData fused = Card(baseId);
 			Assert.True(fused.mLevel > 1);
 			Assert.Equal(mFixture.Server.CardLevel(a.FindCard(baseId).Exp), fused.mLevel);
+		}
+
+		const string Top_ = Holder_ + "CardHolder/Tab01/InnerHolder00/Tab/";
+		const string Result_ = Holder_ + "CardHolder/Tab01/InnerHolder02/Tab/FusionResultPrefab(Clone)/";
+
+		// from the card tab: the power-up and its base; the top shows
+		void PowerUpBase(string baseId)
+		{
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/PowerUpButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)"), 300));
+			Pick(baseId);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Top_ + "FusionTopPrefab(Clone)/FusionButton"), 300));
+		}
+
+		// the base, then the materials marked on the material step; the top shows them
+		void PowerUp(string baseId, params string[] materials)
+		{
+			PowerUpBase(baseId);
+			mFixture.Tap(Top_ + "mMaterialCharBox/CharaPanel(Clone)#0/mUIBM");
+			string select = Holder_ + "CardHolder/Tab01/InnerHolder01/Tab/FusionMaterialSelectPrefab(Clone)/";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(select + "DecideButton"), 300));
+			foreach (string id in materials)
+			{
+				Pick(id, GameHost.Commands.Find(select).transform);
+			}
+			mFixture.Tap(select + "DecideButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Top_ + "FusionTopPrefab(Clone)/FusionButton"), 300));
+		}
+
+		static string Text(string path)
+		{
+			return GameHost.Commands.Find(path).GetComponent<UILabel>().text;
+		}
+
+		// a second power-up in the same run: the base list without the cards used up, the top with the base as it is now and the price
+		// the confirmation states and the server takes, the result from the base before this fusion to its new level
+		[Fact]
+		public void ASecondFusionInTheSameRunShowsTheCardsAsTheyAreNow()
+		{
+			GameServer.Account a = Main();
+			mFixture.Server.AddMoney(a, 10000);
+			string[] ids = new[] { "1001", "1001", "1003", "1004", "1002" }.Select(m => a.AddCard(m, mFixture.Server.Master).Id.ToString()).ToArray();
+			Sync(a);
+			PowerUp(ids[0], ids[1], ids[2]);
+			mFixture.Tap(Top_ + "FusionTopPrefab(Clone)/FusionButton");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Result_), 300));
+			PlayerLoop.RunFrames(200);
+			_Card.CardData before = Card(ids[0]);
+			int money = mFixture.Server.MoneyOf(a);
+			PowerUp(ids[0], ids[3], ids[4]);
+			string[] offered = GameHost.Commands.Find(Holder_ + "CardHolder/Tab01/CharaSelector(Clone)").GetComponentsInChildren<Fusion.CharaPanelController>()
+				.Where(p => p.GetCardData() != null).Select(p => p.GetCardData().mUniqueID).ToArray();
+			Assert.Contains(ids[0], offered);
+			Assert.DoesNotContain(ids[1], offered);
+			Assert.Equal("Lv." + before.mLevel + "/" + before.mMaxLevel, Text(Top_ + "mLevelLabel"));
+			string price = Text(Top_ + "mPriceValueLabel");
+			mFixture.Tap(Top_ + "FusionTopPrefab(Clone)/FusionButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			Assert.Contains("Price: " + price + " zeni", CommonDialog.GetInstance().contensLabel.text);
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Result_), 300));
+			PlayerLoop.RunFrames(200);
+			Assert.Equal(money - int.Parse(price), mFixture.Server.MoneyOf(a));
+			Assert.Equal(before.mHitPoint.ToString(), Text(Result_ + "mHPValueLabel"));
+			Assert.Equal(Card(ids[0]).mLevel + "/" + before.mMaxLevel, Text(Result_ + "mLevelLabel"));
+			Assert.True(Card(ids[0]).mLevel > before.mLevel);
+		}
+
+		// a base chosen, then my page from the bottom menu: no step of the power-up stays on under it
+		[Fact]
+		public void APowerUpLeftForMyPageLeavesNothingOfItShown()
+		{
+			GameServer.Account a = Main();
+			string baseId = a.AddCard("1001", mFixture.Server.Master).Id.ToString();
+			Sync(a);
+			PowerUpBase(baseId);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMyPage");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MyPage"), 300));
+			Assert.False(GameFixture.Shown(Holder_ + "CardHolder/Tab01"));
 		}
 
 		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";
@@ -102,24 +172,56 @@ namespace Game.Tests
 			string materialId = a.AddCard("1011", mFixture.Server.Master).Id.ToString();
 			Sync(a);
 			int money = mFixture.Server.MoneyOf(a);
-			CardMenu();
-			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
-			string tab = Holder_ + "CardHolder/Tab02/";
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "CharaSelector(Clone)"), 300));
-			Pick(baseId);
-			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/mMaterialSelectButton");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder01/Tab/CharaSelector(Clone)"), 300));
-			Pick(materialId, GameHost.Commands.Find(tab + "InnerHolder01/Tab").transform);
-			mFixture.Tap(tab + "InnerHolder00/Tab/AwakeTop/Button");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue"), 300));
-			PlayerLoop.RunFrames(2);
+			Awake(baseId, materialId);
 			_Card.CardData awaked = GameContext.instance.mCardData.Single(c => c.mCardID == 1012);
 			Assert.Null(Card(baseId));
 			Assert.Null(Card(materialId));
 			Assert.Equal(money - 1000, mFixture.Server.MoneyOf(a));
 			Assert.Equal(money - 1000, GameContext.instance.mPlayerData.Gp);
 			Assert.Equal(awaked.mUniqueID, a.Cards.Single(c => c.MstId == "1012").Id.ToString());
-			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, GameHost.Commands.Find(tab + "InnerHolder02/Tab/AwakeResult/Box/NewValue").GetComponent<UILabel>().text);
+			Assert.StartsWith(awaked.mLevel + "/" + awaked.mMaxLevel + "\n" + awaked.mHitPoint, Text(Awake_ + "InnerHolder02/Tab/AwakeResult/Box/NewValue"));
+		}
+
+		const string Awake_ = Holder_ + "CardHolder/Tab02/";
+
+		// from the card tab: the awakening of the base with the material, up to its result
+		void Awake(string baseId, string materialId)
+		{
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Awake_ + "CharaSelector(Clone)"), 300));
+			Pick(baseId);
+			mFixture.Tap(Awake_ + "InnerHolder00/Tab/AwakeTop/mMaterialSelectButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Awake_ + "InnerHolder01/Tab/CharaSelector(Clone)"), 300));
+			Pick(materialId, GameHost.Commands.Find(Awake_ + "InnerHolder01/Tab").transform);
+			mFixture.Tap(Awake_ + "InnerHolder00/Tab/AwakeTop/Button");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Awake_ + "InnerHolder02/Tab/AwakeResult/Box/NewValue"), 300));
+			PlayerLoop.RunFrames(2);
+		}
+
+		// two pairs of the same card awakened one after the other in the same run: each from the lists as they are, both awakened
+		[Fact]
+		public void TwoAwakeningsInTheSameRunBothSucceed()
+		{
+			GameServer.Account a = Main();
+			mFixture.Server.AddMoney(a, 2000);
+			string[] ids = Enumerable.Range(0, 4).Select(i => a.AddCard("1011", mFixture.Server.Master).Id.ToString()).ToArray();
+			Sync(a);
+			Awake(ids[0], ids[1]);
+			Awake(ids[2], ids[3]);
+			Assert.Equal(2, a.Cards.Count(c => c.MstId == "1012"));
+			Assert.Empty(a.Cards.Where(c => c.MstId == "1011"));
+			Assert.Equal(2, GameContext.instance.mCardData.Count(c => c.mCardID == 1012));
+		}
+
+		// the awakening with no two of the same card: its dialog says so
+		[Fact]
+		public void AwakeningWithNoPairSaysSo()
+		{
+			Main();
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/AwakeButton");
+			Assert.Equal("No card can awaken yet: awakening needs two of the same card.", mFixture.DialogText());
 		}
 
 		// a box of two pages: the next page, then the cards sorted by rarity from the tab's sort button

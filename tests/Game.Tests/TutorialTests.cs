@@ -249,6 +249,8 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => me.TutorialEnd == 1));
 			Assert.True(GameFixture.RunUntil(() => howTo == null));
 			Assert.Equal("MainScreen", SceneState());
+			// nothing of the power-up stays on under my page
+			Assert.False(GameFixture.Shown(Holder_ + "CardHolder/Tab01"));
 		}
 
 		bool ReportDoneOrSummary(ref TutorialSummaryScript summary)

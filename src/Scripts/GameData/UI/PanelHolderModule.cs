@@ -13,6 +13,7 @@ public class PanelHolderModule : MonoBehaviour
 		public PanelState._Stat mStat;
 		public GameObject mObject;
 		public bool mOwned;
+		public List<GameObject> mShown = new List<GameObject>();
 	}
 
 	protected Entry mCurrent;
@@ -199,16 +200,34 @@ public class PanelHolderModule : MonoBehaviour
 				mCurrent.mObject.SetActive(false);
 			}
 		}
+		// the parents that showing the part switched on go off with it
+		foreach (GameObject shown in mCurrent.mShown)
+		{
+			if (shown != null)
+			{
+				shown.SetActive(false);
+			}
+		}
 		mCurrent = null;
 	}
 
 	void show(Entry e)
 	{
+		// a part shown over the one before without leaving it takes that one along when it leaves
+		if (mCurrent != null && !mCurrent.mOwned)
+		{
+			e.mShown.Add(mCurrent.mObject);
+			e.mShown.AddRange(mCurrent.mShown);
+		}
 		mCurrent = e;
 		if (e.mObject != null)
 		{
 			for (Transform t = e.mObject.transform; t != null && t != transform; t = t.parent)
 			{
+				if (!t.gameObject.activeSelf)
+				{
+					e.mShown.Add(t.gameObject);
+				}
 				t.gameObject.SetActive(true);
 			}
 		}
