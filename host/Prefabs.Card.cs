@@ -196,6 +196,7 @@ namespace GameHost
 				}
 				tab.gameObject.SetActive(false);
 			}
+			go.SetActive(false);
 			return go;
 		}
 

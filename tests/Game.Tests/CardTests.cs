@@ -150,7 +150,7 @@ namespace Game.Tests
 			PowerUpBase(baseId);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonMyPage");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MyPage"), 300));
-			Assert.False(GameFixture.Shown(Holder_ + "CardHolder/Tab01"));
+			Assert.False(GameFixture.Shown(Holder_ + "CardHolder"));
 		}
 
 		const string Holder_ = "BB/mMainScreen/PanelHolderPrefab(Clone)/";

@@ -250,7 +250,7 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => howTo == null));
 			Assert.Equal("MainScreen", SceneState());
 			// nothing of the power-up stays on under my page
-			Assert.False(GameFixture.Shown(Holder_ + "CardHolder/Tab01"));
+			Assert.False(GameFixture.Shown(Holder_ + "CardHolder"));
 		}
 
 		bool ReportDoneOrSummary(ref TutorialSummaryScript summary)
