@@ -183,7 +183,7 @@ namespace GameHost
 			return true;
 		}
 
-		// the active objects of the scene with their labels' text and sprites' names, and the open web page's links
+		// the active objects of the scene with their labels' text and sprites' names, and the open web page's text and links
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -198,6 +198,10 @@ namespace GameHost
 			if (view != null)
 			{
 				sb.AppendLine("web page " + view.Url + " (" + view.Status + ")");
+				foreach (string text in view.Text.Split('\n'))
+				{
+					sb.AppendLine("  " + text);
+				}
 				for (int i = 0; i < view.Links.Count; i++)
 				{
 					sb.AppendLine("  [" + i + "] " + view.Links[i].text + " -> " + view.Links[i].href);

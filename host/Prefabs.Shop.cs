@@ -239,6 +239,8 @@ namespace GameHost
 			Presentbox.PresentItemComponent c = go.AddComponent<Presentbox.PresentItemComponent>();
 			Drop(c, "parent");
 			c.mCheckBoxOn.gameObject.AddComponent<TweenScale>();
+			// the mark sits in its box, which a received present's row hides
+			c.mCheckBoxOn.transform.parent = Child(go, "CheckBox").transform;
 			return go;
 		}
 	}

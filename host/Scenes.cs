@@ -43,6 +43,10 @@ namespace GameHost
 			Button(boot.titleRoot, "TakeOverButton", root, "TakeOverClick");
 			Button(boot.acceptablePolicyButton.gameObject, "PolicyButton", root, "AcceptablePolicyClick");
 			Button(boot.takeOverRoot, "ReturnButton", root, "TakeOverReturnClick");
+			// the slide between the title and the take-over screen tells the boot script when it has played
+			boot.takeOverFrontTween.enabled = false;
+			boot.takeOverFrontTween.eventReceiver = root;
+			boot.takeOverFrontTween.callWhenFinished = "TitleToTakeOverMoveAnimEnd";
 			NameEntry.NameEntryController entry = boot.mInputNamePanel;
 			UIInput input = entry.GetComponentInChildren<UIInput>(true);
 			input.label = entry.transform.Find("mName").GetComponent<UILabel>();

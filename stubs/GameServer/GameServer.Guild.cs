@@ -491,13 +491,13 @@ namespace GameServer
 			{
 				h["respect_status"] = S((int)AnyoneGuildData.RespectState.NOT_EXIST_GUILD);
 			}
-			else if (gp <= 0 || r.User.AssetCount(3, 2) < gp)
+			else if (gp <= 0 || MoneyOf(r.User) < gp)
 			{
 				h["respect_status"] = "gp";
 			}
 			else
 			{
-				r.User.AddAsset(3, 2, -gp, mMaster);
+				AddMoney(r.User, -gp);
 				g.Gp += gp;
 			}
 			h["user_data"] = UserData(r.User);

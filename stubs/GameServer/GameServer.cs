@@ -429,6 +429,7 @@ namespace GameServer
 			a.Uuid = NewToken();
 			a.Sid = NewToken();
 			a.PublicId = (100000000 + a.UserId * 7919).ToString(CultureInfo.InvariantCulture);
+			a.TakeOverId = "T" + a.PublicId;
 			mAccounts[a.UserId] = a;
 			mByUuid[a.Uuid] = a.UserId;
 			mBySid[a.Sid] = a.UserId;
@@ -535,7 +536,7 @@ namespace GameServer
 			u["comment"] = string.Empty;
 			u["lv"] = S(mMaster.LevelForExp(a.Exp));
 			u["exp"] = S(a.Exp);
-			u["gp"] = S(a.AssetCount(3, 2));
+			u["gp"] = S(MoneyOf(a));
 			u["local_region_id"] = S(a.RegionId < 0 ? 0 : a.RegionId);
 			u["local_region_name"] = a.RegionId < 0 ? string.Empty : mMaster.RegionName(a.RegionId);
 			u["stamina"] = S(stamina);
@@ -562,7 +563,7 @@ namespace GameServer
 			u["bookmark_num"] = S(a.Bookmarks.Count);
 			u["bookmark_num_max"] = S(a.BookmarkMax);
 			u["take_over_id"] = a.TakeOverId ?? string.Empty;
-			u["take_over_limit_date"] = a.TakeOverId == null ? string.Empty : JstText(a.TakeOverLimit);
+			u["take_over_limit_date"] = a.TakeOverPassword == null ? string.Empty : JstText(a.TakeOverLimit);
 			u["purchase_enable"] = "1";
 			u["ban"] = "0";
 			u["ban_message"] = string.Empty;
@@ -802,10 +803,6 @@ namespace GameServer
 			if (string.IsNullOrEmpty(password))
 			{
 				return Error("5");
-			}
-			if (r.User.TakeOverId == null)
-			{
-				r.User.TakeOverId = "T" + r.User.PublicId;
 			}
 			r.User.TakeOverPassword = password;
 			r.User.TakeOverLimit = DateTime.UtcNow.AddDays(mMaster.GameInt("take_over_days"));

@@ -21,6 +21,7 @@ public class NativeWebView
 	static readonly Regex sField = new Regex("<input\\b(?![^>]*type\\s*=\\s*\"?submit)[^>]*\\bname\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
 	static readonly Regex sTag = new Regex("<[^>]*>");
 	static readonly Regex sSpace = new Regex("\\s+");
+	static readonly Regex sBreak = new Regex("<(?:br|/p|/h\\d|/li|/div|/tr|/form|/title)\\b[^>]*>", RegexOptions.IgnoreCase);
 	static NativeWebView sCurrent;
 
 	readonly List<(string text, string href)> mLinks = new List<(string text, string href)>();
@@ -77,6 +78,30 @@ public class NativeWebView
 	public List<(string text, string href)> Links
 	{
 		get { return mLinks; }
+	}
+
+	// the page's text as it reads: its words without the tags, a line for each paragraph, heading or line break
+	public string Text
+	{
+		get
+		{
+			int body = mHtml.IndexOf("<body", StringComparison.OrdinalIgnoreCase);
+			List<string> lines = new List<string>();
+			foreach (string part in sBreak.Replace(sSpace.Replace(body < 0 ? mHtml : mHtml.Substring(body), " "), "\n").Split('\n'))
+			{
+				string line = Plain(part);
+				if (line.Length > 0)
+				{
+					lines.Add(line);
+				}
+			}
+			return string.Join("\n", lines);
+		}
+	}
+
+	static string Plain(string html)
+	{
+		return sSpace.Replace(WebUtility.HtmlDecode(sTag.Replace(html, " ")), " ").Trim();
 	}
 
 	public void Load(string url)
@@ -209,8 +234,7 @@ public class NativeWebView
 				continue;
 			}
 			string href = h.Groups[1].Success ? h.Groups[1].Value : h.Groups[2].Success ? h.Groups[2].Value : h.Groups[3].Value;
-			string text = sSpace.Replace(WebUtility.HtmlDecode(sTag.Replace(a.Groups[2].Value, " ")), " ").Trim();
-			mLinks.Add((text, WebUtility.HtmlDecode(href)));
+			mLinks.Add((Plain(a.Groups[2].Value), WebUtility.HtmlDecode(href)));
 		}
 	}
 }

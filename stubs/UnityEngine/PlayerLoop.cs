@@ -567,6 +567,8 @@ namespace UnityEngine
 		{
 			WaitForRequests();
 			Input.BeginFrame();
+			// a tap between frames came in the frame before: what it destroyed is gone before the new objects start
+			DestroyDue();
 			if (sPendingScene != null)
 			{
 				string scene = sPendingScene;
@@ -670,6 +672,15 @@ namespace UnityEngine
 				c.Step();
 			}
 
+			DestroyDue();
+
+			Input.EndFrame();
+			Time.Advance();
+		}
+
+		// the objects whose destruction is due end with the frame that asked for it
+		static void DestroyDue()
+		{
 			foreach (PendingDestroy p in sDestroyQueue.ToArray())
 			{
 				if (p.Due <= Time.sTime)
@@ -678,9 +689,6 @@ namespace UnityEngine
 					DestroyNow(p.Target);
 				}
 			}
-
-			Input.EndFrame();
-			Time.Advance();
 		}
 
 		static void RunPhase(string method)

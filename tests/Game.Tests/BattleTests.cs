@@ -42,7 +42,7 @@ namespace Game.Tests
 			GameServer.Account player = mFixture.BootToMain("Ken");
 			// 230 points: the server's own Saki (150) and Goro (320, three cards) are offered first
 			player.BattlePoint = 230;
-			int money = player.AssetCount(3, 2);
+			int money = mFixture.Server.MoneyOf(player);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			Assert.True(GameFixture.RunUntil(() => GameContext.instance.mBattleSystemData != null, 300));
 			Assert.Equal("5", Shown<BattleTopMenuControlVer103>().battleTiketNumLabel.text);
@@ -75,7 +75,7 @@ namespace Game.Tests
 			Assert.Equal(50, points);
 			Assert.Equal(230 + points, player.BattlePoint);
 			Assert.Equal(3, player.AssetCount(3, 8));
-			Assert.Equal(money + 200, player.AssetCount(3, 2));
+			Assert.Equal(money + 200, mFixture.Server.MoneyOf(player));
 			string result = "BB/mGameScreen/QuestResultPrefab(Clone)/";
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(result + "mButtonObj")
 				&& GameHost.Commands.Find(result + "mButtonObj").transform.parent.GetComponent<PlayMakerFSM>().Fsm.ActiveStateName == "ButtonWait", 3000), "no result screen");

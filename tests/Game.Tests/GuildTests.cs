@@ -141,7 +141,7 @@ namespace Game.Tests
 		public void TheGuildPlateRespectsCampaignsAndCloses()
 		{
 			GameServer.Account me = LoggedIn();
-			me.AddAsset(3, 2, 5000, mFixture.Server.Master);
+			mFixture.Server.AddMoney(me, 5000);
 			GuildTop();
 			WebLink("Guild: Lazy Cats");
 			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));

@@ -54,7 +54,7 @@ namespace Game.Tests
 			// ten short of rank 2; its commercial seen already
 			player.Exp = 20;
 			player.ScenesSeen.Add("1");
-			int money = player.AssetCount(3, 2);
+			int money = mFixture.Server.MoneyOf(player);
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
 			Assert.Equal("3", GameHost.Commands.Find("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0/mLabelStamina").GetComponent<UILabel>().text);
@@ -72,7 +72,7 @@ namespace Game.Tests
 			Assert.True(coins > 0);
 			int zeni = GameContext.instance.mQuestEndData.GetZeni;
 			Assert.Equal(500 + coins + 10, zeni);
-			Assert.Equal(money + zeni, player.AssetCount(3, 2));
+			Assert.Equal(money + zeni, mFixture.Server.MoneyOf(player));
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
 			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
