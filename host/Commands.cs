@@ -5,6 +5,7 @@ using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace GameHost
@@ -20,9 +21,10 @@ namespace GameHost
 			mOut = output;
 		}
 
-		// runs one line; false when it asks to quit
+		// runs one line; false when it asks to quit. A "#" that starts a word begins a comment to the end of the line
 		public bool Run(string line)
 		{
+			line = Regex.Replace(line, "(^|\\s)#.*", string.Empty);
 			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
 			{

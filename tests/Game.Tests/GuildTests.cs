@@ -161,6 +161,23 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => !GuildProfile.GetInstance().IsShow() && NativeWebView.Current != null && NativeWebView.Current.Visible));
 		}
 
+		// a player with less GP than the smallest campaign leaves the campaign dialog by its close and by the back key
+		[Fact]
+		public void APlayerShortOfGpLeavesTheCampaignDialog()
+		{
+			mFixture.BootToMain("Guild" + (++sPlayers), a => mFixture.Server.AddMoney(a, 500 - mFixture.Server.MoneyOf(a)));
+			GuildTop();
+			WebLink("Guild: Lazy Cats");
+			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
+			Tap("GuildProfile/campaButton");
+			Press(153, 2);
+			Assert.False(CommonDialog.IsShowDialog());
+			Tap("GuildProfile/campaButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			mFixture.Host.Back();
+			Assert.False(CommonDialog.IsShowDialog());
+		}
+
 		// this device started again, through the login report into the main screen
 		void Resume(string device)
 		{

@@ -286,6 +286,52 @@ namespace Game.Tests
 			Assert.Equal(113, CommonDialog.GetInstance().getID());
 		}
 
+		// the item dialogs carry the counts their callers put in
+		[Fact]
+		public void TheItemDialogsShowTheCountsTheyAskAbout()
+		{
+			mFixture.BootToMain(setup: a => a.Stamina = 3);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#2/mBtnNext");
+			Assert.Equal("Use one Stamina drink?\nStamina drink: 1 -> 0", mFixture.DialogText());
+			OpenShop();
+			mFixture.Tap(HOLDER + "_Shop/Shop/ShopListPanel(Clone)#1/mButton");
+			Assert.Equal("Use a gold skull to recover stamina?\nGold skulls: 5", mFixture.DialogText());
+		}
+
+		// skull pieces, five a gold skull, exchanged from the item list: the player's zeni is not counted as pieces
+		[Fact]
+		public void SkullPiecesExchangeForWhatThePiecesAreWorth()
+		{
+			GameServer.Account account = mFixture.BootToMain(setup: a => {
+				a.AddAsset(3, (int)CountGroup.GOLD_SKULL_PIECE, 12, mFixture.Server.Master);
+				mFixture.Server.AddMoney(a, 2824 - mFixture.Server.MoneyOf(a));
+			});
+			int pieces = Assets(CountGroup.GOLD_SKULL_PIECE);
+			int gold = Assets(CountGroup.GOLD_SKULL);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonMenu");
+			mFixture.Tap(HOLDER + "_Menu/Item");
+			mFixture.Tap(HOLDER + "SubHolder/ItemHolder/Item/ItemList/ItemList(Clone)#1/mBtnNext");
+			Press(1);
+			Press(0);
+			Assert.Equal(gold + pieces / 5, account.AssetCount(5, 1));
+			Assert.Equal(pieces % 5, Assets(CountGroup.GOLD_SKULL_PIECE));
+			Assert.Equal(2824, GameContext.instance.mPlayerData.Gp);
+		}
+
+		// the tab of the gacha tapped again while its page shows: the page opens again
+		[Fact]
+		public void TheGachaTabTappedTwiceStillShowsTheGachaPage()
+		{
+			mFixture.BootToMain();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonGacha");
+			Page();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonGacha");
+			PlayerLoop.RunFrames(30);
+			Assert.Contains("/gacha/", Page().Url);
+		}
+
 		// the box's list is in and still, ready for a receive
 		static Presentbox.PresentboxController PresentBoxReady()
 		{
@@ -336,6 +382,10 @@ namespace Game.Tests
 			Assert.Equal(cards + 1, GameContext.instance.mCardData.Length);
 			Assert.Equal(5 + 3, Assets(CountGroup.GOLD_SKULL));
 			Assert.Equal(2, Assets(CountGroup.BATTLE_TICKET));
+			// the received list: no check marks
+			mFixture.Tap(box + "mBtnShowReceived/Btn");
+			PresentBoxReady();
+			Assert.False(GameHost.Commands.Find(box + "mListItemHolder/PresentItem(Clone)#0").GetComponent<Presentbox.PresentItemComponent>().mCheckBoxOn.gameObject.activeInHierarchy);
 
 			// back on my page, no presents are waiting
 			mFixture.Tap("BB/mMainScreen/Menu/buttonMyPage");

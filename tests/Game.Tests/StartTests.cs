@@ -99,6 +99,31 @@ namespace Game.Tests
 			Assert.Equal(device, account.Uuid);
 		}
 
+		// the take-over screen shows this device's id at once, and its return button leads back to the title
+		[Fact]
+		public void TheTakeOverScreenShowsItsIdAndLeadsBackToTheTitle()
+		{
+			GameServer.Account account = mFixture.NewPlayer("Rin");
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TakeOverButton");
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<bootScript>().isTakeOver()));
+			Assert.Equal(account.TakeOverId, GameObject.Find("Boot/takeOverRoot/TakeOver/takeOverIdLabel").GetComponent<UILabel>().text);
+			mFixture.Tap("Boot/takeOverRoot/ReturnButton");
+			Assert.True(GameFixture.RunUntil(() => !GameFixture.Shown("Boot/takeOverRoot")));
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(() => PlayerLoop.LoadedLevelName == "BB"), "no BB");
+		}
+
+		// the news ticker runs on my page through the server's news
+		[Fact]
+		public void TheNewsTickerRunsOnMyPage()
+		{
+			mFixture.BootToMain("Ticker");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mMainScreen/mADLinerScript/barObj")
+				&& GameObject.Find("BB/mMainScreen/mADLinerScript/sprTxt").GetComponent<UILabel>().text == "  VS battles won bring medals: exchange them in the battle menu.", 900));
+		}
+
 		[Fact]
 		public void MainScreenShowsThePlayerAndTheLoginBonusIsTaken()
 		{

@@ -135,6 +135,15 @@ namespace Game.Tests
 			Assert.Equal(PanelState._Stat._MyPage, Panels.getCurrentState());
 		}
 
+		// show prints the open page's text: the serial code's answer
+		[Fact]
+		public void ShowPrintsTheOpenPagesText()
+		{
+			mFixture.BootToMain("Reader");
+			SendCode(Open("Other", "CodeInput"), "");
+			Assert.Contains("\n  Please enter a code.\n", GameHost.Commands.Show());
+		}
+
 		// the invite screen of the other tab: the player's code, once shown, and the invited count
 		string InviteCode(out string invited)
 		{
