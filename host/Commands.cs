@@ -5,6 +5,7 @@ using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace GameHost
@@ -20,9 +21,10 @@ namespace GameHost
 			mOut = output;
 		}
 
-		// runs one line; false when it asks to quit
+		// runs one line; false when it asks to quit. A "#" that starts a word begins a comment to the end of the line
 		public bool Run(string line)
 		{
+			line = Regex.Replace(line, "(^|\\s)#.*", string.Empty);
 			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
 			{
@@ -183,7 +185,7 @@ namespace GameHost
 			return true;
 		}
 
-		// the active objects of the scene with their labels' text and sprites' names, and the open web page's links
+		// the active objects of the scene with their labels' text and sprites' names, and the open web page's text and links
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -198,6 +200,10 @@ namespace GameHost
 			if (view != null)
 			{
 				sb.AppendLine("web page " + view.Url + " (" + view.Status + ")");
+				foreach (string text in view.Text.Split('\n'))
+				{
+					sb.AppendLine("  " + text);
+				}
 				for (int i = 0; i < view.Links.Count; i++)
 				{
 					sb.AppendLine("  [" + i + "] " + view.Links[i].text + " -> " + view.Links[i].href);

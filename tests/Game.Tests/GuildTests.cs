@@ -141,7 +141,7 @@ namespace Game.Tests
 		public void TheGuildPlateRespectsCampaignsAndCloses()
 		{
 			GameServer.Account me = LoggedIn();
-			me.AddAsset(3, 2, 5000, mFixture.Server.Master);
+			mFixture.Server.AddMoney(me, 5000);
 			GuildTop();
 			WebLink("Guild: Lazy Cats");
 			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
@@ -159,6 +159,23 @@ namespace Game.Tests
 			Assert.Equal(gp + 1000, cats.Gp);
 			Tap("GuildProfile/visibleRoot/CloseButton");
 			Assert.True(GameFixture.RunUntil(() => !GuildProfile.GetInstance().IsShow() && NativeWebView.Current != null && NativeWebView.Current.Visible));
+		}
+
+		// a player with less GP than the smallest campaign leaves the campaign dialog by its close and by the back key
+		[Fact]
+		public void APlayerShortOfGpLeavesTheCampaignDialog()
+		{
+			mFixture.BootToMain("Guild" + (++sPlayers), a => mFixture.Server.AddMoney(a, 500 - mFixture.Server.MoneyOf(a)));
+			GuildTop();
+			WebLink("Guild: Lazy Cats");
+			Assert.True(GameFixture.RunUntil(() => GuildProfile.GetInstance().IsShow()));
+			Tap("GuildProfile/campaButton");
+			Press(153, 2);
+			Assert.False(CommonDialog.IsShowDialog());
+			Tap("GuildProfile/campaButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 300));
+			mFixture.Host.Back();
+			Assert.False(CommonDialog.IsShowDialog());
 		}
 
 		// this device started again, through the login report into the main screen
