@@ -196,6 +196,9 @@ namespace GameHost
 			result.mLabelUseBall.text = "{0} balls or fewer";
 			result.mLabelGetScore.text = "{0} points or more";
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
+			// a card met for the first time shows on the display the result makes from its prefab, the one a tap goes on from
+			UnityEngine.Object.DestroyImmediate(result.mNewComerScript.gameObject);
+			result.mNewComerScript = null;
 			return Arrays(result, 3);
 		}
 

@@ -108,6 +108,24 @@ namespace Game.Tests
 			Assert.Null(player.QuestInPlay);
 		}
 
+		// a new player's first clear of quest 102: its Saburo, met for the first time, shows after the result's button; a tap on it goes on to the exp result and the main screen
+		[Fact]
+		public void ANewCardMetInAQuestIsShownAndATapGoesOn()
+		{
+			GameServer.Account player = mFixture.BootToMain("Greeter", a => { a.ClearedQuests.Add("101"); a.ScenesSeen.Add("1"); });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#1", "102");
+			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			string card = "BB/mGameScreen/QuestResultPrefab(Clone)/NewComerDispPrefab(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(card), 600), "no new card");
+			Assert.Equal("Saburo", GameHost.Commands.Find(card + "/mCardName").GetComponent<UILabel>().text);
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap(card);
+			PassExpResult();
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+		}
+
 		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
 		[Fact]
 		public void AQuestAfterTheCardTabStartsAndEnds()
