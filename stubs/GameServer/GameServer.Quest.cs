@@ -266,7 +266,7 @@ namespace GameServer
 		}
 
 		// The rank thresholds from where the rank of exp starts up to where the rank of upTo ends (the result's gauge runs over each rank passed);
-		// a level row's exp is where that level ends
+		// a level row's exp is where that level ends, the top rank's beyond what play reaches
 		private ArrayList ExpSpan(int exp, int upTo)
 		{
 			int lv = mMaster.LevelForExp(exp);
@@ -283,11 +283,6 @@ namespace GameServer
 				{
 					span.Add(S(Master.ToInt(row["exp"])));
 				}
-			}
-			if (span.Count < last - lv + 2)
-			{
-				// past the last rank: the gauge stops just beyond what was reached
-				span.Add(S(upTo + 1));
 			}
 			return span;
 		}

@@ -126,6 +126,21 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
 		}
 
+		// a player past rank 5's end (400) plays a quest to its end: the exp result counts up to the rank above and goes on; my page tells the exp still to go
+		[Fact]
+		public void APlayerPastRankFivePlaysAQuestToItsEnd()
+		{
+			GameServer.Account player = mFixture.BootToMain("Veteran", a => { a.Exp = 420; a.ScenesSeen.Add("1"); });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
+			CloseResult();
+			// rank 6 ends at 600
+			Assert.Equal(6, GameContext.instance.mPlayerData.Lv);
+			UILabel left = GameHost.Commands.Find("BB/mMainScreen/mLvRemainLabel").GetComponent<UILabel>();
+			Assert.True(GameFixture.RunUntil(() => left.text == "あと " + (600 - player.Exp), 300), left.text);
+		}
+
 		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
 		[Fact]
 		public void AQuestAfterTheCardTabStartsAndEnds()
