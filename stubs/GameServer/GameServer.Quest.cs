@@ -63,12 +63,13 @@ namespace GameServer
 			return false;
 		}
 
-		private Hashtable LeaderCard(string cardMstId, string cardDataId)
+		private Hashtable LeaderCard(string cardMstId, string cardDataId, int exp)
 		{
 			Hashtable card = mMaster.Card(cardMstId) ?? new Hashtable();
 			card["card_data_id"] = cardDataId;
 			card["kizuna_point"] = "0";
-			card["exp"] = "0";
+			card["exp"] = S(exp);
+			card["lv"] = S(CardLevel(exp));
 			return card;
 		}
 
@@ -94,7 +95,7 @@ namespace GameServer
 				h["helper_state"] = "0";
 				h["present_zeni"] = r.User.HelpersUsed.Contains(a.PublicId) ? "0" : "10";
 				h["can_respect"] = "0";
-				h["leader_card"] = LeaderCard(leader.MstId, leader.Id.ToString(CultureInfo.InvariantCulture));
+				h["leader_card"] = LeaderCard(leader.MstId, leader.Id.ToString(CultureInfo.InvariantCulture), leader.Exp);
 				list.Add(h);
 			}
 			foreach (Hashtable row in mMaster.List("quest_helpers"))
@@ -106,7 +107,7 @@ namespace GameServer
 				h["helper_state"] = row["helper_state"];
 				h["present_zeni"] = r.User.HelpersUsed.Contains(row["public_id"].ToString()) ? "0" : row["present_zeni"];
 				h["can_respect"] = "0";
-				h["leader_card"] = LeaderCard(row["card_mst_id"].ToString(), "0");
+				h["leader_card"] = LeaderCard(row["card_mst_id"].ToString(), "0", Master.ToInt(row["card_exp"]));
 				list.Add(h);
 			}
 			Hashtable answer = QuestDrops(r.User, Text(r.Data, "quest_mst_id"));

@@ -67,11 +67,11 @@ namespace Game.Tests
 			Assert.Equal("3 balls or fewer", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelUseBall").GetComponent<UILabel>().text);
 			// the quest's 20 and ten a member for the bond
 			Assert.Equal(50, GameContext.instance.mQuestEndData.Exp);
-			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
+			// the quest's own money, the gold coins the balls picked up in the stage and the present of the first helper, Kenji (the highest level)
 			int coins = GameContext.instance.mPlayerStat._coin;
 			Assert.True(coins > 0);
 			int zeni = GameContext.instance.mQuestEndData.GetZeni;
-			Assert.Equal(500 + coins + 10, zeni);
+			Assert.Equal(500 + coins + 30, zeni);
 			Assert.Equal(money + zeni, player.AssetCount(3, 2));
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
@@ -141,6 +141,21 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => left.text == "あと " + (600 - player.Exp), 300), left.text);
 		}
 
+		// the helper list: each row shows the level of the helper's leader card (Kenji's at 1500 exp is level 13), none a level 0
+		[Fact]
+		public void HelperRowsShowTheirLeadersLevels()
+		{
+			mFixture.BootToMain("Helped");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PanelButtonFriendSelectScript>().Any(r => r.mLabelName.text == "Kenji"), 600), "no helpers");
+			PlayerLoop.RunFrames(2);
+			PanelButtonFriendSelectScript[] rows = UnityEngine.Object.FindObjectsOfType<PanelButtonFriendSelectScript>();
+			Assert.Equal("Lv.13", rows.First(r => r.mLabelName.text == "Kenji").mLabelSortParam.text);
+			Assert.DoesNotContain(rows, r => r.mLabelSortParam.text == "Lv.0");
+		}
+
 		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
 		[Fact]
 		public void AQuestAfterTheCardTabStartsAndEnds()
@@ -181,7 +196,7 @@ namespace Game.Tests
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
-			Assert.Equal("+10 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
+			Assert.Equal("+30 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
 			mFixture.Tap(select + "/memberSelectRoot/deckControlOriginal(Clone)#0/mButttonR");
