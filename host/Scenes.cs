@@ -80,6 +80,14 @@ namespace GameHost
 		public static GameObject Button(GameObject parent, string name, GameObject target, string function)
 		{
 			GameObject go = name == null ? parent : Child(parent, name);
+			// a button the game greys out (ButtonToggleComponent) has the game's own button message, the kind it switches off
+			if (go.GetComponent<ButtonToggleComponent>() != null)
+			{
+				UIButtonMessage_bis own = go.AddComponent<UIButtonMessage_bis>();
+				own.target = target;
+				own.functionName = function;
+				return go;
+			}
 			UIButtonMessage message = go.AddComponent<UIButtonMessage>();
 			message.target = target;
 			message.functionName = function;

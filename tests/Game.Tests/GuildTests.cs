@@ -304,6 +304,20 @@ namespace Game.Tests
 			Tap(HOLDER + "_Menu/UserBoard");
 		}
 
+		// a new thread's Go, greyed while the title and the text are empty: a tap on it leaves the player on the form
+		[Fact]
+		public void AGreyedGoButtonDoesNothing()
+		{
+			LoggedIn();
+			UserBoard();
+			Tap(USER_BOARD + "mPanelThreadList/BtnCreate");
+			PlayerLoop.RunFrames(2);
+			Tap(USER_BOARD + "mPanelThreadCreate/mBtnGo");
+			PlayerLoop.RunFrames(30);
+			Assert.True(GameFixture.Shown(USER_BOARD + "mPanelThreadCreate/mInputTitle"));
+			Assert.False(GameFixture.Shown(USER_BOARD + "mPanelThreadCreateConfirm"));
+		}
+
 		// 6. a thread made after the rules are accepted (an empty text gets the code's answer), a comment on it, both seen from another device
 		[Fact]
 		public void AUserBoardThreadAndItsCommentAreSeenFromAnotherDevice()

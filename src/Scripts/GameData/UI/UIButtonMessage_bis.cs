@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The game's button message: a tap sends functionName to the target (this object when none is set) and is remembered until init()
+// The game's button message: a tap sends functionName to the target (this object when none is set) and is remembered until init(); switched off, it takes no tap
 public class UIButtonMessage_bis : MonoBehaviour
 {
 	// empty: this object
@@ -22,6 +22,10 @@ public class UIButtonMessage_bis : MonoBehaviour
 
 	public void OnClick()
 	{
+		if (!enabled)
+		{
+			return;
+		}
 		mPressed = true;
 		if (string.IsNullOrEmpty(functionName))
 		{
