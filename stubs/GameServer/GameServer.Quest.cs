@@ -63,12 +63,13 @@ namespace GameServer
 			return false;
 		}
 
-		private Hashtable LeaderCard(string cardMstId, string cardDataId)
+		private Hashtable LeaderCard(string cardMstId, string cardDataId, int exp)
 		{
 			Hashtable card = mMaster.Card(cardMstId) ?? new Hashtable();
 			card["card_data_id"] = cardDataId;
 			card["kizuna_point"] = "0";
-			card["exp"] = "0";
+			card["exp"] = S(exp);
+			card["lv"] = S(CardLevel(exp));
 			return card;
 		}
 
@@ -94,7 +95,7 @@ namespace GameServer
 				h["helper_state"] = "0";
 				h["present_zeni"] = r.User.HelpersUsed.Contains(a.PublicId) ? "0" : "10";
 				h["can_respect"] = "0";
-				h["leader_card"] = LeaderCard(leader.MstId, leader.Id.ToString(CultureInfo.InvariantCulture));
+				h["leader_card"] = LeaderCard(leader.MstId, leader.Id.ToString(CultureInfo.InvariantCulture), leader.Exp);
 				list.Add(h);
 			}
 			foreach (Hashtable row in mMaster.List("quest_helpers"))
@@ -106,7 +107,7 @@ namespace GameServer
 				h["helper_state"] = row["helper_state"];
 				h["present_zeni"] = r.User.HelpersUsed.Contains(row["public_id"].ToString()) ? "0" : row["present_zeni"];
 				h["can_respect"] = "0";
-				h["leader_card"] = LeaderCard(row["card_mst_id"].ToString(), "0");
+				h["leader_card"] = LeaderCard(row["card_mst_id"].ToString(), "0", Master.ToInt(row["card_exp"]));
 				list.Add(h);
 			}
 			Hashtable answer = QuestDrops(r.User, Text(r.Data, "quest_mst_id"));
@@ -266,7 +267,7 @@ namespace GameServer
 		}
 
 		// The rank thresholds from where the rank of exp starts up to where the rank of upTo ends (the result's gauge runs over each rank passed);
-		// a level row's exp is where that level ends
+		// a level row's exp is where that level ends, the top rank's beyond what play reaches
 		private ArrayList ExpSpan(int exp, int upTo)
 		{
 			int lv = mMaster.LevelForExp(exp);
@@ -283,11 +284,6 @@ namespace GameServer
 				{
 					span.Add(S(Master.ToInt(row["exp"])));
 				}
-			}
-			if (span.Count < last - lv + 2)
-			{
-				// past the last rank: the gauge stops just beyond what was reached
-				span.Add(S(upTo + 1));
 			}
 			return span;
 		}

@@ -67,11 +67,11 @@ namespace Game.Tests
 			Assert.Equal("3 balls or fewer", GameHost.Commands.Find("BB/mGameScreen/QuestResultPrefab(Clone)/mLabelUseBall").GetComponent<UILabel>().text);
 			// the quest's 20 and ten a member for the bond
 			Assert.Equal(50, GameContext.instance.mQuestEndData.Exp);
-			// the quest's own money, the gold coins the balls picked up in the stage and the helper's present
+			// the quest's own money, the gold coins the balls picked up in the stage and the present of the first helper, Kenji (the highest level)
 			int coins = GameContext.instance.mPlayerStat._coin;
 			Assert.True(coins > 0);
 			int zeni = GameContext.instance.mQuestEndData.GetZeni;
-			Assert.Equal(500 + coins + 10, zeni);
+			Assert.Equal(500 + coins + 30, zeni);
 			Assert.Equal(money + zeni, mFixture.Server.MoneyOf(player));
 			Assert.Contains("101", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
@@ -106,6 +106,54 @@ namespace Game.Tests
 			PlayStage(player, "SelectQuestAreaPrefab(Clone)#1", "102");
 			Assert.Contains("102", player.ClearedQuests);
 			Assert.Null(player.QuestInPlay);
+		}
+
+		// a new player's first clear of quest 102: its Saburo, met for the first time, shows after the result's button; a tap on it goes on to the exp result and the main screen
+		[Fact]
+		public void ANewCardMetInAQuestIsShownAndATapGoesOn()
+		{
+			GameServer.Account player = mFixture.BootToMain("Greeter", a => { a.ClearedQuests.Add("101"); a.ScenesSeen.Add("1"); });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#1", "102");
+			mFixture.Tap("BB/mGameScreen/QuestResultPrefab(Clone)/mButtonObj");
+			string card = "BB/mGameScreen/QuestResultPrefab(Clone)/NewComerDispPrefab(Clone)";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(card), 600), "no new card");
+			Assert.Equal("Saburo", GameHost.Commands.Find(card + "/mCardName").GetComponent<UILabel>().text);
+			PlayerLoop.RunFrames(30);
+			mFixture.Tap(card);
+			PassExpResult();
+			Assert.True(GameFixture.RunUntil(() => Fsm("BB").Fsm.ActiveStateName == "MainScreen", 3000), "not back");
+		}
+
+		// a player past rank 5's end (400) plays a quest to its end: the exp result counts up to the rank above and goes on; my page tells the exp still to go
+		[Fact]
+		public void APlayerPastRankFivePlaysAQuestToItsEnd()
+		{
+			GameServer.Account player = mFixture.BootToMain("Veteran", a => { a.Exp = 420; a.ScenesSeen.Add("1"); });
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
+			CloseResult();
+			// rank 6 ends at 600
+			Assert.Equal(6, GameContext.instance.mPlayerData.Lv);
+			UILabel left = GameHost.Commands.Find("BB/mMainScreen/mLvRemainLabel").GetComponent<UILabel>();
+			Assert.True(GameFixture.RunUntil(() => left.text == "あと " + (600 - player.Exp), 300), left.text);
+		}
+
+		// the helper list: each row shows the level of the helper's leader card (Kenji's at 1500 exp is level 13), none a level 0
+		[Fact]
+		public void HelperRowsShowTheirLeadersLevels()
+		{
+			mFixture.BootToMain("Helped");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<PanelButtonFriendSelectScript>().Any(r => r.mLabelName.text == "Kenji"), 600), "no helpers");
+			PlayerLoop.RunFrames(2);
+			PanelButtonFriendSelectScript[] rows = UnityEngine.Object.FindObjectsOfType<PanelButtonFriendSelectScript>();
+			Assert.Equal("Lv.13", rows.First(r => r.mLabelName.text == "Kenji").mLabelSortParam.text);
+			Assert.DoesNotContain(rows, r => r.mLabelSortParam.text == "Lv.0");
 		}
 
 		// the card tab opened (its list asks for the cards' icons), then a quest: the stage starts and ends
@@ -148,7 +196,7 @@ namespace Game.Tests
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
-			Assert.Equal("+10 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
+			Assert.Equal("+30 money", GameHost.Commands.Find("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)/mLabelCoin").GetComponent<UILabel>().text);
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
 			string select = "BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl";
 			mFixture.Tap(select + "/memberSelectRoot/deckControlOriginal(Clone)#0/mButttonR");
