@@ -197,8 +197,7 @@ namespace GameHost
 			result.mLabelGetScore.text = "{0} points or more";
 			Scenes.Button(result.mButtonObj, null, result.gameObject, "OnClickButton");
 			// a card met for the first time shows on the display the result makes from its prefab, the one a tap goes on from
-			UnityEngine.Object.DestroyImmediate(result.mNewComerScript.gameObject);
-			result.mNewComerScript = null;
+			Drop(result, "mNewComerScript");
 			return Arrays(result, 3);
 		}
 
