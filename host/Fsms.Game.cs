@@ -295,6 +295,8 @@ namespace GameHost
 				CloseCheck Tutorial TutorialEndWait
 				TutorialEndWait ok TutorialClose
 				TutorialClose ok close");
+			// the pause menu's give up, from any state in which the stage lets the player pause
+			fsm.AddGlobalTransition("RETIRE", "Retire");
 			// a new game starts without the last game's results, which would start again in its mode
 			fsm.GetState("InitStat").AddAction(new RemovePrefabs { Names = RESULTS });
 			// the result prefab is made when the stage has ended on the server

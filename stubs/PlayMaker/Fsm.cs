@@ -6,13 +6,14 @@ namespace HutongGames.PlayMaker
 {
 	// Start enters the first state added. Entering a state calls its actions' OnEnter, leaving it their
 	// OnExit; Update runs the active state's OnUpdate. An event with no transition from the active
-	// state is ignored. Events sent while a state is being left or entered are handled right after.
+	// state, nor a global one, is ignored. Events sent while a state is being left or entered are handled right after.
 	public class Fsm
 	{
 		public const string FinishedEvent = "FINISHED";
 
 		readonly List<FsmState> mStates = new List<FsmState>();
 		readonly Queue<string> mPending = new Queue<string>();
+		readonly List<FsmTransition> mGlobalTransitions = new List<FsmTransition>();
 		MonoBehaviour mOwner;
 		FsmState mActive;
 		bool mStarted;
@@ -97,6 +98,16 @@ namespace HutongGames.PlayMaker
 			t.ToState = toState;
 		}
 
+		// a transition taken on the event from whichever state is active, when that state has none of its own
+		public void AddGlobalTransition(string eventName, string toState)
+		{
+			AddState(toState);
+			FsmTransition t = new FsmTransition();
+			t.FsmEvent = FsmEvent.GetFsmEvent(eventName);
+			t.ToState = toState;
+			mGlobalTransitions.Add(t);
+		}
+
 		// the same states, transitions and actions, for another owner
 		internal Fsm CopyFor(MonoBehaviour owner)
 		{
@@ -118,6 +129,10 @@ namespace HutongGames.PlayMaker
 					actions.Add(a.Copy());
 				}
 				copy.GetState(s.Name).Actions = actions.ToArray();
+			}
+			foreach (FsmTransition t in mGlobalTransitions)
+			{
+				copy.AddGlobalTransition(t.EventName, t.ToState);
 			}
 			return copy;
 		}
@@ -177,7 +192,7 @@ namespace HutongGames.PlayMaker
 			{
 				return;
 			}
-			FsmTransition t = mActive.FindTransition(eventName);
+			FsmTransition t = mActive.FindTransition(eventName) ?? mGlobalTransitions.Find(g => g.EventName == eventName);
 			if (t == null)
 			{
 				return;

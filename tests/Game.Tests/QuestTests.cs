@@ -342,6 +342,38 @@ namespace Game.Tests
 			Assert.Equal("101", player.QuestInPlay);
 		}
 
+		// paused while the player walks on after the first wave fell (no shot taken then) and given up: the quest ends on the server with nothing won, and its results lead back to the main screen
+		[Fact]
+		public void AQuestGivenUpBetweenShotsEndsOnTheServer()
+		{
+			GameServer.Account player = mFixture.BootToMain("Quitter");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
+			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			bool fell = false;
+			Assert.True(GameFixture.RunUntil(() => {
+				if (game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk)
+				{
+					mFixture.Host.Touch(320, 300);
+				}
+				fell |= game.Fsm.ActiveStateName == "BeatOut";
+				return fell && game.Fsm.ActiveStateName == "Walk";
+			}, 3000), "no wave fell");
+			mFixture.Tap("BB/mGameScreen/PauseButton");
+			mFixture.Tap("CommonDialog/Button1");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == null, 600), "not ended: " + game.Fsm.ActiveStateName);
+			Assert.DoesNotContain("101", player.ClearedQuests);
+			string zeni = "BB/mGameScreen/QuestResultPrefab(Clone)/mLabelZeni";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(zeni) && GameHost.Commands.Find(zeni).GetComponent<UILabel>().text == "0ゼニ", 600), "no result");
+			CloseResult();
+		}
+
 		// the same device logs in again into the main screen (what the server was given shows)
 		void Relogin()
 		{
