@@ -374,6 +374,35 @@ namespace Game.Tests
 			CloseResult();
 		}
 
+		// a quest broken off mid-stage and its resume declined at the next start: the start after that goes to the main screen, and a new quest starts and clears
+		[Fact]
+		public void AResumeDeclinedIsNotOfferedAgain()
+		{
+			GameServer.Account player = mFixture.BootToMain("Decliner");
+			player.ScenesSeen.Add("1");
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
+			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
+			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == 171, 3000), "no resume offered");
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == 172, 60), "no discard asked");
+			mFixture.Tap("CommonDialog/Button1");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000), "no main screen");
+			Relogin();
+			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
+			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
+			PlayStage(player, "SelectQuestAreaPrefab(Clone)#0", "101");
+			Assert.True(GameFixture.RunUntil(() => player.QuestInPlay == null, 600), "not ended");
+			Assert.Contains("101", player.ClearedQuests);
+		}
+
 		// the same device logs in again into the main screen (what the server was given shows)
 		void Relogin()
 		{

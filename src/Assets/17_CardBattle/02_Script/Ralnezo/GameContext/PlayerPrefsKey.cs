@@ -3,8 +3,8 @@ public class PlayerPrefsKey
 {
 	public enum SceneID
 	{
-		_NO_DATA = -1,
-		QUEST_NONE = 0,
+		_NO_DATA = 0,
+		QUEST_NONE = _NO_DATA,
 		_POINT00 = 1,
 		_POINT02 = 3,
 		_POINT03 = 4,
