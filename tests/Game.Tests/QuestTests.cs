@@ -21,8 +21,8 @@ namespace Game.Tests
 			return GameHost.Commands.Find(path).GetComponent<PlayMakerFSM>();
 		}
 
-		// a quest of the list shown, the first helper, the deck's start; the stage shot through until it has ended on the server
-		void PlayStage(GameServer.Account player, string quest, string questId)
+		// a quest of the list shown, the first helper, the deck's start: the stage taking shots
+		PlayMakerFSM StartStage(string quest)
 		{
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/" + quest);
 			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
@@ -31,6 +31,13 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
 			PlayMakerFSM game = Fsm("BB/mGameScreen");
 			Assert.True(GameFixture.RunUntil(() => game.Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			return game;
+		}
+
+		// a quest of the list shown, the first helper, the deck's start; the stage shot through until it has ended on the server
+		void PlayStage(GameServer.Account player, string quest, string questId)
+		{
+			PlayMakerFSM game = StartStage(quest);
 			Assert.Equal(questId, player.QuestInPlay);
 			// a shot while the stage takes shots, timed as a player aims it: the swinging gun pointing up the middle, until the stage has ended
 			int frame = 0;
@@ -349,12 +356,7 @@ namespace Game.Tests
 			GameServer.Account player = mFixture.BootToMain("Quitter");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
-			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen"), 600), "no game screen");
-			PlayMakerFSM game = Fsm("BB/mGameScreen");
+			PlayMakerFSM game = StartStage("SelectQuestAreaPrefab(Clone)#0");
 			bool fell = false;
 			Assert.True(GameFixture.RunUntil(() => {
 				if (game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk)
@@ -382,11 +384,7 @@ namespace Game.Tests
 			player.ScenesSeen.Add("1");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonQuest");
 			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestStagePrefab(Clone)#0");
-			mFixture.Tap("BB/mMainScreen/mUIGrid_bis/SelectQuestAreaPrefab(Clone)#0");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestAreaSelect/SelectFriendPanelPrefab(Clone)");
-			mFixture.Tap("BB/mMainScreen/PanelHolderPrefab(Clone)/_QuestFriendSelect/QuestDeckSelectControl/DecideButton");
-			mFixture.Tap("GameContext/mDefaultScreen/TipsBGPrefab(Clone)");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("BB/mGameScreen") && Fsm("BB/mGameScreen").Fsm.ActiveStateName == "VsEnemy", 600), "no stage");
+			StartStage("SelectQuestAreaPrefab(Clone)#0");
 			mFixture.Restart();
 			mFixture.Boot();
 			mFixture.Tap("Boot/titleRoot/TitleButton");
