@@ -85,8 +85,11 @@ namespace GameHost
 			PlayerLoop.RegisterPrefab("Panel/_BattleRankingHistory", () => {
 				BattleRankingHistoryControl history = Panel<BattleRankingHistoryControl>("_BattleRankingHistory");
 				history.gameObject.AddComponent<BoxCollider>();
-				history.mRankingHistoryListPrefab = Template<BattleRankingHistoryListComponent>(history, "RankingHistoryRow").gameObject;
-				BattleGradeHistoryListComponent grade = Template<BattleGradeHistoryListComponent>(history, "GradeHistoryRow");
+				// the rows' prefabs, kept apart from the panel as assets are: the code copies them into the lists
+				Drop(history, "mRankingHistoryListPrefab");
+				Drop(history, "mGradeHistoryListPrefab");
+				history.mRankingHistoryListPrefab = new GameObject("RankingHistoryRow").AddComponent<BattleRankingHistoryListComponent>().gameObject;
+				BattleGradeHistoryListComponent grade = new GameObject("GradeHistoryRow").AddComponent<BattleGradeHistoryListComponent>();
 				grade.mLabelDateTime.text = "{0}";
 				grade.mLabelGrade.text = "{0}";
 				history.mGradeHistoryListPrefab = grade.gameObject;
@@ -100,6 +103,10 @@ namespace GameHost
 				MedalExchangePanelController medal = Panel<MedalExchangePanelController>("_BattleMedalExchange");
 				Finished(medal.mListArea.AddComponent<TweenPosition>(), medal.gameObject, "OnFinishAnimation");
 				MedalExchangeItemComponent item = Template<MedalExchangeItemComponent>(medal, "MedalExchangeItem");
+				// each exchange button in its area, which the row shows for a card or an item
+				item.mBtnItemExchange.transform.parent = item.mAreaItemBtn.transform;
+				item.mBtnCardExchange.transform.parent = item.mAreaCardBtn.transform;
+				item.mBtnCardDetail.transform.parent = item.mAreaCardBtn.transform;
 				Toggle(item.mBtnItemExchange, item.gameObject, "OnClickExchangeItemExec");
 				Toggle(item.mBtnCardExchange, item.gameObject, "OnClickExchangeCardExec");
 				Toggle(item.mBtnCardDetail, item.gameObject, "OnClickDetailCard");

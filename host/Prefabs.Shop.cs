@@ -107,6 +107,9 @@ namespace GameHost
 				Part<UITexture>(result2, "GetItem/Multi/Texture" + i);
 				Part<UILabel>(result2, "GetItem/Multi/Texture" + i + "/Label");
 			}
+			// the bonus items' holder, hidden when the draw gave none
+			Drop(rc2, "mItemHolder");
+			SetField(rc2, "mItemHolder", Child(result2, "GetItem"));
 			Button(result2, "Back", root, "GoToWeb");
 			result2.SetActive(false);
 			return root;

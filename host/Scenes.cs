@@ -126,6 +126,8 @@ namespace GameHost
 			scene.mFSM = fsm;
 			MainScreenScript main = scene.mMainScreen.gameObject.AddComponent<MainScreenScript>();
 			main.mMainBackGroundCtrlScript.mMypageBgStr = "MypageBgPrefab";
+			// my page's help button, as the menu tabs' own
+			Button(main.mPanelAddStatScript.mHelpButton, null, main.mPanelAddStatScript.gameObject, "OnClickHelp");
 			// the list's panel: what a quest's stamina panel opens under
 			main.gameObject.AddComponent<UIPanel>();
 			Child(main.gameObject, "holderTop");

@@ -377,6 +377,8 @@ namespace Game.Tests
 			Assert.True(UICamera.Click(history.mBtnShowGrade.gameObject));
 			Assert.True(history.mListHolderGrade.activeSelf && !history.mListHolderRanking.activeSelf);
 			Assert.Equal("Brawler", history.mListHolderGrade.GetComponentInChildren<BattleGradeHistoryListComponent>().mLabelGrade.text);
+			// the rows' templates are not listed beside them
+			Assert.False(GameFixture.Shown("BB/mMainScreen/PanelHolderPrefab(Clone)/_BattleRankingHistory/BattleRankingHistoryControl/GradeHistoryRow"));
 			Assert.True(UICamera.Click(history.mBtnShowRanking.gameObject));
 			Assert.True(history.mListHolderRanking.activeSelf);
 			Assert.True(UICamera.Click(history.mBtnGoLatest.gameObject));
@@ -388,8 +390,8 @@ namespace Game.Tests
 			return Array.ConvertAll(ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text);
 		}
 
-		// the medal exchange, reached from the battle tab, for a player with the three silver medals a won fight gives; the items' tab tapped
-		MedalExchangeItemComponent MedalItem(string name)
+		// the medal exchange, reached from the battle tab, for a player with the three silver medals a won fight gives; the items' tab (or another) tapped
+		MedalExchangeItemComponent MedalItem(string name, int group = 3)
 		{
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "MedalExchangeButton");
@@ -398,7 +400,7 @@ namespace Game.Tests
 			Assert.Equal("3枚", medal.mLabelMedalNum1.text);
 			// the list waits for a tap once it has slid in
 			PlayerLoop.RunFrames(2);
-			Assert.True(UICamera.Click(medal.mBtnShowGroup3.gameObject));
+			Assert.True(UICamera.Click((group == 2 ? medal.mBtnShowGroup2 : medal.mBtnShowGroup3).gameObject));
 			Assert.True(GameFixture.RunUntil(() => Array.Exists(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name) && ListedIn(medal), 300));
 			return Array.Find(medal.mListArea.GetComponentsInChildren<MedalExchangeItemComponent>(), x => x.mLabelName.text == name);
 		}
@@ -430,6 +432,24 @@ namespace Game.Tests
 			Assert.Equal(1, player.AssetCount(3, 8));
 			Assert.Equal(tickets + 1, player.AssetCount(3, 5));
 			Assert.Equal(1, GameContext.instance.GetAssetCount(Item.CountGroup.BATTLE_MEDAL_SILVER));
+		}
+
+		// a card row shows only its card buttons (Kenta's exchange greyed out: no gold medals), an item row only its item button
+		[Fact]
+		public void AMedalRowShowsOnlyTheButtonsOfItsKind()
+		{
+			mFixture.BootToMain("Sota", p => p.AddAsset(3, 8, 3, mFixture.Server.Master));
+			const string ROW = "BB/mMainScreen/PanelHolderPrefab(Clone)/_BattleMedalExchange/MedalExchangePanelController/mListArea/MedalExchangeItem(Clone)";
+			MedalExchangeItemComponent kenta = MedalItem("Kenta", 2);
+			Assert.False(kenta.mBtnItemExchange.gameObject.activeInHierarchy);
+			Assert.False(mFixture.Host.Click(ROW + "/mBtnItemExchange"));
+			Assert.True(mFixture.Host.Click(ROW + "/mAreaCardBtn/mBtnCardExchange"));
+			Assert.False(CommonDialog.IsShowDialog());
+			MedalExchangeItemComponent ticket = MedalItem("Battle ticket");
+			Assert.False(ticket.mBtnCardExchange.gameObject.activeInHierarchy || ticket.mBtnCardDetail.gameObject.activeInHierarchy);
+			mFixture.Tap(ROW + "/mAreaItemBtn/mBtnItemExchange");
+			PlayerLoop.RunFrames(30);
+			Assert.Equal("Exchange medals for Battle ticket?\nMedals: 3 -> 1", mFixture.DialogText());
 		}
 
 		[Fact]

@@ -104,6 +104,8 @@ namespace Game.Tests
 			}, 600));
 			mFixture.Tap(summary + "Single/Texture");
 			Assert.False(GameFixture.Shown(summary + "Multi/Texture1"));
+			// no bonus item: no item thumbnails
+			Assert.False(GameFixture.Shown(HOLDER + "_Gacha/GachaResult2/GetItem"));
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown("ProfilePrefs(Clone)"), 300));
 			Assert.Equal(name, Text("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/NameScale/Name"));
 			mFixture.Tap("ProfilePrefs(Clone)/Camera/ProfilePageTop/ProfileTopRoot/CloseButton");

@@ -106,6 +106,20 @@ namespace Game.Tests
 			Assert.False(main.mHelpPanelScript.gameObject.activeSelf);
 		}
 
+		[Fact]
+		public void MyPagesHelpButtonOpensTheGuideHelp()
+		{
+			mFixture.BootToMain("MyHelper");
+			mFixture.Tap("BB/mMainScreen/mPanelAddStatScript/mHelpButton");
+			NativeWebView view = Page();
+			Assert.Equal(PanelState._Stat._GuideHelp, Panels.getCurrentState());
+			Assert.Equal(PanelState._Stat._MyPage, GameContext.instance.guide_back_status);
+			// the help's close goes to the menu tab, as from the other tab's help (HelpTop's end)
+			Follow(view, "Close");
+			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._Menu, 60));
+			Assert.Null(NativeWebView.Current);
+		}
+
 		// the code sent from the page's form, as a player types it; the server's answer
 		string SendCode(NativeWebView view, string code)
 		{
