@@ -86,14 +86,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HelpOpensOutsideAddressesInTheBrowserAndClosesToTheMenu()
+		public void HelpOpensOutsideAddressesInTheBrowserAndClosesToItsTab()
 		{
 			mFixture.BootToMain("Helper");
 			NativeWebView view = Open("Other", "mHelpButton");
 			Assert.Equal(PanelState._Stat._Other, GameContext.instance.guide_back_status);
 			Assert.Contains("OpenURL: https://support.example.com/faq", Printed(() => Follow(view, "Contact support")));
 			Follow(view, "Close");
-			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._Menu, 60));
+			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._Other, 60));
 			Assert.Null(NativeWebView.Current);
 
 			// the main screen's own help window
@@ -113,10 +113,8 @@ namespace Game.Tests
 			mFixture.Tap("BB/mMainScreen/mPanelAddStatScript/mHelpButton");
 			NativeWebView view = Page();
 			Assert.Equal(PanelState._Stat._GuideHelp, Panels.getCurrentState());
-			Assert.Equal(PanelState._Stat._MyPage, GameContext.instance.guide_back_status);
-			// the help's close goes to the menu tab, as from the other tab's help (HelpTop's end)
 			Follow(view, "Close");
-			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._Menu, 60));
+			Assert.True(GameFixture.RunUntil(() => Panels.getCurrentState() == PanelState._Stat._MyPage, 60));
 			Assert.Null(NativeWebView.Current);
 		}
 

@@ -58,7 +58,7 @@ public class HelpTop : MonoBehaviour
 
     void STATE_END_Init()
     {
-        GameContext.instance.getMainScreenScript().jumpPanel(PanelState._Stat._Menu);
+        GameContext.instance.getMainScreenScript().jumpPanel(GameContext.instance.guide_back_status);
     }
 
     //WEB初期化
