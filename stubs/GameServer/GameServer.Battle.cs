@@ -716,12 +716,7 @@ namespace GameServer
 			h["crr_page"] = S(pager.GetCurrentIndex());
 			h["info"] = info;
 			h["notice"] = BattleTable["ranking_notice"];
-			ArrayList top = new ArrayList();
-			for (int i = 0; i < rows.Count && i < mMaster.GameInt("ranking_size"); i++)
-			{
-				top.Add(rows[i]);
-			}
-			h["battle_ranking_current_top"] = top;
+			h["battle_ranking_current_top"] = RankingTop(r.User);
 			return h;
 		}
 

@@ -461,10 +461,6 @@ namespace GameServer
 					subs++;
 				}
 			}
-			if (deck[0] == "0")
-			{
-				return Error("3");
-			}
 			if (cost > a.MaxDeckCost)
 			{
 				return Error("6");

@@ -628,21 +628,11 @@ namespace GameServer
 			h["asset_data"] = AssetBlock(a);
 		}
 
-		// The VS ranking's top: [user_name, image, guild, pt, order, me] by battle points.
+		// The VS ranking's top: the first rows of the week's standings.
 		private ArrayList RankingTop(Account me)
 		{
-			List<Account> all = new List<Account>(mAccounts.Values);
-			all.RemoveAll(x => !x.Created || string.IsNullOrEmpty(x.Name));
-			all.Sort((x, y) => y.BattlePoint != x.BattlePoint ? y.BattlePoint.CompareTo(x.BattlePoint) : x.UserId.CompareTo(y.UserId));
-			ArrayList rows = new ArrayList();
-			int size = mMaster.GameInt("ranking_size");
-			for (int i = 0; i < all.Count && i < size; i++)
-			{
-				Account a = all[i];
-				string image = a.Decks.Count > 0 && a.Decks[0][0] != "0" ? LeaderImage(a) : string.Empty;
-				rows.Add(new ArrayList { a.Name, image, string.Empty, S(a.BattlePoint), S(i + 1), a == me ? "1" : "0" });
-			}
-			return rows;
+			List<ArrayList> all = RankingRows(me, -1);
+			return new ArrayList(all.GetRange(0, Math.Min(all.Count, mMaster.GameInt("ranking_size"))));
 		}
 
 		private string LeaderImage(Account a)

@@ -364,6 +364,23 @@ namespace Game.Tests
 			Assert.Equal(ranking.mLabelOrder.text, ranking.mListHolder.GetComponentsInChildren<BattleRankingUserListComponent>()[Array.IndexOf(RankingNames(ranking), "Aki")].mLabelOrder.text);
 		}
 
+		// my page's ranking places the player by the week's points as the battle ranking does, the server's own players counted
+		[Fact]
+		public void MyPagesRankingPlacesThePlayerAsTheBattleRanking()
+		{
+			mFixture.BootToMain("Rika", a => { a.BattlePoint = 9999999; a.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow); a.BattleWeekPt = 1700; });
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<MypageControl>().IsReady, 300));
+			BattleRankingUserListData mine = Array.Find(GameContext.instance.mBattleRankingCurrentTopData, r => r.mIsMe);
+			Assert.NotNull(mine);
+			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
+			mFixture.Tap(MENU + "RankingButton");
+			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
+			Assert.True(GameFixture.RunUntil(() => RankingNames(ranking).Length > 0, 300));
+			Assert.True(UICamera.Click(ranking.mBtnShowAroundMe.gameObject));
+			Assert.True(GameFixture.RunUntil(() => Array.IndexOf(RankingNames(ranking), "Rika") >= 0, 300));
+			Assert.Equal(ranking.mLabelOrder.text, string.Format("{0:#,0} 位", mine.mOrder));
+		}
+
 		// the ranking's history: its grade button lists the grades reached, its ranking button the weeks, its latest button opens last week's ranking
 		[Fact]
 		public void TheRankingHistorysButtonsSwitchItsLists()

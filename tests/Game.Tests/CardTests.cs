@@ -355,5 +355,30 @@ namespace Game.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(member + "Lv"), 300));
 			Assert.Equal("Lv.1", GameHost.Commands.Find(member + "Lv/Label").GetComponent<UILabel>().text);
 		}
+
+		// a member chosen first for the empty second squad, before its leader: kept, and shown after a restart
+		[Fact]
+		public void AMemberChosenBeforeTheLeaderOfAnEmptySquadIsKept()
+		{
+			GameServer.Account a = Main();
+			string id = a.AddCard("1004", mFixture.Server.Master).Id.ToString();
+			Sync(a);
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			string member = Holder_ + "_MemberSelect/mDeckPanelOriginal#1/Member1/";
+			mFixture.Tap(member + "ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
+			PlayerLoop.RunFrames(3);
+			Pick(id);
+			Assert.True(GameFixture.RunUntil(() => a.Decks[1][1] == id && GameFixture.Shown(member + "Lv"), 300));
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			CardMenu();
+			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(member + "Lv"), 300));
+			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(1)[1].mUniqueID);
+		}
 	}
 }
