@@ -83,6 +83,14 @@ namespace GameHost
 			Scenes.Button(present, null, present, "OnClickSelect00");
 			present.AddComponent<PanelButtonScript>();
 			present.AddComponent<HolderLink>().mPath = "SubHolder/PresentBoxHolder";
+			// the battle ranking's top under the page (placed by the page's collider), its button to the whole ranking
+			go.AddComponent<BoxCollider>();
+			MypageRankingControl ranking = Scenes.Child(go, "MypageRankingControl").AddComponent<MypageRankingControl>();
+			ranking.gameObject.AddComponent<BoxCollider>();
+			Drop(ranking, "mRankingPrefab");
+			ranking.mRankingPrefab = new GameObject("RankingRow").AddComponent<BattleRankingUserListComponent>().gameObject;
+			ranking.mBtnRanking.AddComponent<UIButtonOffset>();
+			Scenes.Button(ranking.mBtnRanking, null, ranking.gameObject, "DetailOnClick");
 			return go;
 		}
 

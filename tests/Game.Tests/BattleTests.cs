@@ -369,16 +369,16 @@ namespace Game.Tests
 		public void MyPagesRankingPlacesThePlayerAsTheBattleRanking()
 		{
 			mFixture.BootToMain("Rika", a => { a.BattlePoint = 9999999; a.BattleWeek = GameServer.GameServer.WeekIndex(DateTime.UtcNow); a.BattleWeekPt = 1700; });
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<MypageControl>().IsReady, 300));
-			BattleRankingUserListData mine = Array.Find(GameContext.instance.mBattleRankingCurrentTopData, r => r.mIsMe);
-			Assert.NotNull(mine);
+			string list = "BB/mMainScreen/PanelHolderPrefab(Clone)/_MyPage/MypageRankingControl/mListHolder";
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(list + "/RankingRow(Clone)"), 300), "no ranking on my page");
+			BattleRankingUserListComponent mine = Array.Find(GameHost.Commands.Find(list).GetComponentsInChildren<BattleRankingUserListComponent>(), r => r.mLabelUserName.text == "Rika");
 			mFixture.Tap("BB/mMainScreen/Menu/buttonBattle");
 			mFixture.Tap(MENU + "RankingButton");
 			BattleRankingTopControl ranking = Shown<BattleRankingTopControl>();
 			Assert.True(GameFixture.RunUntil(() => RankingNames(ranking).Length > 0, 300));
 			Assert.True(UICamera.Click(ranking.mBtnShowAroundMe.gameObject));
 			Assert.True(GameFixture.RunUntil(() => Array.IndexOf(RankingNames(ranking), "Rika") >= 0, 300));
-			Assert.Equal(ranking.mLabelOrder.text, string.Format("{0:#,0} 位", mine.mOrder));
+			Assert.Equal(ranking.mLabelOrder.text, mine.mLabelOrder.text);
 		}
 
 		// the ranking's history: its grade button lists the grades reached, its ranking button the weeks, its latest button opens last week's ranking
