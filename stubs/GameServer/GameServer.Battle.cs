@@ -716,7 +716,7 @@ namespace GameServer
 			h["crr_page"] = S(pager.GetCurrentIndex());
 			h["info"] = info;
 			h["notice"] = BattleTable["ranking_notice"];
-			h["battle_ranking_current_top"] = RankingTop(r.User);
+			h["battle_ranking_current_top"] = RankingTop(rows);
 			return h;
 		}
 

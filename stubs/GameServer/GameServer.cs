@@ -628,11 +628,10 @@ namespace GameServer
 			h["asset_data"] = AssetBlock(a);
 		}
 
-		// The VS ranking's top: the first rows of the week's standings.
-		private ArrayList RankingTop(Account me)
+		// The VS ranking's top: the first rows of the week's standings (RankingRows).
+		private ArrayList RankingTop(List<ArrayList> rows)
 		{
-			List<ArrayList> all = RankingRows(me, -1);
-			return new ArrayList(all.GetRange(0, Math.Min(all.Count, mMaster.GameInt("ranking_size"))));
+			return new ArrayList(rows.GetRange(0, Math.Min(rows.Count, mMaster.GameInt("ranking_size"))));
 		}
 
 		private string LeaderImage(Account a)
@@ -655,7 +654,7 @@ namespace GameServer
 		{
 			Hashtable h = SystemData(r);
 			h["text_data"] = Master.Copy(mMaster.Game["text_data"]);
-			h["battle_ranking_current_top"] = RankingTop(r.User);
+			h["battle_ranking_current_top"] = RankingTop(RankingRows(r.User, -1));
 			h["abtom"] = mMaster.GameInt("abtom");
 			return h;
 		}
@@ -1098,7 +1097,7 @@ namespace GameServer
 		{
 			Hashtable h = new Hashtable();
 			h["mypage_data"] = MyPageData(r.User);
-			h["battle_ranking_current_top"] = RankingTop(r.User);
+			h["battle_ranking_current_top"] = RankingTop(RankingRows(r.User, -1));
 			return h;
 		}
 
