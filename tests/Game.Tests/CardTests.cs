@@ -326,6 +326,20 @@ namespace Game.Tests
 			Assert.Null(ProfileController.GetInstance());
 		}
 
+		// the card put in the deck's place from its change button, saved on the server; then the device started again into the main screen
+		void PutInAndRestart(GameServer.Account a, string member, int deck, int place, string id)
+		{
+			mFixture.Tap(member + "ChangeButton");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
+			PlayerLoop.RunFrames(3);
+			Pick(id);
+			Assert.True(GameFixture.RunUntil(() => a.Decks[deck][place] == id && GameFixture.Shown(member + "Lv"), 300));
+			mFixture.Restart();
+			mFixture.Boot();
+			mFixture.Tap("Boot/titleRoot/TitleButton");
+			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+		}
+
 		// a member of the first deck removed (はずす) and another card put in its place: the deck is saved and read again after a restart
 		[Fact]
 		public void DeckMemberRemovedAndAnotherPutInIsKeptAfterARestart()
@@ -340,15 +354,7 @@ namespace Game.Tests
 			mFixture.Tap(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)/ScrollView/CharPage0/CharBox/mRemoveButtonObject");
 			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == "0" && GameFixture.Shown(member + "ChangeButton"), 300));
 			Assert.False(GameFixture.Shown(member + "Lv"));
-			mFixture.Tap(member + "ChangeButton");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
-			PlayerLoop.RunFrames(3);
-			Pick(id);
-			Assert.True(GameFixture.RunUntil(() => a.Decks[0][2] == id && GameFixture.Shown(member + "Lv"), 300));
-			mFixture.Restart();
-			mFixture.Boot();
-			mFixture.Tap("Boot/titleRoot/TitleButton");
-			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			PutInAndRestart(a, member, 0, 2, id);
 			Assert.Equal(id, GameContext.instance.GetDeckMainCardData(0)[2].mUniqueID);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
@@ -366,15 +372,7 @@ namespace Game.Tests
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
 			string member = Holder_ + "_MemberSelect/mDeckPanelOriginal#1/Member1/";
-			mFixture.Tap(member + "ChangeButton");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder_ + "_MemberSelectMain/Select/CharaSelector(Clone)"), 300));
-			PlayerLoop.RunFrames(3);
-			Pick(id);
-			Assert.True(GameFixture.RunUntil(() => a.Decks[1][1] == id && GameFixture.Shown(member + "Lv"), 300));
-			mFixture.Restart();
-			mFixture.Boot();
-			mFixture.Tap("Boot/titleRoot/TitleButton");
-			Assert.True(GameFixture.RunUntil(mFixture.ReportDone, 6000));
+			PutInAndRestart(a, member, 1, 1, id);
 			CardMenu();
 			mFixture.Tap(Holder_ + "_Card/Menu/DeckButton");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(member + "Lv"), 300));
