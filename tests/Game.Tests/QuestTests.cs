@@ -442,14 +442,18 @@ namespace Game.Tests
 		}
 
 		// a shot at the start of each of the player's turns, until the dialog asked for shows
+		// a touch as each turn starts, and another while the turn goes on long after it (a touch may fire no shot)
 		bool ShootEachTurnUntilDialog(PlayMakerFSM game, int dialog)
 		{
 			bool shot = false;
+			int idle = 0;
 			return GameFixture.RunUntil(() => {
 				bool turn = game.Fsm.ActiveStateName == "VsEnemy" && GameContext.instance.getGameControllerScript().isShootOk;
-				if (turn && !shot)
+				idle = turn ? idle + 1 : 0;
+				if (turn && (!shot || idle > 120))
 				{
 					mFixture.Host.Touch(320, 300);
+					idle = 0;
 				}
 				shot = turn;
 				return CommonDialog.Exists() && CommonDialog.GetInstance().IsShow() && CommonDialog.GetInstance().getID() == dialog;
