@@ -93,7 +93,7 @@ namespace GameHost
 				isNewsEvent TRUE NewsEvent
 				isNewsEvent FALSE isNewsHelpReport
 				NewsEvent ok isNewsHelpReport
-				isNewsHelpReport TRUE NetworkAccessEvery
+				isNewsHelpReport TRUE NewsHelpReport
 				NewsHelpReport ok NetworkAccessEvery
 				NetworkAccessEvery TRUE isNewsLoginBonus
 				NetworkAccessEvery FALSE isNewsLoginBonus
