@@ -536,8 +536,16 @@ public class MypageControl : MonoBehaviour {
 		}
 
 		public void Copy(MypageData src){
-			bannerData1.Copy(src.bannerData1);
-			bannerData2.Copy(src.bannerData2);
+			bannerData1 = null;
+			if(src.bannerData1!=null){
+				bannerData1 = new MypageBannerData();
+				bannerData1.Copy(src.bannerData1);
+			}
+			bannerData2 = null;
+			if(src.bannerData2!=null){
+				bannerData2 = new MypageBannerData();
+				bannerData2.Copy(src.bannerData2);
+			}
 
 			bannerData = null;
 			if(src.bannerData!=null){
