@@ -104,7 +104,8 @@ public class AssetBundleLoader : UnityEngine.ScriptableObject
 				this.status = Status.ERROR;
 				DebugLogError("Not Find Resources :" + key);
 			}
-			this.status = Status.LOADED;
+			else
+				this.status = Status.LOADED;
 			return this.obj as T;
 		}
 
@@ -254,7 +255,7 @@ public class AssetBundleLoader : UnityEngine.ScriptableObject
 	{
 		get
 		{
-			if (retry < 0 && status == Status.ERROR)
+			if (retry <= 0 && status == Status.ERROR)
 			{
 				return true;
 			}
