@@ -280,6 +280,7 @@ public class AssetBundleDownLoader : MonoBehaviourSingleton<AssetBundleDownLoade
 		check_total_num = responsetext.Length - remove_c.Length;
 		total_num = 0;
 		newAssetTabls.Clear();
+		dl_list.Clear();
 	}
 	
 	/////////////////////////////////////////////////////////////////////////
