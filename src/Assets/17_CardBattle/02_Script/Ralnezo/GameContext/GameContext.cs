@@ -3917,7 +3917,7 @@ public class GameContext : MonoBehaviour {
 
     private int GetSkillLevel(int exp, int rarity)
     {
-        for (int i = 1; i < 10; i++)
+        for (int i = 1; i <= 10; i++)
         {
             int exp_base = GetNextSkillLevelExp(i, rarity);
             if (exp_base == -1)
