@@ -407,7 +407,7 @@ public class GuildBoard : MonoBehaviour
 	// コメントがエンターキーで更新されたらチェック.
 	public void BoardCommentInputEnter()
 	{
-		guildBoardWriteButton.isEnabled = ValidateCommnet();
+		guildBoardWriteButton.isEnabled = guildBoardUpdateButton.isEnabled && ValidateCommnet();
 	}
 	// ギルド掲示板書込みボタン.
 	public void BoardWriteClick()
