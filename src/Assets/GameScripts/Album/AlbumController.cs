@@ -382,6 +382,7 @@ public class AlbumController : MonoBehaviour
 				}
 				else
 				{
+					cellCmp.loadingImage = null;
 					cellCmp.image.gameObject.SetActive(false);
 					cellCmp.GetComponent<UIButtonMessage_PressHoldOrClick>().enabled = false;
 					cellCmp.GetComponent<TouchSE>().enabled = false;
