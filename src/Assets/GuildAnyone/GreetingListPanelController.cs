@@ -28,6 +28,7 @@ namespace Greeting
 				GreetedData.SetData(row as Hashtable, ref data);
 				GameObject o = Instantiate(mGreetedPanelPrefab) as GameObject;
 				o.transform.parent = mListHolder.transform;
+				o.transform.localScale = Vector3.one;
 				o.GetComponent<GreetedPanelComponent>().SetData(data);
 			}
 			mListHolder.Reposition();
