@@ -97,6 +97,10 @@ public class BattleDeckSelectEnemyPlayer : MonoBehaviour
 	}
 	void STATE_LOAD_DATA_Proc()
 	{
+		if( abls == null ){
+			mMode.Set( (System.Enum)STATE.STATE_LOAD_IMAGE );
+			return;
+		}
 		if( AssetBundleManager.IsLoaded( abls ) )
 		{//読み込み完了
 			Texture2D tex2D = AssetBundleManager.GetObject<Texture2D>( abls );
@@ -114,7 +118,7 @@ public class BattleDeckSelectEnemyPlayer : MonoBehaviour
 	}
 	void STATE_LOAD_DATA_Term()
 	{
-		AssetBundleManager.Release( abls );
+		if( abls != null ) AssetBundleManager.Release( abls );
 		abls = null;
 	}
 	void STATE_LOAD_IMAGE_Init()
@@ -128,6 +132,10 @@ public class BattleDeckSelectEnemyPlayer : MonoBehaviour
 	}
 	void STATE_LOAD_IMAGE_Proc()
 	{
+		if( abls_reward == null ){
+			mMode.Set( (System.Enum)STATE.STATE_WAIT );
+			return;
+		}
 		if( AssetBundleManager.IsLoaded( abls_reward ) )
 		{//読み込み完了
 			Texture2D tex2D = AssetBundleManager.GetObject<Texture2D>( abls_reward );
@@ -145,7 +153,7 @@ public class BattleDeckSelectEnemyPlayer : MonoBehaviour
 	}
 	void STATE_LOAD_IMAGE_Term()
 	{
-		AssetBundleManager.Release( abls_reward );
+		if( abls_reward != null ) AssetBundleManager.Release( abls_reward );
 		abls_reward = null;
 	}
 	
