@@ -176,8 +176,10 @@ public class QuestDeckSelectControl : MonoBehaviour {
 	public void DeckSelectMoveEnd()
 	{
 		if( mMode.Get() == (int)STATE.TOP ) {
-			mainTab_backup.SetActive( true );
-			GameContext.instance.getMainScreenScript().mPanelHolderScript.mCurrentTab = mainTab_backup;
+			if( mainTab_backup != null ){
+				mainTab_backup.SetActive( true );
+				GameContext.instance.getMainScreenScript().mPanelHolderScript.mCurrentTab = mainTab_backup;
+			}
 			BoxCollider collider = this.collider as BoxCollider;
 			if( collider != null ){
 				collider.center = new Vector3( 0f, -350f, -0.5f );
