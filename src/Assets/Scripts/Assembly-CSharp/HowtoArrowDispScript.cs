@@ -26,7 +26,7 @@ public class HowToArrowDispScript : MonoBehaviour
         this.mParentPass = parentPass;
         mBias = pos;
         if (parentPass != string.Empty)
-            this.mParentObj = transform.Find(parentPass).gameObject;
+            this.mParentObj = GameObject.Find(parentPass);
     }
 
     private void Update()
