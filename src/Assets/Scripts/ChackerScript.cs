@@ -60,7 +60,7 @@ public class ChackerScript : MonoBehaviour
 			}
 			if (mSpriteName != text)
 			{
-				mSprite.name = text;
+				mSprite.spriteName = text;
 				mSpriteName = text;
 			}
 		}
