@@ -198,7 +198,7 @@ namespace _Card{
 				,TYPE.TYPE_NONE
 			};
 
-			TYPE type = TYPE.TYPE_NONE;
+			TYPE type = TYPE.TYPE_INVALID;
 			for(int i=0, size= strTag.Length; i<size; ++i){
 				int com = str.IndexOf(strTag[i]);
 				if(com >= 0){
