@@ -99,7 +99,7 @@ public class CutInSmallScript : MonoBehaviour
 		{
 			if (!(mCutInSmallCommentScript[i] == null))
 			{
-				UnityEngine.Object.Destroy(mCutInSmallCommentScript[i]);
+				UnityEngine.Object.Destroy(mCutInSmallCommentScript[i].gameObject);
 				mCutInSmallCommentScript[i] = null;
 			}
 		}
@@ -121,7 +121,7 @@ public class CutInSmallScript : MonoBehaviour
 		if (mCutInEnd > 0f)
 		{
 			mCutInEnd -= Time.deltaTime;
-			if (mCutInEnd > 0f)
+			if (mCutInEnd <= 0f)
 			{
 				GameControllerScript gameControllerScript = GameContext.instance.getGameControllerScript();
 				gameControllerScript.allDestroyedTargetEnd();
