@@ -211,6 +211,7 @@ public class EventWebBaseScript : UnityEngine.MonoBehaviour
 			{
 				AssetBundleManager.Release(current_innterrupt_load);
 				current_innterrupt_load = null;
+				current_innterrupt_scene_index++;
 				STATE_STORY_Init();
 			}
 		}
