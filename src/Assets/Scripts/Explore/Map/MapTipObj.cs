@@ -12,22 +12,22 @@ public class MapTipObj
 	{
 		string[] split = _s.Split(',');
 		mName = split[0];
-		mPos.x = System.Convert.ToSingle(split[1]);
-		mPos.y = System.Convert.ToSingle(split[2]);
+		mPos.x = System.Convert.ToSingle(split[1], System.Globalization.CultureInfo.InvariantCulture);
+		mPos.y = System.Convert.ToSingle(split[2], System.Globalization.CultureInfo.InvariantCulture);
 		mPos.z = 0f;
 		
 		if (split.Length >= 4)
 		{
 			if (split[3] != null)
 			{
-				mScale.x = System.Convert.ToSingle(split[3]);
+				mScale.x = System.Convert.ToSingle(split[3], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		if (split.Length >= 5)
 		{
 			if (split[4] != null)
 			{
-				mScale.y = System.Convert.ToSingle(split[4]);
+				mScale.y = System.Convert.ToSingle(split[4], System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		mHolder = holder;
