@@ -238,7 +238,7 @@ namespace _Member
 				for (int i = 0; i < _SubGroup; ++i)
 				{
 					int offset = i + (group * _SubGroup);
-					float correction = _subSkillCorrectionAtk * mSubMember[i]._atkGuildbounus * mBattleCalc.mDefaultSubSkillCorrect;
+					float correction = _subSkillCorrectionAtk * mSubMember[offset]._atkGuildbounus * mBattleCalc.mDefaultSubSkillCorrect;
 					_atkSub[group] += Util.math.toRoundUp(mSubMember[offset].mAtk * correction);
 				}
 			}
@@ -377,7 +377,7 @@ namespace _Member
 				_def[i] = Util.math.toRoundUp(mMainMember[i].mDef * correction);
 				_defMain += _def[i];
 			}
-			for (int group = 0; group < Deck._SubMemberGroup; ++group)
+			for (int group = 0; group < Deck._SubMemberGroup * _SubGroup; ++group)
 			{
 				float correction = _subSkillCorrectionDef * mSubMember[group]._defGuildbounus * mBattleCalc.mDefaultSubSkillCorrect;
 				float def = Util.math.toRoundUp(mSubMember[group].mDef * correction);
@@ -429,7 +429,7 @@ namespace _Member
 				float correction = _skillCorrectionPlayerLife[i] * mMainMember[i]._hitPointGuildbounus;
 				_life += Util.math.toRoundUp(mMainMember[i].mHitPoint * correction);
 			}
-			for (int group = 0; group < Deck._SubMemberGroup; ++group)
+			for (int group = 0; group < Deck._SubMemberGroup * _SubGroup; ++group)
 			{
 				float correction = _subSkillCorrectionPlayerLife * mSubMember[group]._hitPointGuildbounus * mBattleCalc.mDefaultSubSkillCorrect;
 				_lifeSub += Util.math.toRoundUp(mSubMember[group].mHitPoint * correction);
