@@ -45,7 +45,7 @@ namespace HTTP
 			state = RequestState.Reading;
 			try
 			{
-				mWWW = new WWW(uri.AbsoluteUri);
+				mWWW = new WWW(uri.AbsoluteUri, method == "POST" ? new byte[0] : null, headers);
 			}
 			catch (Exception e)
 			{
