@@ -146,7 +146,7 @@ public class ServerModule : ServerModuleBase, IServerModule
 			else
 			if (m.request.state == RequestState.Done)
 			{
-				return m.request.response.status == 408;
+				return m.request.response != null && m.request.response.status == 408;
 			}
 		}
 		return false;
