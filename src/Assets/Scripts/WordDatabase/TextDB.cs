@@ -263,6 +263,6 @@ public class TextDBData : ExcelToBinaryFormatter
 
 	public override object Clone()
 	{
-		return new TextDBData() { key = key, text = text, usedParams = usedParams };
+		return new TextDBData() { key = key, text = text, usedParams = usedParams, usedParamArray = usedParamArray == null ? null : (string[])usedParamArray.Clone() };
 	}
 }
