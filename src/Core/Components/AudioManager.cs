@@ -54,7 +54,10 @@ public class AudioManager : MonoBehaviour
 
 			//オブジェクト登録
 			audio.name = source.clip.name;//クリップ名登録
-			m_audio_table.Add(audio.name,audio);
+			GameObject old_obj = null;
+			if( m_audio_table.TryGetValue(audio.name,out old_obj) && old_obj )
+				old_obj.GetComponent<AudioCtrl>().stop();
+			m_audio_table[audio.name] = audio;
 		}
 		else
 		{
