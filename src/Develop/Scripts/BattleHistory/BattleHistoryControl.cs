@@ -156,7 +156,7 @@ public class BattleHistoryControl:MonoBehaviour {
 
 			// ページ
 			float page_y = -260 * cnt - 130;
-			page_root.SetActive (false);
+			page_root.SetActive (true);
 			page_root.transform.localPosition = new Vector3 (0, page_y, 0);		//History で決まった値
 			if (listCnt <= page_num) {
 				page_root.SetActive (false);
