@@ -144,7 +144,7 @@ public class BattleHistoryControlVer103 : MonoBehaviour {
 			
 			float pottomHeight = -260*count - 130;
 			
-			page_root.SetActive(false);
+			page_root.SetActive(true);
 			page_root.transform.localPosition = new Vector3(0,pottomHeight,0);
 			
 			if(num <= page_num){
