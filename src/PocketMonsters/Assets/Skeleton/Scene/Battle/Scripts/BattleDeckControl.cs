@@ -110,7 +110,8 @@ public class BattleDeckControl : MonoBehaviour {
 		{
 			if( decks[i].abls != null )
 			{
-				AssetBundleManager.Release( decks[i].abls );
+				if ( loaderList.Remove( decks[i].abls ) )
+					AssetBundleManager.Release( decks[i].abls );
 				decks[i].abls = null;
 				decks[i].imageTex = null;
 			}
@@ -123,6 +124,10 @@ public class BattleDeckControl : MonoBehaviour {
 				decks[i].card.Copy(_decks[i]);
 				decks[i].abls = _Card.CardData.GetSmallCardAssetLoader( _decks[i].mImage );
 				AssetBundleManager.LoadStart<Texture2D>( decks[i].abls );
+				if ( loaderList.Contains( decks[i].abls ) == false )
+				{
+					loaderList.Add( decks[i].abls );
+				}
 			}
 			else
 			{
