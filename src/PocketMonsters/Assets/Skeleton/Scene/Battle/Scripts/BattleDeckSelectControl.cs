@@ -181,8 +181,11 @@ public class BattleDeckSelectControl : MonoBehaviour {
 	{
 		if ( mMode.Get() == (int)STATE.TOP )
 		{
-			mainTab_backup.SetActive( true );
-			GameContext.instance.getMainScreenScript().mPanelHolderScript.mCurrentTab = mainTab_backup;
+			if ( mainTab_backup != null )
+			{
+				mainTab_backup.SetActive( true );
+				GameContext.instance.getMainScreenScript().mPanelHolderScript.mCurrentTab = mainTab_backup;
+			}
 			BoxCollider windowColl = collider as BoxCollider;
 			if ( windowColl != null )
 			{
