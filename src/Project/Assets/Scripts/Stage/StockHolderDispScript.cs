@@ -25,6 +25,7 @@ public class StockHolderDispScript : MonoBehaviour {
 			for(int i=0; mBallObj.Length > i ; i++ ) {
 				mBallObj[i].SetActive(true);
 			}
+			mCanShotNum = -1;
 		}
 		else {
 			int shotNum = mPlayerScript.getCanShotNum();		//残りショットの取得
