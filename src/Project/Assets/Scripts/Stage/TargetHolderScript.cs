@@ -228,7 +228,7 @@ public class TargetHolderScript : MonoBehaviour {
 	public void makeResumeTargetData() {
 		resetTargetResumeString();
 		foreach( TargetResumeScript go in resumeGos ) {
-			setTargetResumeString( (int)go.mHitPoint );
+			setTargetResumeString( Mathf.Clamp( (int)go.mHitPoint, 0, 9 ) );
 		}
 		
 		//全リンクリストをつなげる
