@@ -141,6 +141,7 @@ public class QuestRewardDialog : MonoBehaviour
 	//------------------------------------------------
 	private	void	LOAD_Proc()
 	{
+		if( mThumbnailLoader == null )	{	return;	}
 		mThumbnailLoader.Update();
 		if( mThumbnailLoader.IsError() )
 		{
@@ -166,6 +167,7 @@ public class QuestRewardDialog : MonoBehaviour
 			});
 			
 			CommonDialog.GetInstance().Show(CommonDialog.DIALOG_TYPE.RETRY_CANCEL);
+			mThumbnailLoader = null;
 			return;
 		}
 		if( mThumbnailLoader.GetTexture() != null )
