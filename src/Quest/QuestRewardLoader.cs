@@ -27,6 +27,7 @@ public class QuestRewardLoader {
 			else	if( mLoader.isError )
 			{
 				AssetBundleManager.Release( mLoader );
+				mLoader = null;
 
 				CommonDialog.GetInstance().SetButton0_CallBack(delegate()
 				{
