@@ -222,6 +222,7 @@ public class CharaPanelController : MonoBehaviour, System.IComparable
 			{
 				Texture2D texture	= AssetBundleManager.GetObject< Texture2D >( mLoader );
 				mUTex.mainTexture	= texture;
+				AssetBundleManager.Release( mLoader );
 				mLoader				= null;
 			}
 			else
