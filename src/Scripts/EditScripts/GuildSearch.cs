@@ -150,6 +150,7 @@ public class GuildSearch: MonoBehaviour
                             {
                                 CommonDialog.GetInstance().Show( 105 );
                                 isSearchError = true;
+                                mMode.Set( STATE.STATE_INVALID );
                             }
                         }
                         if( isSearchError == false )
