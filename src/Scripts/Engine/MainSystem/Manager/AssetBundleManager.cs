@@ -418,6 +418,10 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 			});
 			MonoBehaviourSingleton<ServerManager>.GetInstance().Request(mod);
 		}
+		else
+		{
+			this.update_version = this.version;
+		}
 	}
 	
 	private void LoadSetting ()
@@ -494,6 +498,8 @@ public class AssetBundleManager : MonoBehaviourSingleton<AssetBundleManager>
 		if (this.loaderList.ContainsKey (abls.GetKey())) {
 			loader = this.loaderList [abls.GetKey()];
 			ans = loader.Instantiate<T> ();
+			if (ans != null || loader.IsError)
+				loader.refarence_count++;
 		} else {
 			ans = this.RegistLoader<T>(abls);
 			loader = this.loaderList [abls.GetKey()];
