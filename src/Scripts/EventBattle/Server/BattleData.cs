@@ -542,6 +542,11 @@ public class BattleStartPacket : SessionData
 		encount_battle = src.encount_battle;
 		free_battle = src.free_battle;
 		retry = src.retry;
+		stage_id = src.stage_id;
+		revenge_id = src.revenge_id;
+		guild_help_id = src.guild_help_id;
+		battle_num = src.battle_num;
+		vs_leader_card_mst_id = src.vs_leader_card_mst_id;
 		win_point = src.win_point;
 		lose_point = src.lose_point;
 		win_money = src.win_money;
@@ -989,6 +994,7 @@ public class BattleFinishPacket : SessionData
 		battle_location_id = src.battle_location_id;
 		entry_count = src.entry_count;
 		vs_deck_data = src.vs_deck_data;
+		zeni = src.zeni;
 	}
 	public  static Hashtable ConvertToJson( BattleFinishPacket data )
 	{
