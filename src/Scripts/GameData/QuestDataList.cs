@@ -163,7 +163,7 @@ public class QuestDataList
 				{
 					if ( mm.Request.exception != null || ServerModule.isSuccess( mm) == false)
 					{
-						AppDebug.LogError( "Quest:" + mm.Request.exception.ToString());
+						AppDebug.LogError( "Quest:" + mm.Request.exception);
 
 						if ( GameContext.instance.sceneControllerScript != null)
 						{
@@ -199,7 +199,7 @@ public class QuestDataList
 
 						Hashtable rjsonHash = Dorbetor.NewJSON.JsonDecode( data) as System.Collections.Hashtable;
 
-						if ( rjsonHash.Contains("err") && string.IsNullOrEmpty( rjsonHash["err"].ToString()))
+						if ( rjsonHash.Contains("err") && !string.IsNullOrEmpty( rjsonHash["err"].ToString()))
 						{
 							isError = true;
 						}
@@ -317,7 +317,7 @@ public class QuestDataList
 				{
 					if ( mm.Request.exception != null || ServerModule.isSuccess( mm) == false)
 					{
-						AppDebug.LogError( "Quest:" + mm.Request.exception.ToString());
+						AppDebug.LogError( "Quest:" + mm.Request.exception);
 
 						if ( GameContext.instance.sceneControllerScript != null)
 						{
@@ -350,7 +350,7 @@ public class QuestDataList
 
 						Hashtable rjsonHash = Dorbetor.NewJSON.JsonDecode( data) as System.Collections.Hashtable;
 
-						if ( rjsonHash.Contains("err") && string.IsNullOrEmpty( rjsonHash["err"].ToString()))
+						if ( rjsonHash.Contains("err") && !string.IsNullOrEmpty( rjsonHash["err"].ToString()))
 						{
 							isError = true;
 						}
@@ -390,7 +390,7 @@ public class QuestDataList
 				{
 					if ( mm.Request.exception != null || ServerModule.isSuccess( mm) == false)
 					{
-						AppDebug.LogError( "Quest:" + mm.Request.exception.ToString());
+						AppDebug.LogError( "Quest:" + mm.Request.exception);
 
 						if ( GameContext.instance.sceneControllerScript != null)
 						{
@@ -423,7 +423,7 @@ public class QuestDataList
 
 						Hashtable rjsonHash = Dorbetor.NewJSON.JsonDecode( data) as System.Collections.Hashtable;
 
-						if ( rjsonHash.Contains("err") && string.IsNullOrEmpty( rjsonHash["err"].ToString()))
+						if ( rjsonHash.Contains("err") && !string.IsNullOrEmpty( rjsonHash["err"].ToString()))
 						{
 							isError = true;
 						}
@@ -489,7 +489,7 @@ public class QuestDataList
 				{
 					if ( mm.Request.exception != null || ServerModule.isSuccess( mm) == false)
 					{
-						AppDebug.LogError( "Quest:" + mm.Request.exception.ToString());
+						AppDebug.LogError( "Quest:" + mm.Request.exception);
 
 						if ( GameContext.instance.sceneControllerScript != null)
 						{
@@ -521,7 +521,7 @@ public class QuestDataList
 
 						Hashtable rjsonHash = Dorbetor.NewJSON.JsonDecode( data) as System.Collections.Hashtable;
 
-						if ( rjsonHash.Contains("err") && string.IsNullOrEmpty( rjsonHash["err"].ToString()))
+						if ( rjsonHash.Contains("err") && !string.IsNullOrEmpty( rjsonHash["err"].ToString()))
 						{
 							isError = true;
 						}
@@ -710,6 +710,8 @@ public class QuestDataList
 			for ( int Categorys = 0; Categorys < mQuestCategoryDataList.Length; Categorys++)
 			{
 				QuestCategoryData rresultData = mQuestCategoryDataList[Categorys];
+				if ( rresultData == null)
+					continue;
 				Dictionary<int, int> hash = new Dictionary<int, int>();
 				Dictionary<int, int> hash_new = new Dictionary<int, int>();
 
