@@ -179,6 +179,8 @@ public class BattleRankingHistoryControl : MonoBehaviour {
 							mListDataRanking[i] = new BattleRankingHistoryListData();
 							BattleRankingHistoryListData.SetData(itemArray[i] as Hashtable, ref mListDataRanking[i] );
 						}
+					} else {
+						mListDataRanking = new BattleRankingHistoryListData[0];
 					}
 					// リストデータ取得
 					mListDataGrade = new BattleGradeHistoryDatas();
