@@ -270,6 +270,8 @@ public class BattleRankingLatestControl : MonoBehaviour {
 		scrollView = NGUITools.FindInParents<UIScrollView>(transform.parent.gameObject);
 		scrollView.ResetPosition();
 
+		// 前ページのサムネイル読み込みを中断
+		StopAllCoroutines ();
 		for( int cnt=0; cnt<PANEL_NUM; cnt++ )
 		{
 			// アイテムのコンポーネントに文字列反映
