@@ -257,6 +257,8 @@ namespace Game.Tests
 			Press(1025, 0);
 			Assert.Equal("New Name", GameContext.instance.mPlayerData.GuildName);
 			Assert.Equal("New Name", mFixture.Server.GuildOf(head.PublicId).Name);
+			// the activity pulled down at its creation is sent back unchanged
+			Assert.Equal(2, mFixture.Server.GuildOf(head.PublicId).ActiveState);
 		}
 
 		const string BOARD = HOLDER + "_GuildBoard/GuildBoard/";

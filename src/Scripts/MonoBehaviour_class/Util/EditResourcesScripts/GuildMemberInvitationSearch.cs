@@ -652,6 +652,11 @@ public class GuildResetting : MonoBehaviour
 		decideButton.isEnabled = false;
 		nameLabel.text = GameContext.instance.mPlayerData.GuildName;
 		activeLabel.text = GameContext.instance.mPlayerData.GuildActiveStateStr;
+		int activeIndex = Array.IndexOf(GuildActiveStateStatic.ActiveStatusString, GameContext.instance.mPlayerData.GuildActiveStateStr);
+		if(activeIndex >= 0)
+		{
+			selectActiveIndex = activeIndex;
+		}
 		commnetLabel.text = GameContext.instance.mPlayerData.GuildComment;
 	}
 	
