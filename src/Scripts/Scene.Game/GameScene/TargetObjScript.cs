@@ -156,7 +156,7 @@ public class TargetObjScript : MonoBehaviour {
 	void spriteSet(){
 		if( mSprite != null ) {
 			int l = mSpriteName.Length;
-			int id = (int)Mathf.Clamp(mHitPoint-1, 0, l);
+			int id = (int)Mathf.Clamp(mHitPoint-1, 0, l-1);
 			mSprite.spriteName = mSpriteName[id];
 		}
 	}
