@@ -51,7 +51,7 @@ public class TipsBGScript : MonoBehaviour {
 		mTextClass.text = tipsStat.mClass;
 
 		if(fileName == null){
-			yield return 0;
+			yield break;
 		}
 
 		//read
