@@ -28,6 +28,8 @@ public class OpeningDemoController : MonoBehaviour
 			// 再生するデモムービーが無い(クエスト番号がポータルと一致していない)
 			// デモ再生をスキップさせる
 			mMode.Set(STATE.FINISH);
+			GameContext.instance.stopAllSound();
+			return;
 		}
 
 		string bundlepath = "QuestOpeningDemo/" + opmovname + ".unity3d";
