@@ -92,9 +92,9 @@ namespace UserBoard {
 		void Start() {
 
 			UIGrid_bis grid = GameContext.instance.getMainScreenScript().mUIGrid_bis;
-			var space = grid.transform.FindChild( "PanelSpacePrefab" ).gameObject;
+			var space = grid.transform.FindChild( "PanelSpacePrefab" );
 			if ( space != null ) {
-				Destroy( space );
+				Destroy( space.gameObject );
 			}
 
 			mObjTabPanel = GameContext.instance.getMainScreenScript().mFrontTopPanel.FindChild( "TabHolder" ).GetComponentInChildren< UserBoardTabPanelScript >();
