@@ -405,7 +405,11 @@ public class CommonDialog : MonoBehaviourSingleton<CommonDialog>
 		ClickButtonFunction func = index >= 0 ? mButtonFuncs[index] : mCloseButtonFunc;
 		if (func != null)
 		{
-			func();
+			if (func() == (int)NextState.KEEP_DIALOG)
+			{
+				// the call-back keeps the dialog open
+				return;
+			}
 		}
 		if (serial != mShowSerial)
 		{
