@@ -16,8 +16,16 @@ public class ShopPanelController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		if(!AssetBundleManager.IsInstance() || !AssetBundleManager.Ready())
-			return;
+		StartCoroutine(WaitReadyAndShowList());
+	}
+
+	/// <summary>
+	/// 初期化待ち後にアイテムリスト表示
+	/// </summary>
+	private IEnumerator WaitReadyAndShowList()
+	{
+		while(!AssetBundleManager.IsInstance() || !AssetBundleManager.Ready())
+			yield return null;
 		ShowList();
 	}
 	
