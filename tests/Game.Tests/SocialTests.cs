@@ -87,6 +87,26 @@ namespace Game.Tests
 			Assert.Empty(me.Bookmarks);
 		}
 
+		// a greeting the server refuses: its retry is sent again and its answer shown as the first one's
+		[Fact]
+		public void ARefusedGreetingIsSentAgainOnRetry()
+		{
+			GameServer.Account friend = mFixture.BootToMain("Refuser");
+			mFixture.BootToMain("Blank");
+			Open("Menu", "Bookmark");
+			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(List + "mEmptyObj"), 300));
+			mFixture.Tap(List + "BtnUserSearch");
+			SearchFor(friend.PublicId);
+			mFixture.Tap(Search + "mUserRoot/BookmarkedUserPanel/BtnGreeting");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog(), 100));
+			Assert.True(mFixture.Host.Type("CommonDialog/Panel/GreetingDialogContent/inputText", " "));
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == (int)CommonDialog.TYPE.RETRY, 300), "not refused");
+			mFixture.Tap("CommonDialog/Button0");
+			Assert.True(GameFixture.RunUntil(() => CommonDialog.IsShowDialog() && CommonDialog.GetInstance().getID() == (int)CommonDialog.TYPE.RETRY, 300), "the retry's answer not shown");
+			Assert.Empty(friend.Greetings);
+		}
+
 		// another player's profile from the battle history: their name, level, leader and comment; a greeting written from it, then closed
 		[Fact]
 		public void AnotherPlayersProfileShowsThemAndTakesAGreeting()

@@ -226,6 +226,7 @@ public class GreetingDialog : MonoBehaviour
 									delegate()
 									{
 										MonoBehaviourSingleton<ServerManager>.GetInstance().Request(m);
+										this.mMode.Set(STATE.REQUESTING);
 									});
 								return -1;
 							});
@@ -274,6 +275,7 @@ public class GreetingDialog : MonoBehaviour
 										delegate()
 										{
 											MonoBehaviourSingleton<ServerManager>.GetInstance().Request(m);
+											this.mMode.Set(STATE.REQUESTING);
 										});
 									return -1;
 								});
