@@ -43,11 +43,11 @@ namespace Awaking
 						s0 = oldCard.mSkillData.mSkill[0].mLevel;
 						s1 = newCard.mSkillData.mSkill[0].mLevel;
 					} else {
-						s2 = oldCard.mSkillData.mSkill[0].mLevel;
-						s3 = newCard.mSkillData.mSkill[0].mLevel;
+						s2 = oldCard.mSkillData.mSkill[1].mLevel;
+						s3 = newCard.mSkillData.mSkill[1].mLevel;
 					}
-					value[i,0] = oldCard.mSkillData.mSkill[0].mLevel.ToString();
-					value[i,1] = newCard.mSkillData.mSkill[0].mLevel.ToString();
+					value[i,0] = oldCard.mSkillData.mSkill[i].mLevel.ToString();
+					value[i,1] = newCard.mSkillData.mSkill[i].mLevel.ToString();
 				}
 			}
 			mOldValue = transform.FindChild("Box/OldValue").gameObject.GetComponent<UILabel>();
