@@ -782,9 +782,11 @@ public class QuestEndData : PacketBaseData
 
 	public bool IsNewMabu()
 	{
+		if (_dachiList == null)
+			return false;
 		foreach (var dachiData in _dachiList)
 		{
-			if (dachiData.be_mabu != 0)
+			if (dachiData != null && dachiData.be_mabu != 0)
 				return true;
 		}
 		return false;
