@@ -269,7 +269,12 @@ public class AudioDB : MonoBehaviour
   private void createPack<T>( ref Pack pack )
   {
     T[] values = ( T[] ) Enum.GetValues( typeof( T ) );
-    pack.audio_ = new AudioSource[values.Length];
+    int size = 0;
+    foreach( T value in values )
+    {
+      size = Math.Max( size, Convert.ToInt32( value ) + 1 );
+    }
+    pack.audio_ = new AudioSource[size];
 
     Transform trans;
 
@@ -278,7 +283,7 @@ public class AudioDB : MonoBehaviour
     {
       //! 見つけて代入
       trans = pack.obj_.transform.FindChild( value.ToString() );
-      pack.audio_[count] = ( null == trans ) ?  null : trans.audio;
+      pack.audio_[Convert.ToInt32( value )] = ( null == trans ) ?  null : trans.audio;
 
       count++;
     }
