@@ -131,12 +131,12 @@ public class VSBattleBeginScript : MonoBehaviour
 												"battle_match_title_03",	//	復讐戦
 											} ;
 
-		int	n	= 2;
+		int	n	= 0;
 
 		bool isReVS = GameContext.instance.mBattleOpponentData.PlayerData.EnableRevenge;
 		if (isReVS)
 		{
-			n = 0;
+			n = 2;
 		}
 		bool isHelp = GameContext.instance.mBattleOpponentData.PlayerData.EnableGuildHelp;
 		if (isHelp)
