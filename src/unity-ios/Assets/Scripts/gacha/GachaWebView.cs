@@ -176,12 +176,12 @@ public class GachaWebView : MonoBehaviour {
 		GameContext.instance.ExecuteCardCommandFromJson (rjsonHash);
 		GameContext.instance.UpdateAssetDataFromJson (rjsonHash);
         mCardList = rjsonHash["card_msts"] as ArrayList;
-        mThumbnailLoader = new TextureLoader[mCardList.Count];
+        mThumbnailLoader = new TextureLoader[mCardList != null ? mCardList.Count : 0];
         mController.SetCardList(mCardList);
 
         ArrayList tItems = rjsonHash["items"] as ArrayList;
 		mController.SetItems(tItems);
-		mItemThumbnailLoader = new TextureLoader[tItems.Count];
+		mItemThumbnailLoader = new TextureLoader[tItems != null ? tItems.Count : 0];
 
 		if (mCardList != null)
 		{
