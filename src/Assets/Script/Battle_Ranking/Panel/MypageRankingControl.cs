@@ -84,8 +84,10 @@ public class MypageRankingControl : MonoBehaviour
 			if (bcBanner!=null) {
 				float pos_y = prevComponent.transform.localPosition.y - bcBanner.size.y;
 				UIGrid_bis grid = GameContext.instance.getMainScreenScript().mUIGrid_bis;
-				GameObject space = grid.transform.FindChild ("PanelSpacePrefab").gameObject;
-				space.transform.localPosition = new Vector3 (0, pos_y+100, 0);
+				Transform space = grid.transform.FindChild ("PanelSpacePrefab");
+				if (space != null) {
+					space.localPosition = new Vector3 (0, pos_y+100, 0);
+				}
 			}
 		}
 		
