@@ -368,6 +368,7 @@ namespace Presentbox
 
 		void CreatePanel()
 		{
+			StopAllCoroutines();
 			ClearListItem();
 
 			PresentItemData[] data = null;
