@@ -334,6 +334,7 @@ namespace MedalExchange
 
 		private void CreatePanel()
 		{
+			base.StopAllCoroutines();
 			int num = this.mItemComponents.Length;
 			for (int i = 0; i < num; i++)
 			{
