@@ -130,7 +130,7 @@ public class GachaController : MonoBehaviour
 
 	public int GetItemNum ()
 	{
-		return mItems.Count;
+		return mItems == null ? 0 : mItems.Count;
 	}
 
 	public int GetItemNum2 (int index)
