@@ -668,6 +668,7 @@ public class ReportScreenScript : PlayMakerCustom.ActionBase
             {
                 AssetBundleManager.Release(current_innterrupt_load);
                 current_innterrupt_load = null;
+                current_innterrupt_scene_index += 1;
                 EventAnim_Enter();
             }
         }
