@@ -173,7 +173,8 @@ public class QuestDeckControl : MonoBehaviour
 		{
 			if( decks[i].abls != null )
 			{
-				AssetBundleManager.Release( decks[i].abls );
+				if( loaderList.Remove( decks[i].abls ) )
+					AssetBundleManager.Release( decks[i].abls );
 				decks[i].abls = null;
 				decks[i].imageTex = null;
 			}
@@ -187,6 +188,10 @@ public class QuestDeckControl : MonoBehaviour
 				decks[i].card.Copy(_decks[i]);
 				decks[i].abls = _Card.CardData.GetSmallCardAssetLoader( _decks[i].mImage );
 				AssetBundleManager.LoadStart<Texture2D>( decks[i].abls );
+				if( !loaderList.Contains( decks[i].abls ) )
+				{
+					loaderList.Add( decks[i].abls );
+				}
 			}else{
 				decks[i].card.Copy( new _Card.CardData() );
 			}
