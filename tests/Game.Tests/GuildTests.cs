@@ -77,7 +77,7 @@ namespace Game.Tests
 			Press(65, 0);
 		}
 
-		// 1. a guild created with a typed name and a pulled-down activity; an empty name leaves the decide button off
+		// a guild created with a typed name and a pulled-down activity; an empty name leaves the decide button off
 		[Fact]
 		public void AGuildIsCreatedWithATypedNameAndAnActivity()
 		{
@@ -109,7 +109,7 @@ namespace Game.Tests
 		const string SEARCH = HOLDER + "_RespectGuildSearch/GuildSearch/";
 		const string ROW = SEARCH + "guildPanelRoot/GuildPanel(Clone)";
 
-		// 2. guilds found by a typed name and a pulled-down activity; a row's respect, and a tap on a row opens its plate
+		// guilds found by a typed name and a pulled-down activity; a row's respect, and a tap on a row opens its plate
 		[Fact]
 		public void AGuildIsFoundByNameAndRespectedFromItsRow()
 		{
@@ -136,7 +136,7 @@ namespace Game.Tests
 			Assert.Equal("Iron Fists", Text("GuildProfile/guildNameLabel"));
 		}
 
-		// 3. the plate of a guild from the top page: respect with the text of its state, a campaign of GP, and its close
+		// the plate of a guild from the top page: respect with the text of its state, a campaign of GP, and its close
 		[Fact]
 		public void TheGuildPlateRespectsCampaignsAndCloses()
 		{
@@ -206,7 +206,7 @@ namespace Game.Tests
 		const string CONFIRM = HOLDER + "_GuildMemberInvitationConfirm/GuildMemberInvitationConfirm/";
 		const string HISTORY = HOLDER + "_GuildMemberInvitationHistory/GuildMemberInvitationHistory/";
 
-		// 4. the head invites two players and takes one invitation back; the other, on their own device, joins from the top page
+		// the head invites two players and takes one invitation back; the other, on their own device, joins from the top page
 		[Fact]
 		public void AnInvitedPlayerJoinsFromAnotherDevice()
 		{
@@ -242,7 +242,7 @@ namespace Game.Tests
 			Assert.Empty(guild.Invites);
 		}
 
-		// 4. the head renames the guild from the top page's settings
+		// the head renames the guild from the top page's settings
 		[Fact]
 		public void TheHeadRenamesTheGuildInItsSettings()
 		{
@@ -271,7 +271,7 @@ namespace Game.Tests
 			Tap(BOARD + "guildBoardWriteButton");
 		}
 
-		// 5. two members post on the guild board, each from their own device, see both posts, and one deletes their own
+		// two members post on the guild board, each from their own device, see both posts, and one deletes their own
 		[Fact]
 		public void TwoMembersPostOnTheGuildBoard()
 		{
@@ -337,7 +337,7 @@ namespace Game.Tests
 			Assert.False(GameFixture.Shown(USER_BOARD + "mPanelThreadCreateConfirm"));
 		}
 
-		// 6. a thread made after the rules are accepted (an empty text gets the code's answer), a comment on it, both seen from another device
+		// a thread made after the rules are accepted (an empty text gets the code's answer), a comment on it, both seen from another device
 		[Fact]
 		public void AUserBoardThreadAndItsCommentAreSeenFromAnotherDevice()
 		{
