@@ -26,6 +26,7 @@ namespace CoinShop
 
 				module.SetCallBackOnLoadEnd(
 					(IServerModule im) => {
+						requestKey = null;
 						ServerModule sm = im as ServerModule;
 						if (sm != null) {
 							if (sm.Request.exception != null) {
@@ -52,7 +53,6 @@ namespace CoinShop
 							}
 						}
 
-						requestKey = null;
 						return true;
 					});
 				requestKey = MonoBehaviourSingleton<ServerManager>.GetInstance().Request(module);
