@@ -10,6 +10,36 @@ namespace GameServer
 {
 	public partial class GameServer
 	{
+		// the private half of the key the client seals with (Ralnezo.Security.RSAKey.Default); only the server holds it
+		public static readonly Ralnezo.Security.RSAKey ReceiptKey = new Ralnezo.Security.RSAKey(""
+			+ "-----BEGIN RSA PRIVATE KEY-----\n"
+			+ "MIIEogIBAAKCAQEAuWS/r+SZhBboDXNQlsMlSOfjI4Yecq42rPdlS+IQaX/xQ4x8\n"
+			+ "mge69Yi2u/29Bcl25hGbxEEUhrI4K5eHViqoD+eKLfZ+MY2UuxgG2ojZbGhOymIj\n"
+			+ "8BHfjRzBeAtrM6onIBojaCLJYcfmoPnZZgFamOeilkpiGxZIb996wXvwoO5PRkNY\n"
+			+ "KSPTouGEQl1+vT33jyFw0fJxdoNzu0UhYRuiSVzl9Fotk5Xsx3/6nHacPMMA6+S0\n"
+			+ "o9FD3eke88qJViNFiQNGcym5+pwBW6Z5RoF7od5n6eeYb1BVllJ3yOi+nTAAZzwI\n"
+			+ "dJ+w7fE/L9Dj9n6gCxQW7XRHm6IgqsHRwVOynQIDAQABAoIBAAH6UwMyNKMQnX7Q\n"
+			+ "kp+xIEY0AcaAvqAUP2K+rEF60sMACZe3ZCLpNIjnDFAFcnf2gMK5QF3/yxNuy6Oc\n"
+			+ "v7sJxHY6+aHo5crAixbTOEt/jJZCp0iIcyqzU3Jix/ubCj89sEzVio1+BYOktCSr\n"
+			+ "1bJoDvU0+hU8C5Tkuswavb6vrvmrMds3qLiRDp5U0pltz1lltO+uBG4I6bChRHrH\n"
+			+ "GUL/gWgQktLBzZbVRpvNxGJ2rqQYb8nXbjhz3wBNe2rcNHNy8OVmgUlKp4MNgXR/\n"
+			+ "d8wqkbfnKzAb03y60PdEKsVGyH5TaokmVQVNmgHnY8HniQZx6ZvUYTHw0fvny4b/\n"
+			+ "QhX5QE8CgYEA6jaOXO7t3mIm3XG4vWsMLBjrxH+A35clbDB+T3TMyjLvUv72pz3g\n"
+			+ "/PgGmJdooFRHct9qxYhME5LlVYeR9TZIVP8Qw5KVzI/2NzpCMQ7swJlMOmvBcogE\n"
+			+ "5OeCRsZaCfnFi4CdqTyAP/2nok20jRYLHZwlpl+VXvjB1IwtJMOB+5cCgYEAyqOg\n"
+			+ "QWJyThXJ/om0ZdRmw7EtRcfp1DDpjbg2LR69JrkgyNg7yvAmSBWjLVTpc+dbEjAo\n"
+			+ "I0QB4TO1mBx6P+ohuW4n9jpeDZ99JN+S60mxdGBtaEfFRCbFime7PxEALKJ4+GK7\n"
+			+ "HQTBiC/pzjSxRCY5wpqhLEWcioOXF4ftb9IQGesCgYAmTbHOpQyl1+t/P7/0ynL9\n"
+			+ "Kz4zrp6G8pMeNHgTyohLcTUOn7/67fXDqVR61Bg6UE43DS7LC1VVxipXaIqITc5a\n"
+			+ "iDRXp7tz7v9XXOHCYCx7+xYqX8ENWA1k2i/GH15OT1jtTaV7LffTf0pREuA6Sqaa\n"
+			+ "uxS1NuCY3Znlht9DKe4yFQKBgH92vW9jhZMokY7S/+6t1JZz9I5YWfVnbwH+RdXL\n"
+			+ "6B9bhAvSOIpG1U2yjpoNN2v4s4iVUioctTH7XNb50swxclU5vVldDZx0Hjv7hmcK\n"
+			+ "S91wamGWA7gCy29sIJRjFUD+UimrsRdnznTj7qYO7xJ3GQ4YRhmbEATxETF0Bx63\n"
+			+ "e/lRAoGABAffEHyHiY34eaoXOzVnAMqDR7gS2MWEIaXBWbFI24w8/8EZOoedPLhb\n"
+			+ "GLyjduw3HeKF8TG+KqReKPW277JnuBN2LaVuPosvfcEsVuEtcYiMSK/qryKNBYtF\n"
+			+ "hTzRU/iECLhfKloKDBQ7xRR4lt4PDZmdiI+3Xo0+MlNqt0NxSzU=\n"
+			+ "-----END RSA PRIVATE KEY-----\n");
+
 		private Random mShopRandom = new Random();
 		private long mNextTransaction = 1;
 
@@ -521,8 +551,8 @@ namespace GameServer
 		// the order new and the product known. Then the gold skulls are credited. err 1: refused, 2: unreadable.
 		private object ReceiveAndroid(Request r)
 		{
-			Hashtable session = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, Uri.UnescapeDataString(r.Rest))) as Hashtable;
-			Hashtable sealedReceipt = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, Text(r.Form, "receiptData"))) as Hashtable;
+			Hashtable session = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, Uri.UnescapeDataString(r.Rest), ReceiptKey)) as Hashtable;
+			Hashtable sealedReceipt = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, Text(r.Form, "receiptData"), ReceiptKey)) as Hashtable;
 			int id;
 			string sid = Text(session, "sid");
 			if (sid == null || !mBySid.TryGetValue(sid, out id) || sealedReceipt == null)

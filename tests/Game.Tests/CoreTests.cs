@@ -81,9 +81,10 @@ namespace Game.Tests
 			string xor = NetworkSecurity.JsonEncode(send, Ralnezo.Security.Mode.X_OR);
 			Assert.DoesNotContain("abc", xor);
 			Assert.Equal(plain, Ralnezo.Security.decrypt(Ralnezo.Security.Mode.X_OR, xor));
-			// RSA over more than one key block (the payment check's header)
+			// RSA over more than one key block (the payment check's header): the client's public key seals it, only the server's private key opens it
 			string rsa = Ralnezo.Security.encrypt(Ralnezo.Security.Mode.RSA, plain);
-			Hashtable back = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, rsa)) as Hashtable;
+			Assert.Null(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, rsa));
+			Hashtable back = Dorbetor.NewJSON.JsonDecode(Ralnezo.Security.decrypt(Ralnezo.Security.Mode.RSA, rsa, GameServer.GameServer.ReceiptKey)) as Hashtable;
 			Assert.Equal("abc", back["sid"]);
 			Assert.Equal(send["comment"], back["comment"]);
 		}
