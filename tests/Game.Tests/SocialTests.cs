@@ -132,7 +132,7 @@ namespace Game.Tests
 			Assert.False(GameFixture.Shown(Profile + "Name"));
 		}
 
-		// the profile's greeting list: every greeting received, newest first; its back button returns to the profile
+		// the profile's greeting list: every greeting received, newest first, with its sender's picture; its back button returns to the profile
 		[Fact]
 		public void TheGreetingListShowsEveryGreetingReceived()
 		{
@@ -148,6 +148,7 @@ namespace Game.Tests
 			Assert.Equal("Again", Label(list + "mListHolder/GreetedPanel(Clone)#0/mMessage"));
 			Assert.Equal("Hi", Label(list + "mListHolder/GreetedPanel(Clone)#1/mMessage"));
 			Assert.Equal("Waver", Label(list + "mListHolder/GreetedPanel(Clone)#1/mName"));
+			Assert.True(GameFixture.RunUntil(() => GameHost.Commands.Find(list + "mListHolder/GreetedPanel(Clone)#1/mUserImage").GetComponent<UITexture>().mainTexture != null, 100), "the sender's picture not shown");
 			mFixture.Tap(list + "BtnBack");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.Shown(Holder + "MenuHolder/Tab05/UserProfile") && !GameFixture.Shown(list), 100), GameHost.Commands.Show());
 		}
